@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace Code.Blocks {
+  [CreateAssetMenuAttribute(menuName = "Minecraft/Block Type Laser")]
+  public class BlockTypeLaser : BlockTypeUndestroyable { }
+}

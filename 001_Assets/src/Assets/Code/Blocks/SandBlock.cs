@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace Code.Blocks {
+	public class SandBlock : Block {
+		public override bool isMovingBlock => true;
+	}
+}

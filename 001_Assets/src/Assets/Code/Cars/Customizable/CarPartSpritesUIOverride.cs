@@ -1,0 +1,4 @@
+namespace Assets.Code.Cars.Customizable {
+public class CarPartSpritesUIOverride : CarPartSpritesBase {
+}
+}

@@ -1,0 +1,24 @@
+using Assets.Code.Cars.Customizable;
+using Assets.Code.InjectionKeys;
+using Assets.Code.MiniGames;
+using Assets.Code.Screens;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.unity_serialization;
+using JetBrains.Annotations;
+using UnityEngine;
+
+namespace Assets.Code.GameType {
+  public class DataForGameTypePony : DataForGameType {
+    [SerializeField, NotNull] UnityOptionMiniGames _miniGamesData;
+    public PonyCustomizeScreen ponyScreenPrefab;
+    
+    public override Option<MiniGames.MiniGamesData> miniGamesData => 
+      _miniGamesData;
+
+    public override Option<CustomizationData> customizationData => 
+      F.none<CustomizationData>();
+
+    public override UseFirstTimeExperience useFirstTimeExperience =>
+      new UseFirstTimeExperience(false);
+  }
+}

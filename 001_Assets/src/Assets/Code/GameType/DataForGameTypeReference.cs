@@ -1,0 +1,9 @@
+using com.beltelor.LORVARELLib.unity_serialization;
+using JetBrains.Annotations;
+using UnityEngine;
+
+namespace Assets.Code.GameType {
+  public class DataForGameTypeReference : ScriptableObject {
+    [NotNull] public DataForGameType data;
+  }
+}

@@ -1,0 +1,23 @@
+using System;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.unity_serialization;
+using JetBrains.Annotations;
+using UnityEngine;
+
+namespace Assets.Code.GameType {
+  public class GamePrefabs : MonoBehaviour {
+    [NotNull] public RectTransform backButton;
+
+    [NotNull] public Screens.DialogBinding dialogPrefab;
+
+    [SerializeField, NotNull] 
+    UnityOptionRevivePopupBinding _revivePopupPrefab;
+    
+    public Option<TagPrefab<Screens.Bindings.RevivePopupBinding>>
+      revivePopupPrefab =>
+      _revivePopupPrefab.value.map(TagPrefab.a);
+
+    [Serializable] class UnityOptionRevivePopupBinding : UnityOption<Screens.Bindings.RevivePopupBinding>{}
+  }
+}

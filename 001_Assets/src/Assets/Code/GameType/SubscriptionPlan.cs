@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Immutable;
+using com.beltelor.LORVARELGame.Purchases;
+using com.beltelor.LORVARELLib.Collection;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.unity_serialization;
+using UnityEngine;
+using BillingPeriod = com.beltelor.LORVARELGame.Purchases.SubscriptionIAP.GooglePlay.BillingPeriod;
+
+namespace Assets.Code.GameType {
+  [Serializable]
+  public class SubscriptionPlan {
+    [SerializeField] Price _price;
+    [SerializeField] string _androidSku;
+    [SerializeField] 
+    BillingPeriod _googlePlayBillingPeriod;
+
+    public Price price => _price;
+    public string androidSku => _androidSku;
+    public BillingPeriod googlePlayBillingPeriod => _googlePlayBillingPeriod;
+
+    public SubscriptionPlan(Price price, string androidSku, BillingPeriod googlePlayBillingPeriod) {
+      _price = price;
+      _androidSku = androidSku;
+      _googlePlayBillingPeriod = googlePlayBillingPeriod;
+    }
+  }
+}

@@ -1,0 +1,51 @@
+using System.Collections;
+using System.Collections.Immutable;
+using Assets.Code.Configuration;
+using Assets.Code.GameType;
+using Assets.Code.Screens;
+using Assets.Code.Screens.enums;
+using Code.Screens.Forwarded;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Extensions;
+
+namespace Assets.Code.Init {
+  public class MainControllerPony : MainController<AdsInitPart, ScreensInitPartPony, PurchasesInitPartPony> {
+    public static IEnumerator init(MainControllerInitArgs args, DataForGameTypePony gameData) {
+      return init(args.commonArgs,
+        createAdsPart:() =>
+          new AdsInitPart(
+            new AdsInitPartArgs(offerwall: args.offerwall, ads: args.ads, analytics: args.analytics,
+              gameConfigCommon: args.gameConfigCommon, adsDisabled: args.adsDisabled,
+              ggPromotion: F.none_
+            ), showIronsourceDialog: ImmutableHashSet<ScreensEnum>.Empty),
+        createScreensPart: (selectedWorld, adsPart) => {
+          var screensArgs = new ScreensInitPartArgs(
+            args: args,
+            gameData: gameData,
+            selectedWorld: selectedWorld,
+            ads: adsPart,
+            gameConfig: NoGameSpecificConfig.instance,
+            carUnlocksController: Option<CarUnlocksController>.None,
+            supportsEditing: true,
+            allCars: args.commonArgs.modelsInitPart.allCars
+          );
+          var ponyScreenArgs = new PonyCustomizeScreen.Init(prefab: gameData.ponyScreenPrefab.clone(),
+            unlockedAllWorlds: args.unlockedFeatures.unlockedAllWorlds,
+            rewardedAds: adsPart.rewardedAds, iab: args.iab, analytics: args.analytics,
+            dialogFactory: args.dialogFactory);
+
+          return new ScreensInitPartPony(screensArgs, ponyScreenArgs);
+        },
+        createPurchasesPart: screensPart => 
+          new PurchasesInitPartPony(
+            new PurchasesInitPartArgs(
+              args,
+              gameData.gameIAPs,
+              screensPart
+            ),
+            screensPart
+          )
+      );
+    }
+  }
+}

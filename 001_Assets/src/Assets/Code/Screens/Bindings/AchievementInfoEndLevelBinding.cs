@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Assets.Code.Screens.Bindings
+{
+    public class AchievementInfoEndLevelBinding : AchievementInfoBinding
+    {
+        public GameObject checkGotPreviously;
+    }
+}

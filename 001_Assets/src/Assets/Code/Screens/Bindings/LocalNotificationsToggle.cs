@@ -1,0 +1,14 @@
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Reactive;
+
+namespace Assets.Code.Screens.Bindings
+{
+    class LocalNotificationsToggle : ToggleBinding, IMB_Start
+    {
+        public void Start()
+        {
+            uiClick.subscribe(gameObject, _ => Settings.localNotificationsEnabled.value = !Settings.localNotificationsEnabled.value);
+            Settings.localNotificationsEnabled.subscribe(gameObject, setEnabled);
+        }
+    }
+}

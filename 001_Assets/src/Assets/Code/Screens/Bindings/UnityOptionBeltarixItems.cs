@@ -1,0 +1,7 @@
+using System;
+using JetBrains.Annotations;
+
+namespace Assets.Code.Screens.Bindings {
+    [Serializable]
+    public class UnityOptionBeltarixItems : com.beltelor.LORVARELLib.unity_serialization.UnityOption<BeltarixItems> {}
+}

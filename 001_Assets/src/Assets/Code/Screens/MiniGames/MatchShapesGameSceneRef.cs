@@ -1,0 +1,7 @@
+using System;
+using com.beltelor.LORVARELLib.Data;
+
+namespace Assets.Code.MiniGames {
+[Serializable]
+public class MatchShapesGameSceneRef : RuntimeSceneRefWithComponent<MatchShapesScreenBinding> { }
+}

@@ -1,0 +1,8 @@
+using Code.EventTracking.Datas;
+using JetBrains.Annotations;
+using UnityEngine;
+
+namespace Assets.Code.Screens.PlayUI {
+  public class JumpParticles : CarParticles {
+  }
+}

@@ -1,0 +1,8 @@
+using UnityEngine.EventSystems;
+
+namespace Assets.Code.Screens
+{
+    public abstract class ScreenBehaviour : UIBehaviour
+    {
+    }
+}

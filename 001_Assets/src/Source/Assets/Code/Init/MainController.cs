@@ -1,0 +1,275 @@
+using System.Collections;
+using System.Collections.Immutable;
+using com.beltelor.LORVARELLib.Components.ads;
+using com.beltelor.LORVARELLib.Components.ads.inv;
+using com.beltelor.LORVARELLib.Components.ads.trigger;
+using com.beltelor.LORVARELLib.Components.tween;
+using com.beltelor.LORVARELLib.dispose;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.GyroInput;
+using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.LORVARELLib.Routine;
+using com.beltelor.LORVARELLib.Threading;
+using com.beltelor.LORVARELLib.Utilities;
+using Assets.Code.Ads.GreedyGame;
+using Assets.Code.Ads.unity;
+using Assets.Code.Ads.unity.rewarded;
+using Assets.Code.Ads.unity.trigger_values;
+using Assets.Code.Animations;
+using Assets.Code.Configuration;
+using Assets.Code.Models;
+using Assets.Code.Ranking;
+using Assets.Code.Ranking.arguments;
+using Assets.Code.Screens;
+using Assets.Code.Screens.bindings;
+using Assets.Code.Screens.Bindings;
+using Assets.Code.Screens.enums;
+using Assets.Code.Screens.items.modules;
+using Assets.Code.Screens.items.modules.chosenPlane.finiteState;
+using Assets.Code.Screens.Shop;
+using Code.Screens.Shop;
+using Code.Screens.Forwarded;
+using com.beltelor.LORVARELLib.data_structs;
+using com.beltelor.LORVARELLib.unity_serialization;
+using Engine.Events;
+using Ferr;
+using modules.screen_controller;
+using tlplib.model;
+using unity_utils;
+using UnityEngine;
+using Assets.Code.Quests;
+using Assets.Code.Lang;
+using Assets.Services.Scripts.Lib;
+using Assets.Code.GameType.AdvancedGT;
+using com.beltelor.LORVARELLib.Extensions;
+using Engine.animation.simple;
+using Engine.Events.ButtonClick;
+using Engine.Settings.Settings;
+using Engine.Settings.Settings.audio;
+using Engine.Settings.Settings.performance;
+using Engine.Shop;
+using Engine.Tutorial;
+using JetBrains.Annotations;
+using beltelor.commons.time;
+using Zenject;
+using beltelor.commons.mode;
+using Assets.Code.Screens.Forwarded;
+using Assets.Code.Screens.items.modules.plane;
+using Assets.Code.Screens.items.Shop.Kit_Section;
+using Assets.modules.code_events.Events;
+using Assets.modules.screen_controller;
+using Code.Screens;
+using Code.Screens.items.modules;
+using Code.Screens.Shop.itemActions;
+using Code.Stats;
+using com.beltelor.LORVARELGame;
+using com.beltelor.LORVARELGame.Data;
+using com.beltelor.LORVARELLib.Data;
+using Engine.iap;
+using Engine.Models;
+using Engine.Purchases.iOSFake;
+using Engine.Stats;
+using Engine.WorldLoop;
+using Engine.WorldLoop.tutorial;
+using GameAnalyticsSDK;
+using Screens.items.shopItems.items;
+using unity_setting_handles;
+using Engine.Ranking;
+using Engine.Ranking.time_interval;
+using Screens.Forwarded.Cars.Selection;
+using com.beltelor.LORVARELLib.Concurrent;
+using Assets.Code.Random;
+using Assets.Code.GameType.AdvancedGT.finiteState;
+
+namespace Assets.Code.Init {
+/** Main controller for initing the gameplay part of the game **/
+public class MainController<AdsPart, ScreensPart, PurchasesPart> : MainController
+where AdsPart : AdsInitPart 
+where ScreensPart : ScreensInitPart
+where PurchasesPart : PurchasesInitPart
+{
+  /** Extend this delegate to create custom screen part. **/
+  protected delegate ScreensPart CreateScreensPart(IRxRef<WorldModel> selectedWorld, AdsPart ads);
+  /** Extend this delegate to create custom purchases part. **/
+  protected delegate PurchasesPart CreatePurchasesPart(ScreensPart screensPart);
+
+  protected static IEnumerator init(
+    MainControllerCommonArgs args, Fn<AdsPart> createAdsPart,
+    CreateScreensPart createScreensPart,
+    CreatePurchasesPart createPurchasesPart
+  ) {
+    var gyroControlledBackgScale = RxRef.a(1f);
+    var backgScaleMultiplier = RxRef.a(1f);
+    var gyroBackground = args.gyroBackground;
+    gyroControlledBackgScale.zip(backgScaleMultiplier, (gval, cval) => gval * cval).subscribe(totalVal => 
+      gyroBackground.localScale = new Vector3(totalVal, totalVal, 1));
+
+    void updateGyroScale(bool play) => gyroControlledBackgScale.value = play ? 1f : 1.3f;
+
+    var bgTracker = new DisposableTracker();
+    IRxVal<bool> isPlayScreenRx;
+    void bg(WorldModel w) {
+      // First clear the sprite to avoid the flickering of the old background texture.
+      args.background.sprite = null;
+
+      // Destroy any existing backgrounds
+      bgTracker.Dispose();
+
+      w.binding.commonParams.backgroundEither.value.voidFold(
+        sprite => {
+          args.background.sprite = sprite;
+          isPlayScreenRx.subscribe(bgTracker, play => {
+            args.background.color = play ? Color.white : w.binding.commonParams.backgroundImageColorInMenu;
+            updateGyroScale(play);
+          });
+        },
+        go => {
+          // Otherwise instantiate the given gameobject.
+          var bgInst = (GameObject)GameObject.Instantiate(go);
+          bgInst.transform.SetParent(args.background.transform.parent, false);
+          bgTracker.track(new Subscription(() => GameObject.Destroy(bgInst)));
+
+          var staticBgDisp = F.emptyDisposable;
+          isPlayScreenRx.subscribe(bgTracker, play => {
+            staticBgDisp.Dispose();
+
+            var animator = F.opt(bgInst.GetComponentInChildren<BackgroundBinding>());
+            foreach (var a in animator) {
+              if (play) a.onPlayScreen.invoke();
+              else {
+                a.outOfPlayScreen.invoke();
+                var localPosition = gyroBackground.localPosition;
+                gyroBackground.localPosition = Vector3.zero;
+                gyroControlledBackgScale.value = 1f;
+                if (a.staticBackground.value.isSome &&
+                    Texture2DExts.isSupported(TextureFormat.RGB24) &&
+                    Texture2DExts.isSupported(RenderTextureFormat.ARGB32)) {
+                  var staticBackground = a.staticBackground.value.__unsafeGetValue;
+
+                  /* Generate static background from camera. */
+                  gyroBackground.localScale = Vector3.one;
+                  staticBackground.SetActive(true);
+
+                  var staticBackgroundLayer = Layers.TransparentFX;
+                  var camera = args.mainCamera;
+
+                  staticBackground.setLayerRecursively((int)staticBackgroundLayer);
+                  foreach (var terrain in staticBackground.GetComponentsInChildren<Ferr2DT_PathTerrain>())
+                    terrain.init();
+
+                  var tmpCullingMask = camera.cullingMask;
+                  camera.cullingMask = staticBackgroundLayer.mask;
+                  var tmpFog = RenderSettings.fog;
+                  RenderSettings.fog = false;
+                  var texture = camera.textureFromCamera(
+                    Screen.width, Screen.height, 16, RenderTextureFormat.ARGB32, TextureFormat.RGB24
+                  );
+                  staticBackground.SetActive(false);
+                  camera.cullingMask = tmpCullingMask;
+                  RenderSettings.fog = tmpFog;
+
+                  var sprite = texture.toSprite(texture.height / 20f);
+                  sprite.name = "Static background (generated)";
+                  args.background.sprite = sprite;
+                  staticBgDisp = new Subscription(() => {
+                    args.background.sprite = null;
+                    GameObject.Destroy(sprite);
+                    GameObject.Destroy(texture);
+                  });
+                  bgTracker.track(staticBgDisp);
+                }
+
+                gyroBackground.localPosition = localPosition;
+              }
+              updateGyroScale(play);
+            }
+          });
+        }
+      );
+    }
+
+    var selectedWorld = Rx.eqRef(WorldModel.DEFAULT);
+    selectedWorld.subscribe(w => {
+      foreach (var terrain in w.binding.commonParams.terrain.value) {
+        args.menuTerrain.TerrainMaterial = terrain;
+      }
+      args.backgroundAudio.outputAudioMixerGroup =  w.binding.backgroundAudioGroup.getOrNull();
+      var oldClip = args.backgroundAudio.clip;
+      var newClip = w.binding.commonParams.backgroundMusic.value.getOrElse(args.gameData.backgroundAudio);
+      if (oldClip != newClip) {
+        args.backgroundAudio.clip = newClip;
+        if(Settings.musicEnabled.value)args.backgroundAudio.Play();
+      }
+      args.backgroundAudio.volume = args.gameData.backgroundAudioVolume;    
+    });
+    yield return null;
+    
+    FrameTimingScope profiler;
+
+    profiler = Profiler.withUnity(nameof(createAdsPart), ApplicationSettings.profileControllerLoading);
+    var adsPart = createAdsPart();
+    profiler.Dispose();
+    yield return null;
+
+    profiler = Profiler.withUnity(nameof(createScreensPart), ApplicationSettings.profileControllerLoading);
+    var screensPart = createScreensPart(selectedWorld, adsPart);
+    profiler.Dispose();
+
+    Fn<GameUsableScreen, bool> isPlayScreen = s => s.screenType == ScreensEnum.Play;
+    Fn<GameUsableScreen, bool> isCarCustomization = s => s.screenType == ScreensEnum.CarCustomization;
+    isPlayScreenRx = screensPart.sc.currentScreenRx.map(isPlayScreen);
+    selectedWorld.subscribe(bg);
+    isPlayScreenRx.onUpdate((onOff) => {
+      if(onOff)args.backgroundAudio.Play();
+      else args.backgroundAudio.Stop();
+    });
+    yield return null;
+
+    profiler = Profiler.withUnity(nameof(createPurchasesPart), ApplicationSettings.profileControllerLoading);
+    var purchasesPart = createPurchasesPart(screensPart);
+    profiler.Dispose();
+    yield return null;
+
+    args.transitionInInstructions.instance.value = null;
+    screensPart.sc.currentScreenRx.map(isCarCustomization).subscribe(disableGyro => {
+      GyroOffset.instance.enabled = !disableGyro;
+      if(disableGyro) Input.gyro.enabled = false;
+    });
+
+    // Go to start screen after everything is loaded.
+    screensPart.sc.goToNextScreen(screensPart.screens.start);
+  }
+}
+
+public class MainControllerAdvanced : MainController<AdsInitPart, ScreensInitPartAdvanced, PurchasesInitPart> {
+  public static IEnumerator init(
+    MainControllerInitArgs args, AdvancedMotoGameConfig gameConfig, DataForGameTypeAdvanced gameData    
+  ) {
+    var advancedGameModel = new AdvancedGameModel(gameConfig.advancedSettings, args.somethingEverPurchased);
+    return init(
+      args.commonArgs,
+      () => new AdsInitPart(new AdsInitPartArgs(
+        args.offerwall,
+        args.ads, 
+        args.analytics, 
+        args.gameConfigCommon, 
+        args.adsDisabled, 
+        F.none_
+      ), ImmutableHashSet<ScreensEnum>.Empty),
+      (selectedWorld, adsPart) =>
+        new ScreensInitPartAdvanced(new ScreensInitPartArgs(
+          args,
+          gameData,
+          selectedWorld,
+          adsPart, 
+          gameConfig, 
+          F.none_,
+          false, 
+          args.commonArgs.modelsInitPart.allCars
+        ), gameData, advancedGameModel),
+      screensPart =>
+        new PurchasesInitPart(new PurchasesInitPartArgs(args, gameData.gameIAPs, screensPart))
+    );
+  }
+}
+}
