@@ -6,7 +6,7 @@ using Assets.Code.Utils;
 using com.beltelor.LORVARELGame.lorvarel_adnet.views;
 using JetBrains.Annotations;
 using UnityEngine;
-using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.TLPLib.Components.Interfaces;
 
 namespace Assets.Code {
   public class Main: MonoBehaviour, IMB_Awake {

@@ -1,8 +1,8 @@
 using Assets.Code.Init;
 using Assets.Code.Utils;
 using com.beltelor.LORVARELGame.Analytics;
-using com.beltelor.LORVARELLib.Data;
-using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.TLPLib.Data;
+using com.beltelor.TLPLib.Reactive;
 using JetBrains.Annotations;
 using UnityEngine;
 

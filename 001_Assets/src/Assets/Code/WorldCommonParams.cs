@@ -1,8 +1,8 @@
 using UnityEngine;
 using System;
-using com.beltelor.LORVARELLib.unity_serialization;
-using com.beltelor.LORVARELLib.Extensions;
-using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.TLPLib.unity_serialization;
+using com.beltelor.TLPLib.Extensions;
+using com.beltelor.TLPLib.Functional;
 using Assets.Code.Screens.CarCustomization;
 using UnityEngine.Serialization;
 using AdvancedInspector;

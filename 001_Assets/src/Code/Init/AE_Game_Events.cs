@@ -1,10 +1,10 @@
 using com.beltelor.GoogleAnalytics;
 using com.beltelor.LORVARELGame.Analytics;
-using com.beltelor.LORVARELLib.Android.Bindings.com.google.firebase.analytics;
-using com.beltelor.LORVARELLib.Components.DebugConsole;
-using com.beltelor.LORVARELLib.Extensions;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.TLPLib.Android.Bindings.com.google.firebase.analytics;
+using com.beltelor.TLPLib.Components.DebugConsole;
+using com.beltelor.TLPLib.Extensions;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Reactive;
 
 namespace Assets.Code.Init {
   public class AE_UIButtonClick : IAnalyticsEvent, INamedAnalyticsEvent, IConvertableToGAEvent, IConvertableToGA, IFirebaseEvent, IFlurryEvent {

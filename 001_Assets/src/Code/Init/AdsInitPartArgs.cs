@@ -1,8 +1,8 @@
 using Assets.Code.Ads.GreedyGame;
 using Assets.Code.Configuration;
 using com.beltelor.LORVARELGame.Analytics;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Reactive;
 
 namespace Assets.Code.Init {
   /** Object with all commonly needed ad init params **/

@@ -1,8 +1,8 @@
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.Init;
 using com.beltelor.LORVARELGame.beltarix;
-using com.beltelor.LORVARELLib.Concurrent;
-using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.TLPLib.Functional;
 
 namespace Assets.Code.Init {
   public class AdsSubsystem {

@@ -6,7 +6,7 @@ using Assets.Code.Cars.assets;
 using Assets.Code.Cars.components;
 using Assets.Code.Cars.Customizable;
 using Assets.Code.Utils;
-using com.beltelor.TLPGame.Data;
+using com.beltelor.LORVARELGame.Data;
 using com.beltelor.TLPLib.Components.Interfaces;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Extensions;

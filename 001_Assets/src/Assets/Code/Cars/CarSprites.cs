@@ -10,7 +10,7 @@ using Assets.Code.Init;
 using Assets.Code.Models;
 using JetBrains.Annotations;
 using Spine.Unity;
-using com.beltelor.TLPGame.Data;
+using com.beltelor.LORVARELGame.Data;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Components.Interfaces;
 using com.beltelor.TLPLib.Extensions;

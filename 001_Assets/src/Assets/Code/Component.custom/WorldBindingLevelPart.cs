@@ -11,7 +11,7 @@ using com.beltelor.TLPLib.validations;
 using AdvancedInspector;
 using Assets.Code.GamePlugins;
 using JetBrains.Annotations;
-using com.beltelor.TLPGame.Data;
+using com.beltelor.LORVARELGame.Data;
 
 namespace Assets.Code {
   [Serializable] public class WorldBackgroundBinding : UnityEither<Sprite, GameObject> {

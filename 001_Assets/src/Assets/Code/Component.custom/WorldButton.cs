@@ -2,7 +2,7 @@ using System;
 using Assets.Code.Cars;
 using Assets.Code.Cars.Customizable;
 using Assets.Code.Models;
-using com.beltelor.TLPGame.Data;
+using com.beltelor.LORVARELGame.Data;
 using com.beltelor.TLPLib.Components.Interfaces;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Data;

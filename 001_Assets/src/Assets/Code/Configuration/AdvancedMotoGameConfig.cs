@@ -1,5 +1,5 @@
-using com.beltelor.TLPGame.Configuration;
-using com.beltelor.TLPGame.Init;
+using com.beltelor.LORVARELGame.Configuration;
+using com.beltelor.LORVARELGame.Init;
 using com.beltelor.TLPLib.Configuration;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Extensions;
@@ -33,7 +33,7 @@ namespace Assets.Code.Configuration {
             Screens.enums.ScreensEnum.Play, Screens.enums.ScreensEnum.LevelFinished, Screens.enums.ScreensEnum.CarSelect
         );
 
-        static readonly ShowOfferwallScreenOpts defaultShowOfferwallScreenOpts = new ShowOfferwallScreenOpts(new System.Collections.Generic.Dictionary<com.beltelor.TLPGame.AdNetworks.AdNetwork, ShowOfferwallScreenOpts.BanMode>());
+        static readonly ShowOfferwallScreenOpts defaultShowOfferwallScreenOpts = new ShowOfferwallScreenOpts(new System.Collections.Generic.Dictionary<com.beltelor.LORVARELGame.AdNetworks.AdNetwork, ShowOfferwallScreenOpts.BanMode>());
 
         static readonly System.Collections.Generic.Dictionary<Screens.enums.ScreensEnum, ShowOfferwallScreenOpts> showOfferwallScreens = new System.Collections.Generic.Dictionary<Screens.enums.ScreensEnum, ShowOfferwallScreenOpts> {
             { Screens.enums.ScreensEnum.Start, defaultShowOfferwallScreenOpts },
@@ -41,9 +41,9 @@ namespace Assets.Code.Configuration {
             {
                 Screens.enums.ScreensEnum.WorldSelect,
                 new ShowOfferwallScreenOpts(
-                    new System.Collections.Generic.Dictionary<com.beltelor.TLPGame.AdNetworks.AdNetwork, ShowOfferwallScreenOpts.BanMode>
+                    new System.Collections.Generic.Dictionary<com.beltelor.LORVARELGame.AdNetworks.AdNetwork, ShowOfferwallScreenOpts.BanMode>
                     {
-                        { com.beltelor.TLPGame.AdNetworks.AdNetwork.TapJoy, ShowOfferwallScreenOpts.BanMode.SDKHandled }
+                        { com.beltelor.LORVARELGame.AdNetworks.AdNetwork.TapJoy, ShowOfferwallScreenOpts.BanMode.SDKHandled }
                     }
                 )
             },

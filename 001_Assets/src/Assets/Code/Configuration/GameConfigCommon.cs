@@ -5,12 +5,12 @@ using UnityEngine;
 using Assets.Code.GameType;
 using Assets.Code.Screens.enums;
 using com.beltelor.LORVARELGame.Configuration;
-using com.beltelor.LORVARELLib.Configuration;
-using com.beltelor.LORVARELLib.Data;
-using com.beltelor.LORVARELLib.Extensions;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Logger;
-using com.beltelor.LORVARELLib.unity_serialization;
+using com.beltelor.TLPLib.Configuration;
+using com.beltelor.TLPLib.Data;
+using com.beltelor.TLPLib.Extensions;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Logger;
+using com.beltelor.TLPLib.unity_serialization;
 
 namespace Assets.Code.Configuration {
   public struct GameConfigCommon : IEquatable<GameConfigCommon> {
@@ -375,7 +375,7 @@ namespace Assets.Code.Configuration {
     public float coinsPerUnit;
     public FRange randomBar;
     public uint[] guaranteedCarWinningAfter;
-    public com.beltelor.LORVARELLib.Data.Duration finishRewardedCooldown;
+    public com.beltelor.TLPLib.Data.Duration finishRewardedCooldown;
 
     public LevelFinishRewards(float baseCarWinningChance, uint[] guaranteedCarWinningAfter, float coinsPerUnit, FRange randomBar, Duration finishRewardedCooldown) {
       this.baseCarWinningChance = baseCarWinningChance;

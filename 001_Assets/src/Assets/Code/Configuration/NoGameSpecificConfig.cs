@@ -1,5 +1,5 @@
 using com.beltelor.LORVARELGame.Init;
-using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.TLPLib.Functional;
 using Assets.Code.MiniGames;
 
 namespace Assets.Code.Configuration {

@@ -2,13 +2,13 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using com.beltelor.LORVARELGame.Purchases;
-using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.TLPLib.Functional;
 using String = System.String;
 using UnityEngine;
 using com.beltelor.LORVARELGame.Purchases.sweet_pricing;
 using UnityEngine.Serialization;
-using com.beltelor.LORVARELLib.unity_serialization;
-using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.TLPLib.unity_serialization;
+using com.beltelor.TLPLib.Extensions;
 
 namespace Assets.Code.GameType {
 	public class DataForGameTypeAdvanced : DataForGameType {

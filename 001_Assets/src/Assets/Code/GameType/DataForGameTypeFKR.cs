@@ -8,14 +8,14 @@ using Assets.Code.MiniGames;
 using Assets.Code.Screens.Bindings;
 using Assets.Code.Utils;
 using com.beltelor.LORVARELGame.Purchases;
-using com.beltelor.LORVARELLib.Data;
-using com.beltelor.LORVARELLib.Extensions;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.unity_serialization;
+using com.beltelor.TLPLib.Data;
+using com.beltelor.TLPLib.Extensions;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.unity_serialization;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Serialization;
-using static com.beltelor.LORVARELLib.Extensions.IEnumerableExts;
+using static com.beltelor.TLPLib.Extensions.IEnumerableExts;
 
 namespace Assets.Code.GameType {
   public class DataForGameTypeFKR : DataForGameType {

@@ -2,8 +2,8 @@ using Assets.Code.Cars.Customizable;
 using Assets.Code.InjectionKeys;
 using Assets.Code.MiniGames;
 using Assets.Code.Screens;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.unity_serialization;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.unity_serialization;
 using JetBrains.Annotations;
 using UnityEngine;
 

@@ -1,5 +1,5 @@
 using System;
-using com.beltelor.LORVARELLib.unity_serialization;
+using com.beltelor.TLPLib.unity_serialization;
 using UnityEngine.Serialization;
 
 namespace Assets.Code.GameType {

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Immutable;
 using com.beltelor.LORVARELGame.Purchases;
-using com.beltelor.LORVARELLib.Collection;
-using com.beltelor.LORVARELLib.Data;
-using com.beltelor.LORVARELLib.Extensions;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.unity_serialization;
+using com.beltelor.TLPLib.Collection;
+using com.beltelor.TLPLib.Data;
+using com.beltelor.TLPLib.Extensions;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.unity_serialization;
 using UnityEngine;
 using BillingPeriod = com.beltelor.LORVARELGame.Purchases.SubscriptionIAP.GooglePlay.BillingPeriod;
 

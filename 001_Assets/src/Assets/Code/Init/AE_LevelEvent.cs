@@ -1,6 +1,6 @@
 using com.beltelor.LORVARELGame.Analytics;
-using com.beltelor.LORVARELLib.Android.Bindings.com.google.firebase.analytics;
-using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.TLPLib.Android.Bindings.com.google.firebase.analytics;
+using com.beltelor.TLPLib.Extensions;
 using UnityEngine;
 
 namespace Assets.Code.Init {
@@ -11,8 +11,8 @@ namespace Assets.Code.Init {
       this.levelLabel = levelLabel;
     }
 
-    public virtual System.Collections.Generic.IDictionary<string, com.beltelor.LORVARELLib.Functional.OneOf<string, long, double>> firebaseParams() {
-      return com.beltelor.LORVARELLib.Android.Bindings.com.google.firebase.analytics.FirebaseEvent
+    public virtual System.Collections.Generic.IDictionary<string, com.beltelor.TLPLib.Functional.OneOf<string, long, double>> firebaseParams() {
+      return com.beltelor.TLPLib.Android.Bindings.com.google.firebase.analytics.FirebaseEvent
         .createEmptyParams()
         .addAnd("level", levelLabel.firebaseParam());
     }

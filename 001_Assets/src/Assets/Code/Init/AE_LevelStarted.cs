@@ -1,6 +1,6 @@
 using com.beltelor.GoogleAnalytics;
 using com.beltelor.LORVARELGame.Analytics;
-using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.TLPLib.Functional;
 
 namespace Assets.Code.Init {
   public class AE_LevelStarted : AE_LevelEvent, IConvertableToGAEvent {

@@ -4,9 +4,9 @@ using System.Linq;
 using com.beltelor.GoogleAnalytics;
 using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELGame.LocalNotifications;
-using com.beltelor.LORVARELLib.Android.Bindings.com.google.firebase.analytics;
-using com.beltelor.LORVARELLib.Extensions;
-using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.TLPLib.Android.Bindings.com.google.firebase.analytics;
+using com.beltelor.TLPLib.Extensions;
+using com.beltelor.TLPLib.Functional;
 
 namespace Assets.Code.Init {
   public abstract class AE_LocalNotificationBase : IConvertableToGAEvent, IFirebaseEvent, IFlurryEvent {

@@ -5,8 +5,8 @@ using Assets.Code.GameType;
 using Assets.Code.Screens;
 using Assets.Code.Screens.enums;
 using Code.Screens.Forwarded;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Extensions;
 
 namespace Assets.Code.Init {
   public class MainControllerPony : MainController<AdsInitPart, ScreensInitPartPony, PurchasesInitPartPony> {

@@ -11,7 +11,7 @@ using Assets.Code.Models;
 using Code;
 using JetBrains.Annotations;
 using UnityEngine;
-using com.beltelor.TLPGame.Analytics;
+using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.TLPLib.Components.DebugConsole;
 using com.beltelor.TLPLib.dispose;
 using com.beltelor.TLPLib.Extensions;
@@ -19,7 +19,7 @@ using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Logger;
 using com.beltelor.TLPLib.Reactive;
 using com.beltelor.TLPLib.Utilities;
-using com.beltelor.TLPGame.tlpiab;
+using com.beltelor.LORVARELGame.tlpiab;
 
 namespace Assets.Code.Init {
   public class ModelsInitPart {

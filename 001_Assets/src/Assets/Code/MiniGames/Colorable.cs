@@ -1,5 +1,5 @@
 using Assets.Code.Screens;
-using com.beltelor.LORVARELLib.validations;
+using com.beltelor.TLPLib.validations;
 using JetBrains.Annotations;
 using UnityEngine;
 

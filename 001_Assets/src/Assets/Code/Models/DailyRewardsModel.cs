@@ -2,7 +2,7 @@ using System;
 using Assets.Code.Daily.DailyRewards;
 using Assets.Code.Init;
 using Assets.Code.Screens;
-using com.beltelor.TLPGame.Analytics;
+using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.TLPLib.Components.DebugConsole;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Data.typeclasses;

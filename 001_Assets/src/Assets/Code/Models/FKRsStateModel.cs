@@ -1,4 +1,4 @@
-using com.beltelor.TLPGame.Analytics;
+using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.TLPLib.Components.DebugConsole;
 using com.beltelor.TLPLib.Reactive;
 

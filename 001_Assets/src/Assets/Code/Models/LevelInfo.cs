@@ -4,7 +4,7 @@ using Assets.Code.Game.World_and_World_Binding;
 using Assets.Code.Game.World_and_World_Binding.Level;
 using Assets.Code.Screens.GameScreens;
 using Assets.Code.Ui;
-using com.beltelor.TLPGame.Analytics;
+using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Reactive;

@@ -8,15 +8,15 @@ using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELGame.Init;
 using com.beltelor.LORVARELGame.Purchases;
 using com.beltelor.LORVARELGame.tlpiab;
-using com.beltelor.LORVARELLib.Collection;
-using com.beltelor.LORVARELLib.Data;
-using com.beltelor.LORVARELLib.Data.scenes;
-using com.beltelor.LORVARELLib.Data.typeclasses;
-using com.beltelor.LORVARELLib.dispose;
-using com.beltelor.LORVARELLib.Extensions;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Logger;
-using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.TLPLib.Collection;
+using com.beltelor.TLPLib.Data;
+using com.beltelor.TLPLib.Data.scenes;
+using com.beltelor.TLPLib.Data.typeclasses;
+using com.beltelor.TLPLib.dispose;
+using com.beltelor.TLPLib.Extensions;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Logger;
+using com.beltelor.TLPLib.Reactive;
 using UnityEngine;
 
 namespace Assets.Code.Models {

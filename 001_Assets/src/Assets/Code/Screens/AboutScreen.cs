@@ -1,8 +1,8 @@
 using System;
-using com.beltelor.LORVARELLib.Components;
-using com.beltelor.LORVARELLib.Extensions;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.TLPLib.Components;
+using com.beltelor.TLPLib.Extensions;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Reactive;
 using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELGame.user_consent;
 using Assets.Code.Screens.Bindings;

@@ -1,7 +1,7 @@
 using System;
-using com.beltelor.LORVARELLib.Extensions;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.TLPLib.Extensions;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Reactive;
 using Assets.Code.Screens.Dialog;
 using Code.Screens.Dialog;
 using JetBrains.Annotations;

@@ -1,6 +1,6 @@
 using Assets.Code.Screens.enums;
 using Assets.modules.screen_controller;
-using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.TLPLib.Functional;
 using UnityEngine;
 
 namespace Assets.Code.Screens

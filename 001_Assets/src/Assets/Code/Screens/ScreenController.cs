@@ -3,8 +3,8 @@ using Assets.Code.Screens.Events;
 using Assets.Code.Screens.enums;
 using Assets.modules.screen_controller;
 using com.beltelor.LORVARELGame.Analytics;
-using com.beltelor.LORVARELLib.Logger;
-using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.TLPLib.Logger;
+using com.beltelor.TLPLib.Reactive;
 
 namespace Assets.Code.Screens
 {

@@ -1,7 +1,7 @@
 using System;
 using Assets.Code.Utils;
-using com.beltelor.TLPGame.Components.Controller;
-using com.beltelor.TLPGame.Components.Controller.Input;
+using com.beltelor.LORVARELGame.Components.Controller;
+using com.beltelor.LORVARELGame.Components.Controller.Input;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.dispose;
 using com.beltelor.TLPLib.Extensions;

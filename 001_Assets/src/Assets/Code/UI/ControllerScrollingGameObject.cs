@@ -1,4 +1,4 @@
-using com.beltelor.TLPGame.Components.Controller;
+using com.beltelor.LORVARELGame.Components.Controller;
 using JetBrains.Annotations;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Extensions;

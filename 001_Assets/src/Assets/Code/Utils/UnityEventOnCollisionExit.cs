@@ -1,4 +1,5 @@
-using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.TLPLib.Components.Interfaces;
+using Assets.modules.code_events.Events;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.TLPLib.Components.Interfaces;
 using JetBrains.Annotations;
 using UnityEngine;
 
@@ -14,7 +14,7 @@ namespace Assets.Code.Utils {
 		public AnimationCurve curveZ = AnimationCurve.EaseInOut(0, 0, 1, 1);
 		public float angleThreshold = 5;
 
-		[NotNull, com.beltelor.LORVARELLib.validations.NonEmpty]
+		[NotNull, com.beltelor.TLPLib.validations.NonEmpty]
 		public Ferr2D_Path[] lines;
 
 		List<Vector3> nodes;

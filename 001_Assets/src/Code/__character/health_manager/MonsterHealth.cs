@@ -2,7 +2,6 @@ using AdvancedInspector;
 using com.beltelor.TLPLib.Components.Interfaces;
 using com.beltelor.TLPLib.Logger;
 using com.beltelor.TLPLib.Reactive;
-using com.beltelor.TLPLib.Utilities;
 using JetBrains.Annotations;
 using unity_setting_handles;
 using UnityEngine;

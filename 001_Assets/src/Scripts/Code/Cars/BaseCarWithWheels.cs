@@ -1,4 +1,4 @@
-using com.beltelor.TLPGame.Data;
+using com.beltelor.LORVARELGame.Data;
 using UnityEngine;
 using UnityEngine.Assertions;
 using AdvancedInspector;

@@ -1,6 +1,6 @@
 using Assets;
 using Code.Cars.events;
-using TLP;
+using com.beltelor.TLPLib;
 using UnityEngine;
 
 namespace Assets.MiniScripts.PlayerCarEffects

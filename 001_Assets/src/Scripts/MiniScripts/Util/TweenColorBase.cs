@@ -1,6 +1,5 @@
 using System.Collections;
 using AdvancedInspector;
-using TLP.Common;
 using UnityEngine;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Data;

@@ -2,7 +2,7 @@ using System.Collections;
 using com.beltelor.TLPLib.Components.Interfaces;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Data;
-using TLP;
+using com.beltelor.TLPLib;
 using UnityEngine;
 
 namespace Assets.MiniScripts.Util
@@ -26,8 +26,7 @@ namespace Assets.MiniScripts.Util
 
         public void StartReverseTween(float seconds)
         {
-            UpdateStartingValue();
-            StartCoroutine(Tween(seconds));
+            StartCoroutine(Tween(seconds, true));
         }
 
         IEnumerator Tween(float seconds, bool reverse = false)

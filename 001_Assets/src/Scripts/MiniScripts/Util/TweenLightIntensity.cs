@@ -2,7 +2,7 @@ using System.Collections;
 using com.beltelor.TLPLib.Components.Interfaces;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Data;
-using TLP;
+using com.beltelor.TLPLib;
 using UnityEngine;
 
 namespace Assets.MiniScripts.Util

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using AdvancedInspector;
-using com.beltelor.TLPGame;
+using com.beltelor.LORVARELGame;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Logger;

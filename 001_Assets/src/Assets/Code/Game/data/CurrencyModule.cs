@@ -4,10 +4,10 @@ using Assets.Code.Currency;
 using Assets.Code.Screens.Coins;
 using Assets.Code.Screens.Lottery;
 using com.beltelor.LORVARELGame.Purchases;
-using com.beltelor.LORVARELLib.Components.Interfaces;
-using com.beltelor.LORVARELLib.Data;
-using com.beltelor.LORVARELLib.Extensions;
-using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.TLPLib.Data;
+using com.beltelor.TLPLib.Extensions;
+using com.beltelor.TLPLib.Functional;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Serialization;
@@ -15,7 +15,7 @@ using UnityEngine.Serialization;
 using Assets.Code.Daily;
 using System;
 using AdvancedInspector;
-using com.beltelor.LORVARELLib.Utilities;
+using com.beltelor.TLPLib.Utilities;
 
 namespace Assets.Code.GameType {
     [CreateAssetMenu(menuName = "Game/Currency module"), AdvancedInspector(true)]

@@ -1,4 +1,4 @@
-using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.TLPLib.Components.Interfaces;
 using DG.Tweening;
 using JetBrains.Annotations;
 using UnityEngine;

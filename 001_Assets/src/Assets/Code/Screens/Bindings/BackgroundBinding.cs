@@ -1,6 +1,6 @@
 using AdvancedInspector;
 using Assets.modules.code_events.Events;
-using com.beltelor.LORVARELLib.unity_serialization;
+using com.beltelor.TLPLib.unity_serialization;
 using JetBrains.Annotations;
 using UnityEngine;
 using static Assets.modules.code_events.Events.CodeEvent;

@@ -1,9 +1,9 @@
 using System;
 using Code.Blocks;
 using com.beltelor.LORVARELGame.beltarix;
-using com.beltelor.LORVARELLib.Components.dispose;
-using com.beltelor.LORVARELLib.Concurrent;
-using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.TLPLib.Components.dispose;
+using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.TLPLib.Extensions;
 using UnityEngine;
 using JetBrains.Annotations;
 

@@ -1,13 +1,13 @@
 using Assets.Code.Screens.Dialog;
 using Assets.Code.Screens.Factories;
 using com.beltelor.LORVARELGame.user_consent;
-using com.beltelor.LORVARELLib.Concurrent;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Reactive;
 using UnityEngine;
-using com.beltelor.LORVARELLib.Data;
-using com.beltelor.LORVARELLib.Logger;
-using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.TLPLib.Data;
+using com.beltelor.TLPLib.Logger;
+using com.beltelor.TLPLib.Extensions;
 
 namespace Assets.Code.Screens.Bindings
 {

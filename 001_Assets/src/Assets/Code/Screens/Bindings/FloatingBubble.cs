@@ -1,8 +1,8 @@
 using UnityEngine;
-using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.TLPLib.Concurrent;
 using UnityEngine.EventSystems;
 using DG.Tweening;
-using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.TLPLib.Functional;
 
 namespace Assets.Code.Screens.Bindings
 {

@@ -1,6 +1,6 @@
-using com.beltelor.LORVARELLib.Components;
+using com.beltelor.TLPLib.Components;
 using UnityEngine;
-using static com.beltelor.LORVARELLib.Reactive.ObservableOps;
+using static com.beltelor.TLPLib.Reactive.ObservableOps;
 
 namespace Assets.Code.Screens.Bindings
 {

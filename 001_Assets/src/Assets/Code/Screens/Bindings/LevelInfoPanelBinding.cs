@@ -1,5 +1,5 @@
-using com.beltelor.LORVARELLib.Components.Interfaces;
-using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.TLPLib.Functional;
 using Assets.Code.Models;
 using UnityEngine;
 using UnityEngine.UI;

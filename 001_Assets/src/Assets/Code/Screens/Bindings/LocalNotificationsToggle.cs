@@ -1,5 +1,5 @@
-using com.beltelor.LORVARELLib.Components.Interfaces;
-using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.TLPLib.Reactive;
 
 namespace Assets.Code.Screens.Bindings
 {

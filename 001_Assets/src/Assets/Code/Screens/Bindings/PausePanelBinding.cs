@@ -1,9 +1,9 @@
-using com.beltelor.LORVARELLib.Components;
-using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.TLPLib.Components;
+using com.beltelor.TLPLib.Reactive;
 using UnityEngine;
 using JetBrains.Annotations;
 using UnityEngine.UI;
-using unity_serialization = com.beltelor.LORVARELLib.unity_serialization;
+using unity_serialization = com.beltelor.TLPLib.unity_serialization;
 using UnityEngine.Serialization;
 
 namespace Assets.Code.Screens.Bindings

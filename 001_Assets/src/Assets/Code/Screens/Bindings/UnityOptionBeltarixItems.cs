@@ -3,5 +3,5 @@ using JetBrains.Annotations;
 
 namespace Assets.Code.Screens.Bindings {
     [Serializable]
-    public class UnityOptionBeltarixItems : com.beltelor.LORVARELLib.unity_serialization.UnityOption<BeltarixItems> {}
+    public class UnityOptionBeltarixItems : com.beltelor.TLPLib.unity_serialization.UnityOption<BeltarixItems> {}
 }

@@ -3,8 +3,8 @@ using Assets.Code.Cars.Customizable;
 using Assets.modules.module_sounds;
 using AdvancedInspector;
 using JetBrains.Annotations;
-using com.beltelor.LORVARELLib.Extensions;
-using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.TLPLib.Extensions;
+using com.beltelor.TLPLib.Functional;
 using UnityEngine;
 
 namespace Assets.Code.Screens.CarCustomization

@@ -1,6 +1,6 @@
 using System;
 using JetBrains.Annotations;
-using com.beltelor.LORVARELLib.Components.ui;
+using com.beltelor.TLPLib.Components.ui;
 using Smooth.Dispose;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-using com.beltelor.LORVARELLib.Pools;
+using com.beltelor.TLPLib.Pools;
 using UnityEngine;
 
 namespace Assets.Code.Screens.Dialog {

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using com.beltelor.LORVARELLib.dispose;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Pools;
-using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.TLPLib.dispose;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Pools;
+using com.beltelor.TLPLib.Reactive;
 using DG.Tweening;
 using UnityEngine.UI;
 

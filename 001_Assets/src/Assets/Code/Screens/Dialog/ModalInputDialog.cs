@@ -1,5 +1,5 @@
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Pools;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Pools;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,17 +1,17 @@
-using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.TLPLib.Functional;
 
 namespace Assets.Code.Screens.Events {
   public partial class ScreenEventMoreGamesClicked : ScreenEventSimpleButtonClicked, System.IEquatable<ScreenEventMoreGamesClicked> {
     public readonly Assets.modules.screen_controller.IUsableScreen<Assets.Code.Screens.enums.ScreensEnum> fromScreen;
-    public readonly com.beltelor.LORVARELLib.Functional.Option<ScreenEventMoreGamesClicked.XPromoGameData> gameToOpen;
+    public readonly com.beltelor.TLPLib.Functional.Option<ScreenEventMoreGamesClicked.XPromoGameData> gameToOpen;
 
-    public ScreenEventMoreGamesClicked(Assets.modules.screen_controller.IUsableScreen<Assets.Code.Screens.enums.ScreensEnum> fromScreen) : this(fromScreen, com.beltelor.LORVARELLib.Functional.Option<ScreenEventMoreGamesClicked.XPromoGameData>.None) {
+    public ScreenEventMoreGamesClicked(Assets.modules.screen_controller.IUsableScreen<Assets.Code.Screens.enums.ScreensEnum> fromScreen) : this(fromScreen, com.beltelor.TLPLib.Functional.Option<ScreenEventMoreGamesClicked.XPromoGameData>.None) {
     }
 
-    public ScreenEventMoreGamesClicked(Assets.modules.screen_controller.IUsableScreen<Assets.Code.Screens.enums.ScreensEnum> fromScreen, ScreenEventMoreGamesClicked.XPromoGameData gameToOpen) : this(fromScreen, com.beltelor.LORVARELLib.Extensions.AnyExts.some<ScreenEventMoreGamesClicked.XPromoGameData>(gameToOpen)) {
+    public ScreenEventMoreGamesClicked(Assets.modules.screen_controller.IUsableScreen<Assets.Code.Screens.enums.ScreensEnum> fromScreen, ScreenEventMoreGamesClicked.XPromoGameData gameToOpen) : this(fromScreen, com.beltelor.TLPLib.Extensions.AnyExts.some<ScreenEventMoreGamesClicked.XPromoGameData>(gameToOpen)) {
     }
 
-    public ScreenEventMoreGamesClicked(Assets.modules.screen_controller.IUsableScreen<Assets.Code.Screens.enums.ScreensEnum> fromScreen, com.beltelor.LORVARELLib.Functional.Option<ScreenEventMoreGamesClicked.XPromoGameData> gameToOpen) {
+    public ScreenEventMoreGamesClicked(Assets.modules.screen_controller.IUsableScreen<Assets.Code.Screens.enums.ScreensEnum> fromScreen, com.beltelor.TLPLib.Functional.Option<ScreenEventMoreGamesClicked.XPromoGameData> gameToOpen) {
       this.fromScreen = fromScreen;
       this.gameToOpen = gameToOpen;
     }
@@ -55,9 +55,9 @@ namespace Assets.Code.Screens.Events {
 
     public partial struct XPromoGameData : System.IEquatable<ScreenEventMoreGamesClicked.XPromoGameData> {
       public readonly com.beltelor.LORVARELGame.Configuration.XPromoGridButtonStatefulSettings settings;
-      public readonly com.beltelor.LORVARELLib.Concurrent.Future<UnityEngine.Texture2D> iconF;
+      public readonly com.beltelor.TLPLib.Concurrent.Future<UnityEngine.Texture2D> iconF;
 
-      public XPromoGameData(com.beltelor.LORVARELGame.Configuration.XPromoGridButtonStatefulSettings settings, com.beltelor.LORVARELLib.Concurrent.Future<UnityEngine.Texture2D> iconF) {
+      public XPromoGameData(com.beltelor.LORVARELGame.Configuration.XPromoGridButtonStatefulSettings settings, com.beltelor.TLPLib.Concurrent.Future<UnityEngine.Texture2D> iconF) {
         this.settings = settings;
         this.iconF = iconF;
       }

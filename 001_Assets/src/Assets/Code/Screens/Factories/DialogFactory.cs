@@ -1,7 +1,7 @@
 using Assets.Code.Screens.Dialog;
-using com.beltelor.LORVARELLib.Concurrent;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Pools;
+using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Pools;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

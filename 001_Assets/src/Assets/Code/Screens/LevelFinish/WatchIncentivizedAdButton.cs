@@ -1,11 +1,10 @@
 using System;
 using JetBrains.Annotations;
 using DG.Tweening;
-using TLPLib.Extensions;
+using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Components.Interfaces;
 using com.beltelor.TLPLib.Data;
-using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Reactive;
 using UnityEngine;

@@ -2,11 +2,10 @@ using cs_serializer;
 using DG.Tweening;
 using JetBrains.Annotations;
 using Rackspace.Collections.Immutable;
-using TLPLib.Extensions;
+using com.beltelor.TLPLib.Extensions;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
-using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;
 
 namespace Assets.Code.Screens.LevelFinish {

@@ -1,4 +1,4 @@
-using com.beltelor.LORVARELLib.unity;
+using com.beltelor.TLPLib.unity;
 using DG.Tweening;
 using UnityEngine;
 

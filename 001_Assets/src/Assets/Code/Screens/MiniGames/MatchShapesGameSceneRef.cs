@@ -1,5 +1,5 @@
 using System;
-using com.beltelor.LORVARELLib.Data;
+using com.beltelor.TLPLib.Data;
 
 namespace Assets.Code.MiniGames {
 [Serializable]

@@ -4,7 +4,7 @@ using Assets.Code.Screens;
 using Assets.Code.Screens.puzzle;
 using JetBrains.Annotations;
 using Assets.Code.Screens.Dialog;
-using com.beltelor.TLPGame.AdNetworks;
+using com.beltelor.LORVARELGame.AdNetworks;
 using Assets.Code.Cars.assets;
 using com.beltelor.TLPLib.Collection;
 using com.beltelor.TLPLib.Components;

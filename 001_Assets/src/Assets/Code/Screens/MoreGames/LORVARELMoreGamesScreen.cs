@@ -14,15 +14,15 @@ using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.LORVARELGame.Data;
 using com.beltelor.LORVARELGame.Init;
-using com.beltelor.LORVARELLib.Components;
-using com.beltelor.LORVARELLib.Components.ui;
-using com.beltelor.LORVARELLib.Concurrent;
-using com.beltelor.LORVARELLib.Data;
-using com.beltelor.LORVARELLib.dispose;
-using com.beltelor.LORVARELLib.Extensions;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Pools;
-using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.TLPLib.Components;
+using com.beltelor.TLPLib.Components.ui;
+using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.TLPLib.Data;
+using com.beltelor.TLPLib.dispose;
+using com.beltelor.TLPLib.Extensions;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Pools;
+using com.beltelor.TLPLib.Reactive;
 using JetBrains.Annotations;
 using MoreGames;
 using strange.extensions.context.impl;
@@ -32,8 +32,8 @@ using EmptyMonoBehaviour = Common.EmptyMonoBehaviour;
 
 using Object = UnityEngine.Object;
 using Smooth.Dispose;
-using com.beltelor.LORVARELLib.Logger;
-using com.beltelor.LORVARELLib.unity;
+using com.beltelor.TLPLib.Logger;
+using com.beltelor.TLPLib.unity;
 using UnityEngine.UI;
 
 namespace Assets.Code.Screens.MoreGames {

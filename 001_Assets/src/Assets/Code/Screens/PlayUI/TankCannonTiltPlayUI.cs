@@ -1,6 +1,6 @@
 using Assets.Code.Screens.PlayUI.Modules;
 using DG.Tweening;
-using com.beltelor.TLPGame.Components.Controller;
+using com.beltelor.LORVARELGame.Components.Controller;
 using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Logger;

@@ -1,6 +1,6 @@
 using Assets.modules.legacy_block_bar;
 using JetBrains.Annotations;
-using com.beltelor.TLPGame.Components.Controller;
+using com.beltelor.LORVARELGame.Components.Controller;
 using com.beltelor.TLPLib.Components;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Reactive;

@@ -3,15 +3,15 @@ using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Events;
 using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELGame.tlpiab;
-using com.beltelor.LORVARELLib.Components;
-using com.beltelor.LORVARELLib.Concurrent;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Reactive;
-using com.beltelor.LORVARELLib.Utilities;
+using com.beltelor.TLPLib.Components;
+using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Reactive;
+using com.beltelor.TLPLib.Utilities;
 using JetBrains.Annotations;
 using UnityEngine;
-using static com.beltelor.LORVARELLib.Functional.F;
-using static com.beltelor.LORVARELLib.Reactive.ObservableOps;
+using static com.beltelor.TLPLib.Functional.F;
+using static com.beltelor.TLPLib.Reactive.ObservableOps;
 
 namespace Assets.Code.Screens {
 public class SettingsScreen : ScreenBehaviour {

@@ -17,11 +17,11 @@ using com.beltelor.LORVARELGame.Init;
 using com.beltelor.LORVARELGame.tlpiab;
 using com.beltelor.LORVARELGame.tlpiab.subscriptions;
 using com.beltelor.LORVARELGame.user_consent;
-using com.beltelor.LORVARELLib.Concurrent;
-using com.beltelor.LORVARELLib.dispose;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Reactive;
-using com.beltelor.LORVARELLib.Utilities;
+using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.TLPLib.dispose;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Reactive;
+using com.beltelor.TLPLib.Utilities;
 using UnityEngine;
 
 namespace Assets.Code.Init {

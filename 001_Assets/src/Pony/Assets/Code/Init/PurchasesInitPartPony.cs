@@ -1,8 +1,8 @@
 using System.Collections.Immutable;
 using Assets.Code.Models;
 using Assets.Code.Screens;
-using com.beltelor.TLPGame.tlpiab;
-using com.beltelor.TLPGame.tlpiab.subscriptions;
+using com.beltelor.LORVARELGame.tlpiab;
+using com.beltelor.LORVARELGame.tlpiab.subscriptions;
 using com.beltelor.TLPLib.Components;
 using com.beltelor.TLPLib.Components.dispose;
 using com.beltelor.TLPLib.Concurrent;

@@ -34,18 +34,18 @@ using InControl;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.Components.Controller;
 using com.beltelor.LORVARELGame.tlpiab;
-using com.beltelor.LORVARELLib.Concurrent;
-using com.beltelor.LORVARELLib.Data;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Pools;
-using com.beltelor.LORVARELLib.Reactive;
-using com.beltelor.LORVARELLib.Components.DebugConsole;
-using com.beltelor.LORVARELLib.Components.Interfaces;
-using com.beltelor.LORVARELLib.dispose;
-using com.beltelor.LORVARELLib.Logger;
-using com.beltelor.LORVARELLib.Tween.fun_tween;
-using com.beltelor.LORVARELLib.Utilities;
-using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.TLPLib.Data;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Pools;
+using com.beltelor.TLPLib.Reactive;
+using com.beltelor.TLPLib.Components.DebugConsole;
+using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.TLPLib.dispose;
+using com.beltelor.TLPLib.Logger;
+using com.beltelor.TLPLib.Tween.fun_tween;
+using com.beltelor.TLPLib.Utilities;
+using com.beltelor.TLPLib.Extensions;
 using unity_setting_handles;
 using UnityEngine;
 using UnityEngine.UI;
@@ -787,7 +787,7 @@ namespace Assets.Code.Screens {
                     NormalLevelInitParams normalModeParams, Sprite goIcon, BaseCar car,
                     Option<GameCoinsModel> coinsModelOpt, 
                     Option<BuyCoinsDialog> createBuyCoinsDialogOpt, IRxVal<bool> showNoAdsButton,
-                    com.beltelor.LORVARELLib.Reactive.IObserver<ScreenEvent> eventStream,
+                    com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream,
                     Option<ITLPIAB> iab, Future<FinishCommonData> finished,
                     LazyVal<DialogFactory> dialogFactory
                 ) {

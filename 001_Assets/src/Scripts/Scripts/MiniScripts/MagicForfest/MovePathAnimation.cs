@@ -1,7 +1,7 @@
 using System.Collections;
 using AdvancedInspector;
 using JetBrains.Annotations;
-using TLP;
+using com.beltelor.TLPLib;
 using UnityEngine;
 using UnityEngine.Events;
 using com.beltelor.TLPLib.Components.Interfaces;

@@ -2,7 +2,7 @@ using AdvancedInspector;
 using Assets.modules.code_events.Events;
 using com.beltelor.TLPLib.Components.Interfaces;
 using JetBrains.Annotations;
-using TLP;
+using com.beltelor.TLPLib;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Serialization;

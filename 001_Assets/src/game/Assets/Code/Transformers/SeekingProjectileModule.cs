@@ -1,14 +1,14 @@
-using com.beltelor.LORVARELLib.Components;
+using com.beltelor.TLPLib.Components;
 using Spine;
 using Spine.Unity;
 using UnityEngine;
 using JetBrains.Annotations;
 using Assets.Code.Utils;
 using Debug = UnityEngine.Debug;
-using com.beltelor.LORVARELLib.Concurrent;
-using com.beltelor.LORVARELLib.Extensions;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.TLPLib.Extensions;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Reactive;
 
 namespace Assets.Code.Transformers {
   public class SeekingProjectileModule : MonoBehaviour {

@@ -1,7 +1,7 @@
 using AdvancedInspector;
 using Assets.modules.code_events.Events;
-using com.beltelor.LORVARELLib.Components;
-using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.TLPLib.Components;
+using com.beltelor.TLPLib.Components.Interfaces;
 using JetBrains.Annotations;
 using UnityEngine;
 

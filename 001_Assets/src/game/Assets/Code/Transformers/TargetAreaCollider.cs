@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using Assets.Code.Utils;
-using com.beltelor.LORVARELLib.dispose;
-using com.beltelor.LORVARELLib.Extensions;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.TLPLib.dispose;
+using com.beltelor.TLPLib.Extensions;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Reactive;
 using UnityEngine;
-using static com.beltelor.LORVARELLib.Functional.F;
-using IListExts = com.beltelor.LORVARELLib.Extensions.IListExts;
+using static com.beltelor.TLPLib.Functional.F;
+using IListExts = com.beltelor.TLPLib.Extensions.IListExts;
 
 namespace Assets.Code.Transformers {
   public class TargetAreaCollider<A> where A : MonoBehaviour {

@@ -1,4 +1,4 @@
-using com.beltelor.LORVARELLib.Components;
+using com.beltelor.TLPLib.Components;
 using Spine;
 using Spine.Unity;
 using UnityEngine;

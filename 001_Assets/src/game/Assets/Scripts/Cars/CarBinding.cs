@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Assets.Code.Cars.assets;
-using com.beltelor.TLPGame;
+using com.beltelor.LORVARELGame;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;

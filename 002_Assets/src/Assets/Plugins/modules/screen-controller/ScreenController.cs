@@ -4,7 +4,7 @@ using UnityEngine;
 using Assets.modules.gameboard;
 using com.beltelor.TLPLib.Functional;
 using System.Collections.Immutable;
-using com.beltelor.TLPGame.Analytics;
+using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.TLPLib.dispose;
 using JetBrains.Annotations;
 using com.beltelor.TLPLib.Concurrent;

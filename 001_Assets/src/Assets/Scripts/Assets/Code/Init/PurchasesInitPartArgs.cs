@@ -6,9 +6,9 @@ using Assets.Code.Screens.Factories;
 using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELGame.tlpiab;
 using com.beltelor.LORVARELGame.tlpiab.subscriptions;
-using com.beltelor.LORVARELLib.Components;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.TLPLib.Components;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Reactive;
 
 namespace Assets.Code.Init {
   public class PurchasesInitPartArgs {

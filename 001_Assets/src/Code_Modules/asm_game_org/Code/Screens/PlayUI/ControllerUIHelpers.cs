@@ -1,4 +1,4 @@
-using com.beltelor.TLPGame.Components.Controller;
+using com.beltelor.LORVARELGame.Components.Controller;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Reactive;
 using System.Collections.Generic;

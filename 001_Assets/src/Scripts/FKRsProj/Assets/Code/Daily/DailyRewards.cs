@@ -6,7 +6,7 @@ using Assets.Code.Screens.Events;
 using Assets.Code.Utils;
 using Assets.modules.module_sounds;
 using JetBrains.Annotations;
-using com.beltelor.TLPGame.LocalNotifications;
+using com.beltelor.LORVARELGame.LocalNotifications;
 using com.beltelor.TLPLib.Components;
 using com.beltelor.TLPLib.Components.animations;
 using com.beltelor.TLPLib.Components.Interfaces;

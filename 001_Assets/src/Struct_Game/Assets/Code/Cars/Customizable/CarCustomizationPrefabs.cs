@@ -1,7 +1,7 @@
 using System.Collections.Immutable;
 using Assets.Code.Cars.Customizable;
 using Assets.Code.Screens.CarCustomization;
-using com.beltelor.TLPGame;
+using com.beltelor.LORVARELGame;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.ResourceReference;

@@ -1,5 +1,5 @@
-using com.beltelor.LORVARELLib.Components.Interfaces;
-using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.TLPLib.Extensions;
 using UnityEngine;
 
 namespace Assets.Code.Screens.PlayUI {

@@ -1,8 +1,8 @@
 using Assets.Code.Cars;
 using Assets.Code.Cars.Projectiles;
 using Assets.Code.Screens.PlayUI.Modules;
-using com.beltelor.LORVARELLib.Data;
-using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.TLPLib.Data;
+using com.beltelor.TLPLib.Extensions;
 using JetBrains.Annotations;
 using UnityEngine;
 

@@ -1,9 +1,9 @@
 using com.beltelor.LORVARELGame.Components.Controller;
 using com.beltelor.LORVARELGame.Components.Game;
-using com.beltelor.LORVARELLib.Data;
-using com.beltelor.LORVARELLib.Extensions;
-using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Utilities;
+using com.beltelor.TLPLib.Data;
+using com.beltelor.TLPLib.Extensions;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Utilities;
 using JetBrains.Annotations;
 using System;
 using Assets.Code.Utils;
@@ -11,7 +11,7 @@ using UnityEngine;
 using Assets.Code.Managers;
 using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.PlayUI.Modules;
-using com.beltelor.LORVARELLib.Logger;
+using com.beltelor.TLPLib.Logger;
 
 namespace Assets.Code.Screens.PlayUI {
   public class StandardPlayUI : StandardPlayUIBase {

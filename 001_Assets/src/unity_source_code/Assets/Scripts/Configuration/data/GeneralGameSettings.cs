@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Linq;
 using Assets.Code.Screens.enums;
-using com.beltelor.TLPGame.AdNetworks;
+using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Configuration;
 using com.beltelor.TLPLib.Extensions;

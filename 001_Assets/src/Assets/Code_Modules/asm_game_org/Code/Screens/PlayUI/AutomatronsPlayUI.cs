@@ -1,6 +1,6 @@
 using Assets.Code.Cars.Projectiles;
 using Assets.Code.Screens.PlayUI.Modules;
-using com.beltelor.TLPGame.Components.Controller;
+using com.beltelor.LORVARELGame.Components.Controller;
 using Assets.Code.Transformers;
 using JetBrains.Annotations;
 using UnityEngine;

@@ -1,0 +1,11 @@
+namespace unity_setting_handles {
+  /// <summary>The project's tags (its tag and layer settings).</summary>
+  public static class Tags {
+    public const string
+      Untagged = nameof(Untagged),
+      Enemy = nameof(Enemy),
+      coin = nameof(coin),
+      fire = nameof(fire),
+      mud = nameof(mud);
+  }
+}

@@ -1,0 +1,25 @@
+// Replacement of the library's Duration: a span of time in milliseconds, made from numbers with seconds().
+using System;
+
+namespace com.beltelor.TLPLib.Data {
+  [Serializable]
+  public struct Duration : IEquatable<Duration> {
+    public readonly int millis;
+
+    public Duration(int millis) { this.millis = millis; }
+
+    public static Duration fromSeconds(float seconds) => new Duration((int) Math.Round(seconds * 1000));
+
+    public float seconds => millis / 1000f;
+
+    public bool Equals(Duration other) => millis == other.millis;
+    public override bool Equals(object obj) => obj is Duration d && Equals(d);
+    public override int GetHashCode() => millis;
+    public override string ToString() => $"{nameof(Duration)}({millis}ms)";
+  }
+
+  public static class DurationExts {
+    public static Duration seconds(this float seconds) => Duration.fromSeconds(seconds);
+    public static Duration seconds(this int seconds) => new Duration(seconds * 1000);
+  }
+}

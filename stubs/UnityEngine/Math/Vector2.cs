@@ -1,0 +1,55 @@
+// Stand-in for UnityEngine.Vector2: real 2D vector maths.
+using System;
+using System.Globalization;
+
+namespace UnityEngine {
+  [Serializable]
+  public struct Vector2 : IEquatable<Vector2> {
+    public float x, y;
+
+    public Vector2(float x, float y) { this.x = x; this.y = y; }
+
+    public static Vector2 zero => new Vector2(0, 0);
+    public static Vector2 one => new Vector2(1, 1);
+    public static Vector2 up => new Vector2(0, 1);
+    public static Vector2 down => new Vector2(0, -1);
+    public static Vector2 left => new Vector2(-1, 0);
+    public static Vector2 right => new Vector2(1, 0);
+
+    public float this[int index] {
+      get => index == 0 ? x : index == 1 ? y : throw new IndexOutOfRangeException("Invalid Vector2 index!");
+      set { if (index == 0) x = value; else if (index == 1) y = value; else throw new IndexOutOfRangeException("Invalid Vector2 index!"); }
+    }
+
+    public float sqrMagnitude => x * x + y * y;
+    public float magnitude => Mathf.Sqrt(sqrMagnitude);
+    public Vector2 normalized {
+      get { var m = magnitude; return m > 1E-05f ? this / m : zero; }
+    }
+
+    public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
+    public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
+    public static Vector2 Lerp(Vector2 a, Vector2 b, float t) {
+      t = Mathf.Clamp01(t);
+      return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
+    }
+
+    public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
+    public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
+    public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
+    public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
+    public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
+    public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
+    public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
+    public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
+
+    public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
+    public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
+
+    public bool Equals(Vector2 other) => x.Equals(other.x) && y.Equals(other.y);
+    public override bool Equals(object obj) => obj is Vector2 other && Equals(other);
+    public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2);
+    public override string ToString() =>
+      string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
+  }
+}

@@ -1,0 +1,74 @@
+// Stand-ins for renderers, materials, sprites, lights and the scene's render settings: they hold the values
+// set on them and draw nothing.
+using System;
+using System.Linq;
+
+namespace UnityEngine {
+  public class Material : Object {
+    [SerializeField] Color _color = Color.white;
+
+    public Material(Material source) {
+      name = source.name;
+      _color = source._color;
+    }
+    internal Material() { }
+
+    public Color color { get => _color; set => _color = value; }
+  }
+
+  public class Sprite : Object { }
+
+  /// <summary>Reading material or materials gives the renderer its own copies, as the engine does.</summary>
+  public class Renderer : Component {
+    [SerializeField] bool _enabled = true;
+    [SerializeField] Material[] _sharedMaterials = { new Material { name = "Default-Material" } };
+    bool instanced;
+
+    public bool enabled { get => _enabled; set => _enabled = value; }
+
+    public Material sharedMaterial {
+      get => _sharedMaterials.Length > 0 ? _sharedMaterials[0] : null;
+      set { _sharedMaterials = new[] { value }; instanced = false; }
+    }
+
+    public Material[] materials {
+      get {
+        if (!instanced) {
+          _sharedMaterials = _sharedMaterials.Select(m => m == null ? null : new Material(m)).ToArray();
+          instanced = true;
+        }
+        return (Material[]) _sharedMaterials.Clone();
+      }
+      set { _sharedMaterials = (Material[]) value.Clone(); instanced = true; }
+    }
+
+    public Material material {
+      get => materials.FirstOrDefault();
+      set => materials = new[] { value };
+    }
+  }
+
+  public class SpriteRenderer : Renderer {
+    [SerializeField] Sprite _sprite;
+    [SerializeField] Color _color = Color.white;
+    public Sprite sprite { get => _sprite; set => _sprite = value; }
+    public Color color { get => _color; set => _color = value; }
+  }
+
+  public class Light : Behaviour {
+    [SerializeField] Color _color = Color.white;
+    [SerializeField] float _intensity = 1f;
+    public Color color { get => _color; set => _color = value; }
+    public float intensity { get => _intensity; set => _intensity = value; }
+  }
+
+  public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
+
+  public static class RenderSettings {
+    public static Color fogColor { get; set; } = new Color(0.5f, 0.5f, 0.5f, 1f);
+    public static FogMode fogMode { get; set; } = FogMode.ExponentialSquared;
+    public static float fogDensity { get; set; } = 0.01f;
+    public static float fogStartDistance { get; set; } = 0f;
+    public static float fogEndDistance { get; set; } = 300f;
+  }
+}

@@ -1,0 +1,20 @@
+// Stand-ins for the UI graphics the game colours and fills.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.EventSystems {
+  public class UIBehaviour : MonoBehaviour { }
+}
+
+namespace UnityEngine.UI {
+  public class Graphic : UIBehaviour {
+    [SerializeField] Color m_Color = Color.white;
+    public virtual Color color { get => m_Color; set => m_Color = value; }
+  }
+
+  public class MaskableGraphic : Graphic { }
+
+  public class Text : MaskableGraphic {
+    [SerializeField] string m_Text = "";
+    public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
+  }
+}
