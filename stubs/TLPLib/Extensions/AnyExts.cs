@@ -1,0 +1,9 @@
+// Replacement of the library's extensions on any value.
+using com.beltelor.TLPLib.Functional;
+
+namespace com.beltelor.TLPLib.Extensions {
+  public static class AnyExts {
+    public static Option<A> some<A>(this A a) => F.some(a);
+    public static Option<A> opt<A>(this A a) where A : class => F.opt(a);
+  }
+}

@@ -1,0 +1,23 @@
+// Replacement of the library's F: constructors of the functional types.
+using System;
+
+namespace com.beltelor.TLPLib.Functional {
+  public static class F {
+    public static readonly None none_ = new None();
+    public static readonly Unit unit = Unit._;
+
+    public static Option<A> some<A>(A a) => new Option<A>(a);
+    public static Option<A> none<A>() => Option<A>.None;
+
+    /// <summary>Some unless the value is null (a destroyed engine object counts as null).</summary>
+    public static Option<A> opt<A>(A a) where A : class =>
+      a is UnityEngine.Object o ? (o ? some(a) : Option<A>.None) : a == null ? Option<A>.None : some(a);
+
+    public static Tpl<A, B> t<A, B>(A a, B b) => new Tpl<A, B>(a, b);
+    public static Tpl<A, B, C> t<A, B, C>(A a, B b, C c) => new Tpl<A, B, C>(a, b, c);
+
+    public static LazyVal<A> lazy<A>(Func<A> get) => new LazyVal<A>(get);
+
+    public static A[] emptyArray<A>() => Array.Empty<A>();
+  }
+}

@@ -1,0 +1,64 @@
+// Replacement of the library's Option: a value that is there (Some) or not (None).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace com.beltelor.TLPLib.Functional {
+  /// <summary>An untyped None (<c>F.none_</c>) that turns into any Option.</summary>
+  public struct None { }
+
+  [Serializable]
+  public struct Option<A> : IEquatable<Option<A>>, IEnumerable<A> {
+    public static Option<A> None => default;
+
+    readonly A value;
+    public readonly bool isSome;
+
+    public Option(A value) {
+      this.value = value;
+      isSome = true;
+    }
+
+    public bool isNone => !isSome;
+
+    public A get => isSome ? value : throw new InvalidOperationException("#get on None!");
+    public A __unsafeGetValue => value;
+
+    public bool valueOut(out A a) {
+      a = value;
+      return isSome;
+    }
+
+    public A getOrElse(A orElse) => isSome ? value : orElse;
+    public A getOrElse(Func<A> orElse) => isSome ? value : orElse();
+    public A getOrThrow(Func<Exception> error) => isSome ? value : throw error();
+    public Option<A> orElse(Func<Option<A>> other) => isSome ? this : other();
+
+    public Option<B> map<B>(Func<A, B> f) => isSome ? new Option<B>(f(value)) : Option<B>.None;
+    public Option<B> flatMap<B>(Func<A, Option<B>> f) => isSome ? f(value) : Option<B>.None;
+    public Option<A> filter(Func<A, bool> predicate) => isSome && predicate(value) ? this : None;
+    public bool exists(Func<A, bool> predicate) => isSome && predicate(value);
+    public bool contains(A a) => isSome && EqualityComparer<A>.Default.Equals(value, a);
+    public B fold<B>(B ifEmpty, Func<A, B> ifNonEmpty) => isSome ? ifNonEmpty(value) : ifEmpty;
+    public B fold<B>(Func<B> ifEmpty, Func<A, B> ifNonEmpty) => isSome ? ifNonEmpty(value) : ifEmpty();
+    public void voidFold(Action ifEmpty, Action<A> ifNonEmpty) {
+      if (isSome) ifNonEmpty(value);
+      else ifEmpty();
+    }
+
+    public static implicit operator Option<A>(None _) => None;
+
+    public IEnumerator<A> GetEnumerator() {
+      if (isSome) yield return value;
+    }
+    IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+    public bool Equals(Option<A> other) =>
+      isSome == other.isSome && (!isSome || EqualityComparer<A>.Default.Equals(value, other.value));
+    public override bool Equals(object obj) => obj is Option<A> other && Equals(other);
+    public override int GetHashCode() => isSome ? EqualityComparer<A>.Default.GetHashCode(value) : 0;
+    public static bool operator ==(Option<A> a, Option<A> b) => a.Equals(b);
+    public static bool operator !=(Option<A> a, Option<A> b) => !a.Equals(b);
+    public override string ToString() => isSome ? $"Some({value})" : "None";
+  }
+}

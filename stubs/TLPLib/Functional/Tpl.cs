@@ -1,0 +1,31 @@
+// Replacement of the library's tuples.
+using System;
+using System.Collections.Generic;
+
+namespace com.beltelor.TLPLib.Functional {
+  public sealed class Tpl<A, B> : IEquatable<Tpl<A, B>> {
+    public readonly A _1;
+    public readonly B _2;
+    public Tpl(A a, B b) { _1 = a; _2 = b; }
+
+    public bool Equals(Tpl<A, B> other) =>
+      other != null && EqualityComparer<A>.Default.Equals(_1, other._1) && EqualityComparer<B>.Default.Equals(_2, other._2);
+    public override bool Equals(object obj) => Equals(obj as Tpl<A, B>);
+    public override int GetHashCode() => (_1, _2).GetHashCode();
+    public override string ToString() => $"({_1}, {_2})";
+  }
+
+  public sealed class Tpl<A, B, C> : IEquatable<Tpl<A, B, C>> {
+    public readonly A _1;
+    public readonly B _2;
+    public readonly C _3;
+    public Tpl(A a, B b, C c) { _1 = a; _2 = b; _3 = c; }
+
+    public bool Equals(Tpl<A, B, C> other) =>
+      other != null && EqualityComparer<A>.Default.Equals(_1, other._1) && EqualityComparer<B>.Default.Equals(_2, other._2)
+      && EqualityComparer<C>.Default.Equals(_3, other._3);
+    public override bool Equals(object obj) => Equals(obj as Tpl<A, B, C>);
+    public override int GetHashCode() => (_1, _2, _3).GetHashCode();
+    public override string ToString() => $"({_1}, {_2}, {_3})";
+  }
+}
