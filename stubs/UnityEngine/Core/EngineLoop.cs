@@ -14,6 +14,18 @@ namespace UnityEngine.StandIn {
     static readonly List<Object> assets = new List<Object>();
     static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
 
+    /// <summary>The folder where saved data (PlayerPrefs, persistentDataPath) is kept: the KIDSRACER_DATA setting,
+    /// else a folder in the user's local data.</summary>
+    public static string dataPath {
+      get => _dataPath;
+      set {
+        PlayerPrefs.unload();
+        _dataPath = value;
+      }
+    }
+    static string _dataPath = Environment.GetEnvironmentVariable("KIDSRACER_DATA") is string s && s != ""
+      ? s : System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "kids-racer");
+
     /// <summary>Exceptions thrown by scripts during messages and coroutines; the engine logs them and goes on.</summary>
     public static readonly List<Exception> exceptions = new List<Exception>();
 
@@ -30,7 +42,8 @@ namespace UnityEngine.StandIn {
     public static GameObject[] rootObjects() =>
       gameObjects.Where(g => !g.destroyed && g.transform.parent == null).ToArray();
 
-    /// <summary>Drops every object and resets time: a fresh, empty scene.</summary>
+    /// <summary>Drops every object, resets time and unloads PlayerPrefs (saving them): as quitting and starting again,
+    /// with an empty scene.</summary>
     public static void reset() {
       foreach (var go in gameObjects) go.destroyed = true;
       foreach (var c in components) c.destroyed = true;
@@ -41,6 +54,7 @@ namespace UnityEngine.StandIn {
       exceptions.Clear();
       Coroutines.clear();
       Time.reset();
+      PlayerPrefs.unload();
     }
 
     internal static void report(Exception e) {

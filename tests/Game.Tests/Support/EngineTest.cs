@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
@@ -14,11 +15,17 @@ namespace Game.Tests {
   /// (which is when the engine calls Awake and OnEnable).
   /// </summary>
   public abstract class EngineTest : IDisposable {
-    protected EngineTest() => EngineLoop.reset();
+    readonly string dataPath = Path.Combine(Path.GetTempPath(), "kidsracer-tests", Guid.NewGuid().ToString("N"));
+
+    protected EngineTest() {
+      EngineLoop.reset();
+      EngineLoop.dataPath = dataPath;
+    }
 
     public virtual void Dispose() {
       var thrown = EngineLoop.exceptions.ToArray();
       EngineLoop.reset();
+      if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
       Assert.Empty(thrown);
     }
 

@@ -1,0 +1,68 @@
+// Stand-in for UnityEngine.PlayerPrefs and Application.persistentDataPath: preferences kept in a file under the
+// data folder (EngineLoop.dataPath, from the KIDSRACER_DATA environment setting), saved on Save and at exit.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using UnityEngine.StandIn;
+
+namespace UnityEngine {
+  public static class PlayerPrefs {
+    static Dictionary<string, JsonElement> values;
+    static bool dirty;
+
+    static PlayerPrefs() => AppDomain.CurrentDomain.ProcessExit += (_, __) => Save();
+
+    static string file => Path.Combine(EngineLoop.dataPath, "playerprefs.json");
+
+    static Dictionary<string, JsonElement> prefs {
+      get {
+        if (values == null)
+          values = File.Exists(file)
+            ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(file))
+            : new Dictionary<string, JsonElement>();
+        return values;
+      }
+    }
+
+    static void put(string key, object value) {
+      prefs[key] = JsonSerializer.SerializeToElement(value);
+      dirty = true;
+    }
+
+    public static void SetInt(string key, int value) => put(key, value);
+    public static void SetFloat(string key, float value) => put(key, value);
+    public static void SetString(string key, string value) => put(key, value);
+
+    public static int GetInt(string key, int defaultValue = 0) =>
+      prefs.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out var i) ? i : defaultValue;
+    public static float GetFloat(string key, float defaultValue = 0) =>
+      prefs.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
+    public static string GetString(string key, string defaultValue = "") =>
+      prefs.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
+
+    public static bool HasKey(string key) => prefs.ContainsKey(key);
+    public static void DeleteKey(string key) => dirty |= prefs.Remove(key);
+    public static void DeleteAll() {
+      prefs.Clear();
+      dirty = true;
+    }
+
+    public static void Save() {
+      if (!dirty || values == null) return;
+      Directory.CreateDirectory(EngineLoop.dataPath);
+      File.WriteAllText(file, JsonSerializer.Serialize(values));
+      dirty = false;
+    }
+
+    /// <summary>Saves and forgets what is loaded, as quitting the game does; the next read loads the file again.</summary>
+    internal static void unload() {
+      Save();
+      values = null;
+    }
+  }
+
+  public static class Application {
+    public static string persistentDataPath => EngineLoop.dataPath;
+  }
+}
