@@ -14,7 +14,38 @@ namespace AdvancedInspector {
   public class InspectAttribute : Attribute {
     public InspectAttribute() { }
     public InspectAttribute(string methodName) { }
+    public int Priority { get; set; }
   }
+
+  [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct)]
+  public class AdvancedInspectorAttribute : Attribute {
+    public AdvancedInspectorAttribute(bool inspectDefaultItems) { }
+  }
+
+  [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)]
+  public class GroupAttribute : Attribute {
+    public GroupAttribute(string name) { }
+    public string Description { get; set; }
+  }
+
+  /// <summary>Places a field on an editor tab, named by a value of any enum.</summary>
+  [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)]
+  public class TabAttribute : Attribute {
+    public TabAttribute(object tab) { }
+  }
+
+  [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+  public class CollectionAttribute : Attribute {
+    public bool AlwaysExpanded { get; set; }
+  }
+
+  [AttributeUsage(AttributeTargets.Class | AttributeTargets.Field | AttributeTargets.Property)]
+  public class DisplayAsParentAttribute : Attribute {
+    public DisplayAsParentAttribute(bool displayAsParent = true) { }
+  }
+
+  [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+  public class DontAllowSceneObjectAttribute : Attribute { }
 
   [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
   public class CreateDerivedAttribute : Attribute { }

@@ -30,6 +30,29 @@ namespace UnityEngine {
   }
 
   public abstract class PropertyAttribute : Attribute { }
+
+  [AttributeUsage(AttributeTargets.Field)]
+  public class TooltipAttribute : PropertyAttribute {
+    public TooltipAttribute(string tooltip) { }
+  }
+
+  [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+  public class HeaderAttribute : PropertyAttribute {
+    public HeaderAttribute(string header) { }
+  }
+
+  [AttributeUsage(AttributeTargets.Class)]
+  public sealed class CreateAssetMenuAttribute : Attribute {
+    public string menuName { get; set; }
+    public string fileName { get; set; }
+    public int order { get; set; }
+  }
+
+  [AttributeUsage(AttributeTargets.Class)]
+  public sealed class ExecuteInEditMode : Attribute { }
+
+  [AttributeUsage(AttributeTargets.Class)]
+  public sealed class SelectionBaseAttribute : Attribute { }
 }
 
 namespace UnityEngine.Serialization {
