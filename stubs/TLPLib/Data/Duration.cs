@@ -1,5 +1,6 @@
 // Replacement of the library's Duration: a span of time in milliseconds, made from numbers with seconds().
 using System;
+using com.beltelor.TLPLib.Configuration;
 
 namespace com.beltelor.TLPLib.Data {
   [Serializable]
@@ -12,6 +13,9 @@ namespace com.beltelor.TLPLib.Data {
 
     public float seconds => millis / 1000f;
 
+    /// <summary>A duration in config: a number of seconds.</summary>
+    public static readonly Config.Parser<object, Duration> configParser = Config.floatParser.map(fromSeconds);
+
     public bool Equals(Duration other) => millis == other.millis;
     public override bool Equals(object obj) => obj is Duration d && Equals(d);
     public override int GetHashCode() => millis;
@@ -21,5 +25,7 @@ namespace com.beltelor.TLPLib.Data {
   public static class DurationExts {
     public static Duration seconds(this float seconds) => Duration.fromSeconds(seconds);
     public static Duration seconds(this int seconds) => new Duration(seconds * 1000);
+    public static Duration minutes(this int minutes) => new Duration(minutes * 60 * 1000);
+    public static Duration hours(this int hours) => new Duration(hours * 60 * 60 * 1000);
   }
 }
