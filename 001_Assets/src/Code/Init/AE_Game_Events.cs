@@ -1,7 +1,6 @@
 using com.beltelor.GoogleAnalytics;
 using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.TLPLib.Android.Bindings.com.google.firebase.analytics;
-using com.beltelor.TLPLib.Components.DebugConsole;
 using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Reactive;
