@@ -4,7 +4,6 @@ using com.beltelor.TLPLib.Configuration;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;
-using static com.beltelor.TLPLib.Extensions.EnumerableExts;
 using Assets.Code.MiniGames;
 
 namespace Assets.Code.Configuration {
@@ -59,28 +58,28 @@ namespace Assets.Code.Configuration {
         );
 
         static readonly GeneralGameSettings generalGameSettings = new GeneralGameSettings(
-            adsEnabled: true,
+            alwaysRefreshBanner: true,
             showBannerScreens: showBannerScreens,
             showOfferwallScreens: showOfferwallScreens,
-            shouldUseAutoIapValidation: false,
-            shouldMockIap: false
+            startScreenMoreGamesEnabled: false,
+            startScreenRateUsEnabled: false
         );
 
         static readonly InitGameSettings initGameSettings = new InitGameSettings(
-            minAppVersion: 1,
-            minDataVersion: 1
+            initTLPConfigAtNthLevelLoad: 1,
+            initTLPAdsAtNthLevelLoad: 1
         );
 
         public static readonly GameConfigCommon common = new GameConfigCommon(
             rateUs: rateUs,
-            subscription: subscription,
-            generalGameSettings: generalGameSettings,
-            initGameSettings: initGameSettings,
-            frameLimit: 60,
+            subscriptionData: subscription,
+            general: generalGameSettings,
+            init: initGameSettings,
+            targetFPS: 60,
             analytics: new AnalyticsData(Option<string>.None),
-            eventsCountStartFromOne: true,
-            shouldMockPlayJustTheme: false,
-            hasUsersWhoPlayEarly: true,
+            rewardedAdRequiredToWinCar: true,
+            useAccelerometerToMoveSubscriptionKey: false,
+            subscriptionUIEnabled: true,
             Option<GameType.UnlockNextWorldUponFinishingLastLevelOfCurrentWorld>.None,
             Option<WorldsDisplayMode>.None
         );
@@ -103,23 +102,23 @@ namespace Assets.Code.Configuration {
                         spaceBetweenSelectedAndAdjacentPages: 860,
                         spaceBetweenOtherPages: 660,
                         itemsPerPage: 4,
-                        newCarUnlockingModelCfg: new NewCarUnlockingModelCfg(
-                            lockForDuration: 6.hours(),
-                            minAndMaxCoinsForUnlock: new Range(1500, 1500)
+                        newCarUnlockingModel: new NewCarUnlockingModelCfg(
+                            carUnlockCooldown: 6.hours(),
+                            carUnlockPriceRange: new Range(1500, 1500)
                         )
                     ),
                     generalKids: new GeneralGameSettingsKids(
-                        worldUnlockDurationSeconds: 90,
+                        worldUnlockDuration: 90,
                         dayUnlocks: false
                     ),
                     coins: new CoinsSettings(
-                        lotteryPrice: new CoinsSettings.Lottery(
-                            lotteryPrice: 500,
-                            lotteryAdditionalCarPrice: 1000
+                        lottery: new CoinsSettings.Lottery(
+                            boxPrice: 500,
+                            additionalCarPrice: 1000
                         ),
-                        unlockWorldCoinPrice: 5000,
-                        unlockWorldRewardValue: 100,
-                        screensToShowBuyLotteryBoxButton: new[] { Screens.enums.ScreensEnum.CarSelect }
+                        worldCoinPrice: 5000,
+                        coinsToGiveForWatchedRewardedAd: 100,
+                        screensToShowBuyBox: new[] { Screens.enums.ScreensEnum.CarSelect }
                     ),
                     levelFinishSettings: new LevelFinishRewards(
                         // Remote cfg values
@@ -127,9 +126,9 @@ namespace Assets.Code.Configuration {
                         // Remote cfg values
                         guaranteedCarWinningAfter: guaranteedCarWinningAfterOverride.getOrElse(new uint[] { 3, 10, 20, 35 }), 
                   
-                        coinsPerTravelledMeter: 0.1f,
-                        coinsEarnedRandomRange: new FRange(-0.15f, 0.10f),
-                        finishRewardCooldownDuration: 2.minutes()
+                        coinsPerUnit: 0.1f,
+                        randomBar: new FRange(-0.15f, 0.10f),
+                        finishRewardedCooldown: 2.minutes()
                     ),
                     miniGamesCfg: new UnityOptionMiniGamesCfg(MiniGamesCfg.defaultCfg.some()), 
                     carCustomizationCfg: new UnityOptionCarCustomizationCfg(
@@ -137,7 +136,7 @@ namespace Assets.Code.Configuration {
                             new PartUnlocksForAllCarsCfg(false),
                             new PercentOfCarPartsUnlockedFromGroupByDefault(0f, 0),
                             100,
-                            showTutorial: true).some()
+                            showCustomizationTutorial: true).some()
                     )
                 )
             );

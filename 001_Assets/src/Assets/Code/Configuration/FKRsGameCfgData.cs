@@ -93,11 +93,11 @@ namespace Assets.Code.Configuration {
 
         static readonly Parser<object, MiniGamesCfg.MiniGamesButtonType> miniGamesButtonTypeParser = stringParser.flatMap(
             (path, s) => (
-                s == "small" ? Option.Some( MiniGamesCfg.MiniGamesButtonType.Small ) :
-                s == "large" ? Option.Some( MiniGamesCfg.MiniGamesButtonType.Large ) :
-                s == "small-and-world" ? Option.Some( MiniGamesCfg.MiniGamesButtonType.SmallAndWorld ) :
-                s == "large-and-world" ? Option.Some( MiniGamesCfg.MiniGamesButtonType.LargeAndWorld ) :
-                s == "world-only" ? Option.Some( MiniGamesCfg.MiniGamesButtonType.WorldOnly ) :
+                s == "small" ? Option.Some( MiniGamesCfg.MiniGamesButtonType.StartScreenSmall ) :
+                s == "large" ? Option.Some( MiniGamesCfg.MiniGamesButtonType.StartScreenLarge ) :
+                s == "small-and-world" ? Option.Some( MiniGamesCfg.MiniGamesButtonType.StartScreenSmallAndWorldSelect ) :
+                s == "large-and-world" ? Option.Some( MiniGamesCfg.MiniGamesButtonType.StartScreenLargeAndWorldSelect ) :
+                s == "world-only" ? Option.Some( MiniGamesCfg.MiniGamesButtonType.WorldSelectOnly ) :
                 Option<MiniGamesCfg.MiniGamesButtonType>.None
             )
         );

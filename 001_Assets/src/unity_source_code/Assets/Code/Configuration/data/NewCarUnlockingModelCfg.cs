@@ -1,6 +1,7 @@
 using System;
 using com.beltelor.TLPLib.Configuration;
 using com.beltelor.TLPLib.Data;
+using Range = com.beltelor.TLPLib.Data.Range;
 
 #nullable enable
 

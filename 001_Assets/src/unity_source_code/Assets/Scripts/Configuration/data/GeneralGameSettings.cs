@@ -7,7 +7,6 @@ using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Configuration;
 using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Filesystem;
 using com.beltelor.TLPLib.Functional;
 
 namespace Assets.Code.Configuration
@@ -49,7 +48,7 @@ namespace Assets.Code.Configuration
 
         public enum BanMode { GameHandled, SDKHandled, Both }
 
-        public bool shouldShowOfferwall(TlpOfferwall ow) =>
+        public bool shouldShowOfferwall(LorvarelOfferwall ow) =>
             bannedAdNetworks.get(ow.network).fold(true, _ => !_.matches(ow.fns));
     }
 
