@@ -53,7 +53,7 @@ namespace Assets.Code.Configuration {
                 spaceBetweenSelectedAndAdjacentPages: cfg.getInt( "space-between-selected-and-adjacent-pages" ),
                 spaceBetweenOtherPages: cfg.getInt( "space-between-other-pages" ),
                 itemsPerPage: cfg.getUInt( "items-per-page" ),
-                newCarUnlockingModelCfg: cfg.get( "new-car-unlocking", NewCarUnlockingModelCfg.parser )
+                newCarUnlockingModel: cfg.get( "new-car-unlocking", NewCarUnlockingModelCfg.parser )
             )
         );
 
