@@ -121,7 +121,7 @@ namespace com.beltelor.TLPLib.Configuration {
 
     static string childPath(string path, string key) => path == "" ? key : $"{path}.{key}";
 
-    public static ErrorMsg expected(string path, string what, object got) =>
+    static ErrorMsg expected(string path, string what, object got) =>
       new ErrorMsg(got == null ? $"{path}: expected {what}, but there is no value" : $"{path}: expected {what}, got {show(got)}");
 
     public static string show(object value) {
