@@ -6,14 +6,17 @@ using System.Linq;
 namespace UnityEngine {
   public class Material : Object {
     [SerializeField] Color _color = Color.white;
+    [SerializeField] Texture _mainTexture;
 
     public Material(Material source) {
       name = source.name;
       _color = source._color;
+      _mainTexture = source._mainTexture;
     }
     internal Material() { }
 
     public Color color { get => _color; set => _color = value; }
+    public Texture mainTexture { get => _mainTexture; set => _mainTexture = value; }
   }
 
   public class Sprite : Object { }
@@ -40,6 +43,11 @@ namespace UnityEngine {
         return (Material[]) _sharedMaterials.Clone();
       }
       set { _sharedMaterials = (Material[]) value.Clone(); instanced = true; }
+    }
+
+    public Material[] sharedMaterials {
+      get => (Material[]) _sharedMaterials.Clone();
+      set { _sharedMaterials = (Material[]) value.Clone(); instanced = false; }
     }
 
     public Material material {
