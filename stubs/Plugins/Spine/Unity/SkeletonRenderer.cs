@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 namespace Spine.Unity {
+  [RequireComponent(typeof(MeshFilter), typeof(MeshRenderer))]
   public class SkeletonRenderer : MonoBehaviour {
     public delegate void InstructionDelegate(SkeletonRendererInstruction instruction);
 
