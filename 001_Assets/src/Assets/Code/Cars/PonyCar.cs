@@ -29,13 +29,13 @@ namespace Assets.Code
         [Header("Pony stuff")]
         SkeletonAnimation ponyAnimation;
 
-        [Spine.Unity.SpineAnimation(dataField: "ponyAnimation")]
+        [global::Spine.Unity.SpineAnimation(dataField: "ponyAnimation")]
         public string runAnimation;
 
-        [Spine.Unity.SpineAnimation(dataField: "ponyAnimation")]
+        [global::Spine.Unity.SpineAnimation(dataField: "ponyAnimation")]
         public string idleAnimation;
 
-        [Spine.Unity.SpineAnimation(dataField: "ponyAnimation")]
+        [global::Spine.Unity.SpineAnimation(dataField: "ponyAnimation")]
         public string jumpAnimation;
 
         public override bool disableCarAudio => true;

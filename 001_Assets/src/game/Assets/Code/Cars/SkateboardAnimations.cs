@@ -187,7 +187,7 @@ namespace Assets.Code.Cars
         return Mathf.Abs(car.body.velocity.x) <= 0.5f ? SkateboardAnimState.Idle : SkateboardAnimState.Riding;
       }
 
-      private static bool isAnimationProgressDone(Spine.AnimationState state) {
+      private static bool isAnimationProgressDone(global::Spine.AnimationState state) {
         var current = state.GetCurrent(0);
         return current == null || current.IsComplete;
       }
