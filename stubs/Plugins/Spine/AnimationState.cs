@@ -28,7 +28,7 @@ namespace Spine {
     /// <summary>Plays the animation on the track from its start, replacing what the track played.</summary>
     public TrackEntry SetAnimation(int trackIndex, Animation animation, bool loop) {
       while (tracks.Count <= trackIndex) tracks.Add(null);
-      return tracks.Items[trackIndex] = new TrackEntry(trackIndex, animation, loop);
+      return tracks.Items[trackIndex] = new TrackEntry(animation, loop);
     }
 
     public TrackEntry GetCurrent(int trackIndex) => trackIndex < tracks.Count ? tracks.Items[trackIndex] : null;
@@ -55,29 +55,19 @@ namespace Spine {
 
   /// <summary>An animation playing on a track.</summary>
   public class TrackEntry {
-    public int TrackIndex { get; }
     public Animation Animation { get; }
-    public bool Loop { get; set; }
+    public bool Loop { get; }
     public float TrackTime { get; set; }
     public float TimeScale { get; set; } = 1;
     /// <summary>The least speed the track plays at, as a multiple of unscaled time, whatever the time scale.</summary>
     public float timeScaleMinimum;
 
-    public TrackEntry(int trackIndex, Animation animation, bool loop) {
-      TrackIndex = trackIndex;
+    public TrackEntry(Animation animation, bool loop) {
       Animation = animation;
       Loop = loop;
     }
 
-    /// <summary>Where in the animation the track is: wrapping when looping, held at the end when not.</summary>
-    public float AnimationTime =>
-      Animation.Duration <= 0 ? 0
-      : Loop ? TrackTime % Animation.Duration
-      : Mathf.Min(TrackTime, Animation.Duration);
-
     /// <summary>Whether the track has played the animation to its end at least once.</summary>
     public bool IsComplete => TrackTime >= Animation.Duration;
-
-    public override string ToString() => Animation.Name;
   }
 }

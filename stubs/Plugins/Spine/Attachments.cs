@@ -5,7 +5,6 @@ namespace Spine {
     protected Attachment(string name) { Name = name; }
     /// <summary>Vertices the attachment adds to the skeleton's mesh (none for attachments that draw nothing).</summary>
     internal virtual int vertexCount => 0;
-    public override string ToString() => Name;
   }
 
   public class RegionAttachment : Attachment {

@@ -10,11 +10,10 @@ namespace Spine {
 
     public Skeleton(SkeletonData data) {
       this.data = data ?? throw new ArgumentNullException(nameof(data));
-      foreach (var slotData in data.slots) slots.Add(new Slot(slotData, this));
+      foreach (var slotData in data.slots) slots.Add(new Slot(slotData));
       SetSlotsToSetupPose();
     }
 
-    public SkeletonData Data => data;
     public Skin Skin { get; private set; }
 
     public Slot FindSlot(string slotName) {
@@ -48,19 +47,12 @@ namespace Spine {
   /// <summary>A slot of a skeleton: the attachment it shows and its colour (with a second colour kept in normal).</summary>
   public class Slot {
     public readonly SlotData data;
-    public readonly Skeleton skeleton;
     public float R = 1, G = 1, B = 1, A = 1;
     /// <summary>The slot's second (multiply) colour for two-colour shaders, r, g, b in x, y, z.</summary>
     public UnityEngine.Vector3 normal;
 
-    public Slot(SlotData data, Skeleton skeleton) {
-      this.data = data;
-      this.skeleton = skeleton;
-    }
+    public Slot(SlotData data) { this.data = data; }
 
-    public SlotData Data => data;
     public Attachment Attachment { get; set; }
-
-    public override string ToString() => data.name;
   }
 }

@@ -3,7 +3,6 @@
 // attachment, animations with their durations).
 namespace Spine {
   public class SkeletonData {
-    public string name;
     public readonly ExposedList<SlotData> slots = new ExposedList<SlotData>();
     /// <summary>Every skin, the default skin first (index 0), as the editor exports them.</summary>
     public readonly ExposedList<Skin> skins = new ExposedList<Skin>();
@@ -47,7 +46,6 @@ namespace Spine {
     public Attachment GetAttachment(int slotIndex, string name) =>
       attachments.TryGetValue((slotIndex, name), out var a) ? a : null;
 
-    public override string ToString() => name;
   }
 
   /// <summary>An animation's name and length; the stand-in's animations carry no timelines.</summary>

@@ -13,7 +13,5 @@ namespace UnityEngine {
       new Color32(toByte(c.r), toByte(c.g), toByte(c.b), toByte(c.a));
 
     static byte toByte(float f) => (byte) Math.Round(Mathf.Clamp01(f) * 255f);
-
-    public override string ToString() => $"RGBA({r}, {g}, {b}, {a})";
   }
 }

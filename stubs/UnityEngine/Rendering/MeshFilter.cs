@@ -3,6 +3,5 @@ namespace UnityEngine {
   public sealed class MeshFilter : Component {
     [SerializeField] Mesh _mesh;
     public Mesh mesh { get => _mesh; set => _mesh = value; }
-    public Mesh sharedMesh { get => _mesh; set => _mesh = value; }
   }
 }
