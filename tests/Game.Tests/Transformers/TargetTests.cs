@@ -62,6 +62,7 @@ namespace Game.Tests.Transformers {
       crate.hit(1.5f);
       Assert.Equal((2, 0), (hits.calls, destroys.calls));
       crate.hit(.5f);
+      Assert.Equal((3, 1), (hits.calls, destroys.calls));
       crate.hit();
       Assert.Equal((4, 1), (hits.calls, destroys.calls));
 
