@@ -68,6 +68,7 @@ namespace AdvancedInspector {
   public class ExpandableAttribute : Attribute {
     public ExpandableAttribute() { }
     public ExpandableAttribute(bool expandable) { }
+    public ExpandableAttribute(bool expandable, bool expanded) { AlwaysExpanded = expanded; }
     public bool AlwaysExpanded { get; set; }
   }
 }
