@@ -7,6 +7,7 @@ using Assets.modules.code_events_fkr.Triggers;
 using Assets.modules.module_sounds;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.unity_serialization;
 using unity_setting_handles;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -70,17 +71,27 @@ namespace Game.Tests.Sound {
       Assert.Single(PlayedSounds.all);
     }
 
-    // Job 55: a continuous sound stopped by its code event
+    // Job 55: a continuous sound started and stopped by code events run by triggers
     [Fact]
-    public void continuousSoundPlaysLoopedUntilItsStopEvent() {
+    public void continuousSoundPlaysLoopedFromItsStartEventToItsStopEvent() {
       var crackle = clip("crackle", 0.3f);
-      var fire = continuous(crackle);
-      var stop = add<CodeEventStopContinuousSound>(new GameObject("stop"), ("player", fire));
+      var fire = continuous(crackle, 0.8f);
+      var volume = new UnityOptionFloat();
+      set(volume, "_isSome", true);
+      set(volume, "_value", 0.5f);
+      GameObject startZone = inactive("start"), stopZone = inactive("stop");
+      var start = add<CodeEventStartContinuousSound>(startZone, ("player", fire), ("volume", volume));
+      add<UnityEventOnTrigger>(startZone, ("codeEvents", new CodeEvent[] { start }));
+      var stop = add<CodeEventStopContinuousSound>(stopZone, ("player", fire));
+      add<UnityEventOnTrigger>(stopZone, ("codeEvents", new CodeEvent[] { stop }));
+      startZone.SetActive(true);
+      stopZone.SetActive(true);
 
-      fire.play();
+      startZone.SendMessage("OnTriggerEnter2D", collider("car", body));
       seconds(1);
       Assert.True(playing(crackle).loop);
-      stop.onEvent();
+      near(0.4f, playing(crackle).volume);
+      stopZone.SendMessage("OnTriggerEnter2D", collider("car", body));
       frames(1);
       Assert.Null(playing(crackle));
     }

@@ -1,12 +1,5 @@
-// The stand-in's own record of what audio sources were told to play (not a Unity API): nothing is heard, so the
-// host and the tests read this. EngineLoop.reset() clears it.
-using System.Collections.Generic;
-
+// The stand-in's record of one sound an audio source was told to play (not a Unity API).
 namespace UnityEngine.StandIn {
-  public static class PlayedSounds {
-    public static readonly List<PlayedSound> all = new List<PlayedSound>();
-  }
-
   public readonly struct PlayedSound {
     public readonly AudioSource source;
     public readonly AudioClip clip;
