@@ -10,6 +10,7 @@ namespace UnityEngine {
     bool _activeSelf = true;
     string _tag = "Untagged";
     internal bool dontDestroyOnLoad;
+    internal SceneManagement.Scene ownScene = SceneManagement.SceneManager.GetActiveScene();
 
     public GameObject() : this("New Game Object") { }
     public GameObject(string name) : this(name, true) { }
@@ -30,6 +31,14 @@ namespace UnityEngine {
     public int layer { get; set; }
     public string tag { get => _tag; set => _tag = value ?? "Untagged"; }
     public bool CompareTag(string tag) => _tag == tag;
+
+    /// <summary>The scene of the root object: the one it was made or moved in, or DontDestroyOnLoad.</summary>
+    public SceneManagement.Scene scene {
+      get {
+        var root = transform.root.gameObject;
+        return root.dontDestroyOnLoad ? SceneManagement.SceneManager.dontDestroyOnLoad : root.ownScene;
+      }
+    }
 
     public bool activeSelf => _activeSelf;
     public bool activeInHierarchy =>
