@@ -5,5 +5,7 @@ namespace com.beltelor.TLPLib.Extensions {
   public static class AnyExts {
     public static Option<A> some<A>(this A a) => F.some(a);
     public static Option<A> opt<A>(this A a) where A : class => F.opt(a);
+    /// <summary>The value as its supertype B; the second argument only names B.</summary>
+    public static B upcast<A, B>(this A a, B example) where A : B => a;
   }
 }

@@ -20,6 +20,7 @@ namespace com.beltelor.TLPLib.Functional {
     }
 
     public bool isNone => !isSome;
+    public Option<A> none => None;
 
     public A get => isSome ? value : throw new InvalidOperationException("#get on None!");
     public A __unsafeGetValue => value;

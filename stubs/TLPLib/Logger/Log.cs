@@ -38,6 +38,10 @@ namespace com.beltelor.TLPLib.Logger {
     public static bool isInfo(this ILog log) => log.willLog(Log.Level.INFO);
     public static bool isWarn(this ILog log) => log.willLog(Log.Level.WARN);
 
+    public static void log(this ILog log, Log.Level l, string message) => log.log(l, message, null);
+    /// <summary>A log that writes to this one with "[scope] " before each message.</summary>
+    public static ILog withScope(this ILog log, string scope) => new ScopedLog(log, scope);
+
     public static void debug(this ILog log, string message, Object context = null) => log.log(Log.Level.DEBUG, message, context);
     public static void info(this ILog log, string message, Object context = null) => log.log(Log.Level.INFO, message, context);
     public static void warn(this ILog log, string message, Object context = null) => log.log(Log.Level.WARN, message, context);

@@ -55,6 +55,8 @@ namespace UnityEngine.StandIn {
       Coroutines.clear();
       Time.reset();
       PlayerPrefs.unload();
+      SceneManagement.SceneManager.reset();
+      Keyboard.downFrame.Clear();
     }
 
     internal static void report(Exception e) {

@@ -1,11 +1,67 @@
 // Stand-in for UnityEngine.SceneManagement.SceneManager: one scene is loaded and active; objects kept with
-// DontDestroyOnLoad are in the "DontDestroyOnLoad" scene, as in Unity.
+// DontDestroyOnLoad are in the "DontDestroyOnLoad" scene, as in Unity. Scenes are not written: loading one by a
+// name or path gives an empty scene (its path is the string it was loaded by); unloading destroys its objects.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
 namespace UnityEngine.SceneManagement {
   public static class SceneManager {
-    static readonly Scene active = new Scene(1, "");
+    static Scene active = new Scene(1, "");
     internal static readonly Scene dontDestroyOnLoad = new Scene(-1, "DontDestroyOnLoad");
 
     public static Scene GetActiveScene() => active;
+
+    static readonly Scene first = active;
+    static readonly List<(Scene scene, string path)> loaded = new List<(Scene, string)> { (first, "") };
+    static int lastHandle = 1;
+
+    /// <summary>The loaded scenes, DontDestroyOnLoad not counted.</summary>
+    public static int sceneCount => loaded.Count;
+
+    /// <summary>The loaded scene with this path, else an invalid scene.</summary>
+    public static Scene GetSceneByPath(string scenePath) => loaded.FirstOrDefault(l => l.path == scenePath).scene;
+
+    /// <summary>Loads a scene in place of all loaded ones (Single) or beside them (Additive), at once.</summary>
+    public static void LoadScene(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
+
+    public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) {
+      var scene = new Scene(++lastHandle, sceneName.Split('/').Last().Replace(".unity", ""));
+      if (mode == LoadSceneMode.Single) {
+        foreach (var l in loaded) destroyObjects(l.scene);
+        loaded.Clear();
+        active = scene;
+      }
+      loaded.Add((scene, sceneName));
+      return new AsyncOperation();
+    }
+
+    /// <summary>Unloads a loaded scene, by path or name, destroying its objects; the last loaded scene stays.</summary>
+    public static AsyncOperation UnloadSceneAsync(string sceneName) {
+      var i = loaded.FindIndex(l => l.path == sceneName || l.scene.name == sceneName);
+      if (i < 0) throw new ArgumentException("Scene to unload is invalid");
+      if (loaded.Count == 1) {
+        Debug.LogError("Unloading the last loaded scene is not supported");
+        return null;
+      }
+      var scene = loaded[i].scene;
+      destroyObjects(scene);
+      loaded.RemoveAt(i);
+      if (active == scene) active = loaded[0].scene;
+      return new AsyncOperation();
+    }
+
+    static void destroyObjects(Scene scene) {
+      foreach (var go in scene.GetRootGameObjects()) Object.DestroyImmediate(go);
+    }
+
+    /// <summary>Back to the one scene the engine starts with.</summary>
+    internal static void reset() {
+      loaded.Clear();
+      loaded.Add((first, ""));
+      active = first;
+      lastHandle = 1;
+    }
 
     /// <summary>Moves a root object (and its children) into the scene.</summary>
     public static void MoveGameObjectToScene(GameObject go, Scene scene) {

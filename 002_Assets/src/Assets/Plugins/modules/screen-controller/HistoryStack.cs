@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Collections.Immutable;
-using Assets.modules.gameboard;
 using Assets.modules.screen_controller;
 using JetBrains.Annotations;
 using com.beltelor.TLPLib.Logger;

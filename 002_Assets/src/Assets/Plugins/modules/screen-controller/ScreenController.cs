@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Assets.modules.gameboard;
 using com.beltelor.TLPLib.Functional;
 using System.Collections.Immutable;
 using com.beltelor.LORVARELGame.Analytics;
@@ -28,7 +27,7 @@ namespace Assets.modules.screen_controller {
     private readonly ILog log;
 
     public ScreenController(
-      TLPAnalytics analytics, TScreen initialScreen,
+      LORVARELAnalytics analytics, TScreen initialScreen,
       Subject<TScreenEvent> eventStream,
       Fn<bool> userClickedBackHanded = null,
       IgnoreBackClicks ignoreBackPresses = null,

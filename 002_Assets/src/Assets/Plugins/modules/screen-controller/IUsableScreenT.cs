@@ -1,0 +1,3 @@
+namespace Assets.modules.screen_controller {
+  public interface IUsableScreen<ScreenType> : IUsableScreen, IScreen<ScreenType> { }
+}

@@ -1,0 +1,8 @@
+// Replacement of the library's extensions on strings.
+namespace com.beltelor.TLPLib.Extensions {
+  public static class StringExts {
+    /// <summary>Both joined by the separator, or the one that is not empty.</summary>
+    public static string joinOpt(this string s, string other, string separator) =>
+      string.IsNullOrEmpty(other) ? s : string.IsNullOrEmpty(s) ? other : s + separator + other;
+  }
+}
