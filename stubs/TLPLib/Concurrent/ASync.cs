@@ -1,39 +1,57 @@
-// Replacement of the library's ASync: runs code on the engine's frames through coroutines of a behaviour on a
-// hidden object that is kept across scene loads.
+// Replacement of the library's ASync: runs actions later on the engine's frames, through coroutines on a given
+// script or on the library's own hidden one.
 using System;
 using System.Collections;
-using com.beltelor.TLPLib.dispose;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 namespace com.beltelor.TLPLib.Concurrent {
   public static class ASync {
-    static ASyncBehaviour _behaviour;
+    sealed class ASyncBehaviour : MonoBehaviour { }
 
-    static ASyncBehaviour behaviour {
+    static MonoBehaviour _behaviour;
+
+    /// <summary>The library's script that runs coroutines not bound to a scene object; made again when gone.</summary>
+    public static MonoBehaviour behaviour {
       get {
         if (!_behaviour) {
-          var go = new GameObject(nameof(ASync));
-          Object.DontDestroyOnLoad(go);
+          var go = new GameObject("ASync helper");
+          UnityEngine.Object.DontDestroyOnLoad(go);
           _behaviour = go.AddComponent<ASyncBehaviour>();
         }
         return _behaviour;
       }
     }
 
-    /// <summary>Calls <paramref name="f"/> every frame from the next one on, until it returns false or the
-    /// subscription ends.</summary>
-    public static ISubscription EveryFrame(Fn<bool> f) {
-      var b = behaviour;
-      var coroutine = b.StartCoroutine(everyFrame(f));
-      return new Subscription(() => { if (b) b.StopCoroutine(coroutine); });
+    /// <summary>Runs the action in the next frame's Update (not if the script is disabled or gone by then).</summary>
+    public static Coroutine NextFrame(MonoBehaviour behaviour, Action action) =>
+      new Coroutine(behaviour, nextFrameEnumerator(action));
+
+    public static Coroutine NextFrame(Action action) => NextFrame(behaviour, action);
+
+    static IEnumerator nextFrameEnumerator(Action action) {
+      yield return null;
+      action();
     }
 
-    static IEnumerator everyFrame(Fn<bool> f) {
+    /// <summary>Calls <paramref name="f"/> in every frame's Update from the next one on, until it returns false or
+    /// the coroutine is stopped.</summary>
+    public static Coroutine EveryFrame(Fn<bool> f) => new Coroutine(behaviour, everyFrameEnumerator(f));
+
+    static IEnumerator everyFrameEnumerator(Fn<bool> f) {
       do yield return null;
       while (f());
     }
 
-    sealed class ASyncBehaviour : MonoBehaviour { }
+    public static Coroutine StartCoroutine(IEnumerator routine) => new Coroutine(behaviour, routine);
+
+    /// <summary>Runs the action after that many seconds of game time, on the given script (stopping with it) or on
+    /// the library's own.</summary>
+    public static Coroutine WithDelay(float seconds, Action action, MonoBehaviour behaviour = null) =>
+      new Coroutine(behaviour ? behaviour : ASync.behaviour, withDelayEnumerator(seconds, action));
+
+    static IEnumerator withDelayEnumerator(float seconds, Action action) {
+      yield return new WaitForSeconds(seconds);
+      action();
+    }
   }
 }

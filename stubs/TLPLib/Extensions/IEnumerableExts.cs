@@ -13,7 +13,13 @@ namespace com.beltelor.TLPLib.Extensions {
     }
 
     /// <summary>The elements as text, between <paramref name="start"/> and <paramref name="end"/>.</summary>
-    public static string mkStringEnum<A>(this IEnumerable<A> enumerable, string separator, string start, string end) =>
+    public static string mkStringEnum<A>(this IEnumerable<A> enumerable, string separator, string start = "[", string end = "]") =>
       start + string.Join(separator, enumerable.Select(a => a?.ToString() ?? "null")) + end;
+
+    /// <summary>One of the elements picked at random (engine's Random), None when there are none.</summary>
+    public static Option<A> random<A>(this IEnumerable<A> enumerable) {
+      var list = enumerable as IList<A> ?? enumerable.ToList();
+      return list.Count == 0 ? F.none<A>() : F.some(list[UnityEngine.Random.Range(0, list.Count)]);
+    }
   }
 }

@@ -1,8 +1,13 @@
 // Replacement of the library's extensions on strings.
+using com.beltelor.TLPLib.Functional;
+
 namespace com.beltelor.TLPLib.Extensions {
   public static class StringExts {
     /// <summary>Both joined by the separator, or the one that is not empty.</summary>
     public static string joinOpt(this string s, string other, string separator) =>
       string.IsNullOrEmpty(other) ? s : string.IsNullOrEmpty(s) ? other : s + separator + other;
+
+    /// <summary>The string, or None when it is null or empty.</summary>
+    public static Option<string> nonEmptyOpt(this string s) => string.IsNullOrEmpty(s) ? Option<string>.None : F.some(s);
   }
 }

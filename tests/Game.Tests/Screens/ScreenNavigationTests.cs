@@ -82,7 +82,7 @@ namespace Game.Tests.Screens {
       Assert.Same(start, sc.active.value);
       Assert.Equal((true, false, 1), (start.gameObject.activeSelf, levelSelect.gameObject.activeSelf, levelSelect.disposed));
       Assert.Equal(new[] { "Loading", "Start", "Level Select", "Start" },
-        analytics.reported.Cast<AE_ScreenView>().Select(e => e.screenName));
+        analytics.reported.Select(r => ((AE_ScreenView) r.ev).screenName));
 
       Keyboard.press(KeyCode.Escape);
       frames(1);
