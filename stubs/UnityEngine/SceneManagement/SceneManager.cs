@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.SceneManagement.SceneManager: one scene is loaded and active; objects kept with
+// Stand-in for UnityEngine.SceneManagement.SceneManager: the loaded scenes, one of them active; objects kept with
 // DontDestroyOnLoad are in the "DontDestroyOnLoad" scene, as in Unity. Scenes are not written: loading one by a
 // name or path gives an empty scene (its path is the string it was loaded by); unloading destroys its objects.
 using System;
