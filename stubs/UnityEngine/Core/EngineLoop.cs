@@ -56,6 +56,8 @@ namespace UnityEngine.StandIn {
       Coroutines.clear();
       Time.reset();
       PlayerPrefs.unload();
+      SceneManagement.SceneManager.reset();
+      Keyboard.downFrame.Clear();
     }
 
     internal static void report(Exception e) {
