@@ -67,6 +67,7 @@ namespace UnityEngine.StandIn {
 
     internal static Component addComponent(GameObject go, Type type) {
       if (type == typeof(Transform)) return go.transform;
+      if (type == typeof(RectTransform)) return go.transform as RectTransform ?? RectTransform.replaceTransformOf(go);
       foreach (var required in requiredComponents(type))
         if (go.GetComponent(required) == null) addComponent(go, required);
       var c = createComponent(go, type);

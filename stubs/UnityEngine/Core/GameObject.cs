@@ -25,7 +25,7 @@ namespace UnityEngine {
       EngineLoop.register(this);
     }
 
-    public Transform transform { get; }
+    public Transform transform { get; internal set; }
     public GameObject gameObject => this;
     public int layer { get; set; }
     public string tag { get => _tag; set => _tag = value ?? "Untagged"; }

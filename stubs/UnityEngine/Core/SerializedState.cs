@@ -145,6 +145,10 @@ namespace UnityEngine.StandIn {
     static GameObject cloneObject(GameObject original, Dictionary<Object, Object> map, List<(Component, Component)> pairs) {
       var clone = new GameObject(original.name, true) { layer = original.layer, tag = original.tag };
       if (!original.activeSelf) clone.SetActive(false);
+      if (original.transform is RectTransform) {
+        RectTransform.replaceTransformOf(clone);
+        pairs.Add((original.transform, clone.transform));
+      }
       map[original] = clone;
       map[original.transform] = clone.transform;
       clone.transform.localPosition = original.transform.localPosition;

@@ -79,6 +79,21 @@ namespace UnityEngine {
         _localScale = new Vector3(div(worldScale.x, parentScale.x), div(worldScale.y, parentScale.y), div(worldScale.z, parentScale.z));
       }
       EngineLoop.activeChanged(gameObject, wasActive);
+      foreach (var mb in gameObject.GetComponentsInChildren<MonoBehaviour>())
+        if (mb.awoken) Messages.send(mb, "OnTransformParentChanged", null);
+    }
+
+    /// <summary>Gives this transform's values and place in the hierarchy to the one replacing it.</summary>
+    internal void handOver(Transform to) {
+      to._localPosition = _localPosition;
+      to._localRotation = _localRotation;
+      to._localScale = _localScale;
+      to._parent = _parent;
+      if (_parent != null) _parent.children[_parent.children.IndexOf(this)] = to;
+      foreach (var child in children) child._parent = to;
+      to.children.AddRange(children);
+      children.Clear();
+      _parent = null;
     }
 
     public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();

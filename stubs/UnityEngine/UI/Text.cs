@@ -2,7 +2,10 @@
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.EventSystems {
-  public class UIBehaviour : MonoBehaviour { }
+  public class UIBehaviour : MonoBehaviour {
+    protected virtual void OnTransformParentChanged() { }
+    protected virtual void OnRectTransformDimensionsChange() { }
+  }
 }
 
 namespace UnityEngine.UI {

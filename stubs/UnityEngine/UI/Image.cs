@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.UI.Image: holds its sprite and fill; nothing is drawn.
+namespace UnityEngine.UI {
+  public class Image : MaskableGraphic {
+    [SerializeField] Sprite m_Sprite;
+    [SerializeField] float m_FillAmount = 1;
+    [SerializeField] bool m_PreserveAspect;
+
+    public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
+    public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
+    public bool preserveAspect { get => m_PreserveAspect; set => m_PreserveAspect = value; }
+  }
+}

@@ -1,0 +1,11 @@
+// Stand-in for UnityEngine.Canvas: holds its sorting settings; nothing is drawn.
+namespace UnityEngine {
+  [RequireComponent(typeof(RectTransform))]
+  public sealed class Canvas : Behaviour {
+    [SerializeField] int m_SortingOrder;
+    [SerializeField] bool m_OverrideSorting;
+
+    public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
+    public bool overrideSorting { get => m_OverrideSorting; set => m_OverrideSorting = value; }
+  }
+}

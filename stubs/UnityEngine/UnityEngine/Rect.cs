@@ -1,0 +1,25 @@
+// Stand-in for UnityEngine.Rect: a rectangle by its corner and size.
+using System;
+
+namespace UnityEngine {
+  [Serializable]
+  public struct Rect {
+    [SerializeField] float m_XMin, m_YMin, m_Width, m_Height;
+
+    public Rect(float x, float y, float width, float height) {
+      m_XMin = x;
+      m_YMin = y;
+      m_Width = width;
+      m_Height = height;
+    }
+
+    public float x { get => m_XMin; set => m_XMin = value; }
+    public float y { get => m_YMin; set => m_YMin = value; }
+    public float width { get => m_Width; set => m_Width = value; }
+    public float height { get => m_Height; set => m_Height = value; }
+    public Vector2 position => new Vector2(m_XMin, m_YMin);
+    public Vector2 size => new Vector2(m_Width, m_Height);
+
+    public override string ToString() => $"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})";
+  }
+}
