@@ -1,9 +1,7 @@
 using System;
 using Assets.Code.Models;
-using cs_serializer;
 using DG.Tweening;
 using JetBrains.Annotations;
-using Rackspace.Collections.Immutable;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
