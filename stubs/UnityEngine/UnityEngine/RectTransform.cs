@@ -12,10 +12,10 @@ namespace UnityEngine {
 
     internal RectTransform() { }
 
-    public Vector2 anchorMin { get => m_AnchorMin; set { m_AnchorMin = value; dimensionsChanged(); } }
-    public Vector2 anchorMax { get => m_AnchorMax; set { m_AnchorMax = value; dimensionsChanged(); } }
+    public Vector2 anchorMin { get => m_AnchorMin; set => resize(() => m_AnchorMin = value); }
+    public Vector2 anchorMax { get => m_AnchorMax; set => resize(() => m_AnchorMax = value); }
     public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
-    public Vector2 sizeDelta { get => m_SizeDelta; set { m_SizeDelta = value; dimensionsChanged(); } }
+    public Vector2 sizeDelta { get => m_SizeDelta; set => resize(() => m_SizeDelta = value); }
 
     /// <summary>The rectangle in local space: the anchors' share of the parent's size plus sizeDelta, around the pivot.</summary>
     public Rect rect {
@@ -49,7 +49,12 @@ namespace UnityEngine {
       }
     }
 
-    void dimensionsChanged() {
+    /// <summary>A change of layout keeps the anchored positions of this rectangle and those inside it, and tells
+    /// their scripts.</summary>
+    void resize(System.Action change) {
+      var laidOut = gameObject.GetComponentsInChildren<RectTransform>(true).Select(rt => (rt, rt.anchoredPosition)).ToArray();
+      change();
+      foreach (var (rt, anchored) in laidOut) rt.anchoredPosition = anchored;
       foreach (var mb in gameObject.GetComponentsInChildren<MonoBehaviour>().Where(mb => mb.awoken))
         Messages.send(mb, "OnRectTransformDimensionsChange", null);
     }
