@@ -8,11 +8,16 @@ namespace com.beltelor.TLPLib.Reactive {
     ISubscription subscribe(IDisposableTracker tracker, Action<A> onEvent);
   }
 
+  /// <summary>The library's base class of observables.</summary>
+  public abstract class Observable<A> : IRxObservable<A> {
+    public abstract ISubscription subscribe(IDisposableTracker tracker, Action<A> onEvent);
+  }
+
   /// <summary>An observable that pushes what it is given to its subscribers, in subscription order.</summary>
-  public class Subject<A> : IRxObservable<A> {
+  public class Subject<A> : Observable<A> {
     readonly List<(Action<A> onEvent, ISubscription subscription)> subscribers = new List<(Action<A>, ISubscription)>();
 
-    public virtual ISubscription subscribe(IDisposableTracker tracker, Action<A> onEvent) {
+    public override ISubscription subscribe(IDisposableTracker tracker, Action<A> onEvent) {
       Subscription subscription = null;
       subscription = new Subscription(() => subscribers.RemoveAll(s => s.subscription == subscription));
       subscribers.Add((onEvent, subscription));

@@ -52,6 +52,7 @@ namespace UnityEngine.StandIn {
       assets.Clear();
       destroyQueue.Clear();
       exceptions.Clear();
+      PlayedSounds.all.Clear();
       Coroutines.clear();
       Time.reset();
       PlayerPrefs.unload();

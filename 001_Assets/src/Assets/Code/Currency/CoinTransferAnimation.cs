@@ -4,7 +4,6 @@ using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Geometry;
 using com.beltelor.TLPLib.Pools;
 using com.beltelor.TLPLib.Reactive;
 using DG.Tweening;
