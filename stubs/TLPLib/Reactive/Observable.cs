@@ -8,7 +8,7 @@ namespace com.beltelor.TLPLib.Reactive {
     ISubscription subscribe(IDisposableTracker tracker, Action<A> onEvent);
   }
 
-  /// <summary>The library's base class of observables.</summary>
+  /// <summary>The base of the library's observables.</summary>
   public abstract class Observable<A> : IRxObservable<A> {
     public abstract ISubscription subscribe(IDisposableTracker tracker, Action<A> onEvent);
   }
