@@ -55,5 +55,7 @@ namespace UnityEngine {
     public Rigidbody2D rigidbody => collider.attachedRigidbody;
     public GameObject gameObject => collider.gameObject;
     public Transform transform => collider.transform;
+    /// <summary>One contact, taken from the two colliders' bounds.</summary>
+    public ContactPoint2D[] contacts => new[] { new ContactPoint2D(collider, otherCollider) };
   }
 }

@@ -5,6 +5,9 @@ namespace UnityEngine {
   public class ParticleSystem : Component {
     [SerializeField] float _duration = 5f;
     [SerializeField] MinMaxGradient _startColor = new MinMaxGradient(Color.white);
+    [SerializeField] MinMaxCurve _startSpeed = new MinMaxCurve(5f);
+    [SerializeField] bool _emissionEnabled = true;
+    [SerializeField] MinMaxCurve _rateOverTime = new MinMaxCurve(10f);
 
     /// <summary>A view of the system's main settings: setting a property changes the system.</summary>
     public MainModule main => new MainModule(this);
@@ -15,6 +18,26 @@ namespace UnityEngine {
 
       public float duration { get => system._duration; set => system._duration = value; }
       public MinMaxGradient startColor { get => system._startColor; set => system._startColor = value; }
+      public MinMaxCurve startSpeed { get => system._startSpeed; set => system._startSpeed = value; }
+    }
+
+    /// <summary>A view of the system's emission settings: setting a property changes the system.</summary>
+    public EmissionModule emission => new EmissionModule(this);
+
+    public struct EmissionModule {
+      readonly ParticleSystem system;
+      internal EmissionModule(ParticleSystem system) { this.system = system; }
+
+      public bool enabled { get => system._emissionEnabled; set => system._emissionEnabled = value; }
+      /// <summary>Particles emitted per second.</summary>
+      public MinMaxCurve rateOverTime { get => system._rateOverTime; set => system._rateOverTime = value; }
+    }
+
+    [Serializable]
+    public struct MinMaxCurve {
+      [SerializeField] float _constant;
+      public MinMaxCurve(float constant) { _constant = constant; }
+      public float constant { get => _constant; set => _constant = value; }
     }
 
     [Serializable]

@@ -1,0 +1,12 @@
+// Replacement of the library's extensions on GameObject.
+using UnityEngine;
+
+namespace com.beltelor.TLPLib.Extensions {
+  public static class GameObjectExts {
+    /// <summary>The object's component of this type, added first if it has none.</summary>
+    public static A EnsureComponent<A>(this GameObject go) where A : Component {
+      var component = go.GetComponent<A>();
+      return component ? component : go.AddComponent<A>();
+    }
+  }
+}
