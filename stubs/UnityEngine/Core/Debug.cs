@@ -12,6 +12,9 @@ namespace UnityEngine {
     public static void LogException(Exception exception) => write("Exception", exception);
     public static void LogException(Exception exception, Object context) => write("Exception", exception);
 
+    /// <summary>Draws nothing: there is no scene view.</summary>
+    public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+
     static void write(string level, object message) => Console.Error.WriteLine($"[{level}] {message}");
   }
 }

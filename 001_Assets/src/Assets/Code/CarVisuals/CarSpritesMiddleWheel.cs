@@ -1,5 +1,4 @@
 using AdvancedInspector;
-using com.beltelor.TLPLib.Accounting.post_effects;
 using com.beltelor.TLPLib.Components;
 using com.beltelor.TLPLib.Components.Interfaces;
 using UnityEngine;
