@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Rect: a 2D rectangle given by its corner (x, y), width and height.
+// Stand-in for UnityEngine.Rect: a rectangle by its corner and size.
 using System;
 
 namespace UnityEngine {
@@ -17,5 +17,9 @@ namespace UnityEngine {
     public float y { get => m_YMin; set => m_YMin = value; }
     public float width { get => m_Width; set => m_Width = value; }
     public float height { get => m_Height; set => m_Height = value; }
+    public Vector2 position => new Vector2(m_XMin, m_YMin);
+    public Vector2 size => new Vector2(m_Width, m_Height);
+
+    public override string ToString() => $"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})";
   }
 }

@@ -1,0 +1,37 @@
+// Stand-in for UnityEngine.Physics2D: the scene queries, answered from the colliders' bounds (nothing is simulated).
+namespace UnityEngine {
+  /// <summary>The 2D scene queries, answered from the bounds of the active colliders.</summary>
+  public static class Physics2D {
+    /// <summary>The nearest collider on the given layers whose bounds the ray meets within distance
+    /// (one the ray starts in is hit at distance 0).</summary>
+    public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) {
+      var dir = direction.normalized;
+      var best = default(RaycastHit2D);
+      foreach (var c in Object.FindObjectsOfType<Collider2D>()) {
+        if (!c.enabled || (layerMask & 1 << c.gameObject.layer) == 0) continue;
+        var b = c.bounds;
+        float near = 0, far = distance;
+        var normal = Vector2.zero;
+        var missed = false;
+        for (var axis = 0; axis < 2 && !missed; axis++) {
+          float o = origin[axis], d = dir[axis], min = b.min[axis], max = b.max[axis];
+          if (Mathf.Abs(d) < 1e-6f) {
+            missed = o < min || o > max;
+            continue;
+          }
+          float t1 = (min - o) / d, t2 = (max - o) / d;
+          if (t1 > t2) (t1, t2) = (t2, t1);
+          if (t1 > near) {
+            near = t1;
+            normal = axis == 0 ? new Vector2(-Mathf.Sign(d), 0) : new Vector2(0, -Mathf.Sign(d));
+          }
+          far = Mathf.Min(far, t2);
+          missed = near > far;
+        }
+        if (missed || (best && best.distance <= near)) continue;
+        best = new RaycastHit2D(c, origin + dir * near, normal, near);
+      }
+      return best;
+    }
+  }
+}
