@@ -21,6 +21,10 @@ namespace UnityEngine {
     public T GetComponentInChildren<T>(bool includeInactive) => _gameObject.GetComponentInChildren<T>(includeInactive);
     public T[] GetComponentsInChildren<T>() => _gameObject.GetComponentsInChildren<T>();
     public T[] GetComponentsInChildren<T>(bool includeInactive) => _gameObject.GetComponentsInChildren<T>(includeInactive);
+    public void GetComponentsInChildren<T>(bool includeInactive, System.Collections.Generic.List<T> result) {
+      result.Clear();
+      result.AddRange(GetComponentsInChildren<T>(includeInactive));
+    }
     public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
 
     public void SendMessage(string methodName) => _gameObject.SendMessage(methodName);

@@ -1,17 +1,38 @@
 // Stand-ins for renderers, materials, sprites, lights and the scene's render settings: they hold the values
 // set on them and draw nothing.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine {
   public class Material : Object {
+    [SerializeField] Shader _shader;
+    [SerializeField] List<NamedColor> _namedColors = new List<NamedColor>();
     [SerializeField] Color _color = Color.white;
 
     public Material(Material source) {
+      _shader = source._shader;
+      _namedColors = new List<NamedColor>(source._namedColors);
       name = source.name;
       _color = source._color;
     }
     internal Material() { }
+    public Material(Shader shader) { _shader = shader; }
+
+    /// <summary>Sets a colour property of the shader; "_Color" is the main colour (<see cref="color"/>).</summary>
+    public void SetColor(string name, Color value) {
+      if (name == "_Color") {
+        _color = value;
+        return;
+      }
+      _namedColors.RemoveAll(c => c.name == name);
+      _namedColors.Add(new NamedColor { name = name, color = value });
+    }
+
+    [Serializable] struct NamedColor {
+      public string name;
+      public Color color;
+    }
 
     public Color color { get => _color; set => _color = value; }
   }
@@ -23,8 +44,11 @@ namespace UnityEngine {
     [SerializeField] bool _enabled = true;
     [SerializeField] Material[] _sharedMaterials = { new Material { name = "Default-Material" } };
     bool instanced;
+    [SerializeField] int _sortingOrder, _sortingLayerID;
 
     public bool enabled { get => _enabled; set => _enabled = value; }
+    public int sortingOrder { get => _sortingOrder; set => _sortingOrder = value; }
+    public int sortingLayerID { get => _sortingLayerID; set => _sortingLayerID = value; }
 
     public Material sharedMaterial {
       get => _sharedMaterials.Length > 0 ? _sharedMaterials[0] : null;

@@ -1,0 +1,20 @@
+// Stand-in for Smooth.Foundations' Disposable: a value with the action that gives it back.
+using System;
+
+namespace Smooth.Dispose {
+  public sealed class Disposable<T> : IDisposable {
+    public readonly T value;
+    Action<T> release;
+
+    public Disposable(T value, Action<T> release) {
+      this.value = value;
+      this.release = release;
+    }
+
+    public void Dispose() {
+      var r = release;
+      release = null;
+      r?.Invoke(value);
+    }
+  }
+}
