@@ -9,12 +9,14 @@ namespace UnityEngine {
     [SerializeField] Shader _shader;
     [SerializeField] List<NamedColor> _namedColors = new List<NamedColor>();
     [SerializeField] Color _color = Color.white;
+    [SerializeField] Texture _mainTexture;
 
     public Material(Material source) {
       _shader = source._shader;
       _namedColors = new List<NamedColor>(source._namedColors);
       name = source.name;
       _color = source._color;
+      _mainTexture = source._mainTexture;
     }
     internal Material() { }
     public Material(Shader shader) { _shader = shader; }
@@ -35,6 +37,7 @@ namespace UnityEngine {
     }
 
     public Color color { get => _color; set => _color = value; }
+    public Texture mainTexture { get => _mainTexture; set => _mainTexture = value; }
   }
 
   public class Sprite : Object { }
@@ -64,6 +67,11 @@ namespace UnityEngine {
         return (Material[]) _sharedMaterials.Clone();
       }
       set { _sharedMaterials = (Material[]) value.Clone(); instanced = true; }
+    }
+
+    public Material[] sharedMaterials {
+      get => (Material[]) _sharedMaterials.Clone();
+      set { _sharedMaterials = (Material[]) value.Clone(); instanced = false; }
     }
 
     public Material material {

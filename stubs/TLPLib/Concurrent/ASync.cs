@@ -1,0 +1,36 @@
+// Replacement of the library's ASync: runs actions later on the engine's frames, through coroutines on a given
+// script or on the library's own hidden one.
+using System;
+using System.Collections;
+using UnityEngine;
+
+namespace com.beltelor.TLPLib.Concurrent {
+  public static class ASync {
+    sealed class ASyncBehaviour : MonoBehaviour { }
+
+    static MonoBehaviour _behaviour;
+
+    /// <summary>The library's script that runs coroutines not bound to a scene object; made again when gone.</summary>
+    public static MonoBehaviour behaviour {
+      get {
+        if (!_behaviour) {
+          var go = new GameObject("ASync helper");
+          UnityEngine.Object.DontDestroyOnLoad(go);
+          _behaviour = go.AddComponent<ASyncBehaviour>();
+        }
+        return _behaviour;
+      }
+    }
+
+    /// <summary>Runs the action in the next frame's Update (not if the script is disabled or gone by then).</summary>
+    public static Coroutine NextFrame(MonoBehaviour behaviour, Action action) =>
+      behaviour.StartCoroutine(nextFrameEnumerator(action));
+
+    public static Coroutine NextFrame(Action action) => NextFrame(behaviour, action);
+
+    static IEnumerator nextFrameEnumerator(Action action) {
+      yield return null;
+      action();
+    }
+  }
+}

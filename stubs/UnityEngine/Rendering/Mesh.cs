@@ -1,0 +1,16 @@
+// Stand-in for UnityEngine.Mesh: holds its vertex data; nothing is drawn.
+namespace UnityEngine {
+  public sealed class Mesh : Object {
+    Vector3[] _vertices = new Vector3[0], _normals = new Vector3[0];
+    Color[] _colors = new Color[0];
+    Vector2[] _uv = new Vector2[0];
+    int[] _triangles = new int[0];
+
+    public int vertexCount => _vertices.Length;
+    public Vector3[] vertices { get => (Vector3[]) _vertices.Clone(); set => _vertices = (Vector3[]) value.Clone(); }
+    public int[] triangles { get => (int[]) _triangles.Clone(); set => _triangles = (int[]) value.Clone(); }
+    public Vector2[] uv { get => (Vector2[]) _uv.Clone(); set => _uv = (Vector2[]) value.Clone(); }
+    public Color[] colors { get => (Color[]) _colors.Clone(); set => _colors = (Color[]) value.Clone(); }
+    public Vector3[] normals { get => (Vector3[]) _normals.Clone(); set => _normals = (Vector3[]) value.Clone(); }
+  }
+}
