@@ -1,6 +1,5 @@
 using System;
 using AdvancedInspector;
-using Assets.Code.Screens.PlayScreen;
 using Assets.modules.module_sounds;
 using com.beltelor.TLPLib;
 using com.beltelor.TLPLib.Data;
