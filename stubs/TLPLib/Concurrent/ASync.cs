@@ -24,12 +24,33 @@ namespace com.beltelor.TLPLib.Concurrent {
 
     /// <summary>Runs the action in the next frame's Update (not if the script is disabled or gone by then).</summary>
     public static Coroutine NextFrame(MonoBehaviour behaviour, Action action) =>
-      behaviour.StartCoroutine(nextFrameEnumerator(action));
+      new Coroutine(behaviour, nextFrameEnumerator(action));
 
     public static Coroutine NextFrame(Action action) => NextFrame(behaviour, action);
 
     static IEnumerator nextFrameEnumerator(Action action) {
       yield return null;
+      action();
+    }
+
+    /// <summary>Calls <paramref name="f"/> in every frame's Update from the next one on, until it returns false or
+    /// the coroutine is stopped.</summary>
+    public static Coroutine EveryFrame(Fn<bool> f) => new Coroutine(behaviour, everyFrameEnumerator(f));
+
+    static IEnumerator everyFrameEnumerator(Fn<bool> f) {
+      do yield return null;
+      while (f());
+    }
+
+    public static Coroutine StartCoroutine(IEnumerator routine) => new Coroutine(behaviour, routine);
+
+    /// <summary>Runs the action after that many seconds of game time, on the given script (stopping with it) or on
+    /// the library's own.</summary>
+    public static Coroutine WithDelay(float seconds, Action action, MonoBehaviour behaviour = null) =>
+      new Coroutine(behaviour ? behaviour : ASync.behaviour, withDelayEnumerator(seconds, action));
+
+    static IEnumerator withDelayEnumerator(float seconds, Action action) {
+      yield return new WaitForSeconds(seconds);
       action();
     }
   }
