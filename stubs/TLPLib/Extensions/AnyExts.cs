@@ -1,4 +1,5 @@
 // Replacement of the library's extensions on any value.
+using System.Collections.Generic;
 using com.beltelor.TLPLib.Functional;
 
 namespace com.beltelor.TLPLib.Extensions {
@@ -7,5 +8,9 @@ namespace com.beltelor.TLPLib.Extensions {
     public static Option<A> opt<A>(this A a) where A : class => F.opt(a);
     /// <summary>The value as its supertype B; the second argument only names B.</summary>
     public static B upcast<A, B>(this A a, B example) where A : B => a;
+    /// <summary>A sequence of just this value.</summary>
+    public static IEnumerable<A> Yield<A>(this A a) {
+      yield return a;
+    }
   }
 }
