@@ -1,4 +1,5 @@
 // Replacement of the library's dictionary extensions.
+using System;
 using System.Collections.Generic;
 using com.beltelor.TLPLib.Functional;
 
@@ -17,6 +18,14 @@ namespace com.beltelor.TLPLib.Extensions {
     public static IDictionary<K, V> addOptAnd<K, V>(this IDictionary<K, V> dict, K key, Option<V> value) {
       foreach (var v in value) dict.Add(key, v);
       return dict;
+    }
+
+    /// <summary>The value under the key; when there is none, creates it and stores it first.</summary>
+    public static V getOrUpdate<K, V>(this IDictionary<K, V> dict, K key, Func<V> create) {
+      if (dict.TryGetValue(key, out var value)) return value;
+      value = create();
+      dict.Add(key, value);
+      return value;
     }
   }
 }

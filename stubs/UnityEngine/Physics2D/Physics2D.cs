@@ -22,6 +22,13 @@ namespace UnityEngine {
     public void AddTorque(float torque) => AddTorque(torque, ForceMode2D.Force);
     public void AddTorque(float torque, ForceMode2D mode) =>
       angularVelocity += torque / _inertia * Mathf.Rad2Deg * (mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime);
+
+    /// <summary>A force applied at a world point: it pushes the body and turns it about its position.</summary>
+    public void AddForceAtPosition(Vector2 force, Vector2 position) {
+      var arm = position - (Vector2) transform.position;
+      AddForce(force);
+      AddTorque(arm.x * force.y - arm.y * force.x);
+    }
   }
 
   public class Collider2D : Behaviour {
@@ -55,5 +62,7 @@ namespace UnityEngine {
     public Rigidbody2D rigidbody => collider.attachedRigidbody;
     public GameObject gameObject => collider.gameObject;
     public Transform transform => collider.transform;
+    /// <summary>One contact, taken from the two colliders' bounds.</summary>
+    public ContactPoint2D[] contacts => new[] { new ContactPoint2D(collider, otherCollider) };
   }
 }
