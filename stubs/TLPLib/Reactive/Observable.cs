@@ -36,6 +36,32 @@ namespace com.beltelor.TLPLib.Reactive {
     public static IRxObservable<A> filter<A>(this IRxObservable<A> o, Func<A, bool> predicate) =>
       new AnonymousObservable<A>((tracker, onEvent) => o.subscribe(tracker, a => { if (predicate(a)) onEvent(a); }));
 
+    public static IRxObservable<B> map<A, B>(this IRxObservable<A> o, Func<A, B> mapper) =>
+      new AnonymousObservable<B>((tracker, onEvent) => o.subscribe(tracker, a => onEvent(mapper(a))));
+
+    /// <summary>The events of both observables.</summary>
+    public static IRxObservable<A> join<A>(this IRxObservable<A> o, IRxObservable<A> other) =>
+      new[] { o, other }.joinAll();
+
+    public static IRxObservable<A> joinAll<A>(this IEnumerable<IRxObservable<A>> observables) =>
+      new AnonymousObservable<A>((tracker, onEvent) => {
+        var subscriptions = new List<ISubscription>();
+        foreach (var o in observables) subscriptions.Add(o.subscribe(NoOpDisposableTracker.instance, onEvent));
+        var joined = new Subscription(() => { foreach (var s in subscriptions) s.unsubscribe(); });
+        tracker.track(joined);
+        return joined;
+      });
+
+    /// <summary>A value that starts as <paramref name="initial"/> and then holds the last event. It listens from now
+    /// on, as it must not miss an event.</summary>
+    public static IRxVal<A> toRxVal<A>(this IRxObservable<A> o, A initial) => o.toRxVal(initial, a => a);
+
+    public static IRxVal<B> toRxVal<A, B>(this IRxObservable<A> o, B initial, Func<A, B> mapper) {
+      var rx = RxRef.a(initial);
+      o.subscribe(NoOpDisposableTracker.instance, a => rx.value = mapper(a));
+      return rx;
+    }
+
     /// <summary>Calls onEvent for the first event only, then unsubscribes.</summary>
     public static ISubscription subscribeForOneEvent<A>(this IRxObservable<A> o, IDisposableTracker tracker, Action<A> onEvent) {
       var fired = false;

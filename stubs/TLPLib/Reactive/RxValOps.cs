@@ -1,0 +1,81 @@
+// Replacement of the library's operators on reactive values: each gives a value derived from its sources (see
+// DerivedRxVal), which follows them while it is watched.
+using System;
+using com.beltelor.TLPLib.dispose;
+using com.beltelor.TLPLib.Functional;
+
+namespace com.beltelor.TLPLib.Reactive {
+  public static class RxValOps {
+    public static IRxVal<A> asVal<A>(this IRxVal<A> rx) => rx;
+
+    public static IRxVal<B> map<A, B>(this IRxVal<A> rx, Func<A, B> mapper) =>
+      new DerivedRxVal<B>(
+        () => mapper(rx.value),
+        push => rx.subscribe(NoOpDisposableTracker.instance, a => push(mapper(a)))
+      );
+
+    /// <summary>The value of the reactive value that <paramref name="mapper"/> picks for the source's current value.</summary>
+    public static IRxVal<B> flatMap<A, B>(this IRxVal<A> rx, Func<A, IRxVal<B>> mapper) =>
+      new DerivedRxVal<B>(
+        () => mapper(rx.value).value,
+        push => {
+          var inner = Subscription.empty;
+          var outer = rx.subscribe(NoOpDisposableTracker.instance, a => {
+            inner.unsubscribe();
+            inner = mapper(a).subscribe(NoOpDisposableTracker.instance, push);
+          });
+          return new Subscription(() => {
+            outer.unsubscribe();
+            inner.unsubscribe();
+          });
+        }
+      );
+
+    public static IRxVal<Option<B>> optFlatMap<A, B>(this IRxVal<Option<A>> rx, Func<A, IRxVal<B>> mapper) =>
+      rx.flatMap(opt => opt.fold(RxVal.cached(Option<B>.None), a => mapper(a).map(F.some)));
+
+    public static IRxVal<Option<B>> optFlatMap<A, B>(this IRxVal<Option<A>> rx, Func<A, IRxVal<Option<B>>> mapper) =>
+      rx.flatMap(opt => opt.fold(RxVal.cached(Option<B>.None), mapper));
+
+    /// <summary>A value that is None while there is no reactive value, else the reactive value's value.</summary>
+    public static IRxVal<Option<A>> extract<A>(this Option<IRxVal<A>> opt) =>
+      opt.fold(RxVal.cached(Option<A>.None), rx => rx.map(F.some));
+
+    public static IRxVal<C> zip<A, B, C>(this IRxVal<A> a, IRxVal<B> b, Func<A, B, C> func) =>
+      new DerivedRxVal<C>(
+        () => func(a.value, b.value),
+        push => {
+          A lastA = default;
+          B lastB = default;
+          var ready = false;
+          var subA = a.subscribe(NoOpDisposableTracker.instance, v => { lastA = v; if (ready) push(func(lastA, lastB)); });
+          var subB = b.subscribe(NoOpDisposableTracker.instance, v => { lastB = v; if (ready) push(func(lastA, lastB)); });
+          ready = true;
+          push(func(lastA, lastB));
+          return new Subscription(() => {
+            subA.unsubscribe();
+            subB.unsubscribe();
+          });
+        }
+      );
+
+    public static IRxVal<Tpl<A, B>> zip<A, B>(this IRxVal<A> a, IRxVal<B> b) => a.zip(b, F.t);
+
+    public static IRxVal<D> zip<A, B, C, D>(this IRxVal<A> a, IRxVal<B> b, IRxVal<C> c, Func<A, B, C, D> func) =>
+      a.zip(b, F.t).zip(c, (ab, cv) => func(ab._1, ab._2, cv));
+
+    /// <summary>Each change of the value as (previous, current); the value it has when subscribed is not a change.</summary>
+    public static IRxObservable<Tpl<A, A>> changes<A>(this IRxVal<A> rx) =>
+      new AnonymousObservable<Tpl<A, A>>((tracker, onEvent) => {
+        var hasPrevious = false;
+        A previous = default;
+        return rx.subscribe(tracker, a => {
+          var had = hasPrevious;
+          var old = previous;
+          hasPrevious = true;
+          previous = a;
+          if (had) onEvent(F.t(old, a));
+        });
+      });
+  }
+}
