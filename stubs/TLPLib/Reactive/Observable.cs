@@ -1,6 +1,7 @@
 // Replacement of the library's reactive streams: observables that push events to their subscribers.
 using System;
 using System.Collections.Generic;
+using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.dispose;
 
 namespace com.beltelor.TLPLib.Reactive {
@@ -61,6 +62,13 @@ namespace com.beltelor.TLPLib.Reactive {
       o.subscribe(NoOpDisposableTracker.instance, a => rx.value = mapper(a));
       return rx;
     }
+
+    /// <summary>Completes with the first event.</summary>
+    public static Future<A> toFuture<A>(this IRxObservable<A> o) =>
+      Future.a<A>(p => o.subscribeForOneEvent(NoOpDisposableTracker.instance, a => p.complete(a)));
+
+    /// <summary>Completes with <paramref name="value"/> on the first event.</summary>
+    public static Future<B> toFuture<A, B>(this IRxObservable<A> o, B value) => o.map(_ => value).toFuture();
 
     /// <summary>Calls onEvent for the first event only, then unsubscribes.</summary>
     public static ISubscription subscribeForOneEvent<A>(this IRxObservable<A> o, IDisposableTracker tracker, Action<A> onEvent) {
