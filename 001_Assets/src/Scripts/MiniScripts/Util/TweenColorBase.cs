@@ -3,6 +3,7 @@ using AdvancedInspector;
 using UnityEngine;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Data;
+using Coroutine = UnityEngine.Coroutine;
 
 namespace Assets.MiniScripts.Util
 {
