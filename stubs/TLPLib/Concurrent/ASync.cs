@@ -1,14 +1,17 @@
-// Replacement of the library's ASync: coroutines and delayed actions run by the library's own hidden object in the
-// scene (made again when a restart of the engine has dropped it).
+// Replacement of the library's ASync: runs actions later on the engine's frames, through coroutines on a given
+// script or on the library's own hidden one.
 using System;
 using System.Collections;
 using UnityEngine;
 
 namespace com.beltelor.TLPLib.Concurrent {
   public static class ASync {
-    static ASyncBehaviour _behaviour;
+    sealed class ASyncBehaviour : MonoBehaviour { }
 
-    static MonoBehaviour coroutineHelper {
+    static MonoBehaviour _behaviour;
+
+    /// <summary>The library's script that runs coroutines not bound to a scene object; made again when gone.</summary>
+    public static MonoBehaviour behaviour {
       get {
         if (!_behaviour) {
           var go = new GameObject("ASync helper");
@@ -19,18 +22,27 @@ namespace com.beltelor.TLPLib.Concurrent {
       }
     }
 
-    public static Coroutine StartCoroutine(IEnumerator routine) => new Coroutine(coroutineHelper, routine);
+    /// <summary>Runs the action in the next frame's Update (not if the script is disabled or gone by then).</summary>
+    public static Coroutine NextFrame(MonoBehaviour behaviour, Action action) =>
+      new Coroutine(behaviour, nextFrameEnumerator(action));
 
-    /// <summary>Runs <paramref name="action"/> after <paramref name="seconds"/> of game time, on the given behaviour
-    /// (stopping with it) or on the library's own.</summary>
+    public static Coroutine NextFrame(Action action) => NextFrame(behaviour, action);
+
+    static IEnumerator nextFrameEnumerator(Action action) {
+      yield return null;
+      action();
+    }
+
+    public static Coroutine StartCoroutine(IEnumerator routine) => new Coroutine(behaviour, routine);
+
+    /// <summary>Runs the action after that many seconds of game time, on the given script (stopping with it) or on
+    /// the library's own.</summary>
     public static Coroutine WithDelay(float seconds, Action action, MonoBehaviour behaviour = null) =>
-      new Coroutine(behaviour ? behaviour : coroutineHelper, withDelay(seconds, action));
+      new Coroutine(behaviour ? behaviour : ASync.behaviour, withDelayEnumerator(seconds, action));
 
-    static IEnumerator withDelay(float seconds, Action action) {
+    static IEnumerator withDelayEnumerator(float seconds, Action action) {
       yield return new WaitForSeconds(seconds);
       action();
     }
   }
-
-  sealed class ASyncBehaviour : MonoBehaviour { }
 }
