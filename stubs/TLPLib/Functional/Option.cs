@@ -46,6 +46,11 @@ namespace com.beltelor.TLPLib.Functional {
       else ifEmpty();
     }
 
+    /// <summary>Right with the value, or Left made by the function when there is none.</summary>
+    public Either<L, A> toRight<L>(Func<L> left) => isSome ? new Either<L, A>(value) : new Either<L, A>(left());
+    /// <summary>Left with the value, or Right made by the function when there is none.</summary>
+    public Either<A, R> toLeft<R>(Func<R> right) => isSome ? new Either<A, R>(value) : new Either<A, R>(right());
+
     public static implicit operator Option<A>(None _) => None;
 
     public IEnumerator<A> GetEnumerator() {
@@ -60,5 +65,12 @@ namespace com.beltelor.TLPLib.Functional {
     public static bool operator ==(Option<A> a, Option<A> b) => a.Equals(b);
     public static bool operator !=(Option<A> a, Option<A> b) => !a.Equals(b);
     public override string ToString() => isSome ? $"Some({value})" : "None";
+  }
+}
+
+namespace com.beltelor.TLPLib.Functional {
+  /// <summary>Constructors of Option by name.</summary>
+  public static class Option {
+    public static Option<A> Some<A>(A a) => new Option<A>(a);
   }
 }

@@ -6,7 +6,6 @@ using com.beltelor.TLPLib.dispose;
 using com.beltelor.TLPLib.Reactive;
 using UnityEngine;
 using Assets.Code.Configuration;
-using com.beltelor.TLPLib.StateMachines;
 using com.beltelor.TLPLib.Functional;
 
 namespace Assets.Code.Models
