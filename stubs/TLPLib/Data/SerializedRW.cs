@@ -74,6 +74,17 @@ namespace com.beltelor.TLPLib.Data {
       )
     );
 
+    /// <summary>A flag byte (0 for Left, 1 for Right), then the value.</summary>
+    public static ISerializedRW<Either<A, B>> either<A, B>(ISerializedRW<A> aRW, ISerializedRW<B> bRW) =>
+      new LambdaSerializedRW<Either<A, B>>(
+        e => e.fold(a => new byte[] { 0 }.Concat(aRW.serialize(a)), b => new byte[] { 1 }.Concat(bRW.serialize(b))).ToArray(),
+        (bytes, i) => byte_.deserialize(bytes, i).flatMap(tag =>
+          tag.value == 0 ? aRW.deserialize(bytes, i + 1).map(a => new DeserializeInfo<Either<A, B>>(Either<A, B>.Left(a.value), a.bytesRead + 1))
+          : tag.value == 1 ? bRW.deserialize(bytes, i + 1).map(b => new DeserializeInfo<Either<A, B>>(Either<A, B>.Right(b.value), b.bytesRead + 1))
+          : Option<DeserializeInfo<Either<A, B>>>.None
+        )
+      );
+
     static ISerializedRW<C> collection<A, C>(ISerializedRW<A> rw, Func<C, ICollection<A>> items, Func<List<A>, C> create) =>
       new LambdaSerializedRW<C>(
         c => {

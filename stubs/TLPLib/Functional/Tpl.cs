@@ -7,6 +7,7 @@ namespace com.beltelor.TLPLib.Functional {
     public readonly A _1;
     public readonly B _2;
     public Tpl(A a, B b) { _1 = a; _2 = b; }
+    public void Deconstruct(out A a, out B b) { a = _1; b = _2; }
 
     public bool Equals(Tpl<A, B> other) =>
       other != null && EqualityComparer<A>.Default.Equals(_1, other._1) && EqualityComparer<B>.Default.Equals(_2, other._2);
@@ -20,6 +21,7 @@ namespace com.beltelor.TLPLib.Functional {
     public readonly B _2;
     public readonly C _3;
     public Tpl(A a, B b, C c) { _1 = a; _2 = b; _3 = c; }
+    public void Deconstruct(out A a, out B b, out C c) { a = _1; b = _2; c = _3; }
 
     public bool Equals(Tpl<A, B, C> other) =>
       other != null && EqualityComparer<A>.Default.Equals(_1, other._1) && EqualityComparer<B>.Default.Equals(_2, other._2)

@@ -1,8 +1,11 @@
 // Replacement of the library's reactive streams: observables that push events to their subscribers.
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.dispose;
+using com.beltelor.TLPLib.Functional;
 
 namespace com.beltelor.TLPLib.Reactive {
   public interface IRxObservable<out A> {
@@ -33,7 +36,53 @@ namespace com.beltelor.TLPLib.Reactive {
     public ISubscription subscribe(IDisposableTracker tracker, Action<A> onEvent) => subscribeFn(tracker, onEvent);
   }
 
+  public static class Observable<A> {
+    /// <summary>An observable that never has an event.</summary>
+    public static readonly IRxObservable<A> empty = new AnonymousObservable<A>((tracker, onEvent) => Subscription.empty);
+  }
+
+  public static class Observable {
+    /// <summary>An event in every frame's Update, from the frame after subscribing.</summary>
+    public static readonly IRxObservable<Unit> everyFrame = new AnonymousObservable<Unit>((tracker, onEvent) => {
+      var coroutine = ASync.StartCoroutine(everyFrameEnumerator(onEvent));
+      var subscription = new Subscription(coroutine.stop);
+      tracker.track(subscription);
+      return subscription;
+    });
+
+    static IEnumerator everyFrameEnumerator(Action<Unit> onEvent) {
+      while (true) {
+        yield return null;
+        onEvent(F.unit);
+      }
+    }
+  }
+
   public static class ObservableOps {
+    /// <summary>The events of the observables that <paramref name="mapper"/> gives for each event, from then on.</summary>
+    public static IRxObservable<B> flatMap<A, B>(this IRxObservable<A> o, Func<A, IRxObservable<B>> mapper) =>
+      new AnonymousObservable<B>((tracker, onEvent) => {
+        var inner = new List<ISubscription>();
+        var outer = o.subscribe(NoOpDisposableTracker.instance, a => inner.Add(mapper(a).subscribe(NoOpDisposableTracker.instance, onEvent)));
+        var subscription = new Subscription(() => {
+          outer.unsubscribe();
+          foreach (var s in inner) s.unsubscribe();
+        });
+        tracker.track(subscription);
+        return subscription;
+      });
+
+    /// <summary>The events that <paramref name="collector"/> turns into Some, as their values.</summary>
+    public static IRxObservable<B> collect<A, B>(this IRxObservable<A> o, Func<A, Option<B>> collector) =>
+      new AnonymousObservable<B>((tracker, onEvent) => o.subscribe(tracker, a => {
+        foreach (var b in collector(a)) onEvent(b);
+      }));
+
+    public static IRxObservable<Unit> discardValue<A>(this IRxObservable<A> o) => o.map(_ => F.unit);
+
+    public static IRxObservable<A> joinAll<A>(this IRxObservable<A> o, IEnumerable<IRxObservable<A>> others) =>
+      new[] { o }.Concat(others).joinAll();
+
     public static IRxObservable<A> filter<A>(this IRxObservable<A> o, Func<A, bool> predicate) =>
       new AnonymousObservable<A>((tracker, onEvent) => o.subscribe(tracker, a => { if (predicate(a)) onEvent(a); }));
 

@@ -64,6 +64,19 @@ namespace com.beltelor.TLPLib.Reactive {
     public static IRxVal<D> zip<A, B, C, D>(this IRxVal<A> a, IRxVal<B> b, IRxVal<C> c, Func<A, B, C, D> func) =>
       a.zip(b, F.t).zip(c, (ab, cv) => func(ab._1, ab._2, cv));
 
+    /// <summary>The value as (previous if any, current): the value it has when subscribed comes with None.</summary>
+    public static IRxObservable<Tpl<Option<A>, A>> changesOpt<A>(this IRxVal<A> rx) => rx.changesOpt(F.t);
+
+    public static IRxObservable<B> changesOpt<A, B>(this IRxVal<A> rx, Func<Option<A>, A, B> mapper) =>
+      new AnonymousObservable<B>((tracker, onEvent) => {
+        var previous = Option<A>.None;
+        return rx.subscribe(tracker, a => {
+          var old = previous;
+          previous = F.some(a);
+          onEvent(mapper(old, a));
+        });
+      });
+
     /// <summary>Each change of the value as (previous, current); the value it has when subscribed is not a change.</summary>
     public static IRxObservable<Tpl<A, A>> changes<A>(this IRxVal<A> rx) =>
       new AnonymousObservable<Tpl<A, A>>((tracker, onEvent) => {
