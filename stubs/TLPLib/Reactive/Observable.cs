@@ -12,11 +12,19 @@ namespace com.beltelor.TLPLib.Reactive {
     ISubscription subscribe(IDisposableTracker tracker, Action<A> onEvent);
   }
 
+  /// <summary>The base of the library's observables.</summary>
+  public abstract class Observable<A> : IRxObservable<A> {
+    /// <summary>An observable that never has an event.</summary>
+    public static readonly Observable<A> empty = new AnonymousObservable<A>((tracker, onEvent) => Subscription.empty);
+
+    public abstract ISubscription subscribe(IDisposableTracker tracker, Action<A> onEvent);
+  }
+
   /// <summary>An observable that pushes what it is given to its subscribers, in subscription order.</summary>
-  public class Subject<A> : IRxObservable<A> {
+  public class Subject<A> : Observable<A> {
     readonly List<(Action<A> onEvent, ISubscription subscription)> subscribers = new List<(Action<A>, ISubscription)>();
 
-    public virtual ISubscription subscribe(IDisposableTracker tracker, Action<A> onEvent) {
+    public override ISubscription subscribe(IDisposableTracker tracker, Action<A> onEvent) {
       Subscription subscription = null;
       subscription = new Subscription(() => subscribers.RemoveAll(s => s.subscription == subscription));
       subscribers.Add((onEvent, subscription));
@@ -30,15 +38,10 @@ namespace com.beltelor.TLPLib.Reactive {
     }
   }
 
-  sealed class AnonymousObservable<A> : IRxObservable<A> {
+  sealed class AnonymousObservable<A> : Observable<A> {
     readonly Func<IDisposableTracker, Action<A>, ISubscription> subscribeFn;
     public AnonymousObservable(Func<IDisposableTracker, Action<A>, ISubscription> subscribeFn) { this.subscribeFn = subscribeFn; }
-    public ISubscription subscribe(IDisposableTracker tracker, Action<A> onEvent) => subscribeFn(tracker, onEvent);
-  }
-
-  public static class Observable<A> {
-    /// <summary>An observable that never has an event.</summary>
-    public static readonly IRxObservable<A> empty = new AnonymousObservable<A>((tracker, onEvent) => Subscription.empty);
+    public override ISubscription subscribe(IDisposableTracker tracker, Action<A> onEvent) => subscribeFn(tracker, onEvent);
   }
 
   public static class Observable {
