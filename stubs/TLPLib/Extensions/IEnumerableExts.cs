@@ -1,0 +1,34 @@
+// Replacement of the library's extensions on sequences.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using com.beltelor.TLPLib.Functional;
+
+namespace com.beltelor.TLPLib.Extensions {
+  public static class IEnumerableExts {
+    /// <summary>The values of the Somes that <paramref name="f"/> gives, in order.</summary>
+    public static IEnumerable<B> collect<A, B>(this IEnumerable<A> enumerable, Func<A, Option<B>> f) {
+      foreach (var a in enumerable)
+        foreach (var b in f(a)) yield return b;
+    }
+
+    /// <summary>The elements as text, between <paramref name="start"/> and <paramref name="end"/>.</summary>
+    public static string mkStringEnum<A>(this IEnumerable<A> enumerable, string separator, string start = "[", string end = "]") =>
+      start + string.Join(separator, enumerable.Select(a => a?.ToString() ?? "null")) + end;
+
+    /// <summary>The first element that matches, None when none does.</summary>
+    public static Option<A> find<A>(this IEnumerable<A> enumerable, Func<A, bool> predicate) {
+      foreach (var a in enumerable)
+        if (predicate(a)) return F.some(a);
+      return Option<A>.None;
+    }
+
+    public static bool contains<A>(this IEnumerable<A> enumerable, A a) => enumerable.Contains(a);
+
+    /// <summary>One of the elements picked at random (engine's Random), None when there are none.</summary>
+    public static Option<A> random<A>(this IEnumerable<A> enumerable) {
+      var list = enumerable as IList<A> ?? enumerable.ToList();
+      return list.Count == 0 ? F.none<A>() : F.some(list[UnityEngine.Random.Range(0, list.Count)]);
+    }
+  }
+}
