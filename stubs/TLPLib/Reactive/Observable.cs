@@ -21,7 +21,7 @@ namespace com.beltelor.TLPLib.Reactive {
   }
 
   /// <summary>An observable that pushes what it is given to its subscribers, in subscription order.</summary>
-  public class Subject<A> : Observable<A> {
+  public class Subject<A> : Observable<A>, IObserver<A> {
     readonly List<(Action<A> onEvent, ISubscription subscription)> subscribers = new List<(Action<A>, ISubscription)>();
 
     public override ISubscription subscribe(IDisposableTracker tracker, Action<A> onEvent) {
