@@ -33,6 +33,15 @@ namespace com.beltelor.TLPLib.Concurrent {
       action();
     }
 
+    /// <summary>Calls <paramref name="f"/> in every frame's Update from the next one on, until it returns false or
+    /// the coroutine is stopped.</summary>
+    public static Coroutine EveryFrame(Fn<bool> f) => new Coroutine(behaviour, everyFrameEnumerator(f));
+
+    static IEnumerator everyFrameEnumerator(Fn<bool> f) {
+      do yield return null;
+      while (f());
+    }
+
     public static Coroutine StartCoroutine(IEnumerator routine) => new Coroutine(behaviour, routine);
 
     /// <summary>Runs the action after that many seconds of game time, on the given script (stopping with it) or on
