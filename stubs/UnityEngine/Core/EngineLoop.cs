@@ -52,9 +52,12 @@ namespace UnityEngine.StandIn {
       assets.Clear();
       destroyQueue.Clear();
       exceptions.Clear();
+      PlayedSounds.all.Clear();
       Coroutines.clear();
       Time.reset();
       PlayerPrefs.unload();
+      SceneManagement.SceneManager.reset();
+      Keyboard.downFrame.Clear();
     }
 
     internal static void report(Exception e) {
