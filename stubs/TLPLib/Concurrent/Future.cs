@@ -64,6 +64,13 @@ namespace com.beltelor.TLPLib.Concurrent {
       return result;
     }
 
+    /// <summary>Completes with what <paramref name="collector"/> makes of the value; never, when it makes None.</summary>
+    public Future<B> collect<B>(Func<A, Option<B>> collector) {
+      var result = Future<B>.async(out var p);
+      onComplete(a => { foreach (var b in collector(a)) p.complete(b); });
+      return result;
+    }
+
     public Future<Tpl<A, B>> zip<B>(Future<B> other) => zip(other, F.t);
     public Future<C> zip<B, C>(Future<B> other, Func<A, B, C> mapper) => flatMap(a => other.map(b => mapper(a, b)));
 
