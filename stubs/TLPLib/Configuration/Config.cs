@@ -3,7 +3,6 @@
 // missing) and answers the parsed value or an error that names the path.
 using System;
 using System.Collections.Generic;
-using System.Collections.Immutable;
 using System.Globalization;
 using System.Linq;
 using System.Text.Json;
@@ -89,15 +88,15 @@ namespace com.beltelor.TLPLib.Configuration {
     public static Parser<object, Option<A>> opt<A>(Parser<object, A> parser) => (path, v) =>
       v == null ? Either<ErrorMsg, Option<A>>.Right(Option<A>.None) : parser(path, v).mapRight(F.some);
 
-    public static Parser<object, ImmutableList<A>> listParser<A>(Parser<object, A> parser) => (path, v) => {
-      if (!(v is List<object> list)) return Either<ErrorMsg, ImmutableList<A>>.Left(expected(path, "a list", v));
-      var result = ImmutableList.CreateBuilder<A>();
+    public static Parser<object, List<A>> listParser<A>(Parser<object, A> parser) => (path, v) => {
+      if (!(v is List<object> list)) return Either<ErrorMsg, List<A>>.Left(expected(path, "a list", v));
+      var result = new List<A>();
       for (var idx = 0; idx < list.Count; idx++) {
         var parsed = parser($"{path}[{idx}]", list[idx]);
-        if (parsed.isLeft) return Either<ErrorMsg, ImmutableList<A>>.Left(parsed.__unsafeGetLeft);
+        if (parsed.isLeft) return Either<ErrorMsg, List<A>>.Left(parsed.__unsafeGetLeft);
         result.Add(parsed.__unsafeGetRight);
       }
-      return Either<ErrorMsg, ImmutableList<A>>.Right(result.ToImmutable());
+      return Either<ErrorMsg, List<A>>.Right(result);
     };
 
     /// <summary>A config whose keys are read by <paramref name="keyParser"/> and values by <paramref name="valueParser"/>.</summary>
@@ -122,7 +121,7 @@ namespace com.beltelor.TLPLib.Configuration {
 
     static string childPath(string path, string key) => path == "" ? key : $"{path}.{key}";
 
-    public static ErrorMsg expected(string path, string what, object got) =>
+    static ErrorMsg expected(string path, string what, object got) =>
       new ErrorMsg(got == null ? $"{path}: expected {what}, but there is no value" : $"{path}: expected {what}, got {show(got)}");
 
     public static string show(object value) {
