@@ -16,6 +16,15 @@ namespace com.beltelor.TLPLib.Extensions {
     public static string mkStringEnum<A>(this IEnumerable<A> enumerable, string separator, string start = "[", string end = "]") =>
       start + string.Join(separator, enumerable.Select(a => a?.ToString() ?? "null")) + end;
 
+    /// <summary>The first element that matches, None when none does.</summary>
+    public static Option<A> find<A>(this IEnumerable<A> enumerable, Func<A, bool> predicate) {
+      foreach (var a in enumerable)
+        if (predicate(a)) return F.some(a);
+      return Option<A>.None;
+    }
+
+    public static bool contains<A>(this IEnumerable<A> enumerable, A a) => enumerable.Contains(a);
+
     /// <summary>One of the elements picked at random (engine's Random), None when there are none.</summary>
     public static Option<A> random<A>(this IEnumerable<A> enumerable) {
       var list = enumerable as IList<A> ?? enumerable.ToList();

@@ -1,7 +1,11 @@
 // Replacement of the library's reactive streams: observables that push events to their subscribers.
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.dispose;
+using com.beltelor.TLPLib.Functional;
 
 namespace com.beltelor.TLPLib.Reactive {
   public interface IRxObservable<out A> {
@@ -10,11 +14,14 @@ namespace com.beltelor.TLPLib.Reactive {
 
   /// <summary>The base of the library's observables.</summary>
   public abstract class Observable<A> : IRxObservable<A> {
+    /// <summary>An observable that never has an event.</summary>
+    public static readonly Observable<A> empty = new AnonymousObservable<A>((tracker, onEvent) => Subscription.empty);
+
     public abstract ISubscription subscribe(IDisposableTracker tracker, Action<A> onEvent);
   }
 
   /// <summary>An observable that pushes what it is given to its subscribers, in subscription order.</summary>
-  public class Subject<A> : Observable<A> {
+  public class Subject<A> : Observable<A>, IObserver<A> {
     readonly List<(Action<A> onEvent, ISubscription subscription)> subscribers = new List<(Action<A>, ISubscription)>();
 
     public override ISubscription subscribe(IDisposableTracker tracker, Action<A> onEvent) {
@@ -31,15 +38,89 @@ namespace com.beltelor.TLPLib.Reactive {
     }
   }
 
-  sealed class AnonymousObservable<A> : IRxObservable<A> {
+  sealed class AnonymousObservable<A> : Observable<A> {
     readonly Func<IDisposableTracker, Action<A>, ISubscription> subscribeFn;
     public AnonymousObservable(Func<IDisposableTracker, Action<A>, ISubscription> subscribeFn) { this.subscribeFn = subscribeFn; }
-    public ISubscription subscribe(IDisposableTracker tracker, Action<A> onEvent) => subscribeFn(tracker, onEvent);
+    public override ISubscription subscribe(IDisposableTracker tracker, Action<A> onEvent) => subscribeFn(tracker, onEvent);
+  }
+
+  public static class Observable {
+    /// <summary>An event in every frame's Update, from the frame after subscribing.</summary>
+    public static readonly IRxObservable<Unit> everyFrame = new AnonymousObservable<Unit>((tracker, onEvent) => {
+      var coroutine = ASync.StartCoroutine(everyFrameEnumerator(onEvent));
+      var subscription = new Subscription(coroutine.stop);
+      tracker.track(subscription);
+      return subscription;
+    });
+
+    static IEnumerator everyFrameEnumerator(Action<Unit> onEvent) {
+      while (true) {
+        yield return null;
+        onEvent(F.unit);
+      }
+    }
   }
 
   public static class ObservableOps {
+    /// <summary>The events of the observables that <paramref name="mapper"/> gives for each event, from then on.</summary>
+    public static IRxObservable<B> flatMap<A, B>(this IRxObservable<A> o, Func<A, IRxObservable<B>> mapper) =>
+      new AnonymousObservable<B>((tracker, onEvent) => {
+        var inner = new List<ISubscription>();
+        var outer = o.subscribe(NoOpDisposableTracker.instance, a => inner.Add(mapper(a).subscribe(NoOpDisposableTracker.instance, onEvent)));
+        var subscription = new Subscription(() => {
+          outer.unsubscribe();
+          foreach (var s in inner) s.unsubscribe();
+        });
+        tracker.track(subscription);
+        return subscription;
+      });
+
+    /// <summary>The events that <paramref name="collector"/> turns into Some, as their values.</summary>
+    public static IRxObservable<B> collect<A, B>(this IRxObservable<A> o, Func<A, Option<B>> collector) =>
+      new AnonymousObservable<B>((tracker, onEvent) => o.subscribe(tracker, a => {
+        foreach (var b in collector(a)) onEvent(b);
+      }));
+
+    public static IRxObservable<Unit> discardValue<A>(this IRxObservable<A> o) => o.map(_ => F.unit);
+
+    public static IRxObservable<A> joinAll<A>(this IRxObservable<A> o, IEnumerable<IRxObservable<A>> others) =>
+      new[] { o }.Concat(others).joinAll();
+
     public static IRxObservable<A> filter<A>(this IRxObservable<A> o, Func<A, bool> predicate) =>
       new AnonymousObservable<A>((tracker, onEvent) => o.subscribe(tracker, a => { if (predicate(a)) onEvent(a); }));
+
+    public static IRxObservable<B> map<A, B>(this IRxObservable<A> o, Func<A, B> mapper) =>
+      new AnonymousObservable<B>((tracker, onEvent) => o.subscribe(tracker, a => onEvent(mapper(a))));
+
+    /// <summary>The events of both observables.</summary>
+    public static IRxObservable<A> join<A>(this IRxObservable<A> o, IRxObservable<A> other) =>
+      new[] { o, other }.joinAll();
+
+    public static IRxObservable<A> joinAll<A>(this IEnumerable<IRxObservable<A>> observables) =>
+      new AnonymousObservable<A>((tracker, onEvent) => {
+        var subscriptions = new List<ISubscription>();
+        foreach (var o in observables) subscriptions.Add(o.subscribe(NoOpDisposableTracker.instance, onEvent));
+        var joined = new Subscription(() => { foreach (var s in subscriptions) s.unsubscribe(); });
+        tracker.track(joined);
+        return joined;
+      });
+
+    /// <summary>A value that starts as <paramref name="initial"/> and then holds the last event. It listens from now
+    /// on, as it must not miss an event.</summary>
+    public static IRxVal<A> toRxVal<A>(this IRxObservable<A> o, A initial) => o.toRxVal(initial, a => a);
+
+    public static IRxVal<B> toRxVal<A, B>(this IRxObservable<A> o, B initial, Func<A, B> mapper) {
+      var rx = RxRef.a(initial);
+      o.subscribe(NoOpDisposableTracker.instance, a => rx.value = mapper(a));
+      return rx;
+    }
+
+    /// <summary>Completes with the first event.</summary>
+    public static Future<A> toFuture<A>(this IRxObservable<A> o) =>
+      Future.a<A>(p => o.subscribeForOneEvent(NoOpDisposableTracker.instance, a => p.complete(a)));
+
+    /// <summary>Completes with <paramref name="value"/> on the first event.</summary>
+    public static Future<B> toFuture<A, B>(this IRxObservable<A> o, B value) => o.map(_ => value).toFuture();
 
     /// <summary>Calls onEvent for the first event only, then unsubscribes.</summary>
     public static ISubscription subscribeForOneEvent<A>(this IRxObservable<A> o, IDisposableTracker tracker, Action<A> onEvent) {
