@@ -8,12 +8,12 @@ using com.beltelor.TLPLib.dispose;
 using com.beltelor.TLPLib.Functional;
 
 namespace com.beltelor.TLPLib.Reactive {
-  public interface IRxObservable<out A> {
+  public interface IObservable<out A> {
     ISubscription subscribe(IDisposableTracker tracker, Action<A> onEvent);
   }
 
   /// <summary>The base of the library's observables.</summary>
-  public abstract class Observable<A> : IRxObservable<A> {
+  public abstract class Observable<A> : IObservable<A> {
     /// <summary>An observable that never has an event.</summary>
     public static readonly Observable<A> empty = new AnonymousObservable<A>((tracker, onEvent) => Subscription.empty);
 
@@ -46,7 +46,7 @@ namespace com.beltelor.TLPLib.Reactive {
 
   public static class Observable {
     /// <summary>An event in every frame's Update, from the frame after subscribing.</summary>
-    public static readonly IRxObservable<Unit> everyFrame = new AnonymousObservable<Unit>((tracker, onEvent) => {
+    public static readonly IObservable<Unit> everyFrame = new AnonymousObservable<Unit>((tracker, onEvent) => {
       var coroutine = ASync.StartCoroutine(everyFrameEnumerator(onEvent));
       var subscription = new Subscription(coroutine.stop);
       tracker.track(subscription);
@@ -63,7 +63,7 @@ namespace com.beltelor.TLPLib.Reactive {
 
   public static class ObservableOps {
     /// <summary>The events of the observables that <paramref name="mapper"/> gives for each event, from then on.</summary>
-    public static IRxObservable<B> flatMap<A, B>(this IRxObservable<A> o, Func<A, IRxObservable<B>> mapper) =>
+    public static IObservable<B> flatMap<A, B>(this IObservable<A> o, Func<A, IObservable<B>> mapper) =>
       new AnonymousObservable<B>((tracker, onEvent) => {
         var inner = new List<ISubscription>();
         var outer = o.subscribe(NoOpDisposableTracker.instance, a => inner.Add(mapper(a).subscribe(NoOpDisposableTracker.instance, onEvent)));
@@ -76,27 +76,27 @@ namespace com.beltelor.TLPLib.Reactive {
       });
 
     /// <summary>The events that <paramref name="collector"/> turns into Some, as their values.</summary>
-    public static IRxObservable<B> collect<A, B>(this IRxObservable<A> o, Func<A, Option<B>> collector) =>
+    public static IObservable<B> collect<A, B>(this IObservable<A> o, Func<A, Option<B>> collector) =>
       new AnonymousObservable<B>((tracker, onEvent) => o.subscribe(tracker, a => {
         foreach (var b in collector(a)) onEvent(b);
       }));
 
-    public static IRxObservable<Unit> discardValue<A>(this IRxObservable<A> o) => o.map(_ => F.unit);
+    public static IObservable<Unit> discardValue<A>(this IObservable<A> o) => o.map(_ => F.unit);
 
-    public static IRxObservable<A> joinAll<A>(this IRxObservable<A> o, IEnumerable<IRxObservable<A>> others) =>
+    public static IObservable<A> joinAll<A>(this IObservable<A> o, IEnumerable<IObservable<A>> others) =>
       new[] { o }.Concat(others).joinAll();
 
-    public static IRxObservable<A> filter<A>(this IRxObservable<A> o, Func<A, bool> predicate) =>
+    public static IObservable<A> filter<A>(this IObservable<A> o, Func<A, bool> predicate) =>
       new AnonymousObservable<A>((tracker, onEvent) => o.subscribe(tracker, a => { if (predicate(a)) onEvent(a); }));
 
-    public static IRxObservable<B> map<A, B>(this IRxObservable<A> o, Func<A, B> mapper) =>
+    public static IObservable<B> map<A, B>(this IObservable<A> o, Func<A, B> mapper) =>
       new AnonymousObservable<B>((tracker, onEvent) => o.subscribe(tracker, a => onEvent(mapper(a))));
 
     /// <summary>The events of both observables.</summary>
-    public static IRxObservable<A> join<A>(this IRxObservable<A> o, IRxObservable<A> other) =>
+    public static IObservable<A> join<A>(this IObservable<A> o, IObservable<A> other) =>
       new[] { o, other }.joinAll();
 
-    public static IRxObservable<A> joinAll<A>(this IEnumerable<IRxObservable<A>> observables) =>
+    public static IObservable<A> joinAll<A>(this IEnumerable<IObservable<A>> observables) =>
       new AnonymousObservable<A>((tracker, onEvent) => {
         var subscriptions = new List<ISubscription>();
         foreach (var o in observables) subscriptions.Add(o.subscribe(NoOpDisposableTracker.instance, onEvent));
@@ -107,23 +107,23 @@ namespace com.beltelor.TLPLib.Reactive {
 
     /// <summary>A value that starts as <paramref name="initial"/> and then holds the last event. It listens from now
     /// on, as it must not miss an event.</summary>
-    public static IRxVal<A> toRxVal<A>(this IRxObservable<A> o, A initial) => o.toRxVal(initial, a => a);
+    public static IRxVal<A> toRxVal<A>(this IObservable<A> o, A initial) => o.toRxVal(initial, a => a);
 
-    public static IRxVal<B> toRxVal<A, B>(this IRxObservable<A> o, B initial, Func<A, B> mapper) {
+    public static IRxVal<B> toRxVal<A, B>(this IObservable<A> o, B initial, Func<A, B> mapper) {
       var rx = RxRef.a(initial);
       o.subscribe(NoOpDisposableTracker.instance, a => rx.value = mapper(a));
       return rx;
     }
 
     /// <summary>Completes with the first event.</summary>
-    public static Future<A> toFuture<A>(this IRxObservable<A> o) =>
+    public static Future<A> toFuture<A>(this IObservable<A> o) =>
       Future.a<A>(p => o.subscribeForOneEvent(NoOpDisposableTracker.instance, a => p.complete(a)));
 
     /// <summary>Completes with <paramref name="value"/> on the first event.</summary>
-    public static Future<B> toFuture<A, B>(this IRxObservable<A> o, B value) => o.map(_ => value).toFuture();
+    public static Future<B> toFuture<A, B>(this IObservable<A> o, B value) => o.map(_ => value).toFuture();
 
     /// <summary>Calls onEvent for the first event only, then unsubscribes.</summary>
-    public static ISubscription subscribeForOneEvent<A>(this IRxObservable<A> o, IDisposableTracker tracker, Action<A> onEvent) {
+    public static ISubscription subscribeForOneEvent<A>(this IObservable<A> o, IDisposableTracker tracker, Action<A> onEvent) {
       var fired = false;
       ISubscription subscription = null;
       subscription = o.subscribe(tracker, a => {

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using com.beltelor.TLPLib.dispose;
 
 namespace com.beltelor.TLPLib.Reactive {
-  public interface IRxVal<out A> : IRxObservable<A> {
+  public interface IRxVal<out A> : IObservable<A> {
     A value { get; }
   }
 

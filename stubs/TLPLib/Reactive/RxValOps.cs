@@ -65,9 +65,9 @@ namespace com.beltelor.TLPLib.Reactive {
       a.zip(b, F.t).zip(c, (ab, cv) => func(ab._1, ab._2, cv));
 
     /// <summary>The value as (previous if any, current): the value it has when subscribed comes with None.</summary>
-    public static IRxObservable<Tpl<Option<A>, A>> changesOpt<A>(this IRxVal<A> rx) => rx.changesOpt(F.t);
+    public static IObservable<Tpl<Option<A>, A>> changesOpt<A>(this IRxVal<A> rx) => rx.changesOpt(F.t);
 
-    public static IRxObservable<B> changesOpt<A, B>(this IRxVal<A> rx, Func<Option<A>, A, B> mapper) =>
+    public static IObservable<B> changesOpt<A, B>(this IRxVal<A> rx, Func<Option<A>, A, B> mapper) =>
       new AnonymousObservable<B>((tracker, onEvent) => {
         var previous = Option<A>.None;
         return rx.subscribe(tracker, a => {
@@ -78,7 +78,7 @@ namespace com.beltelor.TLPLib.Reactive {
       });
 
     /// <summary>Each change of the value as (previous, current); the value it has when subscribed is not a change.</summary>
-    public static IRxObservable<Tpl<A, A>> changes<A>(this IRxVal<A> rx) =>
+    public static IObservable<Tpl<A, A>> changes<A>(this IRxVal<A> rx) =>
       new AnonymousObservable<Tpl<A, A>>((tracker, onEvent) => {
         var hasPrevious = false;
         A previous = default;

@@ -27,7 +27,7 @@ namespace Game.Tests.Currency {
       var audio = new Audio();
       set(audio, "_clip", AudioClip.Create("coin", 4410, 1, 44100, false));
 
-      IRxObservable<Unit> transfer() =>
+      IObservable<Unit> transfer() =>
         CoinTransferAnimation.spawnNewCoins(5, 2.5f.seconds(), F.some(audio), from, pool, () => to.position);
       var arrived = 0;
       transfer().subscribe(NoOpDisposableTracker.instance, _ => arrived++);

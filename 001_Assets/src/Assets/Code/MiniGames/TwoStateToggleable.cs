@@ -13,7 +13,7 @@ namespace Assets.Code.MiniGames {
     public State state { get; private set; } = State.A;
 
     readonly Subject<Unit> _click = new Subject<Unit>();
-    public IRxObservable<Unit> click => _click;
+    public IObservable<Unit> click => _click;
 
     [SerializeField, NotNull] DOTweenAnimation _transitionForward;
     [SerializeField, NotNull] DOTweenAnimation _transitionBackwards;

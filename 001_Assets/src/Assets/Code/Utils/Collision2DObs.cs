@@ -11,7 +11,7 @@ namespace Assets.Code.Utils {
     readonly Subject<Collision2D> _collisionEnterStay = new Subject<Collision2D>();
 
     /// <summary>Every collision that begins or goes on, each physics step.</summary>
-    public IRxObservable<Collision2D> collisionEnterStay => _collisionEnterStay;
+    public IObservable<Collision2D> collisionEnterStay => _collisionEnterStay;
 
     public void OnCollisionEnter2D(Collision2D collision) => _collisionEnterStay.push(collision);
     public void OnCollisionStay2D(Collision2D collision) => _collisionEnterStay.push(collision);

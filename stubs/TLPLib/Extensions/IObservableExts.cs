@@ -6,9 +6,9 @@ using com.beltelor.TLPLib.Reactive;
 using UnityEngine;
 
 namespace com.beltelor.TLPLib.Extensions {
-  public static class IRxObservableExts {
+  public static class IObservableExts {
     /// <summary>Subscribes until the game object is destroyed.</summary>
-    public static ISubscription subscribe<A>(this IRxObservable<A> observable, GameObject gameObject, Action<A> act) =>
+    public static ISubscription subscribe<A>(this Reactive.IObservable<A> observable, GameObject gameObject, Action<A> act) =>
       observable.subscribe(gameObject.asDisposableTracker(), act);
   }
 }
