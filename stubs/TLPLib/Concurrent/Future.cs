@@ -35,6 +35,9 @@ namespace com.beltelor.TLPLib.Concurrent {
       return future;
     }
 
+    /// <summary>A future the body completes through the promise it is given.</summary>
+    public static Future<A> async(Action<Promise<A>> body) => Future.a(body);
+
     public void onComplete(Action<A> action) {
       if (_value.valueOut(out var a)) action(a);
       else listeners.Add(action);

@@ -1,8 +1,11 @@
 // Replacement of the library's Option extensions.
+using System;
 using com.beltelor.TLPLib.Functional;
 
 namespace com.beltelor.TLPLib.Extensions {
   public static class OptionExts {
     public static A getOrNull<A>(this Option<A> opt) where A : class => opt.isSome ? opt.__unsafeGetValue : null;
+    /// <summary>map with the library's own function delegate.</summary>
+    public static Option<B> map<A, B>(this Option<A> opt, Fn<A, B> f) => opt.map(a => f(a));
   }
 }

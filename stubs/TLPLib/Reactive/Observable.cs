@@ -92,6 +92,10 @@ namespace com.beltelor.TLPLib.Reactive {
     public static IObservable<B> map<A, B>(this IObservable<A> o, Func<A, B> mapper) =>
       new AnonymousObservable<B>((tracker, onEvent) => o.subscribe(tracker, a => onEvent(mapper(a))));
 
+    /// <summary>subscribe with the library's own action delegate.</summary>
+    public static ISubscription subscribe<A>(this IObservable<A> o, IDisposableTracker tracker, Act<A> onEvent) =>
+      o.subscribe(tracker, a => onEvent(a));
+
     /// <summary>The events of both observables.</summary>
     public static IObservable<A> join<A>(this IObservable<A> o, IObservable<A> other) =>
       new[] { o, other }.joinAll();

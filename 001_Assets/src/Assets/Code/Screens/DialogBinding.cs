@@ -39,7 +39,7 @@ namespace Assets.Code.Screens
             _input.gameObject.SetActive(false);
         }
 
-        public IObservable<ModalDialog.ButtonAction> setupForModalDialog(
+        public com.beltelor.TLPLib.Reactive.IObservable<ModalDialog.ButtonAction> setupForModalDialog(
             string body,
             These<ModalDialog.ButtonData, ModalDialog.ButtonData> buttons,
             bool showClose,
@@ -52,7 +52,7 @@ namespace Assets.Code.Screens
             );
         }
 
-        public IObservable<ModalDialog.ButtonAction> setupForModalInputDialog(
+        public com.beltelor.TLPLib.Reactive.IObservable<ModalDialog.ButtonAction> setupForModalInputDialog(
             string body,
             string inputPlaceholder,
             These<ModalInputDialog.ButtonData, ModalInputDialog.ButtonData> buttons,
@@ -69,7 +69,7 @@ namespace Assets.Code.Screens
             );
         }
 
-        public IObservable<ModalDialog.ButtonAction> setupForModalDialog<BtnData>(
+        public com.beltelor.TLPLib.Reactive.IObservable<ModalDialog.ButtonAction> setupForModalDialog<BtnData>(
             string body,
             These<BtnData, BtnData> buttons,
             bool showClose,
@@ -85,11 +85,11 @@ namespace Assets.Code.Screens
             _closeButton.SetActive(showClose);
             _input.gameObject.SetActive(showInput);
 
-            Fn<BtnData, Tpl<DialogButton, IObservable<ModalDialog.ButtonAction>>> createButton = data => {
+            Fn<BtnData, Tpl<DialogButton, com.beltelor.TLPLib.Reactive.IObservable<ModalDialog.ButtonAction>>> createButton = data => {
                 var commonData = extractCommonData(data);
                 var type = commonData.type;
                 var backing = UnityEngine.Object.Instantiate(
-                    type == ModalDialog.ButtonType.Positive ? _positiveButton.prefab : _negativeButton.prefab,
+                    type == ModalDialog.ButtonType.POSITIVE ? _positiveButton.prefab : _negativeButton.prefab,
                     _buttonsContainer
                 );
                 backing.text.text = commonData.text;
