@@ -7,7 +7,10 @@ namespace InControl {
     public readonly string Name;
     int pressedFrame = -1;
 
-    public PlayerAction(string name) { Name = name; }
+    public PlayerAction(string name) {
+      Name = name;
+      UnityEngine.StandIn.EngineLoop.onReset += () => pressedFrame = -1;
+    }
 
     public bool WasPressed => pressedFrame == Time.frameCount;
 

@@ -42,6 +42,9 @@ namespace UnityEngine.StandIn {
     public static GameObject[] rootObjects() =>
       gameObjects.Where(g => !g.destroyed && g.transform.parent == null).ToArray();
 
+    /// <summary>Called by reset(), for plugin stand-ins that keep input state of their own.</summary>
+    public static event Action onReset;
+
     /// <summary>Drops every object, resets time and unloads PlayerPrefs (saving them): as quitting and starting again,
     /// with an empty scene.</summary>
     public static void reset() {
@@ -58,6 +61,7 @@ namespace UnityEngine.StandIn {
       PlayerPrefs.unload();
       SceneManagement.SceneManager.reset();
       Keyboard.downFrame.Clear();
+      onReset?.Invoke();
     }
 
     internal static void report(Exception e) {
