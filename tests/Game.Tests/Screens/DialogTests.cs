@@ -46,7 +46,7 @@ namespace Game.Tests.Screens {
       return prefab;
     }
 
-    static DialogBinding dialogPrefab() {
+    internal static DialogBinding dialogPrefab() {
       var root = new GameObject("dialog");
       root.AddComponent<RectTransform>();
       var input = child(root, "input").AddComponent<InputField>();
