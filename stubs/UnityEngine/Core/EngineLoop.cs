@@ -58,6 +58,7 @@ namespace UnityEngine.StandIn {
       PlayerPrefs.unload();
       SceneManagement.SceneManager.reset();
       Keyboard.downFrame.Clear();
+      Mouse.reset();
     }
 
     internal static void report(Exception e) {

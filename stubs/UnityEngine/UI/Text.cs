@@ -9,9 +9,14 @@ namespace UnityEngine.EventSystems {
 }
 
 namespace UnityEngine.UI {
+  [RequireComponent(typeof(RectTransform))]
   public class Graphic : UIBehaviour {
     [SerializeField] Color m_Color = Color.white;
     public virtual Color color { get => m_Color; set => m_Color = value; }
+    [SerializeField] bool m_RaycastTarget = true;
+    /// <summary>Whether the event system finds this graphic under the pointer.</summary>
+    public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
+    public RectTransform rectTransform => transform as RectTransform;
   }
 
   public class MaskableGraphic : Graphic { }

@@ -33,5 +33,18 @@ namespace UnityEngine {
       }
       return best;
     }
+
+    /// <summary>The collider on the given layers (all but Ignore Raycast by default) whose bounds hold the point;
+    /// of several, the one with the lowest z, as the engine answers.</summary>
+    public static Collider2D OverlapPoint(Vector2 point, int layerMask = ~(1 << 2)) {
+      Collider2D best = null;
+      foreach (var c in Object.FindObjectsOfType<Collider2D>()) {
+        if (!c.enabled || (layerMask & 1 << c.gameObject.layer) == 0) continue;
+        var b = c.bounds;
+        if (point.x < b.min.x || point.x > b.max.x || point.y < b.min.y || point.y > b.max.y) continue;
+        if (best == null || c.transform.position.z < best.transform.position.z) best = c;
+      }
+      return best;
+    }
   }
 }

@@ -18,7 +18,13 @@ namespace UnityEngine {
     public float width { get => m_Width; set => m_Width = value; }
     public float height { get => m_Height; set => m_Height = value; }
     public Vector2 position => new Vector2(m_XMin, m_YMin);
-    public Vector2 size => new Vector2(m_Width, m_Height);
+    public Vector2 size {
+      get => new Vector2(m_Width, m_Height);
+      set { m_Width = value.x; m_Height = value.y; }
+    }
+    public bool Contains(Vector2 point) =>
+      point.x >= Mathf.Min(x, x + width) && point.x < Mathf.Max(x, x + width)
+      && point.y >= Mathf.Min(y, y + height) && point.y < Mathf.Max(y, y + height);
 
     public override string ToString() => $"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})";
   }
