@@ -10,6 +10,7 @@ namespace UnityEngine {
     [SerializeField] List<NamedColor> _namedColors = new List<NamedColor>();
     [SerializeField] Color _color = Color.white;
     [SerializeField] Texture _mainTexture;
+    [SerializeField] List<TextureTransform> _textureTransforms = new List<TextureTransform>();
 
     public Material(Material source) {
       _shader = source._shader;
@@ -17,6 +18,8 @@ namespace UnityEngine {
       name = source.name;
       _color = source._color;
       _mainTexture = source._mainTexture;
+      _textureTransforms = source._textureTransforms
+        .Select(t => new TextureTransform { name = t.name, offset = t.offset, scale = t.scale }).ToList();
     }
     internal Material() { }
     public Material(Shader shader) { _shader = shader; }
@@ -29,6 +32,21 @@ namespace UnityEngine {
       }
       _namedColors.RemoveAll(c => c.name == name);
       _namedColors.Add(new NamedColor { name = name, color = value });
+    }
+
+    /// <summary>The placement of a texture property of the shader on the mesh: its offset and scale.</summary>
+    public void SetTextureOffset(string name, Vector2 value) => textureTransform(name).offset = value;
+    public void SetTextureScale(string name, Vector2 value) => textureTransform(name).scale = value;
+
+    TextureTransform textureTransform(string name) {
+      var t = _textureTransforms.Find(e => e.name == name);
+      if (t == null) _textureTransforms.Add(t = new TextureTransform { name = name, scale = Vector2.one });
+      return t;
+    }
+
+    [Serializable] sealed class TextureTransform {
+      public string name;
+      public Vector2 offset, scale;
     }
 
     [Serializable] struct NamedColor {

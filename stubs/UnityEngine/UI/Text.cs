@@ -17,6 +17,8 @@ namespace UnityEngine.UI {
     /// <summary>Whether the event system finds this graphic under the pointer.</summary>
     public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
     public RectTransform rectTransform => transform as RectTransform;
+    [SerializeField] Material m_Material;
+    public virtual Material material { get => m_Material; set => m_Material = value; }
   }
 
   public class MaskableGraphic : Graphic { }
