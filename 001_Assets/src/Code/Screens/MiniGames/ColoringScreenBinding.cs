@@ -9,6 +9,7 @@ using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Reactive;
+using com.beltelor.TLPLib.dispose;
 using com.beltelor.TLPLib.unity_serialization;
 using com.beltelor.TLPLib.validations;
 using UnityEngine.UI;
