@@ -63,5 +63,13 @@ namespace DG.Tweening {
         color.a = c.a;
         target.color = color;
       }, new Color(0, 0, 0, endValue), duration, (a, b, t) => a + (b - a) * t);
+
+    /// <summary>Tweens the alpha of the material's main colour only.</summary>
+    public static Tweener DOFade(this Material target, float endValue, float duration) =>
+      tween(target, () => target.color, c => {
+        var color = target.color;
+        color.a = c.a;
+        target.color = color;
+      }, new Color(0, 0, 0, endValue), duration, (a, b, t) => a + (b - a) * t);
   }
 }

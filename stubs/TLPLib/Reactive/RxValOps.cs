@@ -1,6 +1,8 @@
 // Replacement of the library's operators on reactive values: each gives a value derived from its sources (see
 // DerivedRxVal), which follows them while it is watched.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using com.beltelor.TLPLib.dispose;
 using com.beltelor.TLPLib.Functional;
 
@@ -40,6 +42,27 @@ namespace com.beltelor.TLPLib.Reactive {
     /// <summary>A value that is None while there is no reactive value, else the reactive value's value.</summary>
     public static IRxVal<Option<A>> extract<A>(this Option<IRxVal<A>> opt) =>
       opt.fold(RxVal.cached(Option<A>.None), rx => rx.map(F.some));
+
+    /// <summary>The function of all the values, following each of them.</summary>
+    public static IRxVal<B> traverse<A, B>(this IEnumerable<IRxVal<A>> rxs, Func<IEnumerable<A>, B> f) {
+      var sources = rxs.ToArray();
+      return new DerivedRxVal<B>(
+        () => f(sources.Select(rx => rx.value).ToArray()),
+        push => {
+          var ready = false;
+          var subscriptions = sources
+            .Select(rx => rx.subscribe(NoOpDisposableTracker.instance, _ => {
+              if (ready) push(f(sources.Select(r => r.value).ToArray()));
+            }))
+            .ToArray();
+          ready = true;
+          push(f(sources.Select(rx => rx.value).ToArray()));
+          return new Subscription(() => {
+            foreach (var s in subscriptions) s.unsubscribe();
+          });
+        }
+      );
+    }
 
     public static IRxVal<C> zip<A, B, C>(this IRxVal<A> a, IRxVal<B> b, Func<A, B, C> func) =>
       new DerivedRxVal<C>(
