@@ -109,9 +109,9 @@ namespace Assets.modules.puzzle {
           int a = left[(i + left.Count - 1) % left.Count], b = left[i], c = left[(i + 1) % left.Count];
           if (cross(points[a], points[b], points[c]) <= 0) continue;
           var holdsAnother = left.Any(j =>
-            j != a && j != b && j != c
-            && cross(points[a], points[b], points[j]) > 0 && cross(points[b], points[c], points[j]) > 0
-            && cross(points[c], points[a], points[j]) > 0
+            points[j] != points[a] && points[j] != points[b] && points[j] != points[c]
+            && cross(points[a], points[b], points[j]) >= 0 && cross(points[b], points[c], points[j]) >= 0
+            && cross(points[c], points[a], points[j]) >= 0
           );
           if (holdsAnother) continue;
           triangles.AddRange(new[] { a, c, b });
