@@ -4,6 +4,7 @@ using Assets.Code.Screens;
 using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Events;
 using Assets.modules.screen_controller;
+using DefaultScreen = Assets.Code.Screens.DefaultScreen;
 using com.beltelor.TLPLib.Collection;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Extensions;

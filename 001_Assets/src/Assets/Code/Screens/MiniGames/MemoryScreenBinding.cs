@@ -23,6 +23,7 @@ using AdvancedInspector;
 using Assets.Code.Screens.enums;
 using Assets.modules.code_events.Events;
 using Assets.modules.screen_controller;
+using DefaultScreen = Assets.Code.Screens.DefaultScreen;
 
 namespace Assets.Code.MiniGames {
 public sealed class MemoryScreenBinding : ScreenBehaviour {

@@ -24,6 +24,7 @@ using Assets.Code.Screens.Unlock;
 using Assets.Code.Cars.Customizable;
 using Assets.Code.Init;
 using Assets.modules.screen_controller;
+using DefaultScreen = Assets.Code.Screens.DefaultScreen;
 
 namespace Assets.Code.MiniGames {
   public class MiniGamesScreen : ScreenBehaviour {
@@ -38,7 +39,7 @@ namespace Assets.Code.MiniGames {
       readonly MiniGamesScreen backing;
       readonly LoadingCoverBinding.Init loading;
       readonly Camera mainCamera;
-      readonly IObserver<ScreenEvent> eventStream;
+      readonly com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream;
       readonly LazyVal<DialogFactory> dialogFactory;
       readonly NonEmpty<ImmutableList<CarBinding>> cars;
       readonly RewardedAds ads;
@@ -65,7 +66,7 @@ namespace Assets.Code.MiniGames {
 
       public Init(
         MiniGamesScreen backing, LoadingCoverBinding.Init loading,
-        NonEmpty<ImmutableList<CarBinding>> cars, IObserver<ScreenEvent> eventStream,
+        NonEmpty<ImmutableList<CarBinding>> cars, com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream,
         Camera mainCamera, LazyVal<DialogFactory> dialogFactory,
         MiniGamesCfg cfg, RewardedAds ads, UnlockedFeatures unlockedFeatures, IRxVal<bool> bannerIsShowing,
         CarMaterialFactory carMaterialFactory, CarAudioDataSO defaultCarAudio

@@ -127,7 +127,7 @@ namespace Assets.Code.Screens
       }
 
       public Init(
-        BalloonPoppingScreenBinding backing, IObserver<ScreenEvent> eventStream,
+        BalloonPoppingScreenBinding backing, com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream,
         NonEmpty<ImmutableList<CarBinding>> possibleCars,
         RuntimeSceneRefWithComponent<BalloonPoppingScreenBinding> sceneRef,
         LoadingCoverBinding.Init loading,
