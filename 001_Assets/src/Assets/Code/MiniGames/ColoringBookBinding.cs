@@ -44,7 +44,7 @@ namespace Assets.Code.MiniGames {
 
         for (var i = 0; i < colorableImages.a.Length; i++) {
           var images = colorableImages.a[i];
-          setupButtonFn(images.button, needToLockButton: unlockedImageIndex.value != i, analyticsName: this.analyticsScreenName(), () => {
+          setupButtonFn(images.button, lockEnabled: unlockedImageIndex.value != i, analyticsScreenName: this.analyticsScreenName(), () => {
             if (coloringScreenActive) return;
             coloringScreenActive = true;
             
