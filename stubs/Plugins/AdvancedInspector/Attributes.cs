@@ -7,7 +7,7 @@ namespace AdvancedInspector {
   public class ComponentMonoBehaviour : MonoBehaviour { }
 
   public enum HelpType { None, Info, Information = Info, Warning, Error }
-  public enum HelpPosition { Before, After, Right = After }
+  public enum HelpPosition { Before, After, Right = After, In }
   public enum TextFieldType { Standard, Password, Area, Tag, File, Folder }
 
   [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]

@@ -2,6 +2,7 @@
 // script or on the library's own hidden one.
 using System;
 using System.Collections;
+using com.beltelor.TLPLib.Data;
 using UnityEngine;
 
 namespace com.beltelor.TLPLib.Concurrent {
@@ -27,6 +28,10 @@ namespace com.beltelor.TLPLib.Concurrent {
       new Coroutine(behaviour, nextFrameEnumerator(action));
 
     public static Coroutine NextFrame(Action action) => NextFrame(behaviour, action);
+
+    /// <summary>Runs the action after the duration, on the given script (stopping with it) or on the library's own.</summary>
+    public static Coroutine WithDelay(Duration duration, Action action, MonoBehaviour behaviour = null) =>
+      WithDelay(duration.seconds, action, behaviour);
 
     static IEnumerator nextFrameEnumerator(Action action) {
       yield return null;

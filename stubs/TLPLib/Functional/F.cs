@@ -19,5 +19,10 @@ namespace com.beltelor.TLPLib.Functional {
     public static LazyVal<A> lazy<A>(Func<A> get) => new LazyVal<A>(get);
 
     public static A[] emptyArray<A>() => Array.Empty<A>();
+
+    /// <summary>Disposing it does nothing.</summary>
+    public static readonly IDisposable emptyDisposable = new EmptyDisposable();
+
+    sealed class EmptyDisposable : IDisposable { public void Dispose() { } }
   }
 }

@@ -20,6 +20,9 @@ namespace com.beltelor.TLPLib.Functional {
       }
     }
 
+    /// <summary>A lazy value computed from this one when it is first read.</summary>
+    public LazyVal<B> lazyMap<B>(Func<A, B> mapper) => new LazyVal<B>(() => mapper(strict));
+
     public override string ToString() => isCompleted ? $"LazyVal({_value})" : "LazyVal(<not computed>)";
   }
 }
