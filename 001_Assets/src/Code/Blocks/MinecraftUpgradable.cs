@@ -1,13 +1,10 @@
 using System;
-using Code.Backend;
-using Code.Scene.GridWorld;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Logger;
 using com.beltelor.TLPLib.Reactive;
-using EnumReach;
 using JetBrains.Annotations;
 using UnityEngine;
 

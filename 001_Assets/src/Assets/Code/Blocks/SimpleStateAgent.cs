@@ -1,6 +1,5 @@
 using System;
 using AdvancedInspector;
-using Code.Ui.Dialogs;
 using com.beltelor.TLPLib.Components.Interfaces;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Data;
@@ -33,7 +32,7 @@ namespace Code.Blocks {
 
     [Inspect, ReadOnly] State _state = State.Idle;
     IDisposable _transition = F.emptyDisposable;
-    Option<Coroutine> maybeWalking = Option<Coroutine>.None;
+    Option<UnityEngine.Coroutine> maybeWalking = Option<UnityEngine.Coroutine>.None;
     public void Start() => stateController();
     
     [UsedImplicitly]

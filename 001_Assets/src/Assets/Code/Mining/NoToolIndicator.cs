@@ -29,7 +29,7 @@ namespace Code.Blocks {
 			readonly DisposableTracker tracker = new DisposableTracker();
 
 			public Init(
-				NoToolIndicator backing, IObservable<Option<MiningTools.MiningTool>> forceStopAnimations
+				NoToolIndicator backing, com.beltelor.TLPLib.Reactive.IObservable<Option<MiningTools.MiningTool>> forceStopAnimations
 			) {
 				void resetProgressBars() {
 					backing._axe.SetActive(false);
