@@ -1,8 +1,15 @@
 using System.Collections.Generic;
+using Assets.Code.Blocks;
 using Code.Blocks;
+using com.beltelor.TLPLib.Components;
+using com.beltelor.TLPLib.Components.sorting_layer;
+using com.beltelor.TLPLib.Components.ui;
 using com.beltelor.TLPLib.dispose;
+using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Reactive;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -11,6 +18,7 @@ namespace Game.Tests.Blocks {
     static MiningSpeedData speed(float multiplier) {
       var data = new MiningSpeedData();
       set(data, "_miningSpeedMultiplier", multiplier);
+      set(data, "_visual", new Sprite { name = $"speed {multiplier}" });
       return data;
     }
 
@@ -86,6 +94,56 @@ namespace Game.Tests.Blocks {
       Assert.Equal(3, level.levelIndex);
       Assert.Same(fewer.levels[0].data, level.data);
       Assert.True(level.nextLevelPrice.isNone);
+    }
+  
+    [Fact]
+    public void theShopTileShowsTheLevelsPictureAndColourGreysALockedToolAndGrowsWhenSelected() {
+      MiningToolsTests.noTools();
+      var asset = pickaxe();
+      var model = UpgradeModel.a(asset);
+      var shopView = model.toGeneric(Upgradable.toGeneric<MiningSpeedData, MiningSpeedDataWithPrice, UpgradeDataWithVisual>(asset));
+
+      var go = inactive("tile");
+      SuperOutline border(string name) {
+        var child = new GameObject(name);
+        child.transform.SetParent(go.transform);
+        return child.AddComponent<SuperOutline>();
+      }
+      var image = add<Image>(go);
+      var (round, square) = (border("round"), border("square"));
+      var downScale = add<UIDownScale>(go);
+      var backing = add<MinecraftUpgradeBinding>(go,
+        ("_itemImage", image), ("roundBorder", round), ("squareBorder", square),
+        ("_clickForwarder", add<UIClickForwarder>(go)), ("uiDownScale", downScale),
+        ("canvasSortingLayer", add<CanvasSortingLayer>(go))
+      );
+      go.SetActive(true);
+      var colors = ScriptableObject.CreateInstance<MinecraftColorsSO>();
+      var selected = RxRef.a(false);
+      new MinecraftUpgradeBinding.Init(
+        backing, shopView.currentLevel, false, selected, colors, shopView.upgradable, new DisposableTracker(),
+        RxVal.cached(ScriptableObject.CreateInstance<SortingLayerReference>())
+      );
+
+      Assert.Same(asset.initialValue.visual, image.sprite);
+      Assert.Equal(colors.toolLocked, image.color);
+      Assert.True(round.gameObject.activeSelf);
+      Assert.False(square.gameObject.activeSelf);
+      Assert.Equal(colors.upgradeLevel0, round.effectColor);
+
+      MiningTools.addItem(MiningTools.MiningTool.Pickaxe);
+      shopView.upgrade();
+      Assert.Equal(colors.toolUnlocked, image.color);
+      Assert.Same(asset.levels[0].data.visual, image.sprite);
+      Assert.Equal(colors.upgradeLevel1, square.effectColor);
+
+      selected.value = true;
+      near(new Vector3(1.1f, 1.1f, 1), go.transform.localScale);
+      Assert.False(downScale.enabled);
+      Assert.Equal(colors.selectedUpgrade, round.effectColor);
+      selected.value = false;
+      near(Vector3.one, go.transform.localScale);
+      Assert.Equal(colors.upgradeLevel1, round.effectColor);
     }
   }
 }
