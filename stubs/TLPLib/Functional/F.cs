@@ -20,6 +20,12 @@ namespace com.beltelor.TLPLib.Functional {
 
     public static A[] emptyArray<A>() => Array.Empty<A>();
 
+    public static System.Collections.Generic.Dictionary<K, V> dict<K, V>(params Tpl<K, V>[] entries) {
+      var dict = new System.Collections.Generic.Dictionary<K, V>();
+      foreach (var entry in entries) dict.Add(entry._1, entry._2);
+      return dict;
+    }
+
     /// <summary>Disposing it does nothing.</summary>
     public static readonly IDisposable emptyDisposable = new EmptyDisposable();
 
