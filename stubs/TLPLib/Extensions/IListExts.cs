@@ -1,6 +1,7 @@
 // Replacement of the library's extensions on lists.
 using System.Collections.Generic;
 using com.beltelor.TLPLib.Data;
+using com.beltelor.TLPLib.Functional;
 
 namespace com.beltelor.TLPLib.Extensions {
   public static class IListExts {
@@ -14,5 +15,9 @@ namespace com.beltelor.TLPLib.Extensions {
         (list[i], list[j]) = (list[j], list[i]);
       }
     }
+
+    /// <summary>The element at the index; None outside the list.</summary>
+    public static Option<A> get<A>(this IList<A> list, int index) =>
+      index >= 0 && index < list.Count ? F.some(list[index]) : Option<A>.None;
   }
 }

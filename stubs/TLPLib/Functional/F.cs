@@ -25,5 +25,10 @@ namespace com.beltelor.TLPLib.Functional {
       foreach (var entry in entries) dict.Add(entry._1, entry._2);
       return dict;
     }
+
+    /// <summary>Disposing it does nothing.</summary>
+    public static readonly IDisposable emptyDisposable = new EmptyDisposable();
+
+    sealed class EmptyDisposable : IDisposable { public void Dispose() { } }
   }
 }
