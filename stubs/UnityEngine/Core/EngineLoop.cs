@@ -61,6 +61,7 @@ namespace UnityEngine.StandIn {
       PlayerPrefs.unload();
       SceneManagement.SceneManager.reset();
       Keyboard.downFrame.Clear();
+      Mouse.reset();
       onReset?.Invoke();
     }
 
