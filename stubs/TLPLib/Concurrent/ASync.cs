@@ -47,6 +47,16 @@ namespace com.beltelor.TLPLib.Concurrent {
       while (f());
     }
 
+    /// <summary>Calls <paramref name="f"/> every that many seconds of game time, the first time after the first
+    /// interval, on the given script (stopping with it), until it returns false.</summary>
+    public static Coroutine EveryXSeconds(float seconds, MonoBehaviour behaviour, Fn<bool> f) =>
+      new Coroutine(behaviour, everyXSecondsEnumerator(seconds, f));
+
+    static IEnumerator everyXSecondsEnumerator(float seconds, Fn<bool> f) {
+      do yield return new WaitForSeconds(seconds);
+      while (f());
+    }
+
     public static Coroutine StartCoroutine(IEnumerator routine) => new Coroutine(behaviour, routine);
 
     /// <summary>Runs the action after that many seconds of game time, on the given script (stopping with it) or on

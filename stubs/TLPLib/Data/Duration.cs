@@ -16,6 +16,8 @@ namespace com.beltelor.TLPLib.Data {
     /// <summary>A duration in config: a number of seconds.</summary>
     public static readonly Config.Parser<object, Duration> configParser = Config.floatParser.map(fromSeconds);
 
+    public static implicit operator TimeSpan(Duration d) => TimeSpan.FromMilliseconds(d.millis);
+
     public bool Equals(Duration other) => millis == other.millis;
     public override bool Equals(object obj) => obj is Duration d && Equals(d);
     public override int GetHashCode() => millis;

@@ -30,7 +30,7 @@ namespace Assets.Code.Screens.LevelFinish {
             readonly WatchIncentivizedAdButton backing;
             readonly Sequence shakeAnimation;
             readonly CooldownPref cooldown;
-            public readonly IObservable<Unit> uiClick;
+            public readonly com.beltelor.TLPLib.Reactive.IObservable<Unit> uiClick;
             
             public bool adCooldownFinished => cooldown.cooldownFinished;
             public void resetCooldownTimer() => cooldown.resetCooldownTimer();
