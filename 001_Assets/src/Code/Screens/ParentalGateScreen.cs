@@ -29,7 +29,7 @@ namespace Assets.Code.Screens {
       readonly ParentalGateScreen backing;
       readonly LORVARELAnalytics analytics;
       readonly LazyVal<DialogFactory> dialogFactory;
-      readonly IObserver<ScreenEvent> eventStream;
+      readonly com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream;
       public void Dispose() { }
       public Option<IScreenWithCoinsView> asScreenWithCoinsView => F.none_;
       readonly List<ParentalButton> buttons = new List<ParentalButton>();
@@ -39,7 +39,7 @@ namespace Assets.Code.Screens {
     
       public Init(
         ParentalGateScreen backing, LORVARELAnalytics analytics, LazyVal<DialogFactory> dialogFactory, 
-        IObserver<ScreenEvent> eventStream
+        com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream
       ) : base(ScreensEnum.ParentalGate) {
         this.backing = backing;
         this.analytics = analytics;
