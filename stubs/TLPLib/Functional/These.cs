@@ -1,6 +1,5 @@
 // Replacement of the library's These: a first value and maybe a second one ("this", or "this and that"),
 // the only shapes the game builds (a dialog's one or two buttons).
-using com.beltelor.TLPLib.Functional;
 
 namespace com.beltelor.TLPLib.Functional {
   public sealed class These<A, B> {
