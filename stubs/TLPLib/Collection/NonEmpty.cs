@@ -7,6 +7,7 @@ namespace com.beltelor.TLPLib.Collection {
     public readonly A a;
     internal NonEmpty(A a) { this.a = a; }
     public override string ToString() => $"NonEmpty({a})";
+    public static implicit operator A(NonEmpty<A> nonEmpty) => nonEmpty.a;
   }
 
   public static class NonEmpty {

@@ -35,6 +35,9 @@ namespace com.beltelor.TLPLib.Concurrent {
       return future;
     }
 
+    /// <summary>A future the body completes through the promise it is given.</summary>
+    public static Future<A> async(Action<Promise<A>> body) => Future.a(body);
+
     public void onComplete(Action<A> action) {
       if (_value.valueOut(out var a)) action(a);
       else listeners.Add(action);
@@ -73,6 +76,13 @@ namespace com.beltelor.TLPLib.Concurrent {
 
     public Future<Tpl<A, B>> zip<B>(Future<B> other) => zip(other, F.t);
     public Future<C> zip<B, C>(Future<B> other, Func<A, B, C> mapper) => flatMap(a => other.map(b => mapper(a, b)));
+
+    /// <summary>A future the body completes through the promise; the body also gets the future, to act on its completion.</summary>
+    public static Future<A> async(Action<Promise<A>, Future<A>> body) {
+      var future = async(out var promise);
+      body(promise, future);
+      return future;
+    }
 
     bool tryComplete(A value) {
       if (_value.isSome) return false;

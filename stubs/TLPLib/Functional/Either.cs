@@ -60,6 +60,8 @@ namespace com.beltelor.TLPLib.Functional {
     public override bool Equals(object obj) => obj is Either<A, B> other && Equals(other);
     public override int GetHashCode() =>
       isLeft ? EqualityComparer<A>.Default.GetHashCode(_left) : ~EqualityComparer<B>.Default.GetHashCode(_right);
+    public static implicit operator Either<A, B>(A left) => new Either<A, B>(left);
+    public static implicit operator Either<A, B>(B right) => new Either<A, B>(right);
     public static bool operator ==(Either<A, B> a, Either<A, B> b) => a.Equals(b);
     public static bool operator !=(Either<A, B> a, Either<A, B> b) => !a.Equals(b);
     public override string ToString() => isLeft ? $"Left({_left})" : $"Right({_right})";

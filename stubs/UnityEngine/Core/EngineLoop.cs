@@ -26,6 +26,10 @@ namespace UnityEngine.StandIn {
     static string _dataPath = Environment.GetEnvironmentVariable("KIDSRACER_DATA") is string s && s != ""
       ? s : System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "kids-racer");
 
+    /// <summary>The platform the game runs on (`Application.platform`); the host runs it as a Linux player, a test
+    /// may make it a phone. Reset to Linux with the scene.</summary>
+    public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
+
     /// <summary>Exceptions thrown by scripts during messages and coroutines; the engine logs them and goes on.</summary>
     public static readonly List<Exception> exceptions = new List<Exception>();
 
@@ -58,6 +62,7 @@ namespace UnityEngine.StandIn {
       PlayerPrefs.unload();
       SceneManagement.SceneManager.reset();
       Keyboard.downFrame.Clear();
+      platform = RuntimePlatform.LinuxPlayer;
     }
 
     internal static void report(Exception e) {

@@ -64,5 +64,7 @@ namespace UnityEngine {
 
   public static class Application {
     public static string persistentDataPath => EngineLoop.dataPath;
+    /// <summary>The platform the player runs on: the stand-in's `EngineLoop.platform`.</summary>
+    public static RuntimePlatform platform => EngineLoop.platform;
   }
 }

@@ -1,0 +1,8 @@
+// Stand-in for GoogleMobileAds.Api.AdFailedToLoadEventArgs: why an ad could not be loaded.
+using System;
+
+namespace GoogleMobileAds.Api {
+  public class AdFailedToLoadEventArgs : EventArgs {
+    public string Message { get; set; }
+  }
+}

@@ -1,0 +1,43 @@
+// Replacement of the library's DConsole: the developers' in-game debug console. Scripts add their commands when it
+// is shown (onShow); each command is kept by its group and name with what it runs. Players never open it.
+using System;
+using System.Collections.Generic;
+using com.beltelor.TLPLib.Functional;
+
+namespace com.beltelor.TLPLib.Components.DebugConsole {
+  public class DConsole {
+    public static readonly DConsole instance = new DConsole();
+    /// <summary>The two answers of a yes/no setting, for a command each.</summary>
+    public static readonly bool[] bools = { false, true };
+
+    public event Action<DConsole> onShow;
+
+    /// <summary>Commands by "group/name"; running one gives the text the console shows.</summary>
+    public readonly Dictionary<string, Fn<string>> commands = new Dictionary<string, Fn<string>>();
+
+    public DConsoleRegistrar registrarFor(string group) => new DConsoleRegistrar(this, group);
+  }
+
+  public class DConsoleRegistrar {
+    readonly DConsole console;
+    readonly string group;
+
+    public DConsoleRegistrar(DConsole console, string group) {
+      this.console = console;
+      this.group = group;
+    }
+
+    public void register(string name, Fn<string> run) => console.commands[$"{group}/{name}"] = run;
+
+    public void register(string name, Action run) => register(name, () => { run(); return ""; });
+
+    public void register<A>(string name, Fn<A> run) => register(name, () => $"{run()}");
+
+    /// <summary>A command on an object that may not be there yet: it runs only when it is.</summary>
+    public void register<Obj>(string name, Fn<Option<Obj>> obj, Action<Obj> run) =>
+      register(name, () => obj().fold("not there", o => { run(o); return ""; }));
+
+    public void register<Obj, A>(string name, Fn<Option<Obj>> obj, Fn<Obj, A> run) =>
+      register(name, () => obj().fold("not there", o => $"{run(o)}"));
+  }
+}
