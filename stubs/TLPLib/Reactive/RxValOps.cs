@@ -1,12 +1,18 @@
 // Replacement of the library's operators on reactive values: each gives a value derived from its sources (see
 // DerivedRxVal), which follows them while it is watched.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using com.beltelor.TLPLib.dispose;
 using com.beltelor.TLPLib.Functional;
 
 namespace com.beltelor.TLPLib.Reactive {
   public static class RxValOps {
     public static IRxVal<A> asVal<A>(this IRxVal<A> rx) => rx;
+
+    /// <summary>Whether any of the values is <paramref name="searchedValue"/> now; false when there are none.</summary>
+    public static IRxVal<bool> anyOf(IEnumerable<IRxVal<bool>> vals, bool searchedValue = true) =>
+      vals.Aggregate(RxVal.cached(false), (acc, rx) => acc.zip(rx, (found, b) => found || b == searchedValue));
 
     public static IRxVal<B> map<A, B>(this IRxVal<A> rx, Func<A, B> mapper) =>
       new DerivedRxVal<B>(

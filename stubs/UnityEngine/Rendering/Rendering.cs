@@ -40,7 +40,15 @@ namespace UnityEngine {
     public Texture mainTexture { get => _mainTexture; set => _mainTexture = value; }
   }
 
-  public class Sprite : Object { }
+  public class Sprite : Object {
+    public Texture2D texture { get; private set; }
+    public Rect rect { get; private set; }
+    public Vector2 pivot { get; private set; }
+
+    /// <summary>A sprite showing that part of the texture; the pivot is relative to the part (0..1).</summary>
+    public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
+      new Sprite { texture = texture, rect = rect, pivot = pivot };
+  }
 
   /// <summary>Reading material or materials gives the renderer its own copies, as the engine does.</summary>
   public class Renderer : Component {

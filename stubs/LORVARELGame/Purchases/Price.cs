@@ -1,0 +1,12 @@
+// Replacement of the framework's Price: a product's price in the store, in cents.
+using System;
+using UnityEngine;
+
+namespace com.beltelor.LORVARELGame.Purchases {
+  [Serializable]
+  public struct Price {
+    [SerializeField] int _cents;
+    public int cents => _cents;
+    public Price(int cents) { _cents = cents; }
+  }
+}

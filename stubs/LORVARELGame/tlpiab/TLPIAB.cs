@@ -1,0 +1,57 @@
+// Replacement of the framework's TLPIAB: in-app billing of the game's products through the platform's store
+// (StoreAccount). Billing is supported on phones (Android, iPhone) only. The game remembers what was purchased
+// (PlayerPrefs); a reinstalled game knows nothing until the player restores purchases. A product the game does not
+// sell is never purchased.
+using System.Collections.Generic;
+using System.Collections.Immutable;
+using System.Linq;
+using com.beltelor.LORVARELGame.Purchases;
+using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.TLPLib.Data;
+using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Logger;
+using com.beltelor.TLPLib.Reactive;
+using UnityEngine;
+
+namespace com.beltelor.LORVARELGame.tlpiab {
+  public static class TLPIAB {
+    public static ITLPIAB create(ImmutableArray<IAP> iaps) => new Billing(iaps);
+
+    class Billing : ITLPIAB, ITLPSupportedIAB {
+      readonly ImmutableArray<IAP> iaps;
+      readonly Dictionary<string, PrefVal<bool>> purchased = new Dictionary<string, PrefVal<bool>>();
+      public Future<Option<ITLPSupportedIAB>> billingSupported { get; }
+
+      public Billing(ImmutableArray<IAP> iaps) {
+        this.iaps = iaps;
+        var platform = Application.platform;
+        billingSupported = Future.successful(
+          platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer
+            ? F.some<ITLPSupportedIAB>(this) : Option<ITLPSupportedIAB>.None
+        );
+      }
+
+      PrefVal<bool> purchasedPref(IAP iap) {
+        if (!purchased.TryGetValue(iap.uniqueId, out var pref))
+          purchased[iap.uniqueId] = pref = PrefVal.player.boolean($"tlpiab.purchased.{iap.uniqueId}");
+        return pref;
+      }
+
+      public IRxVal<bool> isPurchased(IAP iap) => purchasedPref(iap);
+
+      public Future<Option<PurchaseResult>> purchase(IAP iap) {
+        if (!iaps.Any(sold => sold.uniqueId == iap.uniqueId)) {
+          Log.d.error($"Can't purchase {iap}: the game does not sell it");
+          return Future.successful(Option<PurchaseResult>.None);
+        }
+        if (!StoreAccount.pay(iap.uniqueId)) return Future.successful(Option<PurchaseResult>.None);
+        purchasedPref(iap).value = true;
+        return Future.successful(F.some(new PurchaseResult(iap)));
+      }
+
+      public void restorePurchases() {
+        foreach (var iap in iaps.Where(iap => StoreAccount.owns(iap.uniqueId))) purchasedPref(iap).value = true;
+      }
+    }
+  }
+}
