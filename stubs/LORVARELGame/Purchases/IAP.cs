@@ -11,6 +11,17 @@ namespace com.beltelor.LORVARELGame.Purchases {
   public abstract class IAP {
     public enum StoreKind { GooglePlay, AppStore }
 
+    /// <summary>The store a build sells through; Google Play gives the key its purchases are signed with.</summary>
+    public class Store {
+      public readonly StoreKind storeKind;
+      public readonly string googlePlayPublicKey;
+
+      public Store(StoreKind storeKind, string googlePlayPublicKey) {
+        this.storeKind = storeKind;
+        this.googlePlayPublicKey = googlePlayPublicKey;
+      }
+    }
+
     [SerializeField] IAPListing _listing;
     [SerializeField] Price _price;
     [SerializeField] string _uniqueId;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
-using Assets.Code.Ads.GreedyGame.GreedyGamePromotion;
+using static Assets.Code.Ads.GreedyGame.GreedyGamePromotion;
 using Assets.Code.Configuration;
 using Assets.Code.Init;
 using Assets.Code.Init.ScreensInitPart;
