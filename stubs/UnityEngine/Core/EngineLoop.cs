@@ -62,6 +62,7 @@ namespace UnityEngine.StandIn {
       PlayerPrefs.unload();
       SceneManagement.SceneManager.reset();
       Keyboard.downFrame.Clear();
+      Mouse.reset();
       platform = RuntimePlatform.LinuxPlayer;
     }
 
