@@ -38,6 +38,8 @@ namespace com.beltelor.TLPLib.Functional {
     public Option<B> map<B>(Func<A, B> f) => isSome ? new Option<B>(f(value)) : Option<B>.None;
     public Option<B> flatMap<B>(Func<A, Option<B>> f) => isSome ? f(value) : Option<B>.None;
     public Option<A> filter(Func<A, bool> predicate) => isSome && predicate(value) ? this : None;
+    /// <summary>This option when <paramref name="keep"/> holds, else None.</summary>
+    public Option<A> filter(bool keep) => keep ? this : None;
     public bool exists(Func<A, bool> predicate) => isSome && predicate(value);
     public bool contains(A a) => isSome && EqualityComparer<A>.Default.Equals(value, a);
     public B fold<B>(B ifEmpty, Func<A, B> ifNonEmpty) => isSome ? ifNonEmpty(value) : ifEmpty;
@@ -73,5 +75,6 @@ namespace com.beltelor.TLPLib.Functional {
   /// <summary>Constructors of Option by name.</summary>
   public static class Option {
     public static Option<A> Some<A>(A a) => new Option<A>(a);
+    public static A getOrElse<A>(Option<A> opt, A orElse) => opt.getOrElse(orElse);
   }
 }
