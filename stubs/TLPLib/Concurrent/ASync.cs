@@ -44,13 +44,19 @@ namespace com.beltelor.TLPLib.Concurrent {
 
     public static Coroutine StartCoroutine(IEnumerator routine) => new Coroutine(behaviour, routine);
 
-    /// <summary>Runs the action after that many seconds of game time, on the given script (stopping with it) or on
-    /// the library's own.</summary>
-    public static Coroutine WithDelay(float seconds, Action action, MonoBehaviour behaviour = null) =>
-      new Coroutine(behaviour ? behaviour : ASync.behaviour, withDelayEnumerator(seconds, action));
+    /// <summary>Runs the action after that many seconds of game time (or of unscaled time), on the given script
+    /// (stopping with it) or on the library's own.</summary>
+    public static Coroutine WithDelay(
+      float seconds, Action action, MonoBehaviour behaviour = null, TimeScale timeScale = TimeScale.Unity
+    ) =>
+      new Coroutine(behaviour ? behaviour : ASync.behaviour, withDelayEnumerator(seconds, action, timeScale));
 
-    static IEnumerator withDelayEnumerator(float seconds, Action action) {
-      yield return new WaitForSeconds(seconds);
+    static IEnumerator withDelayEnumerator(float seconds, Action action, TimeScale timeScale) {
+      if (timeScale == TimeScale.Unity) yield return new WaitForSeconds(seconds);
+      else {
+        var end = Time.unscaledTime + seconds;
+        while (Time.unscaledTime + 1e-5f < end) yield return null;
+      }
       action();
     }
   }

@@ -8,5 +8,11 @@ namespace com.beltelor.TLPLib.Extensions {
       var component = go.GetComponent<A>();
       return component ? component : go.AddComponent<A>();
     }
+
+    /// <summary>Puts the object and everything under it on the layer.</summary>
+    public static void setLayerRecursively(this GameObject go, int layer) {
+      go.layer = layer;
+      foreach (Transform child in go.transform) child.gameObject.setLayerRecursively(layer);
+    }
   }
 }

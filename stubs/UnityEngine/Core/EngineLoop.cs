@@ -53,6 +53,8 @@ namespace UnityEngine.StandIn {
       destroyQueue.Clear();
       exceptions.Clear();
       PlayedSounds.all.Clear();
+      DrawnGUI.boxes.Clear();
+      GUI.reset();
       Coroutines.clear();
       Time.reset();
       PlayerPrefs.unload();
@@ -204,6 +206,8 @@ namespace UnityEngine.StandIn {
       broadcast("Update");
       Coroutines.resume(Coroutines.Phase.Update);
       broadcast("LateUpdate");
+      DrawnGUI.boxes.Clear();
+      broadcast("OnGUI");
       Coroutines.resume(Coroutines.Phase.EndOfFrame);
 
       foreach (var entry in destroyQueue.ToArray())

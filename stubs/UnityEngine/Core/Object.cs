@@ -13,6 +13,7 @@ namespace UnityEngine {
     internal bool destroyed;
 
     public virtual string name { get => _name; set => _name = value ?? ""; }
+    public HideFlags hideFlags { get; set; }
     public int GetInstanceID() => instanceId;
 
     static bool alive(Object o) => !ReferenceEquals(o, null) && !o.destroyed;

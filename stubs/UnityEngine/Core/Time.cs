@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Time: time advances by a fixed step each frame the engine loop runs.
+// Stand-in for UnityEngine.Time: game time advances by a fixed step each frame the engine loop runs; the real-time
+// clock is the wall clock.
 namespace UnityEngine {
   public static class Time {
     static float _time, _deltaTime, _fixedTime, _unscaledTime, _unscaledDeltaTime;
@@ -13,7 +14,9 @@ namespace UnityEngine {
     public static float fixedTime => _fixedTime;
     public static float unscaledTime => _unscaledTime;
     public static float unscaledDeltaTime => _unscaledDeltaTime;
-    public static float realtimeSinceStartup => _unscaledTime;
+    /// <summary>Real (wall-clock) seconds since the engine loop started, also within a frame.</summary>
+    public static float realtimeSinceStartup => (float) realClock.Elapsed.TotalSeconds;
+    static readonly System.Diagnostics.Stopwatch realClock = System.Diagnostics.Stopwatch.StartNew();
 
     internal static void advance(float step) {
       frameCount++;
@@ -36,6 +39,7 @@ namespace UnityEngine {
       timeScale = 1;
       fixedDeltaTime = 0.02f;
       inFixedStep = false;
+      realClock.Restart();
     }
   }
 }

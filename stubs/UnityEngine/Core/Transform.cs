@@ -51,6 +51,9 @@ namespace UnityEngine {
     public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
     public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
 
+    /// <summary>Moves the object by a translation given in its own axes.</summary>
+    public void Translate(Vector3 translation) => position += TransformDirection(translation);
+
     public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
     public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
       var direction = worldPosition - position;

@@ -38,6 +38,8 @@ namespace UnityEngine {
       [SerializeField] float _constant;
       public MinMaxCurve(float constant) { _constant = constant; }
       public float constant { get => _constant; set => _constant = value; }
+      /// <summary>The upper bound of the value; for a constant curve, the constant itself.</summary>
+      public float constantMax { get => _constant; set => _constant = value; }
     }
 
     [Serializable]

@@ -6,6 +6,20 @@ namespace UnityEngine {
     [SerializeField] Color32[] pixels = new Color32[0];
 
     Texture2D() { }
+
+    static Texture2D _whiteTexture;
+    /// <summary>The engine's small all-white texture.</summary>
+    public static Texture2D whiteTexture {
+      get {
+        if (!_whiteTexture) {
+          _whiteTexture = new Texture2D(4, 4);
+          var white = new Color32[16];
+          for (var i = 0; i < white.Length; i++) white[i] = new Color32(255, 255, 255, 255);
+          _whiteTexture.SetPixels32(white);
+        }
+        return _whiteTexture;
+      }
+    }
     public Texture2D(int width, int height) {
       _width = width;
       _height = height;

@@ -33,5 +33,17 @@ namespace UnityEngine {
       }
       return best;
     }
+
+    /// <summary>The active colliders whose bounds reach within radius of the point.</summary>
+    public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) {
+      var found = new System.Collections.Generic.List<Collider2D>();
+      foreach (var c in Object.FindObjectsOfType<Collider2D>()) {
+        if (!c.enabled) continue;
+        var b = c.bounds;
+        var closest = new Vector2(Mathf.Clamp(point.x, b.min.x, b.max.x), Mathf.Clamp(point.y, b.min.y, b.max.y));
+        if ((closest - point).sqrMagnitude <= radius * radius) found.Add(c);
+      }
+      return found.ToArray();
+    }
   }
 }
