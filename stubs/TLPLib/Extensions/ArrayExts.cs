@@ -1,0 +1,13 @@
+// Replacement of the library's extensions on arrays.
+using System;
+
+namespace com.beltelor.TLPLib.Extensions {
+  public static class ArrayExts {
+    /// <summary>A new array of the mapper's results, element by element.</summary>
+    public static B[] map<A, B>(this A[] source, Func<A, B> mapper) {
+      var result = new B[source.Length];
+      for (var i = 0; i < source.Length; i++) result[i] = mapper(source[i]);
+      return result;
+    }
+  }
+}
