@@ -1,0 +1,24 @@
+// Stand-in for UnityEngine.Camera: its projection settings, and the conversion from screen pixels to the world.
+namespace UnityEngine {
+  public sealed class Camera : Behaviour {
+    [SerializeField] bool m_Orthographic;
+    [SerializeField] float m_OrthographicSize = 5;
+    [SerializeField] float m_FieldOfView = 60;
+
+    public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
+    /// <summary>Half the height of the view, in world units, when orthographic.</summary>
+    public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
+    /// <summary>The vertical view angle in degrees, when not orthographic.</summary>
+    public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
+
+    /// <summary>The world point seen at the screen position (pixels), z world units in front of the camera.</summary>
+    public Vector3 ScreenToWorldPoint(Vector3 position) {
+      var halfHeight = orthographic ? orthographicSize : position.z * Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2);
+      var unitsPerPixel = halfHeight / (Screen.height / 2f);
+      var local = new Vector3(
+        (position.x - Screen.width / 2f) * unitsPerPixel, (position.y - Screen.height / 2f) * unitsPerPixel, position.z
+      );
+      return transform.position + transform.rotation * local;
+    }
+  }
+}
