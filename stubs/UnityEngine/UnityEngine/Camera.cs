@@ -11,6 +11,17 @@ namespace UnityEngine {
     /// <summary>The vertical view angle in degrees, when not orthographic.</summary>
     public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
 
+    [SerializeField] int m_CullingMask = -1;
+    [SerializeField] float m_FarClipPlane = 1000;
+    /// <summary>The layers the camera shows, one bit a layer (all by default).</summary>
+    public int cullingMask { get => m_CullingMask; set => m_CullingMask = value; }
+    /// <summary>How far from the camera things are still shown.</summary>
+    public float farClipPlane { get => m_FarClipPlane; set => m_FarClipPlane = value; }
+    /// <summary>How transparent things are ordered when drawn.</summary>
+    public TransparencySortMode transparencySortMode { get; set; }
+    /// <summary>Width over height of the view: the whole screen's.</summary>
+    public float aspect => (float) Screen.width / Screen.height;
+
     /// <summary>The world point seen at the screen position (pixels), z world units in front of the camera.</summary>
     public Vector3 ScreenToWorldPoint(Vector3 position) {
       var halfHeight = orthographic ? orthographicSize : position.z * Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2);
