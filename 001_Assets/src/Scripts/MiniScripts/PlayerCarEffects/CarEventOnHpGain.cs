@@ -22,9 +22,7 @@ namespace Assets.MiniScripts.PlayerCarEffects
             }
             else
             {
-                if (notOnHp.Length == 0 && newHp > lastHp) events.invoke();
-                foreach (var i in notOnHp)
-                    if (i!= newHp && newHp > lastHp) events.invoke();
+                if (newHp > lastHp && System.Array.IndexOf(notOnHp, (int) newHp) < 0) events.invoke();
                 lastHp = newHp;
             }
         }
