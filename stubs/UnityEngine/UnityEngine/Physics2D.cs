@@ -2,6 +2,18 @@
 namespace UnityEngine {
   /// <summary>The 2D scene queries, answered from the bounds of the active colliders.</summary>
   public static class Physics2D {
+    /// <summary>The active colliders whose bounds reach within radius of the point.</summary>
+    public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) {
+      var found = new System.Collections.Generic.List<Collider2D>();
+      foreach (var c in Object.FindObjectsOfType<Collider2D>()) {
+        if (!c.enabled) continue;
+        var b = c.bounds;
+        var closest = new Vector2(Mathf.Clamp(point.x, b.min.x, b.max.x), Mathf.Clamp(point.y, b.min.y, b.max.y));
+        if ((closest - point).sqrMagnitude <= radius * radius) found.Add(c);
+      }
+      return found.ToArray();
+    }
+
     /// <summary>The nearest collider on the given layers whose bounds the ray meets within distance
     /// (one the ray starts in is hit at distance 0).</summary>
     public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) {
@@ -32,18 +44,6 @@ namespace UnityEngine {
         best = new RaycastHit2D(c, origin + dir * near, normal, near);
       }
       return best;
-    }
-
-    /// <summary>The active colliders whose bounds reach within radius of the point.</summary>
-    public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) {
-      var found = new System.Collections.Generic.List<Collider2D>();
-      foreach (var c in Object.FindObjectsOfType<Collider2D>()) {
-        if (!c.enabled) continue;
-        var b = c.bounds;
-        var closest = new Vector2(Mathf.Clamp(point.x, b.min.x, b.max.x), Mathf.Clamp(point.y, b.min.y, b.max.y));
-        if ((closest - point).sqrMagnitude <= radius * radius) found.Add(c);
-      }
-      return found.ToArray();
     }
   }
 }
