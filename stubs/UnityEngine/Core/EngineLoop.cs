@@ -55,6 +55,7 @@ namespace UnityEngine.StandIn {
       PlayedSounds.all.Clear();
       DrawnGUI.boxes.Clear();
       GUI.reset();
+      ResourceFolder.clear();
       Coroutines.clear();
       Time.reset();
       PlayerPrefs.unload();
