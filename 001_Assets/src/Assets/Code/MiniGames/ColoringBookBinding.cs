@@ -4,6 +4,7 @@ using Assets.Code.Screens;
 using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Events;
 using Assets.modules.screen_controller;
+using DefaultScreen = Assets.Code.Screens.DefaultScreen;
 using com.beltelor.TLPLib.Collection;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Extensions;
@@ -43,7 +44,7 @@ namespace Assets.Code.MiniGames {
 
         for (var i = 0; i < colorableImages.a.Length; i++) {
           var images = colorableImages.a[i];
-          setupButtonFn(images.button, needToLockButton: unlockedImageIndex.value != i, analyticsName: this.analyticsScreenName(), () => {
+          setupButtonFn(images.button, lockEnabled: unlockedImageIndex.value != i, analyticsScreenName: this.analyticsScreenName(), () => {
             if (coloringScreenActive) return;
             coloringScreenActive = true;
             
