@@ -2,7 +2,6 @@ using System.Collections;
 using Assets.Code.Screens;
 using AdvancedInspector;
 using com.beltelor.LORVARELGame.Components.Cars;
-using com.beltelor.LORVARELGame.Controls;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Logger;
@@ -10,7 +9,6 @@ using DG.Tweening;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.Scripting;
 using com.beltelor.TLPLib.Components;
 using com.beltelor.TLPLib.Components.Interfaces;
 using com.beltelor.TLPLib.InputUtils;
@@ -46,7 +44,7 @@ namespace Assets.Code.Triggers
         static Option<PlayScreen.Init.LevelInit> playScreenOpt => PlayScreen.instance;
 
         State state = State.NotStarted;
-        Option<Coroutine> breakCorOpt = F.none<Coroutine>();
+        Option<UnityEngine.Coroutine> breakCorOpt = F.none<UnityEngine.Coroutine>();
 
         float _letterPopDuration;
         bool triggered;
@@ -84,7 +82,7 @@ namespace Assets.Code.Triggers
 
             foreach (var cor in breakCorOpt)
                 StopCoroutine(cor);
-            breakCorOpt = F.none<Coroutine>();
+            breakCorOpt = F.none<UnityEngine.Coroutine>();
               
             textBubble.popupAnim.DOPlayBackwards();
             ASync.WithDelay(textBubble.popupAnim.duration, () => {
