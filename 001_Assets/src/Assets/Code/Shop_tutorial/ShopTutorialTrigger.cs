@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Immutable;
 using AdvancedInspector;
-using Assets.Code.Blocks.FluidBlocks;
 using Assets.Code.Blocks;
 using Assets.Code.Screens;
 using Assets.Code.Utils;
 using Assets.modules.code_events.Events;
 using Code.Blocks.MinecraftUpgradables;
-using Code.Blocks.MinecraftUpgradables.Consumables;
+using static Code.Blocks.MinecraftUpgradables.Consumables;
 using com.beltelor.TLPLib.Collection;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Data;
@@ -39,11 +38,11 @@ namespace Code.Blocks {
 		public struct ShopTutorialParams : IEquatable<ShopTutorialParams> {
 			public readonly ShopTutorialTrigger backing;
 			public readonly IRxVal<bool> isPlacingMode;
-			public readonly IObservable<Unit> pauseButtonClicked;
+			public readonly com.beltelor.TLPLib.Reactive.IObservable<Unit> pauseButtonClicked;
 
 			public ShopTutorialParams(
 				ShopTutorialTrigger backing, IRxVal<bool> isPlacingMode,
-				IObservable<Unit> pauseButtonClicked
+				com.beltelor.TLPLib.Reactive.IObservable<Unit> pauseButtonClicked
 			) {
 				this.backing = backing;
 				this.isPlacingMode = isPlacingMode;
@@ -92,7 +91,7 @@ namespace Code.Blocks {
 			public Init(
 				ShopTutorialParams tutorialParams, BlockGridManager blockGridManager,
 				MinecraftUpgradeBinding.Init upgradeBinding,
-				Consumable consumable, IObservable<Consumable> clickedConsumable
+				Consumable consumable, com.beltelor.TLPLib.Reactive.IObservable<Consumable> clickedConsumable
 			) {
 				backing = tutorialParams.backing;
 				var requiredBlock =
