@@ -43,7 +43,7 @@ namespace Assets.Code {
     }
 
     public class Init {
-      public readonly IObservable<Unit> onClick;
+      public readonly com.beltelor.TLPLib.Reactive.IObservable<Unit> onClick;
       private readonly WorldButton backing;
       private readonly WorldModel world;
       private readonly int worldNumber;
