@@ -1,4 +1,4 @@
-using Assets.Code.Screens.PlayScreen;
+using static Assets.Code.Screens.PlayScreen;
 using Assets.modules.code_events.Events;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Data;

@@ -1,7 +1,6 @@
-using Assets.Code.Screens.PlayScreen;
+using static Assets.Code.Screens.PlayScreen;
 using Assets.modules.module_sounds;
 using com.beltelor.TLPLib;
-using com.beltelor.TLPLib.Attributes;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;
