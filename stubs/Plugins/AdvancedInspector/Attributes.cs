@@ -64,7 +64,7 @@ namespace AdvancedInspector {
   [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
   public class ReadOnlyAttribute : Attribute { }
 
-  [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+  [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Class)]
   public class ExpandableAttribute : Attribute {
     public ExpandableAttribute() { }
     public ExpandableAttribute(bool expandable) { }
