@@ -9,5 +9,13 @@ namespace com.beltelor.TLPLib.Extensions {
       for (var i = 0; i < source.Length; i++) result[i] = mapper(source[i]);
       return result;
     }
+
+    /// <summary>A new array: this one's elements, then the other's.</summary>
+    public static A[] concat<A>(this A[] source, A[] other) {
+      var result = new A[source.Length + other.Length];
+      source.CopyTo(result, 0);
+      other.CopyTo(result, source.Length);
+      return result;
+    }
   }
 }

@@ -26,6 +26,10 @@ namespace UnityEngine.StandIn {
     static string _dataPath = Environment.GetEnvironmentVariable("KIDSRACER_DATA") is string s && s != ""
       ? s : System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "kids-racer");
 
+    /// <summary>The platform the game runs on (`Application.platform`); the host runs it as a Linux player, a test
+    /// may make it a phone. Reset to Linux with the scene.</summary>
+    public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
+
     /// <summary>Exceptions thrown by scripts during messages and coroutines; the engine logs them and goes on.</summary>
     public static readonly List<Exception> exceptions = new List<Exception>();
 
@@ -56,12 +60,16 @@ namespace UnityEngine.StandIn {
       destroyQueue.Clear();
       exceptions.Clear();
       PlayedSounds.all.Clear();
+      DrawnGUI.boxes.Clear();
+      GUI.reset();
+      ResourceFolder.clear();
       Coroutines.clear();
       Time.reset();
       PlayerPrefs.unload();
       SceneManagement.SceneManager.reset();
       Keyboard.downFrame.Clear();
       Mouse.reset();
+      platform = RuntimePlatform.LinuxPlayer;
       onReset?.Invoke();
     }
 
@@ -209,6 +217,8 @@ namespace UnityEngine.StandIn {
       broadcast("Update");
       Coroutines.resume(Coroutines.Phase.Update);
       broadcast("LateUpdate");
+      DrawnGUI.boxes.Clear();
+      broadcast("OnGUI");
       Coroutines.resume(Coroutines.Phase.EndOfFrame);
 
       foreach (var entry in destroyQueue.ToArray())
