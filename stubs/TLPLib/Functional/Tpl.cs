@@ -30,4 +30,9 @@ namespace com.beltelor.TLPLib.Functional {
     public override int GetHashCode() => (_1, _2, _3).GetHashCode();
     public override string ToString() => $"({_1}, {_2}, {_3})";
   }
+
+  /// <summary>Makes tuples (as F.t does).</summary>
+  public static class Tpl {
+    public static Tpl<A, B> t<A, B>(A a, B b) => new Tpl<A, B>(a, b);
+  }
 }

@@ -117,5 +117,8 @@ namespace com.beltelor.TLPLib.Reactive {
           if (had) onEvent(F.t(old, a));
         });
       });
+
+    /// <summary>The new value on each change; the value it has when subscribed is not a change.</summary>
+    public static IObservable<A> changedValues<A>(this IRxVal<A> rx) => rx.changes().map(t => t._2);
   }
 }

@@ -8,6 +8,9 @@ using System.Linq;
 
 namespace UnityEngine.EventSystems {
   public class EventSystem : UIBehaviour {
+    /// <summary>The scene's active event system.</summary>
+    public static EventSystem current => FindObjectsOfType<EventSystem>().FirstOrDefault(e => e.isActiveAndEnabled);
+
     PointerEventData pressData;
     GameObject pressed, clickable, dragged;
 

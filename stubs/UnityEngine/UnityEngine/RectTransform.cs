@@ -29,6 +29,15 @@ namespace UnityEngine {
       }
     }
 
+    /// <summary>The rectangle's corners in world space: bottom left, top left, top right, bottom right.</summary>
+    public void GetWorldCorners(Vector3[] fourCornersArray) {
+      var r = rect;
+      fourCornersArray[0] = TransformPoint(new Vector3(r.x, r.y));
+      fourCornersArray[1] = TransformPoint(new Vector3(r.x, r.y + r.height));
+      fourCornersArray[2] = TransformPoint(new Vector3(r.x + r.width, r.y + r.height));
+      fourCornersArray[3] = TransformPoint(new Vector3(r.x + r.width, r.y));
+    }
+
     /// <summary>The pivot's position from the anchors' reference point in the parent's rectangle.</summary>
     public Vector2 anchoredPosition {
       get => (Vector2) localPosition - anchorReference;

@@ -14,7 +14,7 @@ namespace Assets.Code.UI {
     PointerHoverZoneBinding backwardsHoverZone, forwardsHoverZone;
     
     public class Init {
-      public readonly IObservable<Direction> direction;
+      public readonly com.beltelor.TLPLib.Reactive.IObservable<Direction> direction;
 
       private readonly PointerHoverZoneBinding.Init backward, forward;
 
@@ -38,7 +38,7 @@ namespace Assets.Code.UI {
 
       // Update only when not approximately 0. Because don't need to turn on scrolling
       // borders if percentage = 0.
-      static IObservable<Direction> map(IRxVal<float> percentage, Direction direction) =>
+      static com.beltelor.TLPLib.Reactive.IObservable<Direction> map(IRxVal<float> percentage, Direction direction) =>
         Observable.everyFrame.filter(_ => !Mathf.Approximately(percentage.value, 0)).map(_ => direction);
     }
   }

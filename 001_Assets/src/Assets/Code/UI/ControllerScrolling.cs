@@ -1,12 +1,10 @@
 using System;
 using Assets.Code.Utils;
 using com.beltelor.LORVARELGame.Components.Controller;
-using com.beltelor.LORVARELGame.Components.Controller.Input;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.dispose;
 using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Functional.progression;
 using com.beltelor.TLPLib.Reactive;
 using com.beltelor.TLPLib.unity_serialization;
 using JetBrains.Annotations;
@@ -29,7 +27,7 @@ namespace Assets.Code.UI {
 
     public class Init : IDisposable {
       readonly ControllerScrolling backing;
-      readonly IObservable<Tpl<InputController.Trigger, float>> scrollObs;
+      readonly com.beltelor.TLPLib.Reactive.IObservable<Tpl<InputController.Trigger, float>> scrollObs;
       readonly Option<BorderScrolling.Init> borderScrolling;
       readonly OnTrigger onTrigger;
       ISubscription subscription = Subscription.empty;
@@ -53,7 +51,7 @@ namespace Assets.Code.UI {
 
         var edgeObs = borderScrolling
           .fold(Observable<BorderScrolling.Direction>.empty, bs => bs.direction)
-          .map(dir => dir == BorderScrolling.Direction.LEFT ? InputController.Trigger.LEFT : InputController.Trigger.RIGHT)
+          .map(dir => dir == BorderScrolling.Direction.Backward ? InputController.Trigger.LEFT : InputController.Trigger.RIGHT)
           .map(a => Tpl.t(a, backing.edgeScroll));
 
         scrollObs = triggerObs.join(edgeObs);

@@ -3,7 +3,6 @@ using JetBrains.Annotations;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Functional.progression;
 using com.beltelor.TLPLib.Reactive;
 using UnityEngine;
 using UnityEngine.EventSystems;
