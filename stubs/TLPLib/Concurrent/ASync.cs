@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using com.beltelor.TLPLib.Data;
+using com.beltelor.TLPLib.Extensions;
 using UnityEngine;
 
 namespace com.beltelor.TLPLib.Concurrent {
@@ -51,6 +52,13 @@ namespace com.beltelor.TLPLib.Concurrent {
     /// interval, on the given script (stopping with it), until it returns false.</summary>
     public static Coroutine EveryXSeconds(float seconds, MonoBehaviour behaviour, Fn<bool> f) =>
       new Coroutine(behaviour, everyXSecondsEnumerator(seconds, f));
+
+    public static Coroutine EveryXSeconds(float seconds, Fn<bool> f) => EveryXSeconds(seconds, behaviour, f);
+
+    /// <summary>As with a script, on a helper script of the game object: the object must be active to start it, and
+    /// it ends when the object is deactivated or destroyed, as the engine's coroutines do.</summary>
+    public static Coroutine EveryXSeconds(float seconds, GameObject go, Fn<bool> f) =>
+      EveryXSeconds(seconds, go.EnsureComponent<ASyncBehaviour>(), f);
 
     static IEnumerator everyXSecondsEnumerator(float seconds, Fn<bool> f) {
       do yield return new WaitForSeconds(seconds);

@@ -1,9 +1,13 @@
 // Replacement of the library's operators on futures that give reactive values.
+using System;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Reactive;
 
 namespace com.beltelor.TLPLib.Concurrent {
   public static class FutureExts {
+    /// <summary>onComplete with the library's own action delegate.</summary>
+    public static void onComplete<A>(this Future<A> future, Act<A> action) => future.onComplete(a => action(a));
+
     /// <summary>None until the future completes, then its value.</summary>
     public static IRxVal<Option<A>> toRxVal<A>(this Future<A> future) => future.toRxVal(Option<A>.None, F.some);
 

@@ -18,6 +18,10 @@ namespace com.beltelor.TLPLib.Data {
 
     public static implicit operator TimeSpan(Duration d) => TimeSpan.FromMilliseconds(d.millis);
 
+    public static Duration operator +(Duration a, Duration b) => new Duration(a.millis + b.millis);
+    public static bool operator <(Duration a, Duration b) => a.millis < b.millis;
+    public static bool operator >(Duration a, Duration b) => a.millis > b.millis;
+
     public bool Equals(Duration other) => millis == other.millis;
     public override bool Equals(object obj) => obj is Duration d && Equals(d);
     public override int GetHashCode() => millis;

@@ -21,6 +21,17 @@ namespace com.beltelor.TLPLib.Functional {
 
     public static LazyVal<A> lazy<A>(Func<A> get) => new LazyVal<A>(get);
 
+    /// <summary>Runs the action, catching what it throws.</summary>
+    public static Try<Unit> doTry(Action action) {
+      try {
+        action();
+        return new Try<Unit>(unit);
+      }
+      catch (Exception e) {
+        return new Try<Unit>(e);
+      }
+    }
+
     public static A[] emptyArray<A>() => Array.Empty<A>();
 
     public static System.Collections.Generic.Dictionary<K, V> dict<K, V>(params Tpl<K, V>[] entries) {

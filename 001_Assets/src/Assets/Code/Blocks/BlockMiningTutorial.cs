@@ -19,7 +19,6 @@ using com.beltelor.TLPLib.unity_serialization;
 using com.beltelor.TLPLib.validations;
 using unity_setting_handles;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.Serialization;
 using AdvancedInspector;
 using JetBrains.Annotations;

@@ -1,6 +1,5 @@
 using com.beltelor.LORVARELGame.Data;
 using UnityEngine;
-using UnityEngine.Assertions;
 using AdvancedInspector;
 using com.beltelor.TLPLib.Extensions;
 using JetBrains.Annotations;

@@ -4,7 +4,6 @@ using JetBrains.Annotations;
 using AdvancedInspector;
 using UnityEngine;
 using com.beltelor.TLPLib.Extensions;
-using UnityEngine.Assertions;
 using Assets.Code.Utils;
 using com.beltelor.TLPLib.Functional;
 

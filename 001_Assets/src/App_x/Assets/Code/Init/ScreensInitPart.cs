@@ -303,7 +303,7 @@ namespace Assets.Code.Init {
           });
         screenRx
           .flatMap(_ => _.showRateUs)
-          .subscribe(rateUs.gameObject, _ => rateUs.show(fromBack: false));
+          .subscribe(rateUs.gameObject, _ => rateUs.show(forceShow: false));
       });
 
       // WORLD SELECT
