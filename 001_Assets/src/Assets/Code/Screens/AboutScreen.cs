@@ -38,7 +38,7 @@ namespace Assets.Code.Screens
             Option<Action> backAction = Option<Action>.None;
 
             public Init(
-                AboutScreen backing, IObserver<ScreenEvent> eventStream,
+                AboutScreen backing, com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream,
                 LazyVal<DialogFactory> dialogFactory, DataCollectionConsent lawSet
             ) : base(Screens.enums.ScreensEnum.About) {
                 this.backing = backing;
