@@ -1,6 +1,7 @@
 using com.beltelor.LORVARELGame.Components.Controller;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Reactive;
+using com.beltelor.TLPLib.dispose;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
