@@ -7,7 +7,6 @@ using com.beltelor.TLPLib.Sound;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.UI;
-using com.beltelor.TLPLib.Functional.progression;
 using com.beltelor.TLPLib.Components.constraints;
 using com.beltelor.TLPLib.unity_serialization;
 using System;
