@@ -1,7 +1,8 @@
 // Replacement of the framework's TLPIAB: in-app billing of the game's products through the platform's store
-// (StoreAccount). Billing is supported on phones (Android, iPhone) only. The game remembers what was purchased
-// (PlayerPrefs); a reinstalled game knows nothing until the player restores purchases. A product the game does not
-// sell is never purchased.
+// (StoreAccount). Billing is supported on phones (Android, iPhone) only. What was purchased is known only from the
+// store account (which only a test pays into): by a purchase in this run, or by restoring purchases after a start.
+// Nothing is kept in the game's own data, so no saved setting can mark a product purchased. A product the game does
+// not sell is never purchased.
 using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Linq;
@@ -19,7 +20,7 @@ namespace com.beltelor.LORVARELGame.tlpiab {
 
     class Billing : ITLPIAB, ITLPSupportedIAB {
       readonly ImmutableArray<IAP> iaps;
-      readonly Dictionary<string, PrefVal<bool>> purchased = new Dictionary<string, PrefVal<bool>>();
+      readonly Dictionary<string, IRxRef<bool>> purchased = new Dictionary<string, IRxRef<bool>>();
       public Future<Option<ITLPSupportedIAB>> billingSupported { get; }
 
       public Billing(ImmutableArray<IAP> iaps) {
@@ -31,9 +32,8 @@ namespace com.beltelor.LORVARELGame.tlpiab {
         );
       }
 
-      PrefVal<bool> purchasedPref(IAP iap) {
-        if (!purchased.TryGetValue(iap.uniqueId, out var pref))
-          purchased[iap.uniqueId] = pref = PrefVal.player.boolean($"tlpiab.purchased.{iap.uniqueId}");
+      IRxRef<bool> purchasedPref(IAP iap) {
+        if (!purchased.TryGetValue(iap.uniqueId, out var pref)) purchased[iap.uniqueId] = pref = RxRef.a(false);
         return pref;
       }
 
