@@ -2,8 +2,8 @@
 using System;
 
 namespace Smooth.Dispose {
-  public sealed class Disposable<T> : IDisposable {
-    public readonly T value;
+  public sealed class Disposable<T> : IDisposable<T> {
+    public T value { get; }
     Action<T> release;
 
     public Disposable(T value, Action<T> release) {

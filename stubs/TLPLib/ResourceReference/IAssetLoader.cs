@@ -4,13 +4,9 @@ using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Functional;
 
 namespace com.beltelor.TLPLib.ResourceReference {
-  public interface IAssetLoader<A> {
+  public interface IAssetLoader<A> : ILoader<A> {
     /// <summary>The asset's path under the Resources folders.</summary>
     string assetRuntimeResourcePath { get; }
-    /// <summary>The asset; fails when the build has none at the path.</summary>
-    A loadSync();
-    /// <summary>The loading operation and the asset when it is loaded.</summary>
-    Tpl<IAsyncOperation, Future<A>> loadASync();
     /// <summary>A loader of what the mapper makes of this one's asset.</summary>
     IAssetLoader<B> map<B>(Func<A, B> mapper);
   }
