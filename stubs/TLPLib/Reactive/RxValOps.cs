@@ -117,5 +117,9 @@ namespace com.beltelor.TLPLib.Reactive {
           if (had) onEvent(F.t(old, a));
         });
       });
+
+    /// <summary>The mapper applied inside the optional value.</summary>
+    public static IRxVal<Option<B>> mapT<A, B>(this IRxVal<Option<A>> rx, Func<A, B> mapper) =>
+      rx.map(opt => opt.map(mapper));
   }
 }

@@ -15,6 +15,7 @@ namespace com.beltelor.TLPLib.Components.dispose {
     }
 
     public void OnDestroy() => tracker.Dispose();
+    public void Dispose() => tracker.Dispose();
   }
 
   public static class GameObjectDisposableTrackerOps {

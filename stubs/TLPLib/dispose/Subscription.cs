@@ -33,7 +33,7 @@ namespace com.beltelor.TLPLib.dispose {
     public void Dispose() => unsubscribe();
   }
 
-  public interface IDisposableTracker {
+  public interface IDisposableTracker : IDisposable {
     void track(IDisposable disposable);
   }
 
@@ -54,5 +54,6 @@ namespace com.beltelor.TLPLib.dispose {
     public static readonly NoOpDisposableTracker instance = new NoOpDisposableTracker();
     NoOpDisposableTracker() { }
     public void track(IDisposable disposable) { }
+    public void Dispose() { }
   }
 }

@@ -8,5 +8,12 @@ namespace com.beltelor.TLPLib.Components.sorting_layer {
 
     public string sortingLayerName => _sortingLayerName;
     public int orderInLayer => _orderInLayer;
+    /// <summary>The layer's id, as renderers take it.</summary>
+    public int sortingLayer => SortingLayer.NameToID(_sortingLayerName);
+
+    public void applyTo(Canvas canvas) {
+      canvas.sortingLayerName = _sortingLayerName;
+      canvas.sortingOrder = _orderInLayer;
+    }
   }
 }

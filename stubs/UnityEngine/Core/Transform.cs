@@ -65,6 +65,13 @@ namespace UnityEngine {
     public int childCount => children.Count;
     public Transform GetChild(int index) => children[index];
 
+    /// <summary>Moves this transform to the end of its parent's children (drawn last in the UI).</summary>
+    public void SetAsLastSibling() {
+      if (_parent == null) return;
+      _parent.children.Remove(this);
+      _parent.children.Add(this);
+    }
+
     public void SetParent(Transform parent) => SetParent(parent, true);
     public void SetParent(Transform parent, bool worldPositionStays) {
       if (_parent == parent) return;

@@ -10,7 +10,18 @@ namespace UnityEngine {
     [SerializeField] Vector2 m_Pivot = new Vector2(.5f, .5f);
     [SerializeField] Vector2 m_SizeDelta = new Vector2(100, 100);
 
+    public enum Axis { Horizontal, Vertical }
+
     internal RectTransform() { }
+
+    /// <summary>Sets the rectangle's size along the axis, its anchors kept (sizeDelta takes the rest).</summary>
+    public void SetSizeWithCurrentAnchors(Axis axis, float size) {
+      var i = (int) axis;
+      var parentSize = parent is RectTransform p ? p.rect.size : Vector2.zero;
+      var delta = m_SizeDelta;
+      delta[i] = size - parentSize[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
+      sizeDelta = delta;
+    }
 
     public Vector2 anchorMin { get => m_AnchorMin; set => resize(() => m_AnchorMin = value); }
     public Vector2 anchorMax { get => m_AnchorMax; set => resize(() => m_AnchorMax = value); }

@@ -14,8 +14,8 @@ namespace Code.Blocks {
 
 		public class Init : IDisposable {
 			readonly DisposableTracker tracker = new DisposableTracker();
-			public readonly IObservable<Unit> onScaleOutFinish;
-			public readonly IObservable<Unit> onScaleInStart;
+			public readonly com.beltelor.TLPLib.Reactive.IObservable<Unit> onScaleOutFinish;
+			public readonly com.beltelor.TLPLib.Reactive.IObservable<Unit> onScaleInStart;
 			readonly TweenManager scaleInTweenManager;
 			readonly TweenManager scaleOutTweenManager;
 			readonly ScaleInOutTween backing;
