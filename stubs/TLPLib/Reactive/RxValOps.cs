@@ -118,6 +118,10 @@ namespace com.beltelor.TLPLib.Reactive {
         });
       });
 
+    /// <summary>The mapper applied inside the optional value.</summary>
+    public static IRxVal<Option<B>> mapT<A, B>(this IRxVal<Option<A>> rx, Func<A, B> mapper) =>
+      rx.map(opt => opt.map(mapper));
+
     /// <summary>The new value on each change; the value it has when subscribed is not a change.</summary>
     public static IObservable<A> changedValues<A>(this IRxVal<A> rx) => rx.changes().map(t => t._2);
   }
