@@ -40,7 +40,6 @@ namespace com.beltelor.TLPLib.dispose {
   /// <summary>Keeps what it is given until disposed.</summary>
   public sealed class DisposableTracker : IDisposableTracker, IDisposable {
     readonly List<IDisposable> list = new List<IDisposable>();
-    public int trackedCount => list.Count;
     public void track(IDisposable disposable) => list.Add(disposable);
     public void Dispose() {
       var items = list.ToArray();
