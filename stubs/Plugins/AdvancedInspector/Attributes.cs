@@ -9,11 +9,14 @@ namespace AdvancedInspector {
   public enum HelpType { None, Info, Information = Info, Warning, Error }
   public enum HelpPosition { Before, After, Right = After, In }
   public enum TextFieldType { Standard, Password, Area, Tag, File, Folder }
+  /// <summary>The inspector mode in which a field is shown.</summary>
+  public enum InspectorLevel { Basic, Advanced, Debug }
 
   [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
   public class InspectAttribute : Attribute {
     public InspectAttribute() { }
     public InspectAttribute(string methodName) { }
+    public InspectAttribute(InspectorLevel level) { }
     public int Priority { get; set; }
   }
 

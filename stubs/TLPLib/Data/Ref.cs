@@ -2,8 +2,8 @@
 using System;
 
 namespace com.beltelor.TLPLib.Data {
-  public interface Ref<A> {
-    A value { get; set; }
+  public interface Ref<A> : Val<A> {
+    new A value { get; set; }
   }
 
   public static class Ref {

@@ -1,6 +1,6 @@
 // Replacement of the library's RuntimeSceneRef: a serialized reference to a scene, kept as the scene's path.
 using System;
-using System.Linq;
+using com.beltelor.TLPLib.Data.scenes;
 using UnityEngine;
 
 namespace com.beltelor.TLPLib.Data {
@@ -8,9 +8,9 @@ namespace com.beltelor.TLPLib.Data {
   public class RuntimeSceneRef {
     [SerializeField] string _scenePath;
 
-    public string scenePath => _scenePath;
+    public ScenePath scenePath => new ScenePath(_scenePath);
     /// <summary>The file name of the scene, without ".unity".</summary>
-    public string sceneName => _scenePath.Split('/').Last().Replace(".unity", "");
+    public SceneName sceneName => scenePath.toSceneName;
 
     public override string ToString() => $"{nameof(RuntimeSceneRef)}({_scenePath})";
   }

@@ -2,12 +2,11 @@
 // subscriber gets the current value at once.
 using System;
 using System.Collections.Generic;
+using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.dispose;
 
 namespace com.beltelor.TLPLib.Reactive {
-  public interface IRxVal<out A> : IObservable<A> {
-    A value { get; }
-  }
+  public interface IRxVal<out A> : IObservable<A>, Val<A> { }
 
   public interface IRxRef<A> : IRxVal<A> {
     new A value { get; set; }
