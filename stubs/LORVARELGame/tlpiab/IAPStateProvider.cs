@@ -5,5 +5,6 @@ using com.beltelor.TLPLib.Reactive;
 namespace com.beltelor.LORVARELGame.tlpiab {
   public interface IAPStateProvider {
     IRxVal<bool> isPurchased(IAP iap);
+    IAPState getState(IAP iap);
   }
 }

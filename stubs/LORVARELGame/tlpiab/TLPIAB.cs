@@ -38,6 +38,7 @@ namespace com.beltelor.LORVARELGame.tlpiab {
       }
 
       public IRxVal<bool> isPurchased(IAP iap) => purchasedPref(iap);
+      public IAPState getState(IAP iap) => new IAPState(iap, isPurchased(iap));
 
       public Future<Option<PurchaseResult>> purchase(IAP iap) {
         if (!iaps.Any(sold => sold.uniqueId == iap.uniqueId)) {

@@ -17,6 +17,8 @@ namespace com.beltelor.TLPLib.Extensions {
     public static IEnumerable<A> Yield<A>(this A a) {
       yield return a;
     }
+    /// <summary>The function applied to the value.</summary>
+    public static B mapVal<A, B>(this A a, System.Func<A, B> f) => f(a);
     /// <summary>Says that the value was made for what making it does (a request sent, a binding set up): it is dropped.</summary>
     public static void forSideEffects<A>(this A a) { }
   }

@@ -15,6 +15,7 @@ namespace com.beltelor.TLPLib.Functional {
 
     public static Tpl<A, B> t<A, B>(A a, B b) => new Tpl<A, B>(a, b);
     public static Tpl<A, B, C> t<A, B, C>(A a, B b, C c) => new Tpl<A, B, C>(a, b, c);
+    public static Tpl<A, B, C, D> t<A, B, C, D>(A a, B b, C c, D d) => new Tpl<A, B, C, D>(a, b, c, d);
 
     public static These<A, B> these<A, B>(A a, B b) => new These<A, B>(a, some(b));
     public static These<A, B> thiz<A, B>(A a) => new These<A, B>(a, Option<B>.None);

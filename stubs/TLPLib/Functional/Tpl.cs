@@ -31,6 +31,22 @@ namespace com.beltelor.TLPLib.Functional {
     public override string ToString() => $"({_1}, {_2}, {_3})";
   }
 
+  public sealed class Tpl<A, B, C, D> : IEquatable<Tpl<A, B, C, D>> {
+    public readonly A _1;
+    public readonly B _2;
+    public readonly C _3;
+    public readonly D _4;
+    public Tpl(A a, B b, C c, D d) { _1 = a; _2 = b; _3 = c; _4 = d; }
+    public void Deconstruct(out A a, out B b, out C c, out D d) { a = _1; b = _2; c = _3; d = _4; }
+
+    public bool Equals(Tpl<A, B, C, D> other) =>
+      other != null && EqualityComparer<A>.Default.Equals(_1, other._1) && EqualityComparer<B>.Default.Equals(_2, other._2)
+      && EqualityComparer<C>.Default.Equals(_3, other._3) && EqualityComparer<D>.Default.Equals(_4, other._4);
+    public override bool Equals(object obj) => Equals(obj as Tpl<A, B, C, D>);
+    public override int GetHashCode() => (_1, _2, _3, _4).GetHashCode();
+    public override string ToString() => $"({_1}, {_2}, {_3}, {_4})";
+  }
+
   /// <summary>Makes tuples (as F.t does).</summary>
   public static class Tpl {
     public static Tpl<A, B> t<A, B>(A a, B b) => new Tpl<A, B>(a, b);

@@ -3,19 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using AdvancedInspector;
 using Assets.Code.Cars.Customizable;
-using Assets.Code.Cars.StateMachines;
 using Assets.Code.MiniGames;
 using Assets.Code.Currency;
-using Assets.Code.Screens.Game;
-using Assets.Code.StateMachines;
 using Assets.Code.UI;
-using Assets.Code.UI.Donut;
 using com.beltelor.LORVARELGame.Purchases;
 using com.beltelor.LORVARELGame.Purchases.sweet_pricing;
 
 using com.beltelor.TLPLib.Components.Interfaces;
 using com.beltelor.TLPLib.Data;
-using com.beltelor.TLPLib.Data.monetization.ads;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Utilities;
 using com.beltelor.TLPLib.validations;
@@ -24,17 +19,8 @@ using UnityEngine;
 using UnityEngine.Serialization;
 
 using com.beltelor.TLPLib.unity_serialization;
-using Assets.Code.Cars.Configs;
-using Assets.Code.Screens.Result;
 using Assets.Code.Ads;
-using com.beltelor.TLPLib.Connectivity;
-using com.beltelor.TLPLib.Data.monetization.ads.network_configs;
-using com.beltelor.TLPLib.Data.monetization.ads.pid_replacements;
-using com.beltelor.TLPLib.Data.monetization.ads.types;
 using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional.Map;
-using com.beltelor.TLPLib.IAPs;
-using ConcreteIAPs;
 using UnityEngine.Events;
 
 namespace Assets.Code.GameType {

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using Assets.Code.MiniGames;
 using com.beltelor.LORVARELGame.Purchases;
 using com.beltelor.TLPLib.Functional;
 using String = System.String;

@@ -3,7 +3,6 @@ using AdvancedInspector;
 using Assets.Code.Cars;
 using Assets.Code.Cars.Customizable;
 using Assets.Code.Configuration;
-using Assets.Code.InjectionKeys;
 using Assets.Code.MiniGames;
 using Assets.Code.Screens.Bindings;
 using Assets.Code.Utils;

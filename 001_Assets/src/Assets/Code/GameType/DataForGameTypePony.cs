@@ -1,5 +1,4 @@
 using Assets.Code.Cars.Customizable;
-using Assets.Code.InjectionKeys;
 using Assets.Code.MiniGames;
 using Assets.Code.Screens;
 using com.beltelor.TLPLib.Functional;

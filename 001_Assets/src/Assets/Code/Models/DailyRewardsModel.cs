@@ -1,5 +1,5 @@
 using System;
-using Assets.Code.Daily.DailyRewards;
+using DailyRewards = Assets.Code.Daily.DailyRewards;
 using Assets.Code.Init;
 using Assets.Code.Screens;
 using com.beltelor.LORVARELGame.Analytics;
@@ -11,7 +11,7 @@ using com.beltelor.TLPLib.Reactive;
 
 namespace Assets.Code.Models {
   public class DailyRewardsModel {
-    private readonly TLPAnalytics analytics;
+    private readonly LORVARELAnalytics analytics;
     private readonly PrefVal<uint> _streakLength;
     public uint streakLength => _streakLength.value;
     public bool isDailyRewardAvailable => !claimed.value;
@@ -20,7 +20,7 @@ namespace Assets.Code.Models {
     private readonly PrefVal<DateTime> lastPlayDay;
     public readonly DateTime nextRewardAvailableAt;
 
-    public DailyRewardsModel(TLPAnalytics analytics) {
+    public DailyRewardsModel(LORVARELAnalytics analytics) {
       this.analytics = analytics;
       var now = DateTime.Now;
       var todayDate = now.Date;

@@ -8,7 +8,7 @@ namespace Assets.Code.Models {
     public readonly GameFreeBoxesModel gameFreeBoxes;
     public readonly DailyRewardsModel dailyRewardsModel;
 
-    public FKRsStateModel(IRxVal<bool> incentivizedAdAvailable, TLPAnalytics analytics) {
+    public FKRsStateModel(IRxVal<bool> incentivizedAdAvailable, LORVARELAnalytics analytics) {
       gameCoins = new GameCoinsModel(incentivizedAdAvailable);
       dailyRewardsModel = new DailyRewardsModel(analytics);
       gameFreeBoxes = new GameFreeBoxesModel();

@@ -1,9 +1,5 @@
 using System;
-using Assets.Code.Daily.DailyRewards;
-using Assets.Code.Game.World_and_World_Binding;
-using Assets.Code.Game.World_and_World_Binding.Level;
-using Assets.Code.Screens.GameScreens;
-using Assets.Code.Ui;
+using static Assets.Code.Daily.DailyRewards;
 using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Functional;

@@ -7,16 +7,16 @@ namespace Assets.Code.GameType {
   /// <summary>The game's voice-over: what the mascot says on the menu screens and at the level's end.</summary>
   [CreateAssetMenu(menuName = "Game/Sound module")]
   public class SoundModule : ScriptableObject {
-    [SerializeField] SoundInfoOption _startScreenSound = new SoundInfoOption();
-    [SerializeField] SoundInfoOption _carScreenSound = new SoundInfoOption();
-    [SerializeField] SoundInfoOption _levelScreenSound = new SoundInfoOption();
-    [SerializeField] SoundInfoOption _levelSelectedSound = new SoundInfoOption();
-    [SerializeField] SoundInfoOption _boxShownSound = new SoundInfoOption();
-    [SerializeField] SoundInfoOption _wonCarSound = new SoundInfoOption();
-    [SerializeField] SoundInfoOption _wonCoinsSound = new SoundInfoOption();
-    [SerializeField] SoundInfoOption _getBackForMoreCoinsSound = new SoundInfoOption();
-    [SerializeField] SoundInfoOption _watchAdToGetMoreCoins = new SoundInfoOption();
-    [SerializeField] SoundInfoOption _finishedAllLevels = new SoundInfoOption();
+    [SerializeField] SoundInfoOption _startScreenSound;
+    [SerializeField] SoundInfoOption _carScreenSound;
+    [SerializeField] SoundInfoOption _levelScreenSound;
+    [SerializeField] SoundInfoOption _levelSelectedSound;
+    [SerializeField] SoundInfoOption _boxShownSound;
+    [SerializeField] SoundInfoOption _wonCarSound;
+    [SerializeField] SoundInfoOption _wonCoinsSound;
+    [SerializeField] SoundInfoOption _getBackForMoreCoinsSound;
+    [SerializeField] SoundInfoOption _watchAdToGetMoreCoins;
+    [SerializeField] SoundInfoOption _finishedAllLevels;
     [SerializeField] Duration _startSoundDelay;
 
     public Option<SoundInfo> startScreenSound => _startScreenSound;

@@ -12,6 +12,7 @@ using com.beltelor.TLPLib.Components.animations;
 using com.beltelor.TLPLib.Components.Interfaces;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Data;
+using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.dispose;
 using com.beltelor.TLPLib.Logger;
 using com.beltelor.TLPLib.Pools;
@@ -21,11 +22,11 @@ using System;
 using System.Collections.Generic;
 using Assets.Code.Screens;
 using Assets.Code.Daily;
-using Assets.Code.Extensions;
 using Assets.Code.Models;
 using DG.Tweening;
 using UnityEngine;
 using Object = UnityEngine.Object;
+using DefaultScreen = Assets.Code.Screens.DefaultScreen;
 using AdvancedInspector;
 using com.beltelor.TLPLib.Extensions;
 using static com.beltelor.TLPLib.Functional.F;
@@ -82,7 +83,7 @@ namespace Assets.Code.Daily {
             readonly IRxRef<bool> _coinsViewEnabled = RxRef.a(false);
             readonly Subject<Unit> outroComplete = new Subject<Unit>();
 
-            readonly IObserver<ScreenEvent> eventStream;
+            readonly com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream;
 
             readonly Vector3 originalTransformScale;
 
@@ -109,7 +110,7 @@ namespace Assets.Code.Daily {
                 GameCoinsView.Init gameCoinsView,
                 BuyBoxButton.Init buyBoxButton,
                 Audio coinCollectAudio,
-                IObserver<ScreenEvent> eventStream,
+                com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream,
                 Option<SoundInfo> getBackForMoreCoinsSound,
                 GameObjectPool<GameObject> coinPool
             ) : base(DailyReward, null) {
