@@ -31,9 +31,10 @@ namespace Assets.Code {
     [SerializeField] float carScale = 15;
     [SerializeField] float maskScaleX = 30;
     
-    Action onEnable, onDisable;
+    Action onEnable, onDisable, onUpdate;
     public void OnEnable() { onEnable?.Invoke(); }
     public void OnDisable() { onDisable?.Invoke(); }
+    public void Update() { onUpdate?.Invoke(); }
 
     enum AnimationState : byte {
       Disabled,
@@ -79,6 +80,7 @@ namespace Assets.Code {
 
         backing.onEnable += onEnable;
         backing.onDisable += onDisable;
+        backing.onUpdate += updateAnimationState;
       }
 
       public static Tweener createWorldBounceAnimation(Transform transform) =>
