@@ -11,6 +11,6 @@ namespace com.beltelor.TLPLib.Data.scenes {
     public bool Equals(SceneName other) => name == other.name;
     public override bool Equals(object obj) => obj is SceneName other && Equals(other);
     public override int GetHashCode() => name?.GetHashCode() ?? 0;
-    public override string ToString() => $"{nameof(SceneName)}({name})";
+    public override string ToString() => name;
   }
 }

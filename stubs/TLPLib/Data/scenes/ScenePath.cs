@@ -16,6 +16,6 @@ namespace com.beltelor.TLPLib.Data.scenes {
     public bool Equals(ScenePath other) => path == other.path;
     public override bool Equals(object obj) => obj is ScenePath other && Equals(other);
     public override int GetHashCode() => path?.GetHashCode() ?? 0;
-    public override string ToString() => $"{nameof(ScenePath)}({path})";
+    public override string ToString() => path;
   }
 }
