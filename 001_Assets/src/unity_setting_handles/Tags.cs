@@ -3,6 +3,7 @@ namespace unity_setting_handles {
   public static class Tags {
     public const string
       Untagged = nameof(Untagged),
+      Finish = nameof(Finish),
       Enemy = nameof(Enemy),
       coin = nameof(coin),
       fire = nameof(fire),

@@ -36,6 +36,11 @@ namespace AdvancedInspector {
 
   [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
   public class CollectionAttribute : Attribute {
+    public CollectionAttribute() { }
+    /// <summary>Items labelled by the named method's strings.</summary>
+    public CollectionAttribute(string labelsMethod) { }
+    /// <summary>One item for each value of the enum type.</summary>
+    public CollectionAttribute(Type enumType) { }
     public bool AlwaysExpanded { get; set; }
   }
 

@@ -8,6 +8,7 @@ using System.Linq;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.dispose;
 using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Functional.higher_kinds;
 
 namespace com.beltelor.TLPLib.Concurrent {
   public interface Promise<A> {
@@ -17,7 +18,7 @@ namespace com.beltelor.TLPLib.Concurrent {
     bool tryComplete(A value);
   }
 
-  public sealed class Future<A> {
+  public sealed class Future<A> : HigherKind<Future.W, A> {
     Option<A> _value;
     List<Action<A>> listeners = new List<Action<A>>();
 
@@ -109,6 +110,8 @@ namespace com.beltelor.TLPLib.Concurrent {
   }
 
   public static class Future {
+    /// <summary>The witness type of Future as a higher kind.</summary>
+    public struct W { }
     public static Future<A> successful<A>(A value) => Future<A>.successful(value);
     public static Future<A> unfulfilled<A>() => Future<A>.unfulfilled;
     public static Future<A> async<A>(out Promise<A> promise) => Future<A>.async(out promise);

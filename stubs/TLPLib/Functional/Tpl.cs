@@ -34,5 +34,7 @@ namespace com.beltelor.TLPLib.Functional {
   /// <summary>Makes tuples (as F.t does).</summary>
   public static class Tpl {
     public static Tpl<A, B> t<A, B>(A a, B b) => new Tpl<A, B>(a, b);
+    /// <summary>The tuple with its second element mapped.</summary>
+    public static Tpl<A, C> map2<A, B, C>(this Tpl<A, B> tpl, Func<B, C> mapper) => t(tpl._1, mapper(tpl._2));
   }
 }

@@ -14,6 +14,11 @@ namespace UnityEngine {
     public float angularVelocity { get; set; }
     public float mass { get => _mass; set => _mass = value; }
     public float inertia { get => _inertia; set => _inertia = value; }
+    /// <summary>Degrees about z: the turn of the body's transform.</summary>
+    public float rotation {
+      get => transform.eulerAngles.z;
+      set => transform.rotation = Quaternion.Euler(0, 0, value);
+    }
 
     public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
     public void AddForce(Vector2 force, ForceMode2D mode) =>

@@ -12,5 +12,10 @@ namespace UnityEngine {
     /// joint counts the world as still), as Box2D's revolute joint reports it.</summary>
     public float jointSpeed =>
       (connectedBody == null ? 0f : connectedBody.angularVelocity) - attachedRigidbody.angularVelocity;
+
+    /// <summary>Degrees the connected body is turned relative to this object's body (a world-tied joint counts the
+    /// world as unturned); the joint's reference angle is zero.</summary>
+    public float jointAngle =>
+      Mathf.DeltaAngle(attachedRigidbody.rotation, connectedBody == null ? 0f : connectedBody.rotation);
   }
 }

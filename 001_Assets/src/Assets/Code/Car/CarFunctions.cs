@@ -15,7 +15,7 @@ namespace Assets.Code {
     [UsedImplicitly]
     public void setControlsActive(bool active) {
       foreach (var level in PlayScreen.instance) {
-        level.setControlsActive(active, active, enabled: active);
+        level.setControlsActive(active, active, actions: active);
         return;
       }
       logPlayScreenEmptyError($"{nameof(setControlsActive)}({active})");

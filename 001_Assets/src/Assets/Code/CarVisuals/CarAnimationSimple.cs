@@ -2,7 +2,7 @@ using Assets.Code.Cars.assets;
 using com.beltelor.TLPLib.Functional;
 using JetBrains.Annotations;
 using UnityEngine;
-using static CarSprites;
+using static Assets.Code.CarSprites;
 
 namespace Assets.Code.CarVisuals {
   public abstract class CarAnimationSimple : CarAnimationBase {

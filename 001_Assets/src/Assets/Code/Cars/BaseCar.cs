@@ -59,8 +59,8 @@ namespace Assets.Code {
 
     [NotNull, SerializeField] protected RocketBoostComponentOption _maybeRocketBoostComponent;
 
-    IObservable<Collider2D> _finishTrigger = new Subject<Collider2D>();
-    IObservable<Collider2D> _carTrigger = new Subject<Collider2D>();
+    com.beltelor.TLPLib.Reactive.IObservable<Collider2D> _finishTrigger = new Subject<Collider2D>();
+    com.beltelor.TLPLib.Reactive.IObservable<Collider2D> _carTrigger = new Subject<Collider2D>();
     protected readonly Subject<Collision2D>
       _collisionEnters = new Subject<Collision2D>(),
       _collisionEnterStays = new Subject<Collision2D>();
@@ -99,11 +99,11 @@ namespace Assets.Code {
 
     protected bool realPlayer;
 
-    public IObservable<Collider2D> finishTrigger => _finishTrigger;
-    public IObservable<Collider2D> carTrigger => _carTrigger;
-    public IObservable<Collision2D> collisionEnters => _collisionEnters;
-    public IObservable<Collision2D> collisionEnterStays => _collisionEnterStays;
-    public IObservable<Unit> onFixedUpdate => _onFixedUpdate;
+    public com.beltelor.TLPLib.Reactive.IObservable<Collider2D> finishTrigger => _finishTrigger;
+    public com.beltelor.TLPLib.Reactive.IObservable<Collider2D> carTrigger => _carTrigger;
+    public com.beltelor.TLPLib.Reactive.IObservable<Collision2D> collisionEnters => _collisionEnters;
+    public com.beltelor.TLPLib.Reactive.IObservable<Collision2D> collisionEnterStays => _collisionEnterStays;
+    public com.beltelor.TLPLib.Reactive.IObservable<Unit> onFixedUpdate => _onFixedUpdate;
 
     public virtual bool disableCarAudio => false;
 
@@ -427,6 +427,29 @@ namespace Assets.Code {
     }
     
     public abstract Option<ICarUsingLevelNumber> asCarUsingLevelNumber { get; }
+
+    /// <summary>
+    /// Readies the car to drive: whether the player drives it, its health, its sprites with their parts and its
+    /// engine sound (a car that disables its audio gets none), its centre of mass, and the streams of what it touches.
+    /// </summary>
+    public virtual void init(
+      bool realPlayer, Option<WorldBinding.PlayerHp> startingHealth, Option<CarInitData> carInitData
+    ) {
+      this.realPlayer = realPlayer;
+      healthOpt = startingHealth.map(hp => new Health(RxRef.a(hp.hp), hp.maxHP, hp.hp));
+      maybePlayerCar = carInitData.map(data => createPlayerCar(
+        disableCarAudio
+          ? new CarInitData(data.carSpritesPrefab, data.carParts, data.carMaterialFactory, F.none_)
+          : data
+      ));
+      body.centerOfMass = body.transform.InverseTransformPoint(centerOfMass.position);
+
+      var triggers = body.gameObject.EnsureComponent<TriggerEnter2D>().triggerEnter;
+      _finishTrigger = triggers.filter(c => c.CompareTag(unity_setting_handles.Tags.Finish));
+      _carTrigger = triggers.filter(c => !c.CompareTag(unity_setting_handles.Tags.Finish));
+      foreach (var rigidBody in GetComponentsInChildren<Rigidbody2D>())
+        rigidBody.gameObject.EnsureComponent<Collision2DObs>().collisionEnter.subscribe(gameObject, _collisionEnters.push);
+    }
     
     CarSprites createSprites(CarInitData data) {
       var _sprites = Instantiate(data.carSpritesPrefab);

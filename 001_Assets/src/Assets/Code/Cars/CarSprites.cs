@@ -360,7 +360,7 @@ namespace Assets.Code
     public delegate void SpawnCarParts(CarSprites spawnOn);
 
     [PublicAPI]
-    public static System.Tpl<IAsyncOperation, Future<SpawnCarParts>> loadCarPartsSpawnerAsync(LoaderArgs args) =>
+    public static Tpl<IAsyncOperation, Future<SpawnCarParts>> loadCarPartsSpawnerAsync(LoaderArgs args) =>
       loadCarPartsSpawner<Future.W>(
         loader => loader.loadASync().map2((Future<CarPartSprites> a) => a.upcast(default(HigherKind<Future.W, CarPartSprites>))),
         Monads.i, args

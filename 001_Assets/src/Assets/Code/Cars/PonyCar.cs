@@ -74,7 +74,7 @@ namespace Assets.Code
                 body.AddTorque(rotate);
             }
 
-            base.updatePhysicsInner(BaseCar.driveMode(isDown: driveMode == BaseCar.DriveMode.AccelerateForward, isUp: false), tilt, wheelsInAir);
+            base.updatePhysicsInner(BaseCar.driveMode(forwards: driveMode == BaseCar.DriveMode.AccelerateForward, backwards: false), tilt, wheelsInAir);
         }
 
         public override void init(bool realPlayer, Option<WorldBinding.PlayerHp> startingHealth, Option<BaseCar.CarInitData> carInitData)

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Assets.module_specific.water;
 using com.beltelor.TLPLib.Components.Interfaces;
 using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;

@@ -13,7 +13,15 @@ namespace Assets.Code.Utils {
     /// <summary>Every collision that begins or goes on, each physics step.</summary>
     public IObservable<Collision2D> collisionEnterStay => _collisionEnterStay;
 
-    public void OnCollisionEnter2D(Collision2D collision) => _collisionEnterStay.push(collision);
+    readonly Subject<Collision2D> _collisionEnter = new Subject<Collision2D>();
+
+    /// <summary>Every collision as it begins.</summary>
+    public IObservable<Collision2D> collisionEnter => _collisionEnter;
+
+    public void OnCollisionEnter2D(Collision2D collision) {
+      _collisionEnter.push(collision);
+      _collisionEnterStay.push(collision);
+    }
     public void OnCollisionStay2D(Collision2D collision) => _collisionEnterStay.push(collision);
   }
 }

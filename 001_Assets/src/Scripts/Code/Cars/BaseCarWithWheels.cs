@@ -48,7 +48,7 @@ namespace Assets.Code {
 
     readonly Subject<Unit> _headHit = new Subject<Unit>();
 
-    public IObservable<Unit> headHit { get { return _headHit; } }
+    public com.beltelor.TLPLib.Reactive.IObservable<Unit> headHit { get { return _headHit; } }
 
     readonly RxRef<int> _backflips = new RxRef<int>(0);
     readonly RxRef<int> _frontflips = new RxRef<int>(0);
@@ -58,7 +58,7 @@ namespace Assets.Code {
     public IRxVal<int> backflips { get { return _backflips; } }
     public IRxVal<int> frontflips { get { return _frontflips; } }
     public IRxVal<int> wheelies { get { return _wheelies; } }
-    public IObservable<Tpl<bool, int>> flipPerformed { get { return _flipPerformed; } }
+    public com.beltelor.TLPLib.Reactive.IObservable<Tpl<bool, int>> flipPerformed { get { return _flipPerformed; } }
     
 
     readonly RxRef<WheelieState> _wheelieState = new RxRef<WheelieState>(WheelieState.NONE);
@@ -214,6 +214,20 @@ namespace Assets.Code {
     }
 
     protected virtual void updatePhysicsInner(DriveMode driveMode, float tilt, bool wheelsInAir) { }
+
+    public override void init(
+      bool realPlayer, Option<WorldBinding.PlayerHp> startingHealth, Option<CarInitData> carInitData
+    ) {
+      base.init(realPlayer, startingHealth, carInitData);
+      var leftWheelCollisions = leftWheel.gameObject.EnsureComponent<Collision2DObs>().collisionEnterStay;
+      var rightWheelCollisions = rightWheel.gameObject.EnsureComponent<Collision2DObs>().collisionEnterStay;
+      leftWheelCollisions.subscribe(gameObject, onLeftWheelCollision);
+      rightWheelCollisions.subscribe(gameObject, onRightWheelCollision);
+      leftWheelCollisions.join(rightWheelCollisions).subscribe(gameObject, onWheelCollision);
+      if (isMotorcycle)
+        bikerHead.gameObject.EnsureComponent<Collision2DObs>().collisionEnterStay.subscribe(gameObject, onHeadCollision);
+      wheelieState.subscribe(gameObject, onWheelieIn);
+    }
 
     #region Wheel positions locking
 

@@ -5,7 +5,7 @@ using Assets.Code.Cars;
 using Assets.Code.Cars.Customizable;
 using Assets.Code.Configuration;
 using Assets.Code.Init;
-using Assets.Code.Init.ModelsInitPart;
+using static Assets.Code.Init.ModelsInitPart;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;

@@ -79,7 +79,7 @@ namespace Assets.Code.Cars
 
       public Init(
         SkateboardAnimations backing, IRxVal<bool> goPressed, IRxVal<bool> isRailing, 
-        IObservable<Unit> obstacleHit, IRxVal<float> velocity, IRxVal<bool> isInvulnerable
+        com.beltelor.TLPLib.Reactive.IObservable<Unit> obstacleHit, IRxVal<float> velocity, IRxVal<bool> isInvulnerable
       ) {
         _backing = backing;
         _goPressed = goPressed;

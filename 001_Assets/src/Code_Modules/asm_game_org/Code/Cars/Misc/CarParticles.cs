@@ -1,4 +1,3 @@
-using Assets.Code.Cars.Forwarded;
 using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;
 using UnityEngine;
