@@ -90,7 +90,7 @@ namespace Code.Blocks {
     }
 
     readonly Subject<BlockGridChange> _blockChanges = new Subject<BlockGridChange>();
-    public IObservable<BlockGridChange> blockChanges => _blockChanges;
+    public com.beltelor.TLPLib.Reactive.IObservable<BlockGridChange> blockChanges => _blockChanges;
 
     public Option<Block> getBlock(Point2D point) => _blocks.get(point);
 

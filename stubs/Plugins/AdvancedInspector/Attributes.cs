@@ -54,6 +54,26 @@ namespace AdvancedInspector {
   public class HelpAttribute : Attribute {
     public HelpAttribute(HelpType type, string message) { }
     public HelpAttribute(HelpType type, HelpPosition position, string message) { }
+    /// <summary>The help comes from the named method of the inspected object, which gives a HelpItem (null: none).</summary>
+    public HelpAttribute(string methodName) { }
+    public HelpPosition Position { get; set; }
+  }
+
+  /// <summary>A help box a method gives to a Help attribute.</summary>
+  public class HelpItem {
+    public readonly HelpType type;
+    public readonly string message;
+
+    public HelpItem(HelpType type, string message) {
+      this.type = type;
+      this.message = message;
+    }
+  }
+
+  /// <summary>Shows an enum field as a list of values, or as flags to tick when masked.</summary>
+  [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+  public class EnumAttribute : Attribute {
+    public EnumAttribute(bool masked) { }
   }
 
   [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]

@@ -76,5 +76,6 @@ namespace com.beltelor.TLPLib.Functional {
   public static class Option {
     public static Option<A> Some<A>(A a) => new Option<A>(a);
     public static A getOrElse<A>(Option<A> opt, A orElse) => opt.getOrElse(orElse);
+    public static Option<A> flatten<A>(this Option<Option<A>> opt) => opt.flatMap(a => a);
   }
 }

@@ -3,19 +3,25 @@ using System;
 
 namespace com.beltelor.TLPLib.Functional {
   public struct Try<A> {
-    readonly A value;
+    readonly A _value;
     readonly Exception _exception;
 
     public Try(A value) {
-      this.value = value;
+      _value = value;
       _exception = null;
     }
 
     public Try(Exception exception) {
-      value = default;
+      _value = default;
       _exception = exception;
     }
 
+    public Option<A> value => _exception == null ? F.some(_value) : Option<A>.None;
     public Option<Exception> exception => _exception == null ? Option<Exception>.None : F.some(_exception);
+
+    public bool exceptionOut(out Exception exception) {
+      exception = _exception;
+      return _exception != null;
+    }
   }
 }

@@ -10,6 +10,11 @@ namespace UnityEngine {
     [SerializeField] float _mass = 1f;
     [SerializeField] float _inertia = 1f;
     public Vector2 velocity { get; set; }
+    /// <summary>The body's place in the world: its object's position.</summary>
+    public Vector2 position {
+      get => transform.position;
+      set => transform.position = new Vector3(value.x, value.y, transform.position.z);
+    }
     /// <summary>Degrees per second.</summary>
     public float angularVelocity { get; set; }
     public float mass { get => _mass; set => _mass = value; }
@@ -48,6 +53,12 @@ namespace UnityEngine {
     [SerializeField] Vector2 _size = Vector2.one;
     public Vector2 size { get => _size; set => _size = value; }
     protected override Vector3 localSize => _size;
+  }
+
+  public class CircleCollider2D : Collider2D {
+    [SerializeField] float _radius = 0.5f;
+    public float radius { get => _radius; set => _radius = value; }
+    protected override Vector3 localSize => new Vector2(2 * _radius, 2 * _radius);
   }
 
   /// <summary>A contact between two colliders; gameObject, collider and rigidbody are the other side's.</summary>

@@ -3,10 +3,13 @@ namespace UnityEngine {
   /// <summary>The 2D scene queries, answered from the bounds of the active colliders.</summary>
   public static class Physics2D {
     /// <summary>The active colliders whose bounds reach within radius of the point.</summary>
-    public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) {
+    public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) => OverlapCircleAll(point, radius, ~0);
+
+    /// <summary>The active colliders on the given layers whose bounds reach within radius of the point.</summary>
+    public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask) {
       var found = new System.Collections.Generic.List<Collider2D>();
       foreach (var c in Object.FindObjectsOfType<Collider2D>()) {
-        if (!c.enabled) continue;
+        if (!c.enabled || (layerMask & 1 << c.gameObject.layer) == 0) continue;
         var b = c.bounds;
         var closest = new Vector2(Mathf.Clamp(point.x, b.min.x, b.max.x), Mathf.Clamp(point.y, b.min.y, b.max.y));
         if ((closest - point).sqrMagnitude <= radius * radius) found.Add(c);

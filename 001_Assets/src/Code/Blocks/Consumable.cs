@@ -1,5 +1,4 @@
 using System;
-using Code.Scene.GridWorld;
 using com.beltelor.TLPLib.Concurrent;
 using JetBrains.Annotations;
 

@@ -1,4 +1,5 @@
 using System;
+using com.beltelor.TLPLib.Functional;
 using JetBrains.Annotations;
 using UnityEngine;
 
@@ -9,5 +10,7 @@ namespace Code.Blocks {
     [SerializeField, NotNull] Sprite _visual;
 
     public Sprite visual => _visual;
+    /// <summary>How the shop sells it piece by piece; None for what is only upgraded.</summary>
+    public virtual Option<Purchasable> asPurchasable => Option<Purchasable>.None;
   }
 }

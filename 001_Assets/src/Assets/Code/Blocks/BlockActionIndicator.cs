@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using AdvancedInspector;
 using Code.Blocks.MinecraftUpgradables;
-using Assets.Code.Screens.PlayUI.MinecraftPlayUI.Init;
+using static Assets.Code.Screens.PlayUI.MinecraftPlayUI.Init;
 using Assets.modules.code_events.Events;
 using com.beltelor.TLPLib.Components.Forwarders;
 using com.beltelor.TLPLib.Components.Interfaces;
@@ -172,9 +172,9 @@ namespace Code.Blocks {
 
                 public ToolIndicatorData(
                     IDisposableTracker tracker,
-                    IObservable<Option<LoadingFinishedInit.MiningInteraction>> miningInteractionOpt,
-                    IObservable<Unit> stopAnimations,
-                    IObserver<Unit> miningAnimationEnd,
+                    com.beltelor.TLPLib.Reactive.IObservable<Option<LoadingFinishedInit.MiningInteraction>> miningInteractionOpt,
+                    com.beltelor.TLPLib.Reactive.IObservable<Unit> stopAnimations,
+                    com.beltelor.TLPLib.Reactive.IObserver<Unit> miningAnimationEnd,
                     MiningTools.MiningTool miningTool,
                     UpgradeModel<MiningSpeedData, MiningSpeedDataWithPrice> upgradeModel,
                     VisualMineEffect effect
@@ -211,7 +211,7 @@ namespace Code.Blocks {
             public Init(
                 BlockActionIndicator backing,
                 MinecraftUpgradeModels upgradeModels,
-                IObservable<Option<LoadingFinishedInit.MiningInteraction>> miningInteractionOpt
+                com.beltelor.TLPLib.Reactive.IObservable<Option<LoadingFinishedInit.MiningInteraction>> miningInteractionOpt
             ) {
                 this.backing = backing;
 

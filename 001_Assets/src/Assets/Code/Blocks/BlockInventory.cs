@@ -39,7 +39,7 @@ namespace Code.Blocks {
             readonly Dictionary<BlockType, SlotData> blocksOwned = new Dictionary<BlockType, SlotData>();
             readonly IRxRef<Option<BlockType>> _currentlySelectedBlockType = RxRef.a(Option<BlockType>.None);
             readonly Subject<Unit> anyCarouselItemClicked = new Subject<Unit>();
-            public readonly IObservable<Unit> inventoryTouch;
+            public readonly com.beltelor.TLPLib.Reactive.IObservable<Unit> inventoryTouch;
             readonly IRxVal<bool> allowCarouselToMove;
 
             BlockInventoryData blockInventoryData(Fn<BlockType, bool> predicate) =>
@@ -52,6 +52,8 @@ namespace Code.Blocks {
                 );
             public BlockInventoryData simpleBlocksData() =>
                 blockInventoryData(blockType => !consumables.blockTypes.Contains(blockType));
+            public BlockInventoryData purchasablesData() =>
+                blockInventoryData(blockType => consumables.blockTypes.Contains(blockType));
             public IRxVal<Option<BlockType>> currentlySelectedBlockType => _currentlySelectedBlockType;
 
             public Init(

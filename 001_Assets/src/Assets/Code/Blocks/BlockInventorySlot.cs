@@ -15,9 +15,9 @@ namespace Code.Blocks {
         [SerializeField, NotNull] Text blockCountText;
         [SerializeField, NotNull] UIClickForwarder clickForwarder;
 
-        IObservable<Option<BlockType>> __clickedOn;
+        com.beltelor.TLPLib.Reactive.IObservable<Option<BlockType>> __clickedOn;
 
-        public IObservable<Option<BlockType>> clickedOn =>
+        public com.beltelor.TLPLib.Reactive.IObservable<Option<BlockType>> clickedOn =>
             __clickedOn ?? (__clickedOn = clickForwarder.onClick.map(_ => type));
 
         [SerializeField, NotNull] ToggleBinding _border;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Immutable;
 using System.Linq;
 using Assets.Code;
-using Assets.Code.Data;
 using Assets.Code.Screens;
 using Assets.Code.Screens.PlayUI;
 using Assets.Code.Utils;

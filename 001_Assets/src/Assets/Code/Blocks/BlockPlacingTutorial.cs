@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Assets.modules.code_events;
+using Events = Assets.modules.code_events.Events;
 using com.beltelor.TLPLib.Collection;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Data;

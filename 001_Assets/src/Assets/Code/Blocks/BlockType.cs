@@ -5,7 +5,6 @@ using com.beltelor.TLPLib.unity_serialization;
 using com.beltelor.TLPLib.validations;
 using JetBrains.Annotations;
 using UnityEngine;
-using UnityEngine.Rendering;
 using UnityEngine.Serialization;
 using AdvancedInspector;
 

@@ -1,7 +1,6 @@
 using System.Collections.Immutable;
 using AdvancedInspector;
 using Assets.modules.code_events.Events;
-using Code.Misc;
 using com.beltelor.TLPLib.Components.Interfaces;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Extensions;

@@ -203,7 +203,7 @@ namespace Assets.Code.Blocks {
               {
                 // Show free text if needed 
                 backing.purchasePrice.text = 
-                  (maybeState.exists(ShopTutorialTrigger.Init.State.SpawnStage) ||
+                  (maybeState.exists(ShopTutorialTrigger.Init.State.PurchaseStage) ||
                    maybeState.exists(ShopTutorialTrigger.Init.State.SelectStage))
                     ? "<size=50>Free</size>"
                     : purchasable.purchasePrice.s();
@@ -259,11 +259,11 @@ namespace Assets.Code.Blocks {
       }
 
       readonly Subject<Unit> _notEnoughMoneyForPurchasing = new Subject<Unit>();
-      public IObservable<Unit> notEnoughMoneyForPurchasing => 
+      public com.beltelor.TLPLib.Reactive.IObservable<Unit> notEnoughMoneyForPurchasing => 
         _notEnoughMoneyForPurchasing;
       
       readonly Subject<Consumable> _purchasedConsumable = new Subject<Consumable>();
-      public IObservable<Consumable> purchasedConsumable =>
+      public com.beltelor.TLPLib.Reactive.IObservable<Consumable> purchasedConsumable =>
         _purchasedConsumable;
     }
   }

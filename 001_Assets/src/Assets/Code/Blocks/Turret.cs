@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using AdvancedInspector;
 using Assets.modules.code_events.Events;
-using Code.Ui.Dialogs;
 using com.beltelor.TLPLib.Components.dispose;
 using com.beltelor.TLPLib.Components.Forwarders;
 using com.beltelor.TLPLib.Components.Interfaces;

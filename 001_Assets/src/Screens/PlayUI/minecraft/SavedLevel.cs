@@ -3,8 +3,8 @@ using System.Collections.Immutable;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Functional;
 using Code.Blocks;
-using Code.Blocks.Creature;
-using Code.Blocks.DayCycle;
+using static Code.Blocks.Creature;
+using static Code.Blocks.DayCycle;
 using UnityEngine;
 using static com.beltelor.TLPLib.Data.SerializedRW;
 

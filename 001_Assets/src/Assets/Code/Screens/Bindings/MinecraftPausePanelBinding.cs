@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using Assets.Code.Blocks;
-using Assets.Code.Init.ScreensInitPart;
+using static Assets.Code.Init.ScreensInitPart;
 using Assets.Code.Models;
 using Assets.Code.Screens.Events;
 using Assets.Code.Screens.enums;
@@ -83,7 +83,7 @@ namespace Assets.Code.Screens.Bindings
         {
             private readonly MinecraftPausePanelBinding backing;
             public readonly PausePanelBinding pausePanelBinding;
-            public IObservable<Consumable> purchasedConsumable =>
+            public com.beltelor.TLPLib.Reactive.IObservable<Consumable> purchasedConsumable =>
                 upgradesAndConsumables.purchasedConsumable;
             [NotNull] public readonly MinecraftUpgradesAndConsumablesBinding.Init upgradesAndConsumables;
             private readonly GameCoinsModel gameCoins;
@@ -92,7 +92,7 @@ namespace Assets.Code.Screens.Bindings
 
             public CanvasSortingLayer tint => backing.tint;
 
-            public IObservable<Unit> mapButtonClick => backing.mapButton.onClick;
+            public com.beltelor.TLPLib.Reactive.IObservable<Unit> mapButtonClick => backing.mapButton.onClick;
 
             public void Dispose()
             {
@@ -104,7 +104,7 @@ namespace Assets.Code.Screens.Bindings
             public Init(
                 MinecraftPausePanelBinding backing, MinecraftUpgradeModels upgradeModels, IScreen<ScreensEnum> playScreen,
                 BuyCoinsDialog createBuyCoinsDialog, GameCoinsModel gameCoins,
-                IRxVal<bool> showNoAdsButton, IObserver<ScreenEvent> eventStream, Option<ITLPIAB> iab,
+                IRxVal<bool> showNoAdsButton, com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream, Option<ITLPIAB> iab,
                 Option<ShopTutorialTrigger.ShopTutorialParams> maybeShopTutorialParams,
                 BlockGridManager blockGridManager, PrefVal<bool> shopTutorialFinished
             )

@@ -1,6 +1,6 @@
 using AdvancedInspector;
 using Assets.Code.Cars;
-using Assets.Code.Init.ScreensInitPart;
+using static Assets.Code.Init.ScreensInitPart;
 using Assets.Code.Models;
 using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.Dialog;
@@ -11,6 +11,7 @@ using Assets.Code.Utils;
 using Assets.modules.code_events.Events;
 using Assets.modules.screen_controller;
 using Code.Blocks;
+using MinecraftUpgradables = Code.Blocks.MinecraftUpgradables;
 using com.beltelor.LORVARELGame.Components.Controller;
 using com.beltelor.LORVARELGame.tlpiab;
 using com.beltelor.TLPLib.Components;
@@ -202,7 +203,7 @@ namespace Assets.Code.Screens.PlayUI {
           shopTutorialFinished.strict.zip(maybeShopTutorial
             .map(_ => _.state).extract(),
             (tutorialFinished, maybeShopState) =>
-              tutorialFinished || maybeShopState.fold(false, _state => _state != ShopTutorialTrigger.Init.State.NotStarted)
+              tutorialFinished || maybeShopState.fold(false, _state => _state != ShopTutorialTrigger.Init.State.Disabled)
           ).subscribe(tracker, backing.backing.shopIcon.SetActive);
 
           foreach (var shopTutorial in maybeShopTutorial) {
@@ -235,7 +236,7 @@ namespace Assets.Code.Screens.PlayUI {
           var optionalLevelData = maybeLevelSerializationModel
             .flatMap(savedLevelModel => savedLevelModel.level);
           var dayCycleState = optionalLevelData.fold(
-            DayCycle.State.Yellow, 
+            DayCycle.defaultDayCycleState, 
             _=>_.dayCycleState
           );
           var dayCycle = new DayCycle(

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Immutable;
 using System.Linq;
 using Code.Blocks;
-using Code.Blocks.BlockInventory;
-using Code.Blocks.DayCycle;
+using static Code.Blocks.BlockInventory;
+using static Code.Blocks.DayCycle;
 using com.beltelor.TLPLib.caching;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Data;
@@ -32,7 +32,7 @@ namespace Assets.Code.Screens.PlayUI.minecraft {
         Option<SavedLevel>.None
       );
       savedInventory = PrefVal.player.custom(
-        "minecraft-exploration-worlds-inventory", BlockInventoryData.empty, inventoryRW:inventoryRW
+        "minecraft-exploration-worlds-inventory", BlockInventoryData.empty, rw: inventoryRW
       );
     }
 
@@ -60,7 +60,7 @@ namespace Assets.Code.Screens.PlayUI.minecraft {
         blocks: blocks, 
         creatures: creatures, 
         dayCycleState: dayCycleState,
-        normalizedCarPosition: died ? F.none_ : carPosition.some()
+        playerPosition: died ? F.none_ : carPosition.some()
       );
 
       var err = savedLevelCache.store(savedLevel.some());

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using Code.Blocks.MinecraftUpgradables;
 using com.beltelor.TLPLib.Concurrent;
