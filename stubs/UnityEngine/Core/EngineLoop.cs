@@ -69,6 +69,7 @@ namespace UnityEngine.StandIn {
       SceneManagement.SceneManager.reset();
       Keyboard.downFrame.Clear();
       Mouse.reset();
+      Accelerometer.acceleration = new Vector3(0, 0, -1);
       platform = RuntimePlatform.LinuxPlayer;
       onReset?.Invoke();
     }

@@ -7,6 +7,8 @@ namespace UnityEngine {
     public static bool GetKeyDown(KeyCode key) => Keyboard.downFrame.TryGetValue(key, out var frame) && frame == Time.frameCount;
 
     public static Vector3 mousePosition => Mouse.position;
+    /// <summary>The device's acceleration in g, as the stand-in's Accelerometer holds it.</summary>
+    public static Vector3 acceleration => Accelerometer.acceleration;
     public static bool GetMouseButtonDown(int button) => button == 0 && Mouse.downFrame == Time.frameCount;
     public static bool GetMouseButton(int button) => button == 0 && Mouse.held;
     public static bool GetMouseButtonUp(int button) => button == 0 && Mouse.upFrame == Time.frameCount;

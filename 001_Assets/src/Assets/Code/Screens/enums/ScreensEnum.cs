@@ -22,6 +22,9 @@ namespace Assets.Code.Screens.enums {
     MiniGameMemory,
     MiniGameBalloonPopping,
     MiniGameColoring,
-    MiniGameColoringBook
+    MiniGameColoringBook,
+    WorldUnlock,
+    NoAds,
+    FinishedAllLevels
   }
 }
