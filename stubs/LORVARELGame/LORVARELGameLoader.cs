@@ -1,10 +1,21 @@
 // Replacement of the framework's game loader, its config stage: the configs the game starts with. There is no
 // config server, so the remote config text is None and the defaults the game ships are used. Given text (a JSON
 // document with a "common" and a "game" part) is parsed; a part that can't be read falls back to its default and
-// the error is logged.
+// the error is logged. The framework's own config and the cross-promotion config have no server either: their parts
+// start (tryInit) with what the framework ships: no links and no promoted games. The ads part starts with the
+// framework's config; it has the ad networks that config sets up, none so far, so no ad is ever ready.
+using System;
+using System.Collections.Immutable;
+using com.beltelor.LORVARELGame.AdNetworks;
+using com.beltelor.LORVARELGame.Analytics;
+using com.beltelor.LORVARELGame.Configuration;
+using com.beltelor.LORVARELGame.Init;
+using com.beltelor.LORVARELGame.lorvarel_adnet.views;
 using com.beltelor.TLPLib.Configuration;
+using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Logger;
+using com.beltelor.TLPLib.Utilities;
 
 namespace com.beltelor.LORVARELGame {
   public static class LORVARELGameLoader {
@@ -20,7 +31,32 @@ namespace com.beltelor.LORVARELGame {
 
     public class ParseConfigsStageResult<Common, Game> {
       public readonly ImmediateConfigs<Common, Game> immediateConfigs;
+      public readonly IDelayedInitSubsystem<LORVARELConfig> lorvarelCfgSubsystem =
+        new DelayedInitSubsystem<LORVARELConfig>(() => F.some(new LORVARELConfig(new LORVARELConfig.Links(""))));
+      public readonly IDelayedInitSubsystem<TLPXPromoConfig> lorvarelXPromoCfgSubsystem =
+        new DelayedInitSubsystem<TLPXPromoConfig>(() => F.some(new TLPXPromoConfig(
+          ImmutableArray<XPromoGridButtonSettings>.Empty, new TLPXPromoSharedConfig(new Url("")))
+        ));
+
       public ParseConfigsStageResult(ImmediateConfigs<Common, Game> immediateConfigs) { this.immediateConfigs = immediateConfigs; }
+
+      /// <summary>The ads part: it starts once the framework's config is there (starting that part too), in the mode
+      /// the game gives.</summary>
+      public IDelayedInitSubsystem<LORVARELAds> initLORVARELAds(
+        LORVARELGame game, ITiming timing, AdTargetingData targetingData,
+        LazyVal<LORVARELAdNetBannerAdView> bannerView, LazyVal<LORVARELAdNetInterstitialAdView> interstitialView,
+        ILog log, LORVARELAnalytics analytics, Fn<OperationMode> mode
+      ) => new DelayedInitSubsystem<LORVARELAds>(() =>
+        lorvarelCfgSubsystem.tryInit().map(cfg => {
+          var ads = new LORVARELAds(
+            ImmutableArray<AdNetworkProvider.IFactory>.Empty,
+            new AdNetworkProvider.InitData(cfg, new AdNetworkProvider.Deps(targetingData))
+          );
+          ads.mode.value = mode();
+          if (log.isDebug()) log.debug($"LORVARELAds started in {ads.mode.value} mode");
+          return ads;
+        })
+      );
     }
 
     public static ParseConfigsStageResult<Common, Game> parseConfigs<Common, Game>(

@@ -7,6 +7,8 @@ namespace com.beltelor.TLPLib.Data {
 
     public static Url operator +(Url url, string path) => new Url(url.url + path);
 
+    public static explicit operator string(Url url) => url.url;
+
     public override string ToString() => url;
   }
 }

@@ -1,9 +1,9 @@
-// Replacement of the library's AudioPlayer: plays sounds on audio sources of its own hidden object, a free source
+// The game's AudioPlayer, beside its Audio: plays sounds on audio sources of its own hidden object, a free source
 // for each sound (another is added when all are playing).
 using System.Linq;
 using UnityEngine;
 
-namespace com.beltelor.TLPLib.Data {
+namespace Assets.Code.Utils {
   public static class AudioPlayer {
     static GameObject holder;
 

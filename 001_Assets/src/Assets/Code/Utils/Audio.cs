@@ -1,8 +1,9 @@
-// Replacement of the library's Audio: a sound clip with the volume to play it at, set up in the editor.
+// The game's Audio (Assets.Code.Utils, as ScreensInitPartArgs names it): a sound clip with the volume to play it at,
+// set up in the editor.
 using System;
 using UnityEngine;
 
-namespace com.beltelor.TLPLib.Data {
+namespace Assets.Code.Utils {
   [Serializable]
   public class Audio {
     [SerializeField] AudioClip _clip;
