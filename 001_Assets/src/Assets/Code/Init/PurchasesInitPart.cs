@@ -6,7 +6,7 @@ using Assets.Code.Models;
 using Assets.Code.Screens;
 using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Factories;
-using Assets.Code.Screens.ParentalGateScreen;
+using static Assets.Code.Screens.ParentalGateScreen;
 using Assets.Code.Screens.Unlock;
 using Assets.Code.Screens.WorldSelectScreen;
 using Assets.Code.UI;

@@ -8,7 +8,6 @@ using com.beltelor.TLPLib.Components.dispose;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Reactive;
-using Pony.Code.Screens.Forwarded;
 
 namespace Assets.Code.Init {
   public class PurchasesInitPartPony : PurchasesInitPart {
