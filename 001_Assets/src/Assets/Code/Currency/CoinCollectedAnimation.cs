@@ -1,23 +1,22 @@
+using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Tween.fun_tween;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace Assets.Code.Currency {
-  /// <summary>The "+N" that rises from a coin picked up in a level and fades away.</summary>
+  /// <summary>"+N" shown where coins were collected: it rises and fades out.</summary>
   public class CoinCollectedAnimation : MonoBehaviour {
-    [SerializeField, NotNull] Text _valueText;
-    [SerializeField] Vector3 _rise = Vector3.up;
+    [SerializeField, NotNull] Text _value;
+    [SerializeField] Vector3 _rise = new Vector3(0, 2, 0);
 
-    /// <summary>Shows <paramref name="value"/> at <paramref name="spawnIn"/>; the animation rises and fades out in
-    /// <paramref name="duration"/> seconds once played.</summary>
-    public TweenTimeline.Builder showAnimation(Vector3 spawnIn, uint value, float duration) {
-      gameObject.SetActive(true);
-      transform.position = spawnIn;
-      _valueText.text = $"+{value}";
+    public TweenTimeline.Builder showAnimation(Vector3 position, uint valueToAdd, float duration) {
+      _value.text = $"+{valueToAdd}";
+      _value.applyAlpha(1);
+      transform.position = position;
       return TweenTimeline.builder()
-        .insert(0, Tweener.tweenPosition(transform, spawnIn, spawnIn + _rise, Eases.quadOut, duration))
-        .insert(0, Tweener.tweenColorAlpha(_valueText, 1, 0, Eases.quadIn, duration));
+        .insert(0, Tweener.tweenPosition(transform, position, position + _rise, Eases.quadOut, duration))
+        .insert(duration / 2, Tweener.tweenColorAlpha(_value, 1, 0, Eases.linear, duration / 2));
     }
   }
 }
