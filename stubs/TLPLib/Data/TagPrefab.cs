@@ -16,6 +16,6 @@ namespace com.beltelor.TLPLib.Data {
 
   public static class TagPrefab {
     /// <summary>A tag prefab made in code for <paramref name="prefab"/>.</summary>
-    public static TagPrefab<A> a<A>(A prefab) where A : Object => TagPrefab<A>.create(prefab);
+    public static TagPrefab<A> a<A>(this A prefab) where A : Object => TagPrefab<A>.create(prefab);
   }
 }

@@ -9,6 +9,10 @@ namespace com.beltelor.TLPLib.Extensions {
       return component ? component : go.AddComponent<A>();
     }
 
+    /// <summary>The first component of this type on the object or under it, inactive ones too when asked.</summary>
+    public static A getComponentInChildren<A>(this GameObject go, bool includeInactive) where A : Component =>
+      go.GetComponentInChildren<A>(includeInactive);
+
     /// <summary>Puts the object and everything under it on the layer.</summary>
     public static void setLayerRecursively(this GameObject go, int layer) {
       go.layer = layer;

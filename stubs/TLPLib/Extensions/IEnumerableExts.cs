@@ -16,6 +16,20 @@ namespace com.beltelor.TLPLib.Extensions {
     public static string mkStringEnum<A>(this IEnumerable<A> enumerable, string separator, string start = "[", string end = "]") =>
       start + string.Join(separator, enumerable.Select(a => a?.ToString() ?? "null")) + end;
 
+    /// <summary>The elements as text, between <paramref name="start"/> and <paramref name="end"/>.</summary>
+    public static string mkString<A>(this IEnumerable<A> enumerable, string separator, string start = "[", string end = "]") =>
+      enumerable.mkStringEnum(separator, start, end);
+
+    /// <summary>The entries as a dictionary (a key given twice is an error).</summary>
+    public static Dictionary<K, V> toDict<K, V>(this IEnumerable<KeyValuePair<K, V>> entries) {
+      var dict = new Dictionary<K, V>();
+      foreach (var kv in entries) dict.Add(kv.Key, kv.Value);
+      return dict;
+    }
+
+    /// <summary>The elements followed by one more.</summary>
+    public static IEnumerable<A> Concat<A>(this IEnumerable<A> enumerable, A a) => Enumerable.Concat(enumerable, new[] { a });
+
     /// <summary>The first element that matches, None when none does.</summary>
     public static Option<A> find<A>(this IEnumerable<A> enumerable, Func<A, bool> predicate) {
       foreach (var a in enumerable)

@@ -7,5 +7,7 @@ namespace com.beltelor.TLPLib.Extensions {
     public static A getOrNull<A>(this Option<A> opt) where A : class => opt.isSome ? opt.__unsafeGetValue : null;
     /// <summary>map with the library's own function delegate.</summary>
     public static Option<B> map<A, B>(this Option<A> opt, Fn<A, B> f) => opt.map(a => f(a));
+    /// <summary>The value as a sequence of none or one element.</summary>
+    public static System.Collections.Generic.IEnumerable<A> asEnum<A>(this Option<A> opt) => opt;
   }
 }

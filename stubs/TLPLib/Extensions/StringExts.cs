@@ -9,5 +9,9 @@ namespace com.beltelor.TLPLib.Extensions {
 
     /// <summary>The string, or None when it is null or empty.</summary>
     public static Option<string> nonEmptyOpt(this string s) => string.IsNullOrEmpty(s) ? Option<string>.None : F.some(s);
+
+    public static bool isNullOrEmpty(this string s) => string.IsNullOrEmpty(s);
+    /// <summary>Whether it starts or ends with white space.</summary>
+    public static bool isTrimmable(this string s) => s.Trim().Length != s.Length;
   }
 }

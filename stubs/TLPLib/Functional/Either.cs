@@ -49,6 +49,10 @@ namespace com.beltelor.TLPLib.Functional {
       else onRight(_right);
     }
 
+    /// <summary>The left or the right value mapped by its own function.</summary>
+    public Either<C, D> map<C, D>(Func<A, C> onLeft, Func<B, D> onRight) =>
+      isLeft ? new Either<C, D>(onLeft(_left)) : new Either<C, D>(onRight(_right));
+
     public Either<A, C> mapRight<C>(Func<B, C> f) =>
       isLeft ? new Either<A, C>(_left) : new Either<A, C>(f(_right));
     public Either<A, C> flatMapRight<C>(Func<B, Either<A, C>> f) => isLeft ? new Either<A, C>(_left) : f(_right);

@@ -20,7 +20,12 @@ namespace com.beltelor.TLPLib.Functional {
     public static These<A, B> these<A, B>(A a, B b) => new These<A, B>(a, some(b));
     public static These<A, B> thiz<A, B>(A a) => new These<A, B>(a, Option<B>.None);
 
-    public static LazyVal<A> lazy<A>(Func<A> get) => new LazyVal<A>(get);
+    public static LazyVal<A> lazy<A>(Func<A> get) => new LazyValImpl<A>(get);
+    /// <summary>Or as a function value.</summary>
+    public static bool or2(bool a, bool b) => a || b;
+    /// <summary>A dictionary entry.</summary>
+    public static System.Collections.Generic.KeyValuePair<K, V> kv<K, V>(K key, V value) =>
+      new System.Collections.Generic.KeyValuePair<K, V>(key, value);
 
     /// <summary>Runs the action, catching what it throws.</summary>
     public static Try<Unit> doTry(Action action) {

@@ -34,6 +34,7 @@ namespace com.beltelor.TLPLib.Functional {
     public A getOrElse(Func<A> orElse) => isSome ? value : orElse();
     public A getOrThrow(Func<Exception> error) => isSome ? value : throw error();
     public Option<A> orElse(Func<Option<A>> other) => isSome ? this : other();
+    public Option<A> or(Option<A> other) => isSome ? this : other;
 
     public Option<B> map<B>(Func<A, B> f) => isSome ? new Option<B>(f(value)) : Option<B>.None;
     public Option<B> flatMap<B>(Func<A, Option<B>> f) => isSome ? f(value) : Option<B>.None;
@@ -61,6 +62,11 @@ namespace com.beltelor.TLPLib.Functional {
     public Either<A, R> toLeft<R>(Func<R> right) => isSome ? new Either<A, R>(value) : new Either<A, R>(right());
 
     public static implicit operator Option<A>(None _) => None;
+
+    /// <summary>With true/false, `a || b` is a when it is Some, else b.</summary>
+    public static Option<A> operator |(Option<A> a, Option<A> b) => a.isSome ? a : b;
+    public static bool operator true(Option<A> a) => a.isSome;
+    public static bool operator false(Option<A> a) => a.isNone;
 
     public IEnumerator<A> GetEnumerator() {
       if (isSome) yield return value;

@@ -19,6 +19,7 @@ namespace com.beltelor.TLPLib.unity_serialization {
     }
 
     public Option<A> value => _isSome ? F.some(_value) : F.none<A>();
+    public A __unsafeGetValue => _value;
     public bool isSome => _isSome;
     public bool isNone => !_isSome;
 

@@ -25,6 +25,7 @@ namespace UnityEngine {
       result.Clear();
       result.AddRange(GetComponentsInChildren<T>(includeInactive));
     }
+    public void GetComponentsInChildren<T>(System.Collections.Generic.List<T> result) => GetComponentsInChildren(false, result);
     public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
 
     public void SendMessage(string methodName) => _gameObject.SendMessage(methodName);

@@ -66,6 +66,8 @@ namespace UnityEngine {
     public static string persistentDataPath => EngineLoop.dataPath;
     /// <summary>The platform the player runs on: the stand-in's `EngineLoop.platform`.</summary>
     public static RuntimePlatform platform => EngineLoop.platform;
+    /// <summary>Always true: the stand-in only runs the game, there is no editor.</summary>
+    public static bool isPlaying => true;
     /// <summary>Opens the page in the browser: there is none, so it goes to the stand-in's OpenedURLs.</summary>
     public static void OpenURL(string url) => OpenedURLs.all.Add(url);
   }

@@ -54,6 +54,10 @@ namespace UnityEngine {
     /// <summary>Moves the object by a translation given in its own axes.</summary>
     public void Translate(Vector3 translation) => position += TransformDirection(translation);
 
+    /// <summary>Turns the object by Euler angles (degrees) about its own axes.</summary>
+    public void Rotate(float xAngle, float yAngle, float zAngle) =>
+      localRotation = localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
+
     public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
     public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
       var direction = worldPosition - position;

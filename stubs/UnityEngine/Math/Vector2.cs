@@ -26,6 +26,7 @@ namespace UnityEngine {
     public Vector2 normalized {
       get { var m = magnitude; return m > 1E-05f ? this / m : zero; }
     }
+    public void Normalize() => this = normalized;
 
     public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
     public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;

@@ -24,6 +24,34 @@ namespace UnityEngine {
       get => transform.eulerAngles.z;
       set => transform.rotation = Quaternion.Euler(0, 0, value);
     }
+    [SerializeField] float _gravityScale = 1f;
+    [SerializeField] bool _isKinematic, _freezeRotation;
+    [SerializeField] Vector2 _centerOfMass;
+    public float gravityScale { get => _gravityScale; set => _gravityScale = value; }
+    public bool isKinematic { get => _isKinematic; set => _isKinematic = value; }
+    public bool freezeRotation { get => _freezeRotation; set => _freezeRotation = value; }
+    /// <summary>In the body's own space.</summary>
+    public Vector2 centerOfMass { get => _centerOfMass; set => _centerOfMass = value; }
+
+    public void MoveRotation(float angle) => rotation = angle;
+
+    /// <summary>A force given in the body's own axes.</summary>
+    public void AddRelativeForce(Vector2 relativeForce) => AddForce(transform.TransformDirection(relativeForce));
+
+    /// <summary>Whether a collider of this body touches (its bounds meet) an active collider of another body or of
+    /// none on the given layers.</summary>
+    public bool IsTouchingLayers(int layerMask) {
+      foreach (var own in GetComponentsInChildren<Collider2D>()) {
+        if (!own.enabled || own.attachedRigidbody != this) continue;
+        foreach (var other in FindObjectsOfType<Collider2D>())
+          if (other.enabled && other.attachedRigidbody != this && (layerMask & 1 << other.gameObject.layer) != 0
+              && overlap(own.bounds, other.bounds)) return true;
+      }
+      return false;
+    }
+
+    static bool overlap(Bounds a, Bounds b) =>
+      a.min.x <= b.max.x && b.min.x <= a.max.x && a.min.y <= b.max.y && b.min.y <= a.max.y;
 
     public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
     public void AddForce(Vector2 force, ForceMode2D mode) =>

@@ -2,6 +2,9 @@
 namespace UnityEngine {
   /// <summary>The 2D scene queries, answered from the bounds of the active colliders.</summary>
   public static class Physics2D {
+    /// <summary>Whether raycasts hit trigger colliders.</summary>
+    public static bool queriesHitTriggers = true;
+
     /// <summary>The active colliders whose bounds reach within radius of the point.</summary>
     public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) => OverlapCircleAll(point, radius, ~0);
 
@@ -23,7 +26,7 @@ namespace UnityEngine {
       var dir = direction.normalized;
       var best = default(RaycastHit2D);
       foreach (var c in Object.FindObjectsOfType<Collider2D>()) {
-        if (!c.enabled || (layerMask & 1 << c.gameObject.layer) == 0) continue;
+        if (!c.enabled || (layerMask & 1 << c.gameObject.layer) == 0 || c.isTrigger && !queriesHitTriggers) continue;
         var b = c.bounds;
         float near = 0, far = distance;
         var normal = Vector2.zero;

@@ -4,6 +4,7 @@ using Assets.Code.Models;
 using com.beltelor.LORVARELGame.Data;
 using com.beltelor.TLPLib.Components.Interfaces;
 using com.beltelor.TLPLib.dispose;
+using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Reactive;
 using JetBrains.Annotations;

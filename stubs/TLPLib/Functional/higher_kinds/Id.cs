@@ -3,6 +3,7 @@ namespace com.beltelor.TLPLib.Functional.higher_kinds {
   public struct Id<A> : HigherKind<Id.W, A> {
     public readonly A a;
     public Id(A a) { this.a = a; }
+    public static implicit operator A(Id<A> id) => id.a;
     public override string ToString() => $"Id({a})";
   }
 

@@ -219,7 +219,7 @@ namespace Assets.Code
       }
 
       public Option<IEnumerable<Transform>> placementSpots(AccessoryType type) =>
-        placements.find(a => a.type == type).map(a => a.placementSpots);
+        placements.find(a => a.type == type).map<IEnumerable<Transform>>(a => a.placementSpots);
 
       public CarPartSlot getSlot() => 
         new CarPartSlot(placements.Select(a => a.type).ToArray());
