@@ -120,6 +120,10 @@ namespace Assets.Code
         rightWheelSprite = rightWheelOpt.value.map(go => go.EnsureComponent<WheelSprite>().init(
           baseCarWithWheels.rightWheel, baseCarWithWheels
         ));
+        foreach (var slots in baseCarWithWheels.motoCharacterSlots.value)
+        foreach (var cpSprite in currentlySpawnedParts)
+        foreach (var rider in cpSprite.motoCharacterBinding.value)
+          slots.init(slots, rider);
       }
       foreach (var cpSprite in currentlySpawnedParts) cpSprite.init();
     }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using AdvancedInspector;
 using Assets.Code.Utils;
-using com.beltelor.TLPLib.data_structs;
 using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Reactive;
