@@ -12,6 +12,8 @@ namespace com.beltelor.TLPLib.Collection {
 
   public static class NonEmpty {
     /// <summary>Some when the collection has elements, None when it is empty.</summary>
+    public static A head<A>(this NonEmpty<ImmutableArray<A>> nonEmpty) => nonEmpty.a[0];
+
     public static Option<NonEmpty<A[]>> toNonEmpty<A>(this A[] array) =>
       array.Length == 0 ? F.none<NonEmpty<A[]>>() : F.some(new NonEmpty<A[]>(array));
     public static Option<NonEmpty<ImmutableArray<A>>> toNonEmpty<A>(this ImmutableArray<A> array) =>

@@ -8,14 +8,23 @@ using UnityEngine;
 namespace com.beltelor.TLPLib.Concurrent {
   public struct CoroutineInterval : IEnumerable<Percentage> {
     readonly Duration duration;
+    readonly TimeContext timeContext;
 
-    public CoroutineInterval(Duration duration) { this.duration = duration; }
+    /// <summary>On the game's time.</summary>
+    public CoroutineInterval(Duration duration) : this(duration, null) { }
+
+    public CoroutineInterval(Duration duration, TimeContext timeContext) {
+      this.duration = duration;
+      this.timeContext = timeContext;
+    }
+
+    float now => timeContext?.passedSeconds ?? Time.time;
 
     public IEnumerator<Percentage> GetEnumerator() {
-      var start = Time.time;
+      var start = now;
       var seconds = duration.seconds;
-      while (Time.time - start < seconds)
-        yield return new Percentage(Mathf.Clamp01((Time.time - start) / seconds));
+      while (now - start < seconds)
+        yield return new Percentage(Mathf.Clamp01((now - start) / seconds));
     }
 
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

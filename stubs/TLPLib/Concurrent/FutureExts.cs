@@ -17,6 +17,9 @@ namespace com.beltelor.TLPLib.Concurrent {
     public static IRxVal<A> toRxVal<A>(this Future<IRxVal<A>> future, A whileNotCompleted) =>
       future.toRxVal().flatMap(opt => opt.getOrElse(RxVal.cached(whileNotCompleted)));
 
+    public static Future<A[]> sequence<A>(this System.Collections.Generic.IEnumerable<Future<A>> futures) =>
+      Future.sequence(futures);
+
     /// <summary>None at once when there is no future, else the future's value as Some.</summary>
     public static Future<Option<A>> extract<A>(this Option<Future<A>> opt) =>
       opt.fold(Future.successful(Option<A>.None), f => f.map(F.some));
@@ -24,7 +27,8 @@ namespace com.beltelor.TLPLib.Concurrent {
     /// <summary>The value of a Some; a None never completes.</summary>
     public static Future<A> extract<A>(this Future<Option<A>> future) => future.collect(a => a);
 
-    static IRxVal<B> toRxVal<A, B>(this Future<A> future, B whileNotCompleted, System.Func<A, B> mapper) {
+    /// <summary>Its value mapped once the future completes, <paramref name="whileNotCompleted"/> before.</summary>
+    public static IRxVal<B> toRxVal<A, B>(this Future<A> future, B whileNotCompleted, System.Func<A, B> mapper) {
       var rx = RxRef.a(whileNotCompleted);
       future.onComplete(a => rx.value = mapper(a));
       return rx;

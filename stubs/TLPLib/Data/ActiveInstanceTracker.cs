@@ -9,6 +9,9 @@ namespace com.beltelor.TLPLib.Data {
     readonly List<A> active = new List<A>();
     readonly List<(Action<A> onEnabled, Action<A> onDisabled)> watchers = new List<(Action<A>, Action<A>)>();
 
+    /// <summary>The instances enabled now (the tracker's own list: read it, do not keep it).</summary>
+    public IReadOnlyList<A> __unsafe__active => active;
+
     public void onEnable(A a) {
       if (active.Contains(a)) return;
       active.Add(a);

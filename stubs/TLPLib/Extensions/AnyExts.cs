@@ -21,5 +21,8 @@ namespace com.beltelor.TLPLib.Extensions {
     public static B mapVal<A, B>(this A a, System.Func<A, B> f) => f(a);
     /// <summary>Says that the value was made for what making it does (a request sent, a binding set up): it is dropped.</summary>
     public static void forSideEffects<A>(this A a) { }
+
+    /// <summary>Some of the value when the condition holds, else None.</summary>
+    public static Option<A> opt<A>(this bool condition, A value) => condition ? F.some(value) : Option<A>.None;
   }
 }

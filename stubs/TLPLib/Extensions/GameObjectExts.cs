@@ -1,4 +1,5 @@
 // Replacement of the library's extensions on GameObject.
+using com.beltelor.TLPLib.Functional;
 using UnityEngine;
 
 namespace com.beltelor.TLPLib.Extensions {
@@ -10,6 +11,12 @@ namespace com.beltelor.TLPLib.Extensions {
     }
 
     /// <summary>Puts the object and everything under it on the layer.</summary>
+    /// <summary>The object's component of that type, None when it has none.</summary>
+    public static Option<A> GetComponentSafe<A>(this GameObject go) where A : Component {
+      var component = go.GetComponent<A>();
+      return component ? F.some(component) : Option<A>.None;
+    }
+
     public static void setLayerRecursively(this GameObject go, int layer) {
       go.layer = layer;
       foreach (Transform child in go.transform) child.gameObject.setLayerRecursively(layer);

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Functional;
 
 namespace com.beltelor.TLPLib.Extensions {
@@ -17,6 +18,22 @@ namespace com.beltelor.TLPLib.Extensions {
       start + string.Join(separator, enumerable.Select(a => a?.ToString() ?? "null")) + end;
 
     /// <summary>The first element that matches, None when none does.</summary>
+    /// <summary>The first Some the function gives, going through in order.</summary>
+    public static Option<B> collectFirst<A, B>(this IEnumerable<A> enumerable, Func<A, Option<B>> f) {
+      foreach (var a in enumerable) {
+        var b = f(a);
+        if (b.isSome) return b;
+      }
+      return Option<B>.None;
+    }
+
+    public static IEnumerable<A> flatten<A>(this IEnumerable<IEnumerable<A>> enumerable) => enumerable.SelectMany(a => a);
+
+    public static Option<A> headOption<A>(this IEnumerable<A> enumerable) {
+      foreach (var a in enumerable) return F.some(a);
+      return Option<A>.None;
+    }
+
     public static Option<A> find<A>(this IEnumerable<A> enumerable, Func<A, bool> predicate) {
       foreach (var a in enumerable)
         if (predicate(a)) return F.some(a);
@@ -29,6 +46,12 @@ namespace com.beltelor.TLPLib.Extensions {
     public static Option<A> random<A>(this IEnumerable<A> enumerable) {
       var list = enumerable as IList<A> ?? enumerable.ToList();
       return list.Count == 0 ? F.none<A>() : F.some(list[UnityEngine.Random.Range(0, list.Count)]);
+    }
+
+    /// <summary>One of the elements picked with the generator, None when there are none.</summary>
+    public static Option<A> random<A>(this IEnumerable<A> enumerable, ref Rng rng) {
+      var list = enumerable as IList<A> ?? enumerable.ToList();
+      return list.Count == 0 ? F.none<A>() : F.some(list[rng.nextIntInRange(new Data.Range(0, list.Count - 1), ref rng)]);
     }
   }
 }

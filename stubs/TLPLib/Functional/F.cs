@@ -35,6 +35,9 @@ namespace com.beltelor.TLPLib.Functional {
 
     public static A[] emptyArray<A>() => Array.Empty<A>();
 
+    /// <summary>Both are true (a function to combine two values with).</summary>
+    public static bool and2(bool a, bool b) => a && b;
+
     public static System.Collections.Generic.Dictionary<K, V> dict<K, V>(params Tpl<K, V>[] entries) {
       var dict = new System.Collections.Generic.Dictionary<K, V>();
       foreach (var entry in entries) dict.Add(entry._1, entry._2);

@@ -41,9 +41,23 @@ namespace com.beltelor.TLPLib.Functional {
     /// <summary>This option when <paramref name="keep"/> holds, else None.</summary>
     public Option<A> filter(bool keep) => keep ? this : None;
     public bool exists(Func<A, bool> predicate) => isSome && predicate(value);
+    public bool exists(A a) => contains(a);
     public bool contains(A a) => isSome && EqualityComparer<A>.Default.Equals(value, a);
     public B fold<B>(B ifEmpty, Func<A, B> ifNonEmpty) => isSome ? ifNonEmpty(value) : ifEmpty;
     public B fold<B>(Func<B> ifEmpty, Func<A, B> ifNonEmpty) => isSome ? ifNonEmpty(value) : ifEmpty();
+    public void forEach(Action<A> action) { if (isSome) action(value); }
+    public void forSideEffects(Action<A> action) => forEach(action);
+    /// <summary>The value as a sequence of none or one.</summary>
+    public IEnumerable<A> asEnum() => this;
+
+    // LINQ query syntax over options
+    public Option<B> Select<B>(Func<A, B> f) => map(f);
+    public Option<C> SelectMany<B, C>(Func<A, Option<B>> f, Func<A, B, C> result) {
+      if (!isSome) return Option<C>.None;
+      var a = value;
+      return f(a).map(b => result(a, b));
+    }
+
     public void voidFold(Action ifEmpty, Action<A> ifNonEmpty) {
       if (isSome) ifNonEmpty(value);
       else ifEmpty();

@@ -48,5 +48,7 @@ namespace com.beltelor.TLPLib.Logger {
     public static void error(this ILog log, string message, Object context = null) => log.log(Log.Level.ERROR, message, context);
     public static void error(this ILog log, Exception exception, Object context = null) =>
       log.log(Log.Level.ERROR, exception.ToString(), context);
+    public static void error(this ILog log, LogEntry entry, Object context = null) =>
+      log.log(Log.Level.ERROR, entry.ToString(), context);
   }
 }

@@ -62,6 +62,10 @@ namespace com.beltelor.TLPLib.Reactive {
   }
 
   public static class ObservableOps {
+    /// <summary>Each event of the observable with the reactive value's value at that moment.</summary>
+    public static IObservable<C> zip<A, B, C>(this IObservable<A> o, IRxVal<B> rx, Func<A, B, C> mapper) =>
+      o.map(a => mapper(a, rx.value));
+
     /// <summary>The events of the observables that <paramref name="mapper"/> gives for each event, from then on.</summary>
     public static IObservable<B> flatMap<A, B>(this IObservable<A> o, Func<A, IObservable<B>> mapper) =>
       new AnonymousObservable<B>((tracker, onEvent) => {

@@ -14,7 +14,7 @@ namespace UnityEngine {
 
     /// <summary>Draws nothing: there is no scene view.</summary>
     public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-    public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+    public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0) { }
 
     static void write(string level, object message) => Console.Error.WriteLine($"[{level}] {message}");
   }

@@ -64,6 +64,8 @@ namespace UnityEngine {
 
   public static class Application {
     public static string persistentDataPath => EngineLoop.dataPath;
+    /// <summary>The game runs as a player, never inside the editor.</summary>
+    public static bool isEditor => false;
     /// <summary>The platform the player runs on: the stand-in's `EngineLoop.platform`.</summary>
     public static RuntimePlatform platform => EngineLoop.platform;
     /// <summary>Opens the page in the browser: there is none, so it goes to the stand-in's OpenedURLs.</summary>

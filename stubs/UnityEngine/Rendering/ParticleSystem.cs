@@ -9,6 +9,11 @@ namespace UnityEngine {
     [SerializeField] bool _emissionEnabled = true;
     [SerializeField] MinMaxCurve _rateOverTime = new MinMaxCurve(10f);
 
+    bool playing;
+
+    /// <summary>Starts the system (it emits nothing here: it only counts as playing).</summary>
+    public void Play() => playing = true;
+
     /// <summary>A view of the system's main settings: setting a property changes the system.</summary>
     public MainModule main => new MainModule(this);
 

@@ -26,5 +26,7 @@ namespace UnityEngine.UI {
   public class Text : MaskableGraphic {
     [SerializeField] string m_Text = "";
     public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
+    [SerializeField] TextAnchor m_Alignment = TextAnchor.UpperLeft;
+    public TextAnchor alignment { get => m_Alignment; set => m_Alignment = value; }
   }
 }

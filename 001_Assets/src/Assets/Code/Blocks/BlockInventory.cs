@@ -79,7 +79,7 @@ namespace Code.Blocks {
                         backing.nextCarouselPageDownScale.gameObject.SetActive(allowToMove);
                     });
 
-                void clickOnDirection(IObservable<Unit> directionClick, Action<BlockInventoryCarousel> onDirectionClick) {
+                void clickOnDirection(com.beltelor.TLPLib.Reactive.IObservable<Unit> directionClick, Action<BlockInventoryCarousel> onDirectionClick) {
                     directionClick
                         .filter(_ => allowCarouselToMove.value)
                         .subscribe(dt, _ => onDirectionClick(backing.slotCarousel));

@@ -246,7 +246,7 @@ namespace Assets.Code.Blocks {
             // If we are getting the purchasable for free
             // From the item introduction tutorial stage,
             // Purchase for free
-            if (maybeFree) {
+            if (maybeFree.getOrElse(false)) {
               _purchasedConsumable.push(consumable);
             } else if (gameCoins.coins >= purchasable.purchasePrice) {
               gameCoins.coins -= purchasable.purchasePrice;
