@@ -11,6 +11,7 @@ namespace com.beltelor.LORVARELGame.Components.Controller {
 
     public sealed class PlayerActions {
       public readonly PlayerAction b = new PlayerAction(nameof(b));
+      public readonly PlayerAction x = new PlayerAction(nameof(x));
       public readonly PlayerAction leftTrigger = new PlayerAction(nameof(leftTrigger));
       public readonly PlayerAction rightTrigger = new PlayerAction(nameof(rightTrigger));
     }

@@ -1,4 +1,5 @@
-// Replacement of the framework's ITLPSupportedIAB: billing the store supports: buying and restoring products.
+// Replacement of the framework's ITLPSupportedIAB: billing the store supports: buying and restoring products,
+// telling the store of views of its products.
 using com.beltelor.LORVARELGame.Purchases;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Functional;
@@ -10,5 +11,8 @@ namespace com.beltelor.LORVARELGame.tlpiab {
 
     /// <summary>Asks the store what the player owns and marks it as purchased.</summary>
     void restorePurchases();
+
+    /// <summary>Tells the store that the game is showing its products (the store counts the views).</summary>
+    void trackStoreView();
   }
 }

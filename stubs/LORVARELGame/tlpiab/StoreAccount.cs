@@ -19,10 +19,16 @@ namespace com.beltelor.LORVARELGame.tlpiab {
 
     internal static bool owns(string productId) => owned.Contains(productId);
 
+    /// <summary>How many times the game showed the store's products.</summary>
+    public static int storeViews { get; private set; }
+
+    internal static void viewed() => storeViews++;
+
     /// <summary>A new account: nothing approved, nothing owned.</summary>
     public static void reset() {
       approved.Clear();
       owned.Clear();
+      storeViews = 0;
     }
   }
 }

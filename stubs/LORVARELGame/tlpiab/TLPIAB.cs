@@ -75,6 +75,8 @@ namespace com.beltelor.LORVARELGame.tlpiab {
         return Future.successful(F.some(new PurchaseResult(iap)));
       }
 
+      public void trackStoreView() => StoreAccount.viewed();
+
       public void restorePurchases() {
         foreach (var iap in iaps.Where(iap => StoreAccount.owns(iap.uniqueId))) purchasedPref(iap).value = true;
       }

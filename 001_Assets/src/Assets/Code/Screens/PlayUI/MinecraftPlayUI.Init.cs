@@ -122,9 +122,10 @@ namespace Assets.Code.Screens.PlayUI {
           blockInventory.consumeBlock(type);
           instantiateBlock(toPlace.baseBlock, position);
           lastTimeBlockWasPlaced = Time.time;
-          canPlaceBlocks = false;
-          if (blockInventory.isEmpty() && currentInteractionMode.value == InteractionMode.Placing)
-            currentInteractionMode.value = InteractionMode.Mining;
+          if (currentInteractionMode.value != InteractionMode.Placing) return; // a laser took over
+          // with nothing left to place, back to mining (the mode button needs blocks in the inventory)
+          if (blockInventory.isEmpty()) currentInteractionMode.value = InteractionMode.Mining;
+          else canPlaceBlocks = false;
         }
       }
     }

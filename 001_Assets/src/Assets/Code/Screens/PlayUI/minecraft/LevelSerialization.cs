@@ -82,7 +82,7 @@ namespace Assets.Code.Screens.PlayUI.minecraft {
       var future = Future<Unit>.async(out var promise);
 
       loading.isActive.filter(a => !a).toFuture().onComplete(_ => {
-        loading.startedLoading(animate: true);
+        loading.startedLoading(immediate: false);
         var currentProgress = 0f;
         ASync.NextFrame(backing.gameObject, () => {
           var actions = new Action[] {
