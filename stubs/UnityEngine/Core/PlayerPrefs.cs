@@ -64,6 +64,8 @@ namespace UnityEngine {
 
   public static class Application {
     public static string persistentDataPath => EngineLoop.dataPath;
+    /// <summary>The game runs as a player, never inside the editor.</summary>
+    public static bool isEditor => false;
     /// <summary>The platform the player runs on: the stand-in's `EngineLoop.platform`.</summary>
     public static RuntimePlatform platform => EngineLoop.platform;
     /// <summary>Always true: the stand-in only runs the game, there is no editor.</summary>
