@@ -10,7 +10,15 @@ namespace com.beltelor.LORVARELGame.Components.Controller {
     public static readonly PlayerActions playerActions = new PlayerActions();
 
     public sealed class PlayerActions {
+      public readonly PlayerAction a = new PlayerAction(nameof(a));
       public readonly PlayerAction b = new PlayerAction(nameof(b));
+      public readonly PlayerAction x = new PlayerAction(nameof(x));
+      public readonly PlayerAction y = new PlayerAction(nameof(y));
+      public readonly PlayerAction left = new PlayerAction(nameof(left));
+      public readonly PlayerAction right = new PlayerAction(nameof(right));
+      public readonly PlayerAction back = new PlayerAction(nameof(back));
+      public readonly PlayerAction reset = new PlayerAction(nameof(reset));
+      public readonly PlayerAction zeroKey = new PlayerAction(nameof(zeroKey));
       public readonly PlayerAction leftTrigger = new PlayerAction(nameof(leftTrigger));
       public readonly PlayerAction rightTrigger = new PlayerAction(nameof(rightTrigger));
     }

@@ -28,6 +28,9 @@ namespace InControl {
     /// <summary>Stand-in only: the held control goes up in the next frame.</summary>
     public void release() => releasedFrom = Time.frameCount + 1;
 
+    /// <summary>Whether the action is held down (IsPressed).</summary>
+    public static explicit operator bool(PlayerAction action) => action.IsPressed;
+
     public override string ToString() => $"{nameof(PlayerAction)}({Name})";
   }
 }

@@ -68,9 +68,9 @@ namespace com.beltelor.TLPLib.Concurrent {
     public static Coroutine StartCoroutine(IEnumerator routine) => new Coroutine(behaviour, routine);
 
     /// <summary>Runs the action after that many seconds of game time (or of unscaled time), on the given script
-    /// (stopping with it) or on the library's own.</summary>
+    /// (stopping with it) or on the library's own; also as <c>seconds.WithDelay(action, script)</c>.</summary>
     public static Coroutine WithDelay(
-      float seconds, Action action, MonoBehaviour behaviour = null, TimeScale timeScale = TimeScale.Unity
+      this float seconds, Action action, MonoBehaviour behaviour = null, TimeScale timeScale = TimeScale.Unity
     ) =>
       new Coroutine(behaviour ? behaviour : ASync.behaviour, withDelayEnumerator(seconds, action, timeScale));
 

@@ -25,6 +25,9 @@ namespace com.beltelor.TLPLib.Extensions {
 
     public static bool contains<A>(this IEnumerable<A> enumerable, A a) => enumerable.Contains(a);
 
+    /// <summary>The elements, then <paramref name="a"/>.</summary>
+    public static IEnumerable<A> Concat<A>(this IEnumerable<A> enumerable, A a) => enumerable.Append(a);
+
     /// <summary>One of the elements picked at random (engine's Random), None when there are none.</summary>
     public static Option<A> random<A>(this IEnumerable<A> enumerable) {
       var list = enumerable as IList<A> ?? enumerable.ToList();

@@ -8,6 +8,13 @@ namespace com.beltelor.TLPLib.Extensions {
     public static bool nonEmpty<A>(this IList<A> list) => list.Count != 0;
     public static bool isEmpty<A>(this IList<A> list) => list.Count == 0;
 
+    /// <summary>Whether an element matches, looked for by index (no enumerator is made).</summary>
+    public static bool anyGCFree<A>(this IList<A> list, System.Func<A, bool> predicate) {
+      for (var i = 0; i < list.Count; i++)
+        if (predicate(list[i])) return true;
+      return false;
+    }
+
     /// <summary>Shuffles the list in place (Fisher-Yates), drawing from the generator.</summary>
     public static void shuffle<A>(this IList<A> list, ref Rng rng) {
       for (var i = list.Count - 1; i > 0; i--) {

@@ -10,5 +10,8 @@ namespace com.beltelor.TLPLib.Extensions {
     /// <summary>The same vector with the coordinates that are given replaced.</summary>
     public static Vector3 with3(this Vector3 v, Option<float> x = default, Option<float> y = default, Option<float> z = default) =>
       new Vector3(x.getOrElse(v.x), y.getOrElse(v.y), z.getOrElse(v.z));
+
+    public static Vector3 with3(this Vector3 v, float? x = null, float? y = null, float? z = null) =>
+      new Vector3(x ?? v.x, y ?? v.y, z ?? v.z);
   }
 }

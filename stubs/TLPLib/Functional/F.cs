@@ -22,6 +22,9 @@ namespace com.beltelor.TLPLib.Functional {
 
     public static LazyVal<A> lazy<A>(Func<A> get) => new LazyVal<A>(get);
 
+    /// <summary>Addition as a function, to combine two values (e.g. two zipped reactive values).</summary>
+    public static float add2F(float a, float b) => a + b;
+
     /// <summary>Runs the action, catching what it throws.</summary>
     public static Try<Unit> doTry(Action action) {
       try {

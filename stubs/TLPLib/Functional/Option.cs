@@ -41,6 +41,13 @@ namespace com.beltelor.TLPLib.Functional {
     /// <summary>This option when <paramref name="keep"/> holds, else None.</summary>
     public Option<A> filter(bool keep) => keep ? this : None;
     public bool exists(Func<A, bool> predicate) => isSome && predicate(value);
+    public Option<Tpl<A, B>> zip<B>(Option<B> other) =>
+      isSome && other.isSome ? new Option<Tpl<A, B>>(F.t(value, other.value)) : Option<Tpl<A, B>>.None;
+    /// <summary>Runs the action on the value, if there is one; gives this option on.</summary>
+    public Option<A> tap(Action<A> action) {
+      if (isSome) action(value);
+      return this;
+    }
     public bool contains(A a) => isSome && EqualityComparer<A>.Default.Equals(value, a);
     public B fold<B>(B ifEmpty, Func<A, B> ifNonEmpty) => isSome ? ifNonEmpty(value) : ifEmpty;
     public B fold<B>(Func<B> ifEmpty, Func<A, B> ifNonEmpty) => isSome ? ifNonEmpty(value) : ifEmpty();

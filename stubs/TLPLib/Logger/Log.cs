@@ -1,6 +1,7 @@
 // Replacement of the library's logger: levels, the default log and the calls the game makes; it writes to
 // the engine's Debug log.
 using System;
+using com.beltelor.TLPLib.Functional;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -46,6 +47,7 @@ namespace com.beltelor.TLPLib.Logger {
     public static void info(this ILog log, string message, Object context = null) => log.log(Log.Level.INFO, message, context);
     public static void warn(this ILog log, string message, Object context = null) => log.log(Log.Level.WARN, message, context);
     public static void error(this ILog log, string message, Object context = null) => log.log(Log.Level.ERROR, message, context);
+    public static void error(this ILog log, ErrorMsg message) => log.log(Log.Level.ERROR, message.s, message.context);
     public static void error(this ILog log, Exception exception, Object context = null) =>
       log.log(Log.Level.ERROR, exception.ToString(), context);
   }

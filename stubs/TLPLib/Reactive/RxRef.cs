@@ -13,7 +13,7 @@ namespace com.beltelor.TLPLib.Reactive {
   }
 
   public static class RxRef {
-    public static IRxRef<A> a<A>(A value) => new RxRef<A>(value);
+    public static RxRef<A> a<A>(A value) => new RxRef<A>(value);
   }
 
   public sealed class RxRef<A> : IRxRef<A> {

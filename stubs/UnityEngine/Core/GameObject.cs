@@ -66,10 +66,29 @@ namespace UnityEngine {
       collect(this, includeInactive, result);
       return result.ToArray();
     }
+    public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) {
+      result.Clear();
+      collect(this, includeInactive, result);
+    }
     static void collect<T>(GameObject go, bool includeInactive, List<T> result) {
       if (!includeInactive && !go.activeInHierarchy) return;
       result.AddRange(go.components.OfType<T>());
       foreach (var child in go.transform.children) collect(child.gameObject, includeInactive, result);
+    }
+
+    /// <summary>The active object with this name, or at this path ("a/b": b with parent a; "/a/b": a is a root).</summary>
+    public static GameObject Find(string name) {
+      var parts = name.TrimStart('/').Split('/');
+      foreach (var go in FindObjectsOfType<GameObject>()) {
+        var t = go.transform;
+        var matches = go.name == parts[parts.Length - 1];
+        for (var i = parts.Length - 2; matches && i >= 0; i--) {
+          t = t.parent;
+          matches = t != null && t.name == parts[i];
+        }
+        if (matches && (!name.StartsWith("/") || t.parent == null)) return go;
+      }
+      return null;
     }
 
     public T GetComponentInParent<T>() {

@@ -72,6 +72,23 @@ namespace UnityEngine {
       _parent.children.Add(this);
     }
 
+    /// <summary>The child with this name, or the descendant at this path ("a/b"); inactive ones too; else null.</summary>
+    public Transform Find(string n) {
+      var t = this;
+      foreach (var part in n.Split('/')) {
+        t = t.children.Find(c => c.name == part);
+        if (t == null) return null;
+      }
+      return t;
+    }
+
+    /// <summary>Moves this transform to the start of its parent's children (drawn first in the UI).</summary>
+    public void SetAsFirstSibling() {
+      if (_parent == null) return;
+      _parent.children.Remove(this);
+      _parent.children.Insert(0, this);
+    }
+
     public void SetParent(Transform parent) => SetParent(parent, true);
     public void SetParent(Transform parent, bool worldPositionStays) {
       if (_parent == parent) return;

@@ -15,5 +15,15 @@ namespace UnityEngine {
     /// <summary>Max excluded, as in Unity; returns min when the range is empty.</summary>
     public static int Range(int minInclusive, int maxExclusive) =>
       maxExclusive <= minInclusive ? minInclusive : rng.Next(minInclusive, maxExclusive);
+
+    /// <summary>A point on the sphere of radius 1, every direction as likely.</summary>
+    public static Vector3 onUnitSphere {
+      get {
+        var z = Range(-1f, 1f);
+        var angle = Range(0f, 2 * Mathf.PI);
+        var r = Mathf.Sqrt(1 - z * z);
+        return new Vector3(r * Mathf.Cos(angle), r * Mathf.Sin(angle), z);
+      }
+    }
   }
 }

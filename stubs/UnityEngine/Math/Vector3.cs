@@ -47,6 +47,25 @@ namespace UnityEngine {
       return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
     }
 
+    /// <summary>A step of a critically damped spring from current to target taking about smoothTime seconds, over
+    /// this frame's Time.deltaTime; velocity is the spring's and is kept by the caller. It does not overshoot.</summary>
+    public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime) {
+      var dt = Time.deltaTime;
+      smoothTime = Mathf.Max(0.0001f, smoothTime);
+      var omega = 2f / smoothTime;
+      var x = omega * dt;
+      var decay = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
+      var change = current - target;
+      var temp = (currentVelocity + omega * change) * dt;
+      currentVelocity = (currentVelocity - omega * temp) * decay;
+      var output = target + (change + temp) * decay;
+      if (dt > 0 && Dot(target - current, output - target) > 0) {
+        output = target;
+        currentVelocity = Vector3.zero;
+      }
+      return output;
+    }
+
     public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta) {
       var delta = target - current;
       var dist = delta.magnitude;

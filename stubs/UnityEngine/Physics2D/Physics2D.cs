@@ -5,6 +5,7 @@ using System;
 
 namespace UnityEngine {
   public enum ForceMode2D { Force = 0, Impulse = 1 }
+  public enum RigidbodyInterpolation2D { None = 0, Interpolate = 1, Extrapolate = 2 }
 
   public class Rigidbody2D : Component {
     [SerializeField] float _mass = 1f;
@@ -14,6 +15,8 @@ namespace UnityEngine {
     public float angularVelocity { get; set; }
     public float mass { get => _mass; set => _mass = value; }
     public float inertia { get => _inertia; set => _inertia = value; }
+    /// <summary>How the drawn position is smoothed between physics steps (nothing is drawn here).</summary>
+    public RigidbodyInterpolation2D interpolation { get; set; }
 
     public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
     public void AddForce(Vector2 force, ForceMode2D mode) =>
@@ -36,6 +39,8 @@ namespace UnityEngine {
     [SerializeField] Vector2 _offset;
     public bool isTrigger { get => _isTrigger; set => _isTrigger = value; }
     public Vector2 offset { get => _offset; set => _offset = value; }
+    [SerializeField] PhysicsMaterial2D _sharedMaterial;
+    public PhysicsMaterial2D sharedMaterial { get => _sharedMaterial; set => _sharedMaterial = value; }
 
     /// <summary>The body on this object or the nearest parent, as the engine attaches it.</summary>
     public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
@@ -60,6 +65,10 @@ namespace UnityEngine {
     public Collider2D collider { get; }
     public Collider2D otherCollider { get; }
     public Rigidbody2D rigidbody => collider.attachedRigidbody;
+    /// <summary>The other side's velocity less this side's (a side without a body stands still).</summary>
+    public Vector2 relativeVelocity =>
+      (rigidbody ? rigidbody.velocity : Vector2.zero)
+      - (otherCollider.attachedRigidbody ? otherCollider.attachedRigidbody.velocity : Vector2.zero);
     public GameObject gameObject => collider.gameObject;
     public Transform transform => collider.transform;
     /// <summary>One contact, taken from the two colliders' bounds.</summary>

@@ -19,6 +19,9 @@ namespace UnityEngine.SceneManagement {
     /// <summary>The loaded scenes, DontDestroyOnLoad not counted.</summary>
     public static int sceneCount => loaded.Count;
 
+    /// <summary>The loaded scene at the index, in the order they were loaded.</summary>
+    public static Scene GetSceneAt(int index) => loaded[index].scene;
+
     /// <summary>The loaded scene with this path, else an invalid scene.</summary>
     public static Scene GetSceneByPath(string scenePath) => loaded.FirstOrDefault(l => l.path == scenePath).scene;
 

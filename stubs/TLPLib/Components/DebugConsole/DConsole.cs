@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.dispose;
 
 namespace com.beltelor.TLPLib.Components.DebugConsole {
   public class DConsole {
@@ -27,9 +28,16 @@ namespace com.beltelor.TLPLib.Components.DebugConsole {
       this.group = group;
     }
 
-    public void register(string name, Fn<string> run) => console.commands[$"{group}/{name}"] = run;
+    /// <summary>Disposing the returned subscription takes the command away again.</summary>
+    public ISubscription register(string name, Fn<string> run) {
+      var key = $"{group}/{name}";
+      console.commands[key] = run;
+      return new Subscription(() => {
+        if (console.commands.TryGetValue(key, out var current) && current == run) console.commands.Remove(key);
+      });
+    }
 
-    public void register(string name, Action run) => register(name, () => { run(); return ""; });
+    public ISubscription register(string name, Action run) => register(name, () => { run(); return ""; });
 
     public void register<A>(string name, Fn<A> run) => register(name, () => $"{run()}");
 

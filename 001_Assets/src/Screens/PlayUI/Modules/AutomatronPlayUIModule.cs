@@ -110,7 +110,7 @@ namespace Assets.Code.Screens.PlayUI.Modules {
         );
         new PlayUI.PlayUIButton(backing, backing._transformationSettings.value.rightValue.map(_ => _.gameObject).asEnum()
           .Concat(backing._transformButton.gameObject).ToArray(), new[] {transformPlayerAction}, null,
-          mask: () => actionsActive.value
+          isActive: () => actionsActive.value
         ).onDown.subscribe(dt, _ => {
            var currentTime = Time.time;
            if (shouldTransform(currentTime, nextTransformationTime)) {

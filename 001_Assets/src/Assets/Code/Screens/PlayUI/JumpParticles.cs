@@ -1,4 +1,3 @@
-using Code.EventTracking.Datas;
 using JetBrains.Annotations;
 using UnityEngine;
 

@@ -330,9 +330,9 @@ namespace Assets.Code.Screens.PlayUI {
         );
       }
 
-      public readonly IObservable<Unit> onUp;
-      public readonly IObservable<Unit> onDown;
-      public readonly IObservable<Unit> onClick;
+      public readonly com.beltelor.TLPLib.Reactive.IObservable<Unit> onUp;
+      public readonly com.beltelor.TLPLib.Reactive.IObservable<Unit> onDown;
+      public readonly com.beltelor.TLPLib.Reactive.IObservable<Unit> onClick;
       bool isControllerDown;
 
       public bool isDown { get { return isActive() && (downUpForwarders.anyGCFree(f => f.isDown) || isControllerDown); } }

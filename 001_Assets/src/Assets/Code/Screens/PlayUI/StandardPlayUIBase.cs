@@ -1,8 +1,12 @@
 using AdvancedInspector;
+using Assets.Code.Screens.Bindings;
 using Assets.modules.code_events.Events;
 using Code.Screens.PlayUI;
+using com.beltelor.LORVARELGame.Components.Controller;
 using com.beltelor.TLPLib.Components;
+using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Logger;
 using com.beltelor.TLPLib.Reactive;
 using com.beltelor.TLPLib.unity_serialization;
 using JetBrains.Annotations;
@@ -104,6 +108,62 @@ namespace Assets.Code.Screens.PlayUI {
       protected readonly IRxVal<bool> tiltActive, actionsActive;
 
       protected Transform uiPositionTransform => backing.uIPosition;
+
+      protected Init(
+        StandardPlayUIBase backing, StandardPlayUIBaseParameters parameters, PausePanelBinding pausePanel
+      ) : base(backing, parameters.car, parameters.graphicStyleOpt, pausePanel, parameters.actionsEnabled) {
+        this.backing = backing;
+        // Controls act only while enabled and the game is not paused.
+        IRxVal<bool> active(IRxVal<ButtonState> state) =>
+          state.zip(pauseState, (s, pause) => s.isEnabled() && pause == PauseState.PLAYING);
+        var goActive = active(parameters.goEnabled);
+        tiltActive = active(parameters.tiltEnabled);
+        actionsActive = active(parameters.actionsEnabled);
+
+        go = new Screens.PlayUI.PlayUI.PlayUIButton(
+          backing, new[] { backing.goZone.gameObject },
+          new[] { InputController.playerActions.a, InputController.playerActions.rightTrigger },
+          isActive: () => goActive.value
+        );
+        go.onDown.subscribe(backing.gameObject, _ => backing.goPressed.invoke());
+        go.onUp.subscribe(backing.gameObject, _ => backing.goReleased.invoke());
+        parameters.goEnabled.subscribe(backing.gameObject, state => backing.goButtonImageGO.SetActive(state.visualsEnabled()));
+        ControllerUIHelpers.enableImages(backing.gameObject, parameters.goEnabled, backing.goControllerImages);
+
+        var tilt = createTilt(
+          backing, backing.tiltPrefab, parameters.tiltEnabled, () => tiltActive.value, uiPositionTransform
+        );
+        foreach (var tiltInit in tilt) {
+          if (parameters.tiltControlsColorsBeingUsed)
+            tiltInit.backing.leftImage.color = tiltInit.backing.rightImage.color = parameters.tiltControlsColor;
+        }
+
+        // Make room for the banner when it shows.
+        var uiPosition = uiPositionTransform.localPosition;
+        parameters.moveGUIUp.subscribe(backing.gameObject, up =>
+          uiPositionTransform.localPosition = up ? uiPosition + Vector3.up * backing.bannerOffsetY : uiPosition
+        );
+
+        var healthBindingOpt = backing.healthBinding.value;
+        foreach (var healthBinding in healthBindingOpt) healthBinding.setActive(false);
+        foreach (var hp in parameters.hpOpt) {
+          if (healthBindingOpt.isNone) Log.d.error(initErrorMsg("hit points"), backing);
+          foreach (var healthBinding in healthBindingOpt) healthBinding.bind(hp);
+        }
+
+        foreach (var backButton in backing.backButtonOpt.value) {
+          backButton.enable();
+          backButton.backButton.onClick.subscribe(backing.gameObject, _ => handleBack());
+        }
+
+        tracker.track(ASync.EveryFrame(backing, () => {
+          _carInput = new CarInput(
+            go.isDown ? BaseCar.DriveMode.AccelerateForward : BaseCar.DriveMode.Nothing,
+            tilt.fold(0f, t => t.outputRx.value)
+          );
+          return true;
+        }));
+      }
 
       private string initErrorMsg(string property) => $"Initializing {nameof(StandardPlayUIBase)}({backing.name}) with {property}, " + "but it is not defined!";
     }

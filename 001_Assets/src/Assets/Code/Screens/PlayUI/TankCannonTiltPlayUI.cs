@@ -5,6 +5,7 @@ using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Logger;
 using com.beltelor.TLPLib.Reactive;
+using com.beltelor.TLPLib.dispose;
 using UnityEngine;
 using JetBrains.Annotations;
 using Log = com.beltelor.TLPLib.Logger.Log;

@@ -36,7 +36,7 @@ namespace Assets.Code.Screens.PlayUI {
 
         var airstrikeButton = new PlayUIButton(backing, new[] { backing.airstrikeButton.gameObject },
           new[] { InputController.playerActions.y },
-          canDown: () => actionsActive.value && !(ammoCollectibles.value < maxAmmo));
+          isActive: () => actionsActive.value && !(ammoCollectibles.value < maxAmmo));
 
         airstrikeButton.onClick.subscribe(backing.gameObject, _ => {
           ammoCollectibles.value = 0u;

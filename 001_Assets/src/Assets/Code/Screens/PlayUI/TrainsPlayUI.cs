@@ -3,6 +3,7 @@ using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Logger;
 using com.beltelor.TLPLib.Reactive;
+using com.beltelor.TLPLib.dispose;
 using UnityEngine;
 using JetBrains.Annotations;
 using com.beltelor.TLPLib.Components.Interfaces;

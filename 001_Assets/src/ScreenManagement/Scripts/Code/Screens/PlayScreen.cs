@@ -12,7 +12,7 @@ using Assets.Code.Endless;
 using Assets.Code.GameType;
 using Assets.Code.GamePlugins;
 using Assets.Code.Models;
-using Assets.Code.Models.WorldModel;
+using static Assets.Code.Models.WorldModel;
 using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Events;
@@ -126,7 +126,7 @@ namespace Assets.Code.Screens {
 
                 public Option<IScreenWithCoinsView> asScreenWithCoinsView => Option<IScreenWithCoinsView>.None;
 
-                private readonly TimeScaleMultiplier stopTimeRevive;
+                private readonly TimeScaleMultiplier stopTimeRevive = TimeScaleMultiplier.a(0, false);
                 private readonly Option<BaseCar.CarInitData> carInitData;
 
                 public override string nameSuffix { get; }
@@ -500,7 +500,7 @@ namespace Assets.Code.Screens {
                             .Concat(levelParts.Last().endPos.position));
 
                     foreach (var backgrounds in level.reference.GetComponentInChildren<BlockLevelBackgroundTerrains>().opt()) {
-                        backgrounds.regenerateBackgrounds(blocksBounds, spawnPosIn.position);
+                        backgrounds.regenerateBackgrounds(blocksBounds, spawnPosIn.position, force: true);
                     }
 
                     foreach (var levelPart in levelParts) {

@@ -9,6 +9,7 @@ using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Logger;
 using com.beltelor.TLPLib.Reactive;
+using com.beltelor.TLPLib.dispose;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.UI;

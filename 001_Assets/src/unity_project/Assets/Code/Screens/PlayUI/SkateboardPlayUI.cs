@@ -128,7 +128,7 @@ namespace Assets.Code.Screens.PlayUI {
           backing, backing.skateboardTilt,
           new[] { InputController.playerActions.left },
           new[] { InputController.playerActions.right },
-          isActive: () => tiltActive.value
+          pauseState: () => tiltActive.value
         ).forSideEffects();
 
         var jumpButton = new PlayUIButton(

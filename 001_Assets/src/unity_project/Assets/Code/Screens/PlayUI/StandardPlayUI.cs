@@ -1,5 +1,4 @@
 using com.beltelor.LORVARELGame.Components.Controller;
-using com.beltelor.LORVARELGame.Components.Game;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;
@@ -8,7 +7,6 @@ using JetBrains.Annotations;
 using System;
 using Assets.Code.Utils;
 using UnityEngine;
-using Assets.Code.Managers;
 using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.PlayUI.Modules;
 using com.beltelor.TLPLib.Logger;

@@ -1,5 +1,4 @@
 using System;
-using Assets.Code.Cars.Forwarded;
 
 namespace Assets.Code.Screens.PlayUI {
   public readonly struct CarInput : IEquatable<CarInput> {

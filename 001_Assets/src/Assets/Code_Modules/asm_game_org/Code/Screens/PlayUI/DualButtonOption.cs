@@ -49,23 +49,23 @@ namespace Assets.Code.Screens.PlayUI {
 
         var leftPlayUIButton = new PlayUI.PlayUIButton(
           coroutineBehaviour,
-          gameObjects: new[] {
+          objects: new[] {
             backing.leftButton.gameObject
           },
           actions: leftActions,
-          state: null,
+          others: null,
 
-          pauseState: pauseState
+          isActive: pauseState
         );
 
         var rightPlayUIButton = new PlayUI.PlayUIButton(
           coroutineBehaviour,
-          gameObjects: new[] {
+          objects: new[] {
             backing.rightButton.gameObject
           },
           actions: rightActions,
-          state: null,
-          pauseState: pauseState
+          others: null,
+          isActive: pauseState
         );
 
 

@@ -1,0 +1,20 @@
+using Assets.Code.Screens;
+using UnityEngine;
+
+namespace Assets.Code.Utils {
+  /// <summary>
+  /// The developers' shortcuts (auto-drive, finish, lose, quicker unlocks...), on only in the editor.
+  /// </summary>
+  public static class TestingShortcuts {
+    public static bool enabled { get; private set; }
+
+    public static void init() => enabled = Application.isEditor;
+
+    /// <summary>Shows or hides the play screen's HUD.</summary>
+    public static bool playUiEnabled {
+      set {
+        foreach (var playScreen in PlayScreen.instance) playScreen.playUiEnabled = value;
+      }
+    }
+  }
+}
