@@ -2,6 +2,11 @@
 using System;
 
 namespace Smooth.Dispose {
+  public static class Disposable {
+    /// <summary>A value not taken from a pool, with what disposing it does.</summary>
+    public static Disposable<T> unpooled<T>(T value, Action<T> release) => new Disposable<T>(value, release);
+  }
+
   public sealed class Disposable<T> : IDisposable<T> {
     public T value { get; }
     Action<T> release;

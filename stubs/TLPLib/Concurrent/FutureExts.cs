@@ -1,6 +1,7 @@
 // Replacement of the library's operators on futures that give reactive values.
 using System;
 using com.beltelor.TLPLib.Functional;
+using com.beltelor.TLPLib.Logger;
 using com.beltelor.TLPLib.Reactive;
 
 namespace com.beltelor.TLPLib.Concurrent {
@@ -23,6 +24,13 @@ namespace com.beltelor.TLPLib.Concurrent {
 
     /// <summary>The value of a Some; a None never completes.</summary>
     public static Future<A> extract<A>(this Future<Option<A>> future) => future.collect(a => a);
+
+    /// <summary>The value of a successful result; an error is logged and the future then never completes.</summary>
+    public static Future<R> dropError<L, R>(this Future<Either<L, R>> future) =>
+      future.collect(either => {
+        foreach (var error in either.leftValue) Log.d.error($"Future failed: {error}");
+        return either.rightValue;
+      });
 
     static IRxVal<B> toRxVal<A, B>(this Future<A> future, B whileNotCompleted, System.Func<A, B> mapper) {
       var rx = RxRef.a(whileNotCompleted);

@@ -16,6 +16,9 @@ namespace com.beltelor.TLPLib.Extensions {
       }
     }
 
+    /// <summary>The list's indexes, from 0 to the last one (both included).</summary>
+    public static Range indexRange<A>(this IList<A> list) => new Range(0, list.Count - 1);
+
     /// <summary>The element at the index; None outside the list.</summary>
     public static Option<A> get<A>(this IList<A> list, int index) =>
       index >= 0 && index < list.Count ? F.some(list[index]) : Option<A>.None;

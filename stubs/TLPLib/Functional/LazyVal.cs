@@ -5,6 +5,8 @@ namespace com.beltelor.TLPLib.Functional {
   public sealed class LazyVal<A> {
     Func<A> get;
     A _value;
+    Concurrent.Promise<A> computed;
+    Concurrent.Future<A> _asFuture;
 
     public LazyVal(Func<A> get) { this.get = get; }
 
@@ -15,9 +17,16 @@ namespace com.beltelor.TLPLib.Functional {
         if (get != null) {
           _value = get();
           get = null;
+          computed?.complete(_value);
         }
         return _value;
       }
+    }
+
+    /// <summary>Completes with the value when it is computed (at once if it is already); it does not compute it.</summary>
+    public Concurrent.Future<A> asFuture() {
+      if (isCompleted) return Concurrent.Future.successful(_value);
+      return _asFuture ?? (_asFuture = Concurrent.Future<A>.async(out computed));
     }
 
     /// <summary>A lazy value computed from this one when it is first read.</summary>

@@ -84,5 +84,8 @@ namespace com.beltelor.TLPLib.Pools {
       }
       free.Push(obj);
     }
+
+    /// <summary>A borrowed object that goes back to the pool when disposed.</summary>
+    public Smooth.Dispose.Disposable<A> BorrowDisposable() => new Smooth.Dispose.Disposable<A>(borrow(), release);
   }
 }

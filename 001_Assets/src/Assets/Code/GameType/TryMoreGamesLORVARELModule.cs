@@ -3,7 +3,6 @@ using Assets.Code.Screens.Events;
 using Assets.Code.Screens.MoreGames;
 using Assets.modules.module_sounds;
 using Assets.modules.screen_controller;
-using Assets.modules.screen_controller.ext;
 using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.LORVARELGame.Init;
@@ -55,13 +54,13 @@ namespace Assets.Code.GameType {
         moreGamesScreen = F.loggedLazy(
           "LORVARELMoreGamesScreen",
           () => new LORVARELMoreGamesScreen.InitBase(
-            moreGamesScreen: prefab.moreGamesScreen.clone(),
+            backing: prefab.moreGamesScreen.clone(),
             analytics: analytics,
-            lorvarelXPromoConfig: xpromoConfig,
-            screenEvents: eventStream,
+            xpromoConfig: xpromoConfig,
+            eventStream: eventStream,
             canvasCamera: canvasCamera,
-            rightStickMouse: mouse, 
-            utkSubscribed: subscribedToValsaViaKids
+            mouse: mouse, 
+            subscribedToValsaViaKids: subscribedToValsaViaKids
           )
         );
         

@@ -7,7 +7,6 @@ using com.beltelor.TLPLib.Sound;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.UI;
-using com.beltelor.TLPLib.Components.constraints;
 using com.beltelor.TLPLib.unity_serialization;
 using System;
 using com.beltelor.TLPLib.Components.Interfaces;
@@ -18,7 +17,7 @@ namespace Assets.Code.UI {
     [SerializeField]
     protected Text label;
 
-    public IObservable<LevelId> onClick;
+    public com.beltelor.TLPLib.Reactive.IObservable<LevelId> onClick;
 
     LevelId levelId;
 

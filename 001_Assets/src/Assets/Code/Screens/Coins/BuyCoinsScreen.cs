@@ -1,6 +1,6 @@
 using System;
 using Assets.Code.Currency;
-using Assets.Code.Init.ScreensInitPart;
+using static Assets.Code.Init.ScreensInitPart;
 using Assets.Code.Models;
 using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Events;
@@ -27,7 +27,7 @@ namespace Assets.Code.Screens.Coins {
       readonly BuyCoinsScreen backing;
       readonly Audio coinCollectSound;
       readonly Vector3 iconPosition;
-      readonly IObservable<Unit> coinsAnimationCompleted;
+      readonly com.beltelor.TLPLib.Reactive.IObservable<Unit> coinsAnimationCompleted;
       bool animationRunning;
       readonly BuyCoinsDialogBinding.Init buyCoinsDialogInit;
 
@@ -38,7 +38,7 @@ namespace Assets.Code.Screens.Coins {
       public Init(
         BuyCoinsScreen backing,
         BuyCoinsDialog createBuyCoinsDialog, Audio coinCollectSound,
-        IObserver<ScreenEvent> eventStream, GameCoinsModel gameCoins, Vector3 iconPosition,
+        com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream, GameCoinsModel gameCoins, Vector3 iconPosition,
         GameObjectPool<GameObject> coinPool,
         Sprite gameCoinSprite
       ) : base(ScreensEnum.BuyCoins, null) {
@@ -63,7 +63,7 @@ namespace Assets.Code.Screens.Coins {
         buyCoinsDialogInit.coinsForRewardedAdCollected.subscribe(
           backing.gameObject, _ => animateCoinsAndClose(gameCoins.savedCoins - gameCoins.viewCoins)
         );
-        foreach (IObservable<Unit> onClick in buyCoinsDialogInit.closeButtonClick)
+        foreach (com.beltelor.TLPLib.Reactive.IObservable<Unit> onClick in buyCoinsDialogInit.closeButtonClick)
           onClick.subscribe(backing.gameObject, _ => eventStream.push(ScreenEventBackClicked.default_));
 
         backing.coinTransferBinding.transform.SetAsLastSibling();

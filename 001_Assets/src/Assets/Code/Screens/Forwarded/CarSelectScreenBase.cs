@@ -11,7 +11,6 @@ using com.beltelor.TLPLib.Data;
 using Assets.Code.Ads.GreedyGame;
 using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Components;
-using Assets.Code.Ads.IronSource;
 using com.beltelor.LORVARELGame.AdNetworks;
 using Assets.modules.screen_controller;
 using com.beltelor.TLPLib.Concurrent;
@@ -78,7 +77,7 @@ namespace Assets.Code.Screens.Forwarded
         base.disable();
       }
 
-      public IObservable<CarsSkinModel> carClick { get => _carClick; }
+      public com.beltelor.TLPLib.Reactive.IObservable<CarsSkinModel> carClick { get => _carClick; }
       protected Carousel carousel { get => backing.carousel; }
       protected readonly DisposableTracker tracker = new DisposableTracker();
       protected readonly Subject<CarsSkinModel> _carClick = new Subject<CarsSkinModel>();

@@ -13,7 +13,6 @@ using com.beltelor.TLPLib.Functional;
 using ScreenEvent = Assets.Code.Screens.Events.ScreenEvent;
 using com.beltelor.TLPLib.Extensions;
 using Assets.Code.Ads;
-using Assets.Code.Screens.Forwarded.WithBlueButton;
 using com.beltelor.TLPLib.Reactive;
 using UnityEngine;
 using Assets.modules.module_sounds;
@@ -22,10 +21,7 @@ using UnityEngine.UI;
 using Assets.Code.Cars.Customizable;
 using DG.Tweening;
 using Assets.Code.GameType;
-using Assets.Code.Models.GameConfigCommon;
 using com.beltelor.LORVARELGame.Analytics;
-using com.beltelor.TLPLib.Options;
-using com.beltelor.TLPLib.Unity;
 using Assets.Code.Screens.Events;
 using JetBrains.Annotations;
 
@@ -107,7 +103,7 @@ namespace Assets.Code.Screens.Forwarded
 
       protected Init(
         LevelFinishedScreen backing,
-        IObserver<ScreenEvent> eventStream, RewardedAds ads)
+        com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream, RewardedAds ads)
         : base(backing, eventStream, ads)
       {
         this.backing = backing;

@@ -54,7 +54,7 @@ namespace Assets.Code.Screens.Forwarded
       #endregion
 
       public override LevelFinishedScreenNormal.Init createScreen(
-        IObserver<ScreenEvent> eventStream, WorldModel world, IGameSpecificConfig config,
+        com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream, WorldModel world, IGameSpecificConfig config,
         GameConfigCommon commonConfig, LORVARELAnalytics analytics, Option<GameCoinsModel> coinsModelOpt,
         Option<SoundInfo> watchAdToGetMoreCoinsSound, RewardedAds ads, CarMaterialFactory carMaterialFactory,
         Option<CurrencyModule> currencyModuleOpt
@@ -72,7 +72,7 @@ namespace Assets.Code.Screens.Forwarded
        int starDelay;
 
         public Init(LevelFinishedScreenAdvanced backing,
-                IObserver<ScreenEvent> eventStream, WorldModel world, RewardedAds ads)
+                com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream, WorldModel world, RewardedAds ads)
             : base(backing, eventStream, ads)
         {
             this.backing = backing;

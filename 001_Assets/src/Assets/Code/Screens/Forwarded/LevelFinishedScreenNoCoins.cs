@@ -21,7 +21,7 @@ namespace Assets.Code.Screens.Forwarded
   public class LevelFinishedScreenNoCoins : LevelFinishedScreen
   {
     public override LevelFinishedScreenNormal.Init createScreen(
-      IObserver<ScreenEvent> eventStream, WorldModel world, IGameSpecificConfig config,
+      com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream, WorldModel world, IGameSpecificConfig config,
       GameConfigCommon commonConfig, LORVARELAnalytics analytics, Option<GameCoinsModel> coinsModelOpt,
       Option<SoundInfo> watchAdToGetMoreCoinsSound, RewardedAds ads, CarMaterialFactory carMaterialFactory,
       Option<CurrencyModule> currencyModuleOpt
@@ -31,7 +31,7 @@ namespace Assets.Code.Screens.Forwarded
     {
       protected override ScreenEvent onHomeClicked => ScreenEventHomeClicked.instance;
 
-      public Init(LevelFinishedScreenNoCoins backing, IObserver<ScreenEvent> eventStream, RewardedAds ads)
+      public Init(LevelFinishedScreenNoCoins backing, com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream, RewardedAds ads)
         : base(backing, eventStream, ads)
       { }
 

@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Analytics;
 using Assets.Code.Cars.Customizable;
 using Assets.Code.Configuration;
 using Assets.Code.GameType;
 using Assets.Code.Models;
-using Assets.Code.Screens.Common;
 using Assets.Code.Screens.Events;
 using Assets.Code.Screens.LevelFinish;
-using Assets.modules.module_animation.Extensions;
 using Assets.modules.module_sounds;
 using Assets.modules.screen_controller;
 using com.beltelor.LORVARELGame.AdNetworks;
@@ -22,7 +19,6 @@ using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Logger;
 using com.beltelor.TLPLib.Reactive;
-using com.beltelor.TLPLib.Ui;
 using DG.Tweening;
 using JetBrains.Annotations;
 using UnityEngine;
@@ -42,7 +38,7 @@ namespace Assets.Code.Screens.Forwarded
     [SerializeField, NotNull] Text coinAmount;
 
     public override LevelFinishedScreenNormal.Init createScreen(
-      IObserver<ScreenEvent> eventStream, WorldModel world, IGameSpecificConfig config, 
+      com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream, WorldModel world, IGameSpecificConfig config, 
       GameConfigCommon commonConfig, LORVARELAnalytics analytics,
       Option<GameCoinsModel> coinsModelOpt, 
       Option<SoundInfo> watchAdToGetMoreCoinsSound, 
@@ -126,15 +122,15 @@ namespace Assets.Code.Screens.Forwarded
       readonly CurrencyModule currencyModule;
       readonly Subject<Unit> _onBoxShown = new Subject<Unit>();
 
-      public IObservable<Unit> onBoxShown => _onBoxShown;
+      public com.beltelor.TLPLib.Reactive.IObservable<Unit> onBoxShown => _onBoxShown;
 
       protected readonly Subject<Either<CarWinnings, CurrencyWinnings>> _onBoxOpened = new Subject<Either<CarWinnings, CurrencyWinnings>>();
 
-      public IObservable<Either<CarWinnings, CurrencyWinnings>> onBoxOpened => _onBoxOpened;
+      public com.beltelor.TLPLib.Reactive.IObservable<Either<CarWinnings, CurrencyWinnings>> onBoxOpened => _onBoxOpened;
 
       readonly Subject<Unit> _onCoinsCounted = new Subject<Unit>();
 
-      public IObservable<Unit> onCoinsCounted => _onCoinsCounted;
+      public com.beltelor.TLPLib.Reactive.IObservable<Unit> onCoinsCounted => _onCoinsCounted;
       #endregion
       
       /** how much coins are showing rn? */
@@ -145,7 +141,7 @@ namespace Assets.Code.Screens.Forwarded
 
       public Init(
         LevelFinishedScreenWithCoins backing,
-        IObserver<ScreenEvent> eventStream,
+        com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream,
         WorldModel world, FKRsGameConfig config,
         GameConfigCommon commonConfig,
         LORVARELAnalytics analytics,

@@ -7,7 +7,7 @@ using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Functional;
 using AdvancedInspector;
 using com.beltelor.TLPLib.Reactive;
-using ScreensBinding;
+using static Assets.Code.Screens.ScreensBinding;
 using UnityEngine;
 
 namespace Assets.Code.Screens.Forwarded {

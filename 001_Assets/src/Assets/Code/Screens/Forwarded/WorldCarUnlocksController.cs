@@ -27,8 +27,8 @@ namespace Assets.Code.Screens.Forwarded {
         public readonly CarUnlockBinding.Init carUnlockBinding;
         public readonly CarUnlocksController controller;
 
-        public readonly IObservable<Unit> unlockCarWithCoins;
-        public readonly IObservable<Unit> unlockAllContent;
+        public readonly com.beltelor.TLPLib.Reactive.IObservable<Unit> unlockCarWithCoins;
+        public readonly com.beltelor.TLPLib.Reactive.IObservable<Unit> unlockAllContent;
 
         public WorldCarUnlocksController(
             ImmutableArray<CarsSkinModel> unlockableCars, IRxRef<Option<string>> carToUnlockUniqueId, CarUnlockBinding carUnlockContainer, 

@@ -1,7 +1,5 @@
-using cs_serializer;
 using DG.Tweening;
 using JetBrains.Annotations;
-using Rackspace.Collections.Immutable;
 using com.beltelor.TLPLib.Extensions;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -1,4 +1,3 @@
-using com.beltelor.TLPLib.unity;
 using DG.Tweening;
 using UnityEngine;
 

@@ -1,14 +1,10 @@
 using System;
 using System.Linq;
 using Assets.Code.Configuration;
-using Assets.Code.MoreGames;
 using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Events;
-using Assets.Code.Screens.loading;
-using Assets.Code.Screens.StartScreen.animation;
 using Assets.Code.UI;
 using Assets.modules.screen_controller;
-using ClickEvents;
 using com.beltelor.LORVARELGame;
 using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELGame.Configuration;
@@ -24,16 +20,12 @@ using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Pools;
 using com.beltelor.TLPLib.Reactive;
 using JetBrains.Annotations;
-using MoreGames;
-using strange.extensions.context.impl;
 using UnityEngine;
 using UnityEngine.Serialization;
-using EmptyMonoBehaviour = Common.EmptyMonoBehaviour;
 
 using Object = UnityEngine.Object;
 using Smooth.Dispose;
 using com.beltelor.TLPLib.Logger;
-using com.beltelor.TLPLib.unity;
 using UnityEngine.UI;
 
 namespace Assets.Code.Screens.MoreGames {
@@ -56,14 +48,14 @@ namespace Assets.Code.Screens.MoreGames {
       private readonly Promise<Unit> buildButtonsGate;
       private readonly ControllerScrolling.Init controllerScrolling;
       private readonly IDelayedInitSubsystem<TLPXPromoStatefulConfig> xpromoConfig;
-      private readonly IObserver<ScreenEvent> eventStream;
+      private readonly com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream;
       private readonly Camera canvasCamera;
       private readonly IRxVal<ScreenPosition> mouse;
       private readonly IRxVal<bool> subscribedToValsaViaKids;
 
       public InitBase(
         LORVARELMoreGamesScreen backing, LORVARELAnalytics analytics, IDelayedInitSubsystem<TLPXPromoStatefulConfig> xpromoConfig,
-        IObserver<ScreenEvent> eventStream, Camera canvasCamera, IRxVal<ScreenPosition> mouse,
+        com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream, Camera canvasCamera, IRxVal<ScreenPosition> mouse,
         IRxVal<bool> subscribedToValsaViaKids
       ) : base(ScreensEnum.MoreGames, null) {
         this.backing = backing;

@@ -25,6 +25,8 @@ namespace Assets.Code.Screens.enums {
     MiniGameColoringBook,
     WorldUnlock,
     NoAds,
-    FinishedAllLevels
+    FinishedAllLevels,
+    MiniGameMatchShapes,
+    MiniGamePuzzle
   }
 }

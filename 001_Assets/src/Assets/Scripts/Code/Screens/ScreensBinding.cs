@@ -4,7 +4,7 @@ using System.Collections.Immutable;
 using static Assets.Code.Ads.GreedyGame.GreedyGamePromotion;
 using Assets.Code.Configuration;
 using Assets.Code.Init;
-using Assets.Code.Init.ScreensInitPart;
+using static Assets.Code.Init.ScreensInitPart;
 using Assets.Code.Models;
 using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.enums;
@@ -79,7 +79,7 @@ public class ScreensBinding : MonoBehaviour {
       GameConfigCommon commonConfig,
       RewardedAds ads,
       Act<IScreen<ScreensEnum>> runOnEveryScreen, 
-      IObserver<ScreenEvent> eventStream,
+      com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream,
       Option<TagPrefab<RevivePopupBinding>> revivePopupPrefab,
       Option<GameCoinsModel> coinsModelOpt,
       Option<SoundInfo> watchAdToGetMoreCoinsSound,
