@@ -1,14 +1,23 @@
-// Replacement of the library's LazyVal: a value computed on its first read and kept.
+// Replacement of the library's LazyVal: a value computed on its first read and kept (covariant, as a lazy value
+// of a type is one of any of its base types).
 using System;
 
 namespace com.beltelor.TLPLib.Functional {
-  public sealed class LazyVal<A> {
+  public interface LazyVal<out A> {
+    bool isCompleted { get; }
+    A strict { get; }
+    /// <summary>A lazy value computed from this one when it is first read.</summary>
+    LazyVal<B> lazyMap<B>(Func<A, B> mapper);
+    /// <summary>Runs the action with the value when it is computed (at once if it is already); it does not compute it.</summary>
+    void onComputed(Action<A> action);
+  }
+
+  public sealed class LazyValImpl<A> : LazyVal<A> {
     Func<A> get;
     A _value;
-    Concurrent.Promise<A> computed;
-    Concurrent.Future<A> _asFuture;
+    Action<A> whenComputed;
 
-    public LazyVal(Func<A> get) { this.get = get; }
+    public LazyValImpl(Func<A> get) { this.get = get; }
 
     public bool isCompleted => get == null;
 
@@ -17,21 +26,26 @@ namespace com.beltelor.TLPLib.Functional {
         if (get != null) {
           _value = get();
           get = null;
-          computed?.complete(_value);
+          var actions = whenComputed;
+          whenComputed = null;
+          actions?.Invoke(_value);
         }
         return _value;
       }
     }
 
-    /// <summary>Completes with the value when it is computed (at once if it is already); it does not compute it.</summary>
-    public Concurrent.Future<A> asFuture() {
-      if (isCompleted) return Concurrent.Future.successful(_value);
-      return _asFuture ?? (_asFuture = Concurrent.Future<A>.async(out computed));
+    public void onComputed(Action<A> action) {
+      if (isCompleted) action(_value);
+      else whenComputed += action;
     }
 
-    /// <summary>A lazy value computed from this one when it is first read.</summary>
-    public LazyVal<B> lazyMap<B>(Func<A, B> mapper) => new LazyVal<B>(() => mapper(strict));
+    public LazyVal<B> lazyMap<B>(Func<A, B> mapper) => new LazyValImpl<B>(() => mapper(strict));
 
     public override string ToString() => isCompleted ? $"LazyVal({_value})" : "LazyVal(<not computed>)";
+  }
+
+  public static class LazyValExts {
+    /// <summary>Completes with the value when it is computed (at once if it is already); it does not compute it.</summary>
+    public static Concurrent.Future<A> asFuture<A>(this LazyVal<A> lazy) => Concurrent.Future.a<A>(p => lazy.onComputed(p.complete));
   }
 }
