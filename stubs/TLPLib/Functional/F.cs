@@ -27,6 +27,9 @@ namespace com.beltelor.TLPLib.Functional {
     public static System.Collections.Generic.KeyValuePair<K, V> kv<K, V>(K key, V value) =>
       new System.Collections.Generic.KeyValuePair<K, V>(key, value);
 
+    /// <summary>Addition as a function, to combine two values (e.g. two zipped reactive values).</summary>
+    public static float add2F(float a, float b) => a + b;
+
     /// <summary>Runs the action, catching what it throws.</summary>
     public static Try<Unit> doTry(Action action) {
       try {
