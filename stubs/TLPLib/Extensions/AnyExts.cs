@@ -8,6 +8,8 @@ namespace com.beltelor.TLPLib.Extensions {
     public static Option<A> opt<A>(this A a) where A : class => F.opt(a);
     /// <summary>The value as its supertype B; the second argument only names B.</summary>
     public static B upcast<A, B>(this A a, B example) where A : B => a;
+    /// <summary>The value as its supertype B.</summary>
+    public static B upcast<A, B>(this A a) where A : B => a;
     /// <summary>Runs the action on the value, then gives the value back.</summary>
     public static A tap<A>(this A a, System.Action<A> action) {
       action(a);

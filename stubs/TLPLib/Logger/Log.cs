@@ -16,6 +16,7 @@ namespace com.beltelor.TLPLib.Logger {
 
     /// <summary>The default log.</summary>
     public static ILog d { get; set; } = new DebugLog();
+    public static ILog @default => d;
 
     class DebugLog : ILog {
       public Level level { get; set; } = Level.INFO;

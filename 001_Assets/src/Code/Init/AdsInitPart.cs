@@ -136,6 +136,12 @@ namespace Assets.Code.Init {
     readonly ImmutableArray<Models.WorldModel> wModels;
     readonly FKRsGameConfig gameConfig;
 
+    public AdsInitPartFKRs(AdsInitPartArgs args, ImmutableArray<Models.WorldModel> wModels, FKRsGameConfig gameConfig)
+      : base(args, ImmutableHashSet<ScreensEnum>.Empty) {
+      this.wModels = wModels;
+      this.gameConfig = gameConfig;
+    }
+
     public override void init() {
       base.init();
       if (gameConfig.generalKids.dayUnlocks) doDayUnlocks(wModels);

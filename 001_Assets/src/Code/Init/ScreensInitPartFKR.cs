@@ -289,7 +289,7 @@ namespace Assets.Code.Init {
 
                 screens.levelSelect.onComplete(screenRx => {
                     screenRx.flatMap(a => a.levelStart)
-                        .subscribe(tracker, _ => stopAndPlaySound(sounds.levelSelectedSound, loop: true));
+                        .subscribe(tracker, _ => stopAndPlaySound(sounds.levelSelectedSound, dontDestroyOnLoad: true));
                 });
             }
 
@@ -396,7 +396,7 @@ namespace Assets.Code.Init {
                     case ScreensEnum.Start:
                         ASync.WithDelay(
                             sounds.startSoundDelay,
-                            () => stopAndPlaySound(sounds.startScreenSound, loop: true)
+                            () => stopAndPlaySound(sounds.startScreenSound, dontDestroyOnLoad: true)
                         );
                         break;
 

@@ -40,9 +40,9 @@ namespace Assets.Code.Init {
       var adsInitPart = new AdsInitPartFKRs(
         args: new AdsInitPartArgs(
           offerwall: args.offerwall,
-          ads: args.ads,
+          subsystem: args.ads,
           analytics: args.analytics,
-          gameConfigCommon: args.gameConfigCommon,
+          gameConfig: args.gameConfigCommon,
           adsDisabled: args.adsDisabled,
           ggPromotion: args.ggPromotion
         ),

@@ -14,10 +14,10 @@ namespace Assets.Code.Init {
       return init(args.commonArgs,
         createAdsPart:() =>
           new AdsInitPart(
-            new AdsInitPartArgs(offerwall: args.offerwall, ads: args.ads, analytics: args.analytics,
-              gameConfigCommon: args.gameConfigCommon, adsDisabled: args.adsDisabled,
+            new AdsInitPartArgs(offerwall: args.offerwall, subsystem: args.ads, analytics: args.analytics,
+              gameConfig: args.gameConfigCommon, adsDisabled: args.adsDisabled,
               ggPromotion: F.none_
-            ), showIronsourceDialog: ImmutableHashSet<ScreensEnum>.Empty),
+            ), additionalShowBannerScreens: ImmutableHashSet<ScreensEnum>.Empty),
         createScreensPart: (selectedWorld, adsPart) => {
           var screensArgs = new ScreensInitPartArgs(
             args: args,
@@ -29,9 +29,9 @@ namespace Assets.Code.Init {
             supportsEditing: true,
             allCars: args.commonArgs.modelsInitPart.allCars
           );
-          var ponyScreenArgs = new PonyCustomizeScreen.Init(prefab: gameData.ponyScreenPrefab.clone(),
-            unlockedAllWorlds: args.unlockedFeatures.unlockedAllWorlds,
-            rewardedAds: adsPart.rewardedAds, iab: args.iab, analytics: args.analytics,
+          var ponyScreenArgs = new PonyCustomizeScreen.Init(backing: gameData.ponyScreenPrefab.clone(),
+            unlockedAll: args.unlockedFeatures.unlockedAllWorlds,
+            ads: adsPart.rewardedAds, iabOpt: args.iab, analytics: args.analytics,
             dialogFactory: args.dialogFactory);
 
           return new ScreensInitPartPony(screensArgs, ponyScreenArgs);

@@ -39,7 +39,7 @@ namespace Assets.Code.Init {
       DataForGameType gameData, 
       Option<IAPStateProvider> iab,
       IRxVal<bool> additionalSomethingEverPurchased,
-      TLPAnalytics analytics,
+      LORVARELAnalytics analytics,
       ITiming timing,
       Option<GreedyGamePromotion.Init> ggPromotion,
       UnlockedFeatures unlockedFeatures,
@@ -132,7 +132,7 @@ namespace Assets.Code.Init {
 
     static ImmutableArray<WorldModel> createWorldModels(
       Option<IAPStateProvider> iab,
-      IEnumerable<WorldBinding> bindings, TLPAnalytics analytics,
+      IEnumerable<WorldBinding> bindings, LORVARELAnalytics analytics,
       ITiming timing,
       CarsSkinModel.Factory createModel,
       Option<WorldsDisplayMode> worldsDisplayModeOpt

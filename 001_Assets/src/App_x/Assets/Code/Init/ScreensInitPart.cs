@@ -61,7 +61,7 @@ namespace Assets.Code.Init {
     private readonly uint loadTLPConfigAt;
     private readonly uint loadTLPAdsAt;
     protected LevelNumber selectedLevelNumber;
-    private readonly bool useWorldSelectScreen;
+    protected readonly bool useWorldSelectScreen;
     private readonly Option<MiniGamesInitData> miniGamesOpt;
     private readonly int defaultCullingMask;
     private readonly int menuCullingMask = Layers.Menu.mask;
@@ -73,7 +73,7 @@ namespace Assets.Code.Init {
     private SoundInfo.AudioOperations voiceOver = SoundInfo.AudioOperations.empty;
     private uint levelsLoaded;
     protected Subject<ScreenEvent> eventStream => args.eventStream;
-    protected TLPAnalytics analytics => args.analytics;
+    protected LORVARELAnalytics analytics => args.analytics;
     protected Option<ITLPIAB> iabOpt => args.iab;
     protected LazyVal<DialogFactory> dialogFactory => args.dialogFactory;
 
@@ -89,7 +89,7 @@ namespace Assets.Code.Init {
     protected RectTransform settingsButton;
     protected RectTransform backButton;
     public bool useParentalGate => args.useParentalGate;
-    TryMoreGamesTLPModule.Init moreGames { get; set; }
+    TryMoreGamesLORVARELModule.Init moreGames { get; set; }
     public ScreensBinding.Init screens { get; private set; }
 
     private IRxRef<float> _cameraBackgroundScale;
@@ -104,7 +104,7 @@ namespace Assets.Code.Init {
     protected AdsInitPart adsPart => args.adsPart;
 
     Ferr2DT_PathTerrain menuTerrain => args.menuTerrain;
-    IDelayedInitSubsystem<TLPConfig> tlpConfig => args.tlpConfig;
+    IDelayedInitSubsystem<LORVARELConfig> tlpConfig => args.lorvarelConfig;
     private LoadState loadState = LoadState.MENU;
 
     protected ScreensInitPart(ScreensInitPartArgs args, IEnumerable<LazyVal<IScreen<ScreensEnum>>> additionalScreens) {
@@ -169,9 +169,9 @@ namespace Assets.Code.Init {
       DataCollectionConsent lawSet
     ) {
       using (timing.frameScope("moreGames")) {
-        moreGames = new TryMoreGamesTLPModule.Init(
-          gameData.tryMoreGamesTLPModule,
-          analytics, args.tlpXPromoConfig,
+        moreGames = new TryMoreGamesLORVARELModule.Init(
+          gameData.tryMoreGamesLORVARELModule,
+          analytics, args.lorvarelXPromoConfig,
           eventStream, canvasCamera, controllerMouseCursor.cursorPosition,
           gameData.voiceOver.flatMap(sm => sm.finishedAllLevels), subscribedToValsaViaKids
         );
@@ -182,7 +182,7 @@ namespace Assets.Code.Init {
           args.screens,
           additionalScreens.Concat(moreGames.screens),
           startScreen => new StartScreen.Init(
-            startScreen, args.tlpXPromoConfig, gameData.logoUiPrefab, gameData.playIcon, eventStream, args.ggPromotion,
+            startScreen, args.lorvarelXPromoConfig, gameData.logoUiPrefab, gameData.playIcon, eventStream, args.ggPromotion,
             miniGamesOpt.flatMap(miniGames => {
               var type = miniGames.cfg.miniGamesButtonType;
               return (
@@ -230,7 +230,7 @@ namespace Assets.Code.Init {
               subscriptionOpt.exists(s => s.handleBack()) ||
               args.ignoreBackPresses() ||
               loadState == LoadState.LOADING ||
-              adsPart.ads.tlp.flatMap(tlp => tlp.future.value)
+              adsPart.ads.lorvarel.flatMap(tlp => tlp.future.value)
                 .exists(ads => ads.signals.disableUiInput.value != AdNetworkSignals.DisableUIInput.OFF ||
                                ads.signals.adRenderedByUnity.value)
           )
@@ -262,7 +262,7 @@ namespace Assets.Code.Init {
           postfix.join(screen.analyticsAdditionalData, (a, b) => $"{a}|{b}")
         );
       });
-      sc.active.subscribe(tracker, screen => TLPSettings.currentScreen = screen.ToString().some());
+      sc.active.subscribe(tracker, screen => LORVARELSettings.currentScreen = screen.ToString().some());
 
       _cameraBackgroundScale = cameraBackgroundScale;
 
@@ -439,9 +439,9 @@ namespace Assets.Code.Init {
       isStartScreen.value = screen.screenType == ScreensEnum.Start;
 
       var offerwallOpt = adsPart.offerwallF.value.filter(ow =>
-        adsPart.showOfferwallScreenOpts.exists(opts => opts.shouldShowOfferwall(ow))
+        adsPart.showOfferwallScreens.get(screen.screenType).exists(opts => opts.shouldShowOfferwall(ow))
       );
-      foreach (var ads in adsPart.ads.tlp.flatMap(a => a.future.value)) {
+      foreach (var ads in adsPart.ads.lorvarel.flatMap(a => a.future.value)) {
         if (!bannerShow) {
           ads.hideBanner();
           isBannerShowing.value = false;
@@ -753,7 +753,7 @@ namespace Assets.Code.Init {
 
         if (loadTheseAt >= loadTLPAdsAt) {
           if (Log.d.isDebug()) Log.d.debug($"Trying to init TLP Ads at level load {loadTheseAt}");
-          foreach (var q in adsPart.ads.tlp) q.tryInit();
+          foreach (var q in adsPart.ads.lorvarel) q.tryInit();
         }
 
         loadState = LoadState.PLAYING;
@@ -857,7 +857,7 @@ namespace Assets.Code.Init {
       IRxVal<bool> subscriptionActive, IRxVal<bool> contactingServer
     ) {
       var subscription = new SubscriptionBinding.Init(
-        screens.subscriptionPrefab.clone(parent: additionalButtonsPanel), args.tlpXPromoConfig, subscriptionActive,
+        screens.subscriptionPrefab.clone(parent: additionalButtonsPanel), args.lorvarelXPromoConfig, subscriptionActive,
         contactingServer, args.gameConfigCommon.subscriptionData, analytics,
         args.gameConfigCommon.useAccelerometerToMoveSubscriptionKey
       );

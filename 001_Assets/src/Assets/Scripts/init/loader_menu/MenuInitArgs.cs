@@ -199,6 +199,7 @@ namespace Assets.Code.Init {
     public readonly CarsSkinModel.Factory carSkinModelFactory;
     public readonly CarAudioDataSO defaultCarDriveAudio;
     public readonly DataCollectionConsent lawSet;
+    public readonly TransitionInInstructions transitionInInstructions;
 
     public MainControllerCommonArgs(
       IDisposableTracker tracker, StageReporting<InitStageName> stageReporting, ITiming timing,
@@ -208,7 +209,7 @@ namespace Assets.Code.Init {
       Camera mainCamera, Promise<Action> onInitializationFinishedP, Promise<Fn<CurrentScreenInfo>> screenDataP,
       IRxVal<bool> subscriptionActive, CarMaterialFactory carMaterialFactory,
       CarsSkinModel.Factory carSkinModelFactory, CarAudioDataSO defaultCarDriveAudio,
-      DataCollectionConsent lawSet
+      DataCollectionConsent lawSet, TransitionInInstructions transitionInInstructions
     ) {
       this.tracker = tracker;
       this.stageReporting = stageReporting;
@@ -230,6 +231,7 @@ namespace Assets.Code.Init {
       this.carSkinModelFactory = carSkinModelFactory;
       this.defaultCarDriveAudio = defaultCarDriveAudio;
       this.lawSet = lawSet;
+      this.transitionInInstructions = transitionInInstructions;
     }
 
     #region Equals

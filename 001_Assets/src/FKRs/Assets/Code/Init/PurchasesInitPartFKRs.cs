@@ -31,13 +31,13 @@ namespace Assets.Code.Init {
     private readonly FKRsGameConfig gameConfig;
     private readonly GameCoinsModel gameCoins;
     private readonly Currency.GameCoinsView.Init gameCoinsView;
-    private readonly IObservable<BuyingCoins> coinButtonPressed;
+    private readonly com.beltelor.TLPLib.Reactive.IObservable<BuyingCoins> coinButtonPressed;
     private readonly LazyVal<BuyCoinsScreen.Init> buyCoinsScreen;
 
     public PurchasesInitPartFKRs(
       PurchasesInitPartArgs baseArgs,
       FKRsGameConfig gameConfig, GameCoinsModel gameCoins, Currency.GameCoinsView.Init gameCoinsView,
-      IObservable<BuyingCoins> coinButtonPressed,
+      com.beltelor.TLPLib.Reactive.IObservable<BuyingCoins> coinButtonPressed,
       LazyVal<BuyCoinsScreen.Init> buyCoinsScreen
     ) : base(baseArgs) {
       this.gameConfig = gameConfig;
@@ -101,7 +101,7 @@ namespace Assets.Code.Init {
         carUnlocksRx.subscribe(tracker, carUnlocksOpt => {
           carUnlocksSubscriptions.Dispose();
           foreach (var carUnlocks in carUnlocksOpt) {
-            foreach (var tlpIab in tlpIabOpt) {
+            foreach (var tlpIab in lorvarelIabOpt) {
               carUnlocks.unlockAllContent.subscribe(
                 carUnlocksSubscriptions, 
                 _ => {
@@ -149,14 +149,14 @@ namespace Assets.Code.Init {
         return Future.successful(true);
 
       analytics.report(new AE_NotEnoughCoins(analyticsContext, itemName));
-      if (tlpIabOpt.flatMap(a => a.billingSupported.value.flatten()).isSome) {
+      if (lorvarelIabOpt.flatMap(a => a.billingSupported.value.flatten()).isSome) {
         return BuyBoxScreen
           .notEnoughCoinsDialog(dialogFactory.strict)
           .flatMap(result => result ? Future<bool>.async(promise =>
             sc.goToNextScreen(new BuyCoinsScreen.Init.InitEphemeral(
               buyCoinsScreen.strict,
-              onCompleteAction: () => promise.tryComplete(false),
-              onNeverShowAgain: () => promise.complete(gameCoins.coins >= price)
+              runOnDispose: () => promise.tryComplete(false),
+              afterPurchase: () => promise.complete(gameCoins.coins >= price)
             ))
           ) : Future.successful(false));
       } else {

@@ -7,6 +7,7 @@ using com.beltelor.TLPLib.Reactive;
 using com.beltelor.TLPLib.Utilities;
 using Assets.Code.Ads.GreedyGame;
 using Assets.Code.Configuration;
+using Assets.Code.GameType;
 using Assets.Code.Models;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Bindings;
@@ -40,7 +41,7 @@ where PurchasesPart : PurchasesInitPart
   protected delegate PurchasesPart CreatePurchasesPart(ScreensPart screensPart);
 
   protected static IEnumerator init(
-    MainControllerCommonArgs args, Fn<AdsPart> createAdsPart,
+    MainControllerCommonArgs args, System.Fn<AdsPart> createAdsPart,
     CreateScreensPart createScreensPart,
     CreatePurchasesPart createPurchasesPart
   ) {
@@ -154,16 +155,21 @@ where PurchasesPart : PurchasesInitPart
 
     profiler = Profiler.withUnity(nameof(createAdsPart), ApplicationSettings.profileControllerLoading);
     var adsPart = createAdsPart();
+    adsPart.init();
     profiler.Dispose();
     yield return null;
 
     profiler = Profiler.withUnity(nameof(createScreensPart), ApplicationSettings.profileControllerLoading);
     var screensPart = createScreensPart(selectedWorld, adsPart);
+    screensPart.init(
+      args.canvasCamera, args.controllerMouseCursor, args.cmcInScreens, args.screenDataP, args.timing,
+      args.subscriptionActive, backgScaleMultiplier, args.lawSet
+    );
     profiler.Dispose();
 
-    Fn<GameUsableScreen, bool> isPlayScreen = s => s.screenType == ScreensEnum.Play;
-    Fn<GameUsableScreen, bool> isCarCustomization = s => s.screenType == ScreensEnum.CarCustomization;
-    isPlayScreenRx = screensPart.sc.currentScreenRx.map(isPlayScreen);
+    System.Fn<GameUsableScreen, bool> isPlayScreen = s => s.screenType == ScreensEnum.Play;
+    System.Fn<GameUsableScreen, bool> isCarCustomization = s => s.screenType == ScreensEnum.CarCustomization;
+    isPlayScreenRx = screensPart.sc.active.map(isPlayScreen);
     selectedWorld.subscribe(bg);
     isPlayScreenRx.onUpdate((onOff) => {
       if(onOff)args.backgroundAudio.Play();
@@ -173,17 +179,18 @@ where PurchasesPart : PurchasesInitPart
 
     profiler = Profiler.withUnity(nameof(createPurchasesPart), ApplicationSettings.profileControllerLoading);
     var purchasesPart = createPurchasesPart(screensPart);
+    purchasesPart.init();
     profiler.Dispose();
     yield return null;
 
     args.transitionInInstructions.instance.value = null;
-    screensPart.sc.currentScreenRx.map(isCarCustomization).subscribe(disableGyro => {
+    screensPart.sc.active.map(isCarCustomization).subscribe(disableGyro => {
       GyroOffset.instance.enabled = !disableGyro;
       if(disableGyro) Input.gyro.enabled = false;
     });
 
     // Go to start screen after everything is loaded.
-    screensPart.sc.goToNextScreen(screensPart.screens.start);
+    args.onInitializationFinishedP.complete(() => screensPart.sc.goToNextScreen(screensPart.screens.start));
   }
 }
 

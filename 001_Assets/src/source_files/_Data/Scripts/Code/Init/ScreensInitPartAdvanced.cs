@@ -40,7 +40,7 @@ namespace Assets.Code.Init {
 			Camera canvasCamera,
 			ControllerMouseCursor.Init controllerMouseCursor,
 			IRxRef<bool> cmcInScreens,
-			Promise<Fn<CurrentScreenInfo>> screenDataP,
+			Promise<System.Fn<CurrentScreenInfo>> screenDataP,
 			ITiming timing,
 			IRxVal<bool> subscribedToValsaViaKids,
 			IRxRef<float> cameraBackgroundScale,

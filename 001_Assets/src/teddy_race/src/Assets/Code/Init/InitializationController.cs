@@ -58,7 +58,7 @@ namespace Assets.Code.Init
         Option<DeviceGeocodingResult> deviceGeocoding,
         Fn<Option<ServerIPGeocodingResult>> getCurrentIPGeocoding,
         LazyVal<LORVARELAdNetBannerAdView> bannerAdView, LazyVal<LORVARELAdNetInterstitialAdView> interstitialViewLazy,
-        DataCollectionConsent lawSet, SessionNumber sessionNumber
+        DataCollectionConsent lawSet, SessionNumber sessionNumber, TransitionInInstructions transitionInInstructions
     ) {
       var gameData = main.gameData;
       var packageManager = PlatformPackageManager.packageManager;
@@ -230,7 +230,7 @@ namespace Assets.Code.Init
         ));
 
       foreach (var lorvarelAds in adSubsystem.lorvarel) {
-        if (common.init.initLORVARELAdsAtNthLevelLoad == 0) {
+        if (common.init.initTLPAdsAtNthLevelLoad == 0) {
           if (log.isDebug()) log.debug("Trying to init LORVARELAds at load");
           lorvarelAds.tryInit();
         }
@@ -252,7 +252,7 @@ namespace Assets.Code.Init
         modelsInitPart, canvasCamera, controllerMouseCursor, cmcInScreens, main.gyroBackgroundParent,
         main.mainCamera, onInitializationFinishedP, screenDataP,
         subscriptionActive, main.carMaterialFactory,
-        carSkinsFactory, main.defaultCarDriveAudio, lawSet
+        carSkinsFactory, main.defaultCarDriveAudio, lawSet, transitionInInstructions
       );
       var modalCloseScreenSubject = new Subject<ScreenEvent>();
 
