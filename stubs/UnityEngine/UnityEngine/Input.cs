@@ -10,6 +10,8 @@ namespace UnityEngine {
     public static readonly Gyroscope gyro = new Gyroscope();
 
     public static Vector3 mousePosition => Mouse.position;
+    /// <summary>The device's acceleration in g, as the stand-in's Accelerometer holds it.</summary>
+    public static Vector3 acceleration => Accelerometer.acceleration;
     public static bool GetMouseButtonDown(int button) => button == 0 && Mouse.downFrame == Time.frameCount;
     public static bool GetMouseButton(int button) => button == 0 && Mouse.held;
     public static bool GetMouseButtonUp(int button) => button == 0 && Mouse.upFrame == Time.frameCount;
