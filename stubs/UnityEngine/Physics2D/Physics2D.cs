@@ -10,10 +10,20 @@ namespace UnityEngine {
     [SerializeField] float _mass = 1f;
     [SerializeField] float _inertia = 1f;
     public Vector2 velocity { get; set; }
+    /// <summary>The body's place in the world: its object's position.</summary>
+    public Vector2 position {
+      get => transform.position;
+      set => transform.position = new Vector3(value.x, value.y, transform.position.z);
+    }
     /// <summary>Degrees per second.</summary>
     public float angularVelocity { get; set; }
     public float mass { get => _mass; set => _mass = value; }
     public float inertia { get => _inertia; set => _inertia = value; }
+    /// <summary>Degrees about z: the turn of the body's transform.</summary>
+    public float rotation {
+      get => transform.eulerAngles.z;
+      set => transform.rotation = Quaternion.Euler(0, 0, value);
+    }
 
     public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
     public void AddForce(Vector2 force, ForceMode2D mode) =>
@@ -48,6 +58,12 @@ namespace UnityEngine {
     [SerializeField] Vector2 _size = Vector2.one;
     public Vector2 size { get => _size; set => _size = value; }
     protected override Vector3 localSize => _size;
+  }
+
+  public class CircleCollider2D : Collider2D {
+    [SerializeField] float _radius = 0.5f;
+    public float radius { get => _radius; set => _radius = value; }
+    protected override Vector3 localSize => new Vector2(2 * _radius, 2 * _radius);
   }
 
   /// <summary>A contact between two colliders; gameObject, collider and rigidbody are the other side's.</summary>
