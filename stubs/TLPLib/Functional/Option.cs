@@ -37,12 +37,6 @@ namespace com.beltelor.TLPLib.Functional {
 
     public Option<B> map<B>(Func<A, B> f) => isSome ? new Option<B>(f(value)) : Option<B>.None;
     public Option<B> flatMap<B>(Func<A, Option<B>> f) => isSome ? f(value) : Option<B>.None;
-    /// <summary>flatMap then combine both values (LINQ's two-step query form).</summary>
-    public Option<C> SelectMany<B, C>(Func<A, Option<B>> f, Func<A, B, C> combine) {
-      if (!isSome) return Option<C>.None;
-      var a = value;
-      return f(a).map(b => combine(a, b));
-    }
     public Option<A> filter(Func<A, bool> predicate) => isSome && predicate(value) ? this : None;
     /// <summary>This option when <paramref name="keep"/> holds, else None.</summary>
     public Option<A> filter(bool keep) => keep ? this : None;
