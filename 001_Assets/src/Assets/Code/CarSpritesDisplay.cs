@@ -15,7 +15,7 @@ namespace Assets.Code {
   /// <summary>
   /// Shows a car with the parts the player has chosen for it in the menus (e.g. a car select button): its sprites
   /// are spawned under <see cref="carParent"/>, drawn on <see cref="layerOffsetRef"/>'s sorting layer and hidden or
-  /// shown by <see cref="showCarSprite"/>.
+  /// shown by <see cref="showCarSprite"/>; only a display of high priority plays the car's menu animations.
   /// </summary>
   public class CarSpritesDisplay : MonoBehaviour, IMB_Update, IMB_OnDestroy {
     [NotNull, SerializeField] Transform _carParent;
@@ -23,9 +23,13 @@ namespace Assets.Code {
 
     public readonly IRxRef<LayerOffset> layerOffsetRef = RxRef.a(new LayerOffset(SortingLayers.Car, 0));
     public readonly IRxRef<bool> showCarSprite = RxRef.a(true);
+    public readonly IRxRef<bool> highPriority = RxRef.a(true);
 
     Option<CarSprites> spritesOpt = Option<CarSprites>.None;
     readonly DisposableTracker carTracker = new DisposableTracker();
+
+    public void setModel(CarsSkinModel car, CarMaterialFactory carMaterialFactory) =>
+      setCarWithCurrentParts(car, carMaterialFactory);
 
     /// <summary>Shows the car, rebuilt each time its chosen parts change.</summary>
     public void setCarWithCurrentParts(CarsSkinModel car, CarMaterialFactory carMaterialFactory) {
@@ -49,6 +53,7 @@ namespace Assets.Code {
     }
 
     public void Update() {
+      if (!highPriority.value) return;
       foreach (var sprites in spritesOpt) sprites.inMenuUpdate();
     }
 
