@@ -18,6 +18,9 @@ namespace com.beltelor.TLPLib.Concurrent {
     public static IRxVal<A> toRxVal<A>(this Future<IRxVal<A>> future, A whileNotCompleted) =>
       future.toRxVal().flatMap(opt => opt.getOrElse(RxVal.cached(whileNotCompleted)));
 
+    public static Future<A[]> sequence<A>(this System.Collections.Generic.IEnumerable<Future<A>> futures) =>
+      Future.sequence(futures);
+
     /// <summary>None at once when there is no future, else the future's value as Some.</summary>
     public static Future<Option<A>> extract<A>(this Option<Future<A>> opt) =>
       opt.fold(Future.successful(Option<A>.None), f => f.map(F.some));
@@ -32,7 +35,8 @@ namespace com.beltelor.TLPLib.Concurrent {
         return either.rightValue;
       });
 
-    static IRxVal<B> toRxVal<A, B>(this Future<A> future, B whileNotCompleted, System.Func<A, B> mapper) {
+    /// <summary>Its value mapped once the future completes, <paramref name="whileNotCompleted"/> before.</summary>
+    public static IRxVal<B> toRxVal<A, B>(this Future<A> future, B whileNotCompleted, System.Func<A, B> mapper) {
       var rx = RxRef.a(whileNotCompleted);
       future.onComplete(a => rx.value = mapper(a));
       return rx;
