@@ -1,6 +1,8 @@
 // Replacement of the library's LazyVal: a value computed on its first read and kept (covariant, as a lazy value
-// of a type is one of any of its base types).
+// of a type is one of any of its base types). Actions given to onComplete run once it is computed (at once when it
+// is already). A projection is computed with the value it is made from.
 using System;
+using System.Collections.Generic;
 
 namespace com.beltelor.TLPLib.Functional {
   public interface LazyVal<out A> {
@@ -8,44 +10,63 @@ namespace com.beltelor.TLPLib.Functional {
     A strict { get; }
     /// <summary>A lazy value computed from this one when it is first read.</summary>
     LazyVal<B> lazyMap<B>(Func<A, B> mapper);
-    /// <summary>Runs the action with the value when it is computed (at once if it is already); it does not compute it.</summary>
-    void onComputed(Action<A> action);
+    /// <summary>A lazy value computed from this one, at the latest when this one is.</summary>
+    LazyVal<B> project<B>(Func<A, B> mapper);
+    /// <summary>Runs the action with the value once it is computed (at once if it is already); it does not compute it.</summary>
+    void onComplete(Action<A> action);
   }
 
   public sealed class LazyValImpl<A> : LazyVal<A> {
     Func<A> get;
     A _value;
-    Action<A> whenComputed;
+    bool computing;
+    List<Action<A>> onCompleted;
 
     public LazyValImpl(Func<A> get) { this.get = get; }
 
-    public bool isCompleted => get == null;
+    public bool isCompleted => get == null && !computing;
 
     public A strict {
       get {
         if (get != null) {
-          _value = get();
+          var compute = get;
           get = null;
-          var actions = whenComputed;
-          whenComputed = null;
-          actions?.Invoke(_value);
+          computing = true;
+          try { _value = compute(); }
+          catch {
+            get = compute;
+            throw;
+          }
+          finally { computing = false; }
+          var actions = onCompleted;
+          onCompleted = null;
+          if (actions != null) foreach (var action in actions) action(_value);
         }
         return _value;
       }
     }
 
-    public void onComputed(Action<A> action) {
+    public void onComplete(Action<A> action) {
       if (isCompleted) action(_value);
-      else whenComputed += action;
+      else (onCompleted ?? (onCompleted = new List<Action<A>>())).Add(action);
     }
 
     public LazyVal<B> lazyMap<B>(Func<A, B> mapper) => new LazyValImpl<B>(() => mapper(strict));
+
+    public LazyVal<B> project<B>(Func<A, B> mapper) {
+      var projected = lazyMap(mapper);
+      onComplete(_ => { var __ = projected.strict; });
+      return projected;
+    }
 
     public override string ToString() => isCompleted ? $"LazyVal({_value})" : "LazyVal(<not computed>)";
   }
 
   public static class LazyValExts {
+    /// <summary>The same lazy value, seen as one of a base type.</summary>
+    public static LazyVal<B> upcast<A, B>(this LazyVal<A> lazy) where A : B => lazy.project(a => (B) a);
+
     /// <summary>Completes with the value when it is computed (at once if it is already); it does not compute it.</summary>
-    public static Concurrent.Future<A> asFuture<A>(this LazyVal<A> lazy) => Concurrent.Future.a<A>(p => lazy.onComputed(p.complete));
+    public static Concurrent.Future<A> asFuture<A>(this LazyVal<A> lazy) => Concurrent.Future.a<A>(p => lazy.onComplete(p.complete));
   }
 }
