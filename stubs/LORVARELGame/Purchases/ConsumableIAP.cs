@@ -8,5 +8,7 @@ namespace com.beltelor.LORVARELGame.Purchases {
   public class ConsumableIAP : IAP {
     public ConsumableIAP(IAPListing listing, Price price, string uniqueId, Option<SweetPricingGroup> sweetPricing)
       : base(listing, price, uniqueId, sweetPricing) { }
+
+    public override Type type => Type.PRODUCT;
   }
 }

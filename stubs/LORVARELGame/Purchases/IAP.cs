@@ -10,6 +10,8 @@ namespace com.beltelor.LORVARELGame.Purchases {
   [Serializable]
   public abstract class IAP {
     public enum StoreKind { GooglePlay, AppStore }
+    /// <summary>How the store keeps a product: a PRODUCT is consumed once used, the others stay owned.</summary>
+    public enum Type { PRODUCT, PERMANENT, SUBSCRIPTION }
 
     /// <summary>The store a build sells through; Google Play gives the key its purchases are signed with.</summary>
     public class Store {
@@ -31,6 +33,9 @@ namespace com.beltelor.LORVARELGame.Purchases {
     public Price price => _price;
     /// <summary>The product's id in the store.</summary>
     public string uniqueId => _uniqueId;
+    public virtual Type type => Type.PERMANENT;
+    /// <summary>Owning the product turns the ads off.</summary>
+    public virtual bool onPurchaseDisablesAds => false;
 
     protected IAP(IAPListing listing, Price price, string uniqueId, Option<SweetPricingGroup> sweetPricing) {
       _listing = listing;

@@ -10,6 +10,8 @@ using com.beltelor.TLPLib.unity_serialization;
 namespace com.beltelor.LORVARELGame.Purchases {
   [Serializable]
   public class SubscriptionIAP : IAP {
+    public override Type type => Type.SUBSCRIPTION;
+
     public static class GooglePlay {
       /// <summary>How often the subscription is billed. The files name some periods twice (Month and Monthly,
       /// Year and Annualy): those are one period each.</summary>

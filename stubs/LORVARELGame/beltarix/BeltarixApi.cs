@@ -38,6 +38,10 @@ namespace com.beltelor.LORVARELGame.beltarix {
     public bool offerwallAvailable, crossPromoAvailable;
     /// <summary>Stand-in only: how many times the cross-promotion was opened.</summary>
     public int crossPromoShows { get; private set; }
+    /// <summary>Stand-in only: whether the service has an interstitial, and an exit ad; how many of each were shown.</summary>
+    public bool adAvailable, exitAdAvailable;
+    public int adShows { get; private set; }
+    public int exitAdShows { get; private set; }
 
     public IRxVal<bool> videoAvailable => _videoAvailable;
     public void setVideoAvailable(bool available) => _videoAvailable.value = available;
@@ -73,5 +77,8 @@ namespace com.beltelor.LORVARELGame.beltarix {
 
     public bool isCrossPromoAvailable() => crossPromoAvailable;
     public void showCrossPromo() => crossPromoShows++;
+
+    public void showAd() { if (adAvailable) adShows++; }
+    public void showExitAd() { if (exitAdAvailable) exitAdShows++; }
   }
 }

@@ -16,5 +16,10 @@ namespace com.beltelor.LORVARELGame.beltarix {
 
     bool isCrossPromoAvailable();
     void showCrossPromo();
+
+    /// <summary>Shows an interstitial ad, if the service has one.</summary>
+    void showAd();
+    /// <summary>Shows the ad the service gives when the player leaves the game, if it has one.</summary>
+    void showExitAd();
   }
 }

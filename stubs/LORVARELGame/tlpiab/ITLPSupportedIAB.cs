@@ -4,7 +4,10 @@ using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Functional;
 
 namespace com.beltelor.LORVARELGame.tlpiab {
-  public interface ITLPSupportedIAB {
+  public interface ITLPSupportedIAB : IAPStateProvider {
+    /// <summary>Tells the store (and SweetPricing) that the player looks at the game's prices.</summary>
+    void trackStoreView();
+
     /// <summary>Some when the player paid for the product; None when the purchase was refused.</summary>
     Future<Option<PurchaseResult>> purchase(IAP iap);
 

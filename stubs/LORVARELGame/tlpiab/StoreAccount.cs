@@ -1,6 +1,7 @@
 // The stand-in's platform store (not a framework API): the player's store account. Nobody pays: a purchase is
 // refused unless a test approved a payment for that product first (approvePayment), which the purchase uses up.
-// What was paid for stays owned in the account, across restarts and reinstalls of the game, for restoring.
+// What was paid for stays owned in the account, across restarts and reinstalls of the game, for restoring, until it
+// is consumed (a consumable product used up in the game).
 using System.Collections.Generic;
 
 namespace com.beltelor.LORVARELGame.tlpiab {
@@ -18,6 +19,8 @@ namespace com.beltelor.LORVARELGame.tlpiab {
     }
 
     internal static bool owns(string productId) => owned.Contains(productId);
+
+    internal static void consume(string productId) => owned.Remove(productId);
 
     /// <summary>A new account: nothing approved, nothing owned.</summary>
     public static void reset() {

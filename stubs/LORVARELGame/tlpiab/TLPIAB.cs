@@ -72,7 +72,17 @@ namespace com.beltelor.LORVARELGame.tlpiab {
         }
         if (!StoreAccount.pay(iap.uniqueId)) return Future.successful(Option<PurchaseResult>.None);
         purchasedPref(iap).value = true;
-        return Future.successful(F.some(new PurchaseResult(iap)));
+        return Future.successful(F.some(new PurchaseResult(iap, () => {
+          StoreAccount.consume(iap.uniqueId);
+          purchasedPref(iap).value = false;
+        })));
+      }
+
+      /// <summary>How many times the player looked at the game's prices.</summary>
+      public int storeViews { get; private set; }
+      public void trackStoreView() {
+        storeViews++;
+        if (Log.d.isDebug()) Log.d.debug($"Store viewed ({storeViews} times)");
       }
 
       public void restorePurchases() {

@@ -8,7 +8,7 @@ public class Ferr2DT_TerrainMaterial : ScriptableObject { }
 public class Ferr2DT_PathTerrain : MonoBehaviour {
   [SerializeField] Ferr2DT_TerrainMaterial terrainMaterial;
 
-  public Ferr2DT_TerrainMaterial TerrainMaterial => terrainMaterial;
+  public Ferr2DT_TerrainMaterial TerrainMaterial { get => terrainMaterial; set => terrainMaterial = value; }
 
   /// <summary>The path the terrain follows, on the same object.</summary>
   public Ferr2D_Path Path => GetComponent<Ferr2D_Path>();
@@ -20,4 +20,7 @@ public class Ferr2DT_PathTerrain : MonoBehaviour {
 
   /// <summary>Would rebuild the terrain's mesh from its path: nothing is drawn here, the path is the terrain.</summary>
   public void Build(bool fullBuild) { }
+
+  /// <summary>Sets the terrain up from its path: there is no mesh to build here.</summary>
+  public void init() => Build(true);
 }

@@ -20,9 +20,9 @@ namespace com.beltelor.TLPLib.Concurrent {
     public static Future<A[]> sequence<A>(this System.Collections.Generic.IEnumerable<Future<A>> futures) =>
       Future.sequence(futures);
 
-    /// <summary>None at once when there is no future, else the future's value as Some.</summary>
-    public static Future<Option<A>> extract<A>(this Option<Future<A>> opt) =>
-      opt.fold(Future.successful(Option<A>.None), f => f.map(F.some));
+    /// <summary>The future's value; a None never completes.</summary>
+    public static Future<A> extract<A>(this Option<Future<A>> opt) =>
+      opt.fold(Future.unfulfilled<A>, f => f);
 
     /// <summary>The value of a Some; a None never completes.</summary>
     public static Future<A> extract<A>(this Future<Option<A>> future) => future.collect(a => a);

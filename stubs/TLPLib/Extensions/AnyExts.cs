@@ -26,5 +26,19 @@ namespace com.beltelor.TLPLib.Extensions {
 
     /// <summary>Some of the value when the condition holds, else None.</summary>
     public static Option<A> opt<A>(this bool condition, A value) => condition ? F.some(value) : Option<A>.None;
+    /// <summary>Some of the value made when the condition holds, else None (nothing is made).</summary>
+    public static Option<A> opt<A>(this bool condition, System.Func<A> value) => condition ? F.some(value()) : Option<A>.None;
+
+    /// <summary>Starts a cast of the value: <c>a.cast().to&lt;B&gt;()</c> is the value as a B, or an error saying
+    /// what it is.</summary>
+    public static CastBuilder<A> cast<A>(this A a) where A : class => new CastBuilder<A>(a);
+
+    public struct CastBuilder<A> where A : class {
+      readonly A a;
+      public CastBuilder(A a) { this.a = a; }
+
+      public B to<B>() where B : class =>
+        a as B ?? throw new System.InvalidCastException($"Can't cast {a?.GetType().FullName ?? "null"} to {typeof(B).FullName}");
+    }
   }
 }

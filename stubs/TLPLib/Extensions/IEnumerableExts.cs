@@ -28,6 +28,16 @@ namespace com.beltelor.TLPLib.Extensions {
     }
 
     public static IEnumerable<A> flatten<A>(this IEnumerable<IEnumerable<A>> enumerable) => enumerable.SelectMany(a => a);
+    /// <summary>The values of the Somes.</summary>
+    public static IEnumerable<A> flatten<A>(this IEnumerable<Option<A>> enumerable) => enumerable.SelectMany(a => a);
+    public static IEnumerable<A> asEnumerable<A>(this IEnumerable<A> enumerable) => enumerable;
+    /// <summary>The sequence followed by one more element.</summary>
+    public static IEnumerable<A> Concat<A>(this IEnumerable<A> enumerable, A last) => enumerable.Concat(new[] { last });
+    /// <summary>Both sequences, one after the other, as a sequence of their common type.</summary>
+    public static IEnumerable<A> Concat3<A>(this IEnumerable<A> enumerable, IEnumerable<A> other) => Enumerable.Concat(enumerable, other);
+    /// <summary>Pairs of elements at the same place, as long as the shorter sequence.</summary>
+    public static IEnumerable<Tpl<A, B>> zip<A, B>(this IEnumerable<A> enumerable, IEnumerable<B> other) =>
+      enumerable.Zip(other, (a, b) => new Tpl<A, B>(a, b));
 
     public static Option<A> headOption<A>(this IEnumerable<A> enumerable) {
       foreach (var a in enumerable) return F.some(a);

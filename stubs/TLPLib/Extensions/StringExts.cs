@@ -3,6 +3,10 @@ using com.beltelor.TLPLib.Functional;
 
 namespace com.beltelor.TLPLib.Extensions {
   public static class StringExts {
+    /// <summary>The string without the suffix at its end, when it has it.</summary>
+    public static string ensureDoesNotEndWith(this string s, string suffix) =>
+      s.EndsWith(suffix, System.StringComparison.Ordinal) ? s.Substring(0, s.Length - suffix.Length) : s;
+
     /// <summary>Both joined by the separator, or the one that is not empty.</summary>
     public static string joinOpt(this string s, string other, string separator) =>
       string.IsNullOrEmpty(other) ? s : string.IsNullOrEmpty(s) ? other : s + separator + other;

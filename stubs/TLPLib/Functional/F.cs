@@ -1,5 +1,6 @@
 // Replacement of the library's F: constructors of the functional types.
 using System;
+using com.beltelor.TLPLib.Logger;
 
 namespace com.beltelor.TLPLib.Functional {
   public static class F {
@@ -21,6 +22,11 @@ namespace com.beltelor.TLPLib.Functional {
     public static These<A, B> thiz<A, B>(A a) => new These<A, B>(a, Option<B>.None);
 
     public static LazyVal<A> lazy<A>(Func<A> get) => new LazyVal<A>(get);
+    /// <summary>A lazy value that logs (debug) when it is computed.</summary>
+    public static LazyVal<A> loggedLazy<A>(string name, Func<A> get) => new LazyVal<A>(() => {
+      if (Logger.Log.d.isDebug()) Logger.Log.d.debug($"Computing lazy value '{name}'");
+      return get();
+    });
 
     /// <summary>Runs the action, catching what it throws.</summary>
     public static Try<Unit> doTry(Action action) {
@@ -37,6 +43,7 @@ namespace com.beltelor.TLPLib.Functional {
 
     /// <summary>Both are true (a function to combine two values with).</summary>
     public static bool and2(bool a, bool b) => a && b;
+    public static bool or2(bool a, bool b) => a || b;
 
     public static System.Collections.Generic.Dictionary<K, V> dict<K, V>(params Tpl<K, V>[] entries) {
       var dict = new System.Collections.Generic.Dictionary<K, V>();

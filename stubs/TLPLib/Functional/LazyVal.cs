@@ -53,6 +53,9 @@ namespace com.beltelor.TLPLib.Functional {
   }
 
   public static class LazyValExts {
+    /// <summary>The value once it is computed, else null (it is not computed by asking).</summary>
+    public static A getOrNull<A>(this LazyVal<A> lazy) where A : class => lazy.isCompleted ? lazy.strict : null;
+
     /// <summary>The same lazy value, seen as one of a base type.</summary>
     public static LazyVal<B> upcast<A, B>(this LazyVal<A> lazy) where A : B => lazy.project(a => (B) a);
   }

@@ -52,5 +52,7 @@ namespace com.beltelor.TLPLib.Functional {
     public static Tpl<A, B> t<A, B>(A a, B b) => new Tpl<A, B>(a, b);
     /// <summary>The tuple with its second element mapped.</summary>
     public static Tpl<A, C> map2<A, B, C>(this Tpl<A, B> tpl, Func<B, C> mapper) => t(tpl._1, mapper(tpl._2));
+    /// <summary>Runs the action on the tuple's elements.</summary>
+    public static void apply<A, B>(this Tpl<A, B> tpl, Action<A, B> action) => action(tpl._1, tpl._2);
   }
 }

@@ -3,12 +3,26 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using com.beltelor.TLPLib.Components.dispose;
 using com.beltelor.TLPLib.dispose;
 using com.beltelor.TLPLib.Functional;
 
 namespace com.beltelor.TLPLib.Reactive {
   public static class RxValOps {
     public static IRxVal<A> asVal<A>(this IRxVal<A> rx) => rx;
+
+    /// <summary>Subscribes for as long as the value lives.</summary>
+    public static ISubscription subscribe<A>(this IRxVal<A> rx, Action<A> onEvent) =>
+      rx.subscribe(NoOpDisposableTracker.instance, onEvent);
+
+    /// <summary>Subscribes for as long as the game object lives.</summary>
+    public static ISubscription subscribe<A>(this IRxVal<A> rx, UnityEngine.GameObject gameObject, Action<A> onEvent) =>
+      rx.subscribe(gameObject.asDisposableTracker(), onEvent);
+
+    /// <summary>Runs the action on each change of the value (not on the value it has now), for as long as it lives.</summary>
+    public static ISubscription onUpdate<A>(this IRxVal<A> rx, Action<A> onChange) =>
+      rx.changedValues().subscribe(NoOpDisposableTracker.instance, onChange);
+
 
     /// <summary>Whether any of the values is <paramref name="searchedValue"/> now; false when there are none.</summary>
     public static IRxVal<bool> anyOf(IEnumerable<IRxVal<bool>> vals, bool searchedValue = true) =>
@@ -124,5 +138,16 @@ namespace com.beltelor.TLPLib.Reactive {
 
     /// <summary>The new value on each change; the value it has when subscribed is not a change.</summary>
     public static IObservable<A> changedValues<A>(this IRxVal<A> rx) => rx.changes().map(t => t._2);
+  }
+
+  public static class IEnumerableRxValExts {
+    /// <summary>Whether any of the values is true; a cached one follows them all the time, keeping its value.</summary>
+    public static IRxVal<bool> anyOf(this IEnumerable<IRxVal<bool>> vals, bool cache) {
+      var any = RxValOps.anyOf(vals);
+      if (!cache) return any;
+      var cached = RxRef.a(any.value);
+      any.subscribe(NoOpDisposableTracker.instance, v => cached.value = v);
+      return cached;
+    }
   }
 }

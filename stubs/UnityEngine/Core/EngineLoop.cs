@@ -30,6 +30,9 @@ namespace UnityEngine.StandIn {
     /// may make it a phone. Reset to Linux with the scene.</summary>
     public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
 
+    /// <summary>The game asked to quit (Application.Quit). Cleared with the scene.</summary>
+    public static bool quitRequested;
+
     /// <summary>Exceptions thrown by scripts during messages and coroutines; the engine logs them and goes on.</summary>
     public static readonly List<Exception> exceptions = new List<Exception>();
 
@@ -71,6 +74,8 @@ namespace UnityEngine.StandIn {
       Mouse.reset();
       Accelerometer.acceleration = new Vector3(0, 0, -1);
       platform = RuntimePlatform.LinuxPlayer;
+      quitRequested = false;
+      Physics2D.gravity = new Vector2(0, -9.81f);
       onReset?.Invoke();
     }
 

@@ -70,5 +70,7 @@ namespace UnityEngine {
     public static RuntimePlatform platform => EngineLoop.platform;
     /// <summary>Opens the page in the browser: there is none, so it goes to the stand-in's OpenedURLs.</summary>
     public static void OpenURL(string url) => OpenedURLs.all.Add(url);
+    /// <summary>Asks the player to quit: the stand-in's `EngineLoop.quitRequested`, for the host to end its run.</summary>
+    public static void Quit() => EngineLoop.quitRequested = true;
   }
 }

@@ -25,6 +25,18 @@ namespace UnityEngine.SceneManagement {
     /// <summary>Loads a scene in place of all loaded ones (Single) or beside them (Additive), at once.</summary>
     public static void LoadScene(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
 
+    public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
+
+    /// <summary>The loaded scene with this name, else an invalid scene.</summary>
+    public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(l => l.scene.name == name).scene;
+
+    /// <summary>Makes a loaded scene the active one (new objects go into it); false for a scene that is not loaded.</summary>
+    public static bool SetActiveScene(Scene scene) {
+      if (!loaded.Any(l => l.scene == scene)) return false;
+      active = scene;
+      return true;
+    }
+
     public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) {
       var scene = new Scene(++lastHandle, sceneName.Split('/').Last().Replace(".unity", ""));
       if (mode == LoadSceneMode.Single) {

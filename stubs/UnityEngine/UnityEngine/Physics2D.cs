@@ -2,6 +2,9 @@
 namespace UnityEngine {
   /// <summary>The 2D scene queries, answered from the bounds of the active colliders.</summary>
   public static class Physics2D {
+    /// <summary>The world's gravity (kept; bodies are not simulated).</summary>
+    public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
+
     /// <summary>The active colliders whose bounds reach within radius of the point.</summary>
     public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) => OverlapCircleAll(point, radius, ~0);
 

@@ -31,6 +31,12 @@ namespace com.beltelor.TLPLib.Components.DebugConsole {
 
     public void register(string name, Action run) => register(name, () => { run(); return ""; });
 
+    /// <summary>A command showing the setting and one turning it over.</summary>
+    public void registerToggle(string name, Reactive.IRxRef<bool> setting) {
+      register($"{name}?", () => setting.value);
+      register($"Toggle {name}", () => { setting.value = !setting.value; return $"{setting.value}"; });
+    }
+
     public void register<A>(string name, Fn<A> run) => register(name, () => $"{run()}");
 
     /// <summary>A command on an object that may not be there yet: it runs only when it is.</summary>

@@ -23,6 +23,8 @@ namespace Assets.Code.GameType {
         "no_ads",
         Option<SweetPricingGroup>.None
       ) { }
+
+      public override bool onPurchaseDisablesAds => true;
     }
 
     [Serializable, AdvancedInspector.AdvancedInspector(true)]
@@ -33,6 +35,8 @@ namespace Assets.Code.GameType {
         "all_content",
         Option<SweetPricingGroup>.None
       ) {}
+
+      public override bool onPurchaseDisablesAds => true;
     }
     #endregion
     

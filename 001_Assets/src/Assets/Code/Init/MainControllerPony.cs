@@ -23,7 +23,7 @@ namespace Assets.Code.Init {
             args: args,
             gameData: gameData,
             selectedWorld: selectedWorld,
-            ads: adsPart,
+            adsPart: adsPart,
             gameConfig: NoGameSpecificConfig.instance,
             carUnlocksController: Option<CarUnlocksController>.None,
             supportsEditing: true,

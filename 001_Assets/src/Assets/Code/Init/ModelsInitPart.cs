@@ -79,6 +79,7 @@ namespace Assets.Code.Init {
       using (timing.frameScope("rest")) {
         // First one is unlocked always.
         wModels[0].unlockTemporary();
+        WorldModel.DEFAULT = wModels[0];
 
         unlockedFeatures.unlockedAllWorlds.subscribe(tracker, unlocked => {
           if (unlocked) foreach (var w in wModels) w.unlockTemporary();

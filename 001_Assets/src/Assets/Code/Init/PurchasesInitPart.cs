@@ -8,7 +8,7 @@ using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Factories;
 using static Assets.Code.Screens.ParentalGateScreen;
 using Assets.Code.Screens.Unlock;
-using Assets.Code.Screens.WorldSelectScreen;
+using static Assets.Code.Screens.WorldSelectScreen;
 using Assets.Code.UI;
 using Assets.modules.screen_controller;
 using com.beltelor.LORVARELGame.Analytics;

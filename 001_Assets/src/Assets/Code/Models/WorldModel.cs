@@ -25,6 +25,10 @@ namespace Assets.Code.Models {
     const int ACHIEVEMENT_2_BIT = 2;
     const int ACHIEVEMENT_3_BIT = 4;
 
+    /// <summary>The world selected before the player picks one: the first of the game's worlds, set when the game
+    /// makes its world models (ModelsInitPart).</summary>
+    public static WorldModel DEFAULT { get; set; }
+
     public readonly WorldBinding binding;
     public readonly NonEmpty<ImmutableArray<CarsSkinModel>> carsSkinModels;
     public readonly ImmutableArray<CarsSkinModel> carsSkinModelsWithoutDefaultCars;

@@ -53,6 +53,9 @@ namespace Assets.modules.module_sounds
             readonly AudioSource source;
             public AudioOperations(AudioSource source) { this.source = source; }
 
+            /// <summary>Whether the sound still plays.</summary>
+            public bool isPlaying => source && source.isPlaying;
+
             /// <summary>Stops the sound if it still plays.</summary>
             public void stop() {
                 if (!source) return;
