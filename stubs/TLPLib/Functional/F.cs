@@ -1,5 +1,6 @@
 // Replacement of the library's F: constructors of the functional types.
 using System;
+using com.beltelor.TLPLib.Logger;
 
 namespace com.beltelor.TLPLib.Functional {
   public static class F {
@@ -29,6 +30,11 @@ namespace com.beltelor.TLPLib.Functional {
 
     /// <summary>Addition as a function, to combine two values (e.g. two zipped reactive values).</summary>
     public static float add2F(float a, float b) => a + b;
+    /// <summary>A lazy value that logs (debug) when it is computed.</summary>
+    public static LazyVal<A> loggedLazy<A>(string name, Func<A> get) => lazy(() => {
+      if (Logger.Log.d.isDebug()) Logger.Log.d.debug($"Computing lazy value '{name}'");
+      return get();
+    });
 
     /// <summary>Runs the action, catching what it throws.</summary>
     public static Try<Unit> doTry(Action action) {
