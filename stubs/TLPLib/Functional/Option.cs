@@ -60,6 +60,11 @@ namespace com.beltelor.TLPLib.Functional {
 
     // LINQ query syntax over options
     public Option<B> Select<B>(Func<A, B> f) => map(f);
+    public Option<C> SelectMany<B, C>(Func<A, Option<B>> f, Func<A, B, C> result) {
+      if (!isSome) return Option<C>.None;
+      var a = value;
+      return f(a).map(b => result(a, b));
+    }
 
     public void voidFold(Action ifEmpty, Action<A> ifNonEmpty) {
       if (isSome) ifNonEmpty(value);
