@@ -47,8 +47,9 @@ namespace com.beltelor.TLPLib.Concurrent {
 
     public static Coroutine NextFrame(Action action) => NextFrame(behaviour, action);
 
-    /// <summary>As above, on a helper script of the game object (not if it is deactivated or gone by then).</summary>
-    public static Coroutine NextFrame(GameObject go, Action action) => NextFrame(go.EnsureComponent<ASyncBehaviour>(), action);
+    /// <summary>As above, on a helper script of the game object (not if it is deactivated or gone by then); also as
+    /// <c>go.NextFrame(action)</c>.</summary>
+    public static Coroutine NextFrame(this GameObject go, Action action) => NextFrame(go.EnsureComponent<ASyncBehaviour>(), action);
 
     /// <summary>Runs the action after the duration, on the given script (stopping with it) or on the library's own.</summary>
     public static Coroutine WithDelay(Duration duration, Action action, MonoBehaviour behaviour = null) =>
