@@ -22,10 +22,16 @@ namespace com.beltelor.LORVARELGame.tlpiab {
 
     internal static void consume(string productId) => owned.Remove(productId);
 
+    /// <summary>How many times the game showed the store's products.</summary>
+    public static int storeViews { get; private set; }
+
+    internal static void viewed() => storeViews++;
+
     /// <summary>A new account: nothing approved, nothing owned.</summary>
     public static void reset() {
       approved.Clear();
       owned.Clear();
+      storeViews = 0;
     }
   }
 }

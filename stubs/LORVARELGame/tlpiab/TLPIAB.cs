@@ -78,12 +78,7 @@ namespace com.beltelor.LORVARELGame.tlpiab {
         })));
       }
 
-      /// <summary>How many times the player looked at the game's prices.</summary>
-      public int storeViews { get; private set; }
-      public void trackStoreView() {
-        storeViews++;
-        if (Log.d.isDebug()) Log.d.debug($"Store viewed ({storeViews} times)");
-      }
+      public void trackStoreView() => StoreAccount.viewed();
 
       public void restorePurchases() {
         foreach (var iap in iaps.Where(iap => StoreAccount.owns(iap.uniqueId))) purchasedPref(iap).value = true;

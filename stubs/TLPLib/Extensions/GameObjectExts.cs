@@ -10,6 +10,10 @@ namespace com.beltelor.TLPLib.Extensions {
       return component ? component : go.AddComponent<A>();
     }
 
+    /// <summary>The first component of this type on the object or under it, inactive ones too when asked.</summary>
+    public static A getComponentInChildren<A>(this GameObject go, bool includeInactive) where A : Component =>
+      go.GetComponentInChildren<A>(includeInactive);
+
     /// <summary>Puts the object and everything under it on the layer.</summary>
     /// <summary>The object's component of that type, None when it has none.</summary>
     public static Option<A> GetComponentSafe<A>(this GameObject go) where A : Component {

@@ -17,6 +17,20 @@ namespace com.beltelor.TLPLib.Extensions {
     public static string mkStringEnum<A>(this IEnumerable<A> enumerable, string separator, string start = "[", string end = "]") =>
       start + string.Join(separator, enumerable.Select(a => a?.ToString() ?? "null")) + end;
 
+    /// <summary>The elements as text, between <paramref name="start"/> and <paramref name="end"/>.</summary>
+    public static string mkString<A>(this IEnumerable<A> enumerable, string separator, string start = "[", string end = "]") =>
+      enumerable.mkStringEnum(separator, start, end);
+
+    /// <summary>The entries as a dictionary (a key given twice is an error).</summary>
+    public static Dictionary<K, V> toDict<K, V>(this IEnumerable<KeyValuePair<K, V>> entries) {
+      var dict = new Dictionary<K, V>();
+      foreach (var kv in entries) dict.Add(kv.Key, kv.Value);
+      return dict;
+    }
+
+    /// <summary>The elements followed by one more.</summary>
+    public static IEnumerable<A> Concat<A>(this IEnumerable<A> enumerable, A a) => Enumerable.Concat(enumerable, new[] { a });
+
     /// <summary>The first element that matches, None when none does.</summary>
     /// <summary>The first Some the function gives, going through in order.</summary>
     public static Option<B> collectFirst<A, B>(this IEnumerable<A> enumerable, Func<A, Option<B>> f) {
@@ -31,8 +45,6 @@ namespace com.beltelor.TLPLib.Extensions {
     /// <summary>The values of the Somes.</summary>
     public static IEnumerable<A> flatten<A>(this IEnumerable<Option<A>> enumerable) => enumerable.SelectMany(a => a);
     public static IEnumerable<A> asEnumerable<A>(this IEnumerable<A> enumerable) => enumerable;
-    /// <summary>The sequence followed by one more element.</summary>
-    public static IEnumerable<A> Concat<A>(this IEnumerable<A> enumerable, A last) => enumerable.Concat(new[] { last });
     /// <summary>Both sequences, one after the other, as a sequence of their common type.</summary>
     public static IEnumerable<A> Concat3<A>(this IEnumerable<A> enumerable, IEnumerable<A> other) => Enumerable.Concat(enumerable, other);
     /// <summary>Pairs of elements at the same place, as long as the shorter sequence.</summary>

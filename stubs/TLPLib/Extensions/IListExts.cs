@@ -8,6 +8,13 @@ namespace com.beltelor.TLPLib.Extensions {
     public static bool nonEmpty<A>(this IList<A> list) => list.Count != 0;
     public static bool isEmpty<A>(this IList<A> list) => list.Count == 0;
 
+    /// <summary>Whether an element matches, looked for by index (no enumerator is made).</summary>
+    public static bool anyGCFree<A>(this IList<A> list, System.Func<A, bool> predicate) {
+      for (var i = 0; i < list.Count; i++)
+        if (predicate(list[i])) return true;
+      return false;
+    }
+
     /// <summary>Shuffles the list in place (Fisher-Yates), drawing from the generator.</summary>
     public static void shuffle<A>(this IList<A> list, ref Rng rng) {
       for (var i = list.Count - 1; i > 0; i--) {
@@ -15,6 +22,9 @@ namespace com.beltelor.TLPLib.Extensions {
         (list[i], list[j]) = (list[j], list[i]);
       }
     }
+
+    /// <summary>The list's indexes, from 0 to the last one (both included).</summary>
+    public static Range indexRange<A>(this IList<A> list) => new Range(0, list.Count - 1);
 
     /// <summary>The element at the index; None outside the list.</summary>
     public static Option<A> get<A>(this IList<A> list, int index) =>

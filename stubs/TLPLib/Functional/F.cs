@@ -21,9 +21,17 @@ namespace com.beltelor.TLPLib.Functional {
     public static These<A, B> these<A, B>(A a, B b) => new These<A, B>(a, some(b));
     public static These<A, B> thiz<A, B>(A a) => new These<A, B>(a, Option<B>.None);
 
-    public static LazyVal<A> lazy<A>(Func<A> get) => new LazyVal<A>(get);
+    public static LazyVal<A> lazy<A>(Func<A> get) => new LazyValImpl<A>(get);
+    /// <summary>Or as a function value.</summary>
+    public static bool or2(bool a, bool b) => a || b;
+    /// <summary>A dictionary entry.</summary>
+    public static System.Collections.Generic.KeyValuePair<K, V> kv<K, V>(K key, V value) =>
+      new System.Collections.Generic.KeyValuePair<K, V>(key, value);
+
+    /// <summary>Addition as a function, to combine two values (e.g. two zipped reactive values).</summary>
+    public static float add2F(float a, float b) => a + b;
     /// <summary>A lazy value that logs (debug) when it is computed.</summary>
-    public static LazyVal<A> loggedLazy<A>(string name, Func<A> get) => new LazyVal<A>(() => {
+    public static LazyVal<A> loggedLazy<A>(string name, Func<A> get) => new LazyValImpl<A>(() => {
       if (Logger.Log.d.isDebug()) Logger.Log.d.debug($"Computing lazy value '{name}'");
       return get();
     });
@@ -43,7 +51,6 @@ namespace com.beltelor.TLPLib.Functional {
 
     /// <summary>Both are true (a function to combine two values with).</summary>
     public static bool and2(bool a, bool b) => a && b;
-    public static bool or2(bool a, bool b) => a || b;
 
     public static System.Collections.Generic.Dictionary<K, V> dict<K, V>(params Tpl<K, V>[] entries) {
       var dict = new System.Collections.Generic.Dictionary<K, V>();

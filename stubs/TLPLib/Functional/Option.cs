@@ -34,6 +34,7 @@ namespace com.beltelor.TLPLib.Functional {
     public A getOrElse(Func<A> orElse) => isSome ? value : orElse();
     public A getOrThrow(Func<Exception> error) => isSome ? value : throw error();
     public Option<A> orElse(Func<Option<A>> other) => isSome ? this : other();
+    public Option<A> or(Option<A> other) => isSome ? this : other;
 
     public Option<B> map<B>(Func<A, B> f) => isSome ? new Option<B>(f(value)) : Option<B>.None;
     public Option<B> flatMap<B>(Func<A, Option<B>> f) => isSome ? f(value) : Option<B>.None;
@@ -42,6 +43,13 @@ namespace com.beltelor.TLPLib.Functional {
     public Option<A> filter(bool keep) => keep ? this : None;
     public bool exists(Func<A, bool> predicate) => isSome && predicate(value);
     public bool exists(A a) => contains(a);
+    public Option<Tpl<A, B>> zip<B>(Option<B> other) =>
+      isSome && other.isSome ? new Option<Tpl<A, B>>(F.t(value, other.value)) : Option<Tpl<A, B>>.None;
+    /// <summary>Runs the action on the value, if there is one; gives this option on.</summary>
+    public Option<A> tap(Action<A> action) {
+      if (isSome) action(value);
+      return this;
+    }
     public bool contains(A a) => isSome && EqualityComparer<A>.Default.Equals(value, a);
     public B fold<B>(B ifEmpty, Func<A, B> ifNonEmpty) => isSome ? ifNonEmpty(value) : ifEmpty;
     public B fold<B>(Func<B> ifEmpty, Func<A, B> ifNonEmpty) => isSome ? ifNonEmpty(value) : ifEmpty();
@@ -52,11 +60,6 @@ namespace com.beltelor.TLPLib.Functional {
 
     // LINQ query syntax over options
     public Option<B> Select<B>(Func<A, B> f) => map(f);
-    public Option<C> SelectMany<B, C>(Func<A, Option<B>> f, Func<A, B, C> result) {
-      if (!isSome) return Option<C>.None;
-      var a = value;
-      return f(a).map(b => result(a, b));
-    }
 
     public void voidFold(Action ifEmpty, Action<A> ifNonEmpty) {
       if (isSome) ifNonEmpty(value);
@@ -69,14 +72,14 @@ namespace com.beltelor.TLPLib.Functional {
     public Either<A, R> toLeft<R>(Func<R> right) => isSome ? new Either<A, R>(value) : new Either<A, R>(right());
 
     public static implicit operator Option<A>(None _) => None;
-    /// <summary>The first of the two that is Some (with ||, the second is only evaluated when the first is None).</summary>
-    public static Option<A> operator |(Option<A> a, Option<A> b) => a.isSome ? a : b;
-    public static bool operator true(Option<A> a) => a.isSome;
-    public static bool operator false(Option<A> a) => a.isNone;
-
     /// <summary>Both values joined when both are there, else the one that is; None when neither is.</summary>
     public Option<A> join(Option<A> other, Func<A, A, A> joiner) =>
       isSome ? (other.isSome ? new Option<A>(joiner(value, other.value)) : this) : other;
+
+    /// <summary>With true/false, `a || b` is a when it is Some, else b.</summary>
+    public static Option<A> operator |(Option<A> a, Option<A> b) => a.isSome ? a : b;
+    public static bool operator true(Option<A> a) => a.isSome;
+    public static bool operator false(Option<A> a) => a.isNone;
 
     public IEnumerator<A> GetEnumerator() {
       if (isSome) yield return value;

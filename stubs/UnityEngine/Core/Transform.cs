@@ -54,6 +54,10 @@ namespace UnityEngine {
     /// <summary>Moves the object by a translation given in its own axes.</summary>
     public void Translate(Vector3 translation) => position += TransformDirection(translation);
 
+    /// <summary>Turns the object by Euler angles (degrees) about its own axes.</summary>
+    public void Rotate(float xAngle, float yAngle, float zAngle) =>
+      localRotation = localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
+
     public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
     public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
       var direction = worldPosition - position;
@@ -70,6 +74,23 @@ namespace UnityEngine {
       if (_parent == null) return;
       _parent.children.Remove(this);
       _parent.children.Add(this);
+    }
+
+    /// <summary>The child with this name, or the descendant at this path ("a/b"); inactive ones too; else null.</summary>
+    public Transform Find(string n) {
+      var t = this;
+      foreach (var part in n.Split('/')) {
+        t = t.children.Find(c => c.name == part);
+        if (t == null) return null;
+      }
+      return t;
+    }
+
+    /// <summary>Moves this transform to the start of its parent's children (drawn first in the UI).</summary>
+    public void SetAsFirstSibling() {
+      if (_parent == null) return;
+      _parent.children.Remove(this);
+      _parent.children.Insert(0, this);
     }
 
     public void SetParent(Transform parent) => SetParent(parent, true);

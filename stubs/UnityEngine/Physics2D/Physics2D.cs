@@ -5,6 +5,7 @@ using System;
 
 namespace UnityEngine {
   public enum ForceMode2D { Force = 0, Impulse = 1 }
+  public enum RigidbodyInterpolation2D { None = 0, Interpolate = 1, Extrapolate = 2 }
 
   public class Rigidbody2D : Component {
     [SerializeField] float _mass = 1f;
@@ -19,11 +20,41 @@ namespace UnityEngine {
     public float angularVelocity { get; set; }
     public float mass { get => _mass; set => _mass = value; }
     public float inertia { get => _inertia; set => _inertia = value; }
+    /// <summary>How the drawn position is smoothed between physics steps (nothing is drawn here).</summary>
+    public RigidbodyInterpolation2D interpolation { get; set; }
     /// <summary>Degrees about z: the turn of the body's transform.</summary>
     public float rotation {
       get => transform.eulerAngles.z;
       set => transform.rotation = Quaternion.Euler(0, 0, value);
     }
+    [SerializeField] float _gravityScale = 1f;
+    [SerializeField] bool _isKinematic, _freezeRotation;
+    [SerializeField] Vector2 _centerOfMass;
+    public float gravityScale { get => _gravityScale; set => _gravityScale = value; }
+    public bool isKinematic { get => _isKinematic; set => _isKinematic = value; }
+    public bool freezeRotation { get => _freezeRotation; set => _freezeRotation = value; }
+    /// <summary>In the body's own space.</summary>
+    public Vector2 centerOfMass { get => _centerOfMass; set => _centerOfMass = value; }
+
+    public void MoveRotation(float angle) => rotation = angle;
+
+    /// <summary>A force given in the body's own axes.</summary>
+    public void AddRelativeForce(Vector2 relativeForce) => AddForce(transform.TransformDirection(relativeForce));
+
+    /// <summary>Whether a collider of this body touches (its bounds meet) an active collider of another body or of
+    /// none on the given layers.</summary>
+    public bool IsTouchingLayers(int layerMask) {
+      foreach (var own in GetComponentsInChildren<Collider2D>()) {
+        if (!own.enabled || own.attachedRigidbody != this) continue;
+        foreach (var other in FindObjectsOfType<Collider2D>())
+          if (other.enabled && other.attachedRigidbody != this && (layerMask & 1 << other.gameObject.layer) != 0
+              && overlap(own.bounds, other.bounds)) return true;
+      }
+      return false;
+    }
+
+    static bool overlap(Bounds a, Bounds b) =>
+      a.min.x <= b.max.x && b.min.x <= a.max.x && a.min.y <= b.max.y && b.min.y <= a.max.y;
 
     public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
     public void AddForce(Vector2 force, ForceMode2D mode) =>
@@ -46,6 +77,8 @@ namespace UnityEngine {
     [SerializeField] Vector2 _offset;
     public bool isTrigger { get => _isTrigger; set => _isTrigger = value; }
     public Vector2 offset { get => _offset; set => _offset = value; }
+    [SerializeField] PhysicsMaterial2D _sharedMaterial;
+    public PhysicsMaterial2D sharedMaterial { get => _sharedMaterial; set => _sharedMaterial = value; }
 
     /// <summary>The body on this object or the nearest parent, as the engine attaches it.</summary>
     public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
@@ -76,6 +109,10 @@ namespace UnityEngine {
     public Collider2D collider { get; }
     public Collider2D otherCollider { get; }
     public Rigidbody2D rigidbody => collider.attachedRigidbody;
+    /// <summary>The other side's velocity less this side's (a side without a body stands still).</summary>
+    public Vector2 relativeVelocity =>
+      (rigidbody ? rigidbody.velocity : Vector2.zero)
+      - (otherCollider.attachedRigidbody ? otherCollider.attachedRigidbody.velocity : Vector2.zero);
     public GameObject gameObject => collider.gameObject;
     public Transform transform => collider.transform;
     /// <summary>One contact, taken from the two colliders' bounds.</summary>

@@ -5,6 +5,9 @@ namespace UnityEngine {
     /// <summary>The world's gravity (kept; bodies are not simulated).</summary>
     public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
 
+    /// <summary>Whether raycasts hit trigger colliders.</summary>
+    public static bool queriesHitTriggers = true;
+
     /// <summary>The active colliders whose bounds reach within radius of the point.</summary>
     public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) => OverlapCircleAll(point, radius, ~0);
 
@@ -26,7 +29,7 @@ namespace UnityEngine {
       var dir = direction.normalized;
       var best = default(RaycastHit2D);
       foreach (var c in Object.FindObjectsOfType<Collider2D>()) {
-        if (!c.enabled || (layerMask & 1 << c.gameObject.layer) == 0) continue;
+        if (!c.enabled || (layerMask & 1 << c.gameObject.layer) == 0 || c.isTrigger && !queriesHitTriggers) continue;
         var b = c.bounds;
         float near = 0, far = distance;
         var normal = Vector2.zero;

@@ -120,6 +120,10 @@ namespace Assets.Code
         rightWheelSprite = rightWheelOpt.value.map(go => go.EnsureComponent<WheelSprite>().init(
           baseCarWithWheels.rightWheel, baseCarWithWheels
         ));
+        foreach (var slots in baseCarWithWheels.motoCharacterSlots.value)
+        foreach (var cpSprite in currentlySpawnedParts)
+        foreach (var rider in cpSprite.motoCharacterBinding.value)
+          slots.init(slots, rider);
       }
       foreach (var cpSprite in currentlySpawnedParts) cpSprite.init();
     }
@@ -219,7 +223,7 @@ namespace Assets.Code
       }
 
       public Option<IEnumerable<Transform>> placementSpots(AccessoryType type) =>
-        placements.find(a => a.type == type).map(a => a.placementSpots);
+        placements.find(a => a.type == type).map<IEnumerable<Transform>>(a => a.placementSpots);
 
       public CarPartSlot getSlot() => 
         new CarPartSlot(placements.Select(a => a.type).ToArray());
