@@ -31,7 +31,7 @@ namespace com.beltelor.TLPLib.Functional {
     /// <summary>Addition as a function, to combine two values (e.g. two zipped reactive values).</summary>
     public static float add2F(float a, float b) => a + b;
     /// <summary>A lazy value that logs (debug) when it is computed.</summary>
-    public static LazyVal<A> loggedLazy<A>(string name, Func<A> get) => new LazyValImpl<A>(() => {
+    public static LazyVal<A> loggedLazy<A>(string name, Fn<A> get) => new LazyValImpl<A>(() => {
       if (Logger.Log.d.isDebug()) Logger.Log.d.debug($"Computing lazy value '{name}'");
       return get();
     });

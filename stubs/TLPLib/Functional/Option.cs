@@ -45,6 +45,9 @@ namespace com.beltelor.TLPLib.Functional {
     public bool exists(A a) => contains(a);
     public Option<Tpl<A, B>> zip<B>(Option<B> other) =>
       isSome && other.isSome ? new Option<Tpl<A, B>>(F.t(value, other.value)) : Option<Tpl<A, B>>.None;
+    /// <summary>Both values combined, when both are there.</summary>
+    public Option<C> zip<B, C>(Option<B> other, Func<A, B, C> combine) =>
+      isSome && other.isSome ? new Option<C>(combine(value, other.value)) : Option<C>.None;
     /// <summary>Runs the action on the value, if there is one; gives this option on.</summary>
     public Option<A> tap(Action<A> action) {
       if (isSome) action(value);
@@ -60,6 +63,11 @@ namespace com.beltelor.TLPLib.Functional {
 
     // LINQ query syntax over options
     public Option<B> Select<B>(Func<A, B> f) => map(f);
+    public Option<C> SelectMany<B, C>(Func<A, Option<B>> f, Func<A, B, C> result) {
+      if (!isSome) return Option<C>.None;
+      var a = value;
+      return f(a).map(b => result(a, b));
+    }
 
     public void voidFold(Action ifEmpty, Action<A> ifNonEmpty) {
       if (isSome) ifNonEmpty(value);

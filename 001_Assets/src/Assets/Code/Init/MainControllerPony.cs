@@ -25,8 +25,8 @@ namespace Assets.Code.Init {
             selectedWorld: selectedWorld,
             adsPart: adsPart,
             gameConfig: NoGameSpecificConfig.instance,
-            carUnlocksController: Option<CarUnlocksController>.None,
-            supportsEditing: true,
+            carUnlocksControllerOpt: Option<CarUnlocksController>.None,
+            useParentalGate: true,
             allCars: args.commonArgs.modelsInitPart.allCars
           );
           var ponyScreenArgs = new PonyCustomizeScreen.Init(backing: gameData.ponyScreenPrefab.clone(),

@@ -13,7 +13,6 @@ using Assets.Code.Screens;
 using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.enums;
 using Code.Screens.Forwarded;
-using com.beltelor.TLPLib.data_structs;
 using com.beltelor.TLPLib.unity_serialization;
 using UnityEngine;
 using com.beltelor.TLPLib.Extensions;
@@ -167,8 +166,8 @@ where PurchasesPart : PurchasesInitPart
     );
     profiler.Dispose();
 
-    System.Fn<GameUsableScreen, bool> isPlayScreen = s => s.screenType == ScreensEnum.Play;
-    System.Fn<GameUsableScreen, bool> isCarCustomization = s => s.screenType == ScreensEnum.CarCustomization;
+    System.Func<GameUsableScreen, bool> isPlayScreen = s => s.screenType == ScreensEnum.Play;
+    System.Func<GameUsableScreen, bool> isCarCustomization = s => s.screenType == ScreensEnum.CarCustomization;
     isPlayScreenRx = screensPart.sc.active.map(isPlayScreen);
     selectedWorld.subscribe(bg);
     isPlayScreenRx.onUpdate((onOff) => {

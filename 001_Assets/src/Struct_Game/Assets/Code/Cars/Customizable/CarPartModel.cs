@@ -10,5 +10,6 @@ namespace Assets.Code.Cars.Customizable {
     Option<ColorData> colorOpt { get; }
     string prefKey { get; }
     void unlockPermanentlyFor(CarsSkinModel car);
+    void unlockPermanentlyForAllCars();
   }
 }

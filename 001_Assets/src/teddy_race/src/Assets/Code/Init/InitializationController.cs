@@ -148,7 +148,7 @@ namespace Assets.Code.Init
           new[] { anyPurchase.some(), isPurchasedOpt(gameData.gameIAPs.noAds) }
             .Concat(
               F.opt(gameData as DataForGameTypeFKR)
-                .map(fkr => fkr.currencyModule.buyCoins.SelectMany(iap => isPurchasedOpt(iap).asEnum()))
+                .map(fkr => fkr.currencyModule.buyCoins.Select(iap => isPurchasedOpt(iap)))
                 .extract()
             ).flatten()
         );
