@@ -4,7 +4,7 @@ using System.Collections;
 using UnityEngine;
 
 namespace com.beltelor.TLPLib.Concurrent {
-  public sealed class Coroutine : IDisposable {
+  public class Coroutine : IDisposable {
     readonly MonoBehaviour behaviour;
     readonly UnityEngine.Coroutine coroutine;
 

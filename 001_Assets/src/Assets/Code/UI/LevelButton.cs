@@ -5,7 +5,6 @@ using com.beltelor.TLPLib.Components.Interfaces;
 using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Reactive;
-using com.beltelor.TLPLib.Sound;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.UI;

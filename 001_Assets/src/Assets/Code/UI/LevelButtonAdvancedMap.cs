@@ -6,7 +6,6 @@ using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Extensions.unity_extensions;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Reactive;
-using com.beltelor.TLPLib.Sound;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.UI;

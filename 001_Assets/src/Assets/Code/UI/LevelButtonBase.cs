@@ -3,7 +3,6 @@ using Assets.Code.Utils;
 using com.beltelor.TLPLib.Extensions;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Reactive;
-using com.beltelor.TLPLib.Sound;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,7 +4,7 @@ namespace Assets.Code.Ads.GreedyGame {
   /// offerwall button). The game runs one only when its start is given one (<see cref="Init"/>); the files built so
   /// far only pass it along, so it holds nothing yet.
   /// </summary>
-  public class GreedyGamePromotion {
-    public class Init { }
+  public partial class GreedyGamePromotion {
+    public partial class Init { }
   }
 }

@@ -18,9 +18,6 @@ using UnityEngine.UI;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELGame.Data;
-using com.beltelor.LORVARELGame.Data.Statistics;
-using com.beltelor.LORVARELGame.Services;
-using com.beltelor.LORVARELGame.Utility;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Components;
 using com.beltelor.TLPLib.Components.DebugConsole;
@@ -108,14 +105,14 @@ namespace Assets.Code.Screens.CarCustomization {
       private readonly CarCustomizationScreen backing;
       private readonly RewardedAds ads;
 
-      public IObservable<UnlockPartData> unlockPartWithCoins =>
+      public com.beltelor.TLPLib.Reactive.IObservable<UnlockPartData> unlockPartWithCoins =>
         _unlockPartWithCoins;
       // We don't want to expose a Subject, since somebody might cast it to an IPush and an IObservable
       // Isn't ideal though, but we're too lazy to make copies of observables that do nothing.
       private readonly Subject<UnlockPartData> _unlockPartWithCoins;
 
       private readonly ImmutableArray<AnimatedToggleBinding> allToggleButtons;
-      private readonly TLPAnalytics analytics;
+      private readonly LORVARELAnalytics analytics;
       private readonly GameObjectPool<VerticalLayoutSeparator> separatorPool;
       private readonly GameObjectPool<CarPartListItemSelect.Init> partLayoutItemPool;
       private readonly GameObjectPool<CarPartListItemRemove> removePartItemPool;
@@ -131,7 +128,7 @@ namespace Assets.Code.Screens.CarCustomization {
 
       public Init(
         CarCustomizationScreen backing, RewardedAds ads, CarCustomizationCfg cfg,
-        TLPAnalytics analytics, CarMaterialFactory carMaterialFactory
+        LORVARELAnalytics analytics, CarMaterialFactory carMaterialFactory
       ) : base(ScreensEnum.CarCustomization) {
         this._unlockPartWithCoins = new Subject<UnlockPartData>();
         this.backing = backing;

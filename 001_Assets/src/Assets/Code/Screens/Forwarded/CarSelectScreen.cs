@@ -58,7 +58,7 @@ namespace Assets.Code.Screens.Forwarded {
 		
 		[SerializeField, NotNull] private SwipeMonoBehaviour swipe;
 
-		public override CarSelectScreenBase.Init createScreen(WorldModel world, IGameSpecificConfig config, RewardedAds ads, TLPAnalytics analytics, Option<global::Code.Screens.Forwarded.CarUnlocksController> carUnlocksControllerOpt, Camera canvasCamera, IRxVal<ScreenPosition> mouse, Option<GreedyGamePromotion.Init> ggPromotion, IRxVal<bool> inAppPurchasesEnabled,
+		public override CarSelectScreenBase.Init createScreen(WorldModel world, IGameSpecificConfig config, RewardedAds ads, LORVARELAnalytics analytics, Option<global::Code.Screens.Forwarded.CarUnlocksController> carUnlocksControllerOpt, Camera canvasCamera, IRxVal<ScreenPosition> mouse, Option<GreedyGamePromotion.Init> ggPromotion, IRxVal<bool> inAppPurchasesEnabled,
 			CarMaterialFactory carMaterialFactory) => new Init(
 		                                                                                                                                                                                                                                                      this, world, (FKRsGameConfig) config,
 		                                                                                                                                                                                                                                                      ads, analytics,
@@ -163,7 +163,7 @@ namespace Assets.Code.Screens.Forwarded {
 			public override GameObject gameObject => backing.gameObject;
 			public IRxVal<bool> coinsViewEnabled => RxVal.cached(true);
 
-			public Init(CarSelectScreen backing, WorldModel world, FKRsGameConfig config, RewardedAds ads, TLPAnalytics analytics, global::Code.Screens.Forwarded.CarUnlocksController carUnlocksController, Camera canvasCamera, IRxVal<ScreenPosition> mouse, Option<GreedyGamePromotion.Init> ggPromotion, IRxVal<bool> inAppPurchasesEnabled, CarMaterialFactory carMaterialFactory) : base(backing, canvasCamera, mouse, ScreensEnum.CarSelect) {
+			public Init(CarSelectScreen backing, WorldModel world, FKRsGameConfig config, RewardedAds ads, LORVARELAnalytics analytics, global::Code.Screens.Forwarded.CarUnlocksController carUnlocksController, Camera canvasCamera, IRxVal<ScreenPosition> mouse, Option<GreedyGamePromotion.Init> ggPromotion, IRxVal<bool> inAppPurchasesEnabled, CarMaterialFactory carMaterialFactory) : base(backing, canvasCamera, mouse, ScreensEnum.CarSelect) {
 				this.backing = backing;
 				this.world = world;
 				this.config = config;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
-using static Assets.Code.Ads.GreedyGame.GreedyGamePromotion;
+using Assets.Code.Ads.GreedyGame;
 using Assets.Code.Configuration;
 using Assets.Code.Init;
 using static Assets.Code.Init.ScreensInitPart;
