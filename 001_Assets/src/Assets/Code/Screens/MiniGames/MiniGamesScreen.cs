@@ -35,7 +35,7 @@ namespace Assets.Code.MiniGames {
     [SerializeField, NotNull] MatchShapesGameRef matchShapes;
     [SerializeField, NotNull] UIClickForwarder buyAllButton;
 
-    public sealed class Init : DefaultScreen, IHasBuyWholeGameButton {
+    public sealed class Init : DefaultScreen, IHasBuyWholeGameButton, GameUsableScreen {
       readonly MiniGamesScreen backing;
       readonly LoadingCoverBinding.Init loading;
       readonly Camera mainCamera;
