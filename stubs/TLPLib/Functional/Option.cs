@@ -84,11 +84,6 @@ namespace com.beltelor.TLPLib.Functional {
     public Option<A> join(Option<A> other, Func<A, A, A> joiner) =>
       isSome ? (other.isSome ? new Option<A>(joiner(value, other.value)) : this) : other;
 
-    /// <summary>With true/false, `a || b` is a when it is Some, else b.</summary>
-    public static Option<A> operator |(Option<A> a, Option<A> b) => a.isSome ? a : b;
-    public static bool operator true(Option<A> a) => a.isSome;
-    public static bool operator false(Option<A> a) => a.isNone;
-
     public IEnumerator<A> GetEnumerator() {
       if (isSome) yield return value;
     }
