@@ -11,5 +11,8 @@ namespace com.beltelor.LORVARELGame.tlpiab {
 
     /// <summary>Asks the store what the player owns and marks it as purchased.</summary>
     void restorePurchases();
+
+    /// <summary>Tells the store that the game is showing its products (the store counts the views).</summary>
+    void trackStoreView();
   }
 }

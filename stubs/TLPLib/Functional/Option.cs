@@ -80,6 +80,11 @@ namespace com.beltelor.TLPLib.Functional {
     public Either<A, R> toLeft<R>(Func<R> right) => isSome ? new Either<A, R>(value) : new Either<A, R>(right());
 
     public static implicit operator Option<A>(None _) => None;
+
+    /// <summary>With true/false, `a || b` is a when it is Some, else b.</summary>
+    public static Option<A> operator |(Option<A> a, Option<A> b) => a.isSome ? a : b;
+    public static bool operator true(Option<A> a) => a.isSome;
+    public static bool operator false(Option<A> a) => a.isNone;
     /// <summary>Both values joined when both are there, else the one that is; None when neither is.</summary>
     public Option<A> join(Option<A> other, Func<A, A, A> joiner) =>
       isSome ? (other.isSome ? new Option<A>(joiner(value, other.value)) : this) : other;
