@@ -1,5 +1,4 @@
 using System.Collections.Immutable;
-using Assets.Code.Cars;
 using com.beltelor.TLPLib.Filesystem;
 using com.beltelor.TLPLib.Functional;
 using UnityEngine;
@@ -10,14 +9,7 @@ namespace Assets.Code.Ads.GreedyGame {
   /// coins in the levels, and a video behind the offerwall button. The game runs one only when its start is given one
   /// (<see cref="Init"/>).
   /// </summary>
-  public class GreedyGamePromotion {
-    /// <summary>The car the campaign adds to the game.</summary>
-    public class PromoCarData {
-      public readonly CarBinding carBinding;
-      public PromoCarData(CarBinding carBinding) { this.carBinding = carBinding; }
-      public override string ToString() => $"{nameof(PromoCarData)}({carBinding})";
-    }
-
+  public partial class GreedyGamePromotion {
     /// <summary>The campaign's video: a file in the app's streaming assets, the addresses told before it is watched and
     /// once it was, where a click on it leads, and the texture of the offerwall button that opens it.</summary>
     public class VideoData {
@@ -38,17 +30,16 @@ namespace Assets.Code.Ads.GreedyGame {
       }
     }
 
-    public class Init {
-      public readonly Option<PromoCarData> promoCarDataOpt;
+    public partial class Init {
+      /// <summary>The campaign's video, when it has one.</summary>
       public readonly Option<VideoData> videoDataOpt;
       /// <summary>The campaign's pictures for the levels' billboards and coins.</summary>
-      public readonly ImmutableArray<Texture2D> billboardTextures, coinTextures;
+      public readonly ImmutableArray<Texture2D> billboardTextures = ImmutableArray<Texture2D>.Empty,
+        coinTextures = ImmutableArray<Texture2D>.Empty;
 
       public Init(
-        Option<PromoCarData> promoCarDataOpt, Option<VideoData> videoDataOpt,
-        ImmutableArray<Texture2D> billboardTextures, ImmutableArray<Texture2D> coinTextures
+        Option<VideoData> videoDataOpt, ImmutableArray<Texture2D> billboardTextures, ImmutableArray<Texture2D> coinTextures
       ) {
-        this.promoCarDataOpt = promoCarDataOpt;
         this.videoDataOpt = videoDataOpt;
         this.billboardTextures = billboardTextures;
         this.coinTextures = coinTextures;
