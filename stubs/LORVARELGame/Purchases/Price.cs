@@ -8,5 +8,7 @@ namespace com.beltelor.LORVARELGame.Purchases {
     [SerializeField] int _cents;
     public int cents => _cents;
     public Price(int cents) { _cents = cents; }
+    /// <summary>The price as the store shows it, in dollars.</summary>
+    public string displayPrice => $"${_cents / 100}.{_cents % 100:D2}";
   }
 }

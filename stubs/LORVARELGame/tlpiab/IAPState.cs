@@ -1,5 +1,6 @@
 // Replacement of the framework's IAPState: what the store says of one product: the purchase, once the player owns it.
 using com.beltelor.LORVARELGame.Purchases;
+using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Reactive;
 
@@ -13,6 +14,9 @@ namespace com.beltelor.LORVARELGame.tlpiab {
       this.iap = iap;
       isPurchased = purchased.map(owned => owned ? F.some(new PurchaseResult(iap)) : Option<PurchaseResult>.None);
     }
+
+    /// <summary>The product's price as the store shows it (its listed price: there is no store to ask here).</summary>
+    public Future<Price> storePrice => Future.successful(iap.price);
 
     public IRxVal<bool> isPurchasedBool() => isPurchased.map(purchase => purchase.isSome);
 

@@ -30,6 +30,10 @@ namespace DG.Tweening {
     }
 
     public static void Complete(this Tween t) => t.complete();
+    /// <summary>Whether the tween has reached its end.</summary>
+    public static bool IsComplete(this Tween t) => t.completed;
+    /// <summary>Whether the tween is still alive (not killed).</summary>
+    public static bool IsActive(this Tween t) => !t.killed;
 
     /// <summary>To the time past the delay (loops counted), then paused unless andPlay.</summary>
     public static void Goto(this Tween t, float to, bool andPlay = false) {

@@ -16,6 +16,9 @@ namespace Smooth.Dispose {
       this.release = release;
     }
 
+    /// <summary>The value with what disposing it does.</summary>
+    public static Disposable<T> Borrow(T value, Action<T> release) => new Disposable<T>(value, release);
+
     public void Dispose() {
       var r = release;
       release = null;

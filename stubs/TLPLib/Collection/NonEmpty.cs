@@ -14,6 +14,10 @@ namespace com.beltelor.TLPLib.Collection {
     /// <summary>Some when the collection has elements, None when it is empty.</summary>
     public static A head<A>(this NonEmpty<ImmutableArray<A>> nonEmpty) => nonEmpty.a[0];
 
+    /// <summary>One of the elements, picked with the generator.</summary>
+    public static A random<A>(this NonEmpty<ImmutableList<A>> nonEmpty, ref Data.Rng rng) =>
+      nonEmpty.a[rng.nextIntInRange(new Data.Range(0, nonEmpty.a.Count - 1), ref rng)];
+
     public static Option<NonEmpty<A[]>> toNonEmpty<A>(this A[] array) =>
       array.Length == 0 ? F.none<NonEmpty<A[]>>() : F.some(new NonEmpty<A[]>(array));
     public static Option<NonEmpty<ImmutableArray<A>>> toNonEmpty<A>(this ImmutableArray<A> array) =>

@@ -127,6 +127,10 @@ namespace com.beltelor.TLPLib.Concurrent {
     public static Future<A> delay<A>(Duration duration, A value) =>
       a<A>(p => ASync.WithDelay(duration.seconds, () => p.complete(value)));
 
+    /// <summary>Completes with what <paramref name="value"/> gives, run after <paramref name="duration"/> of game time.</summary>
+    public static Future<A> delay<A>(Duration duration, Func<A> value) =>
+      a<A>(p => ASync.WithDelay(duration.seconds, () => p.complete(value())));
+
     /// <summary>Completes when the coroutine ends.</summary>
     public static Future<Unit> fromCoroutine(IEnumerator routine) =>
       a<Unit>(p => ASync.StartCoroutine(completeAfter(routine, p)));

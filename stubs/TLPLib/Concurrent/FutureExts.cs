@@ -6,6 +6,9 @@ using com.beltelor.TLPLib.Reactive;
 
 namespace com.beltelor.TLPLib.Concurrent {
   public static class FutureExts {
+    /// <summary>map with the library's own function delegate.</summary>
+    public static Future<B> map<A, B>(this Future<A> future, Fn<A, B> mapper) => future.map(a => mapper(a));
+
     /// <summary>onComplete with the library's own action delegate.</summary>
     public static void onComplete<A>(this Future<A> future, Act<A> action) => future.onComplete(a => action(a));
 

@@ -26,5 +26,11 @@ namespace com.beltelor.TLPLib.Extensions {
 
     /// <summary>Some of the value when the condition holds, else None.</summary>
     public static Option<A> opt<A>(this bool condition, A value) => condition ? F.some(value) : Option<A>.None;
+
+    /// <summary>Some of the computed value when the condition holds; the value is computed only then.</summary>
+    public static Option<A> opt<A>(this bool condition, System.Func<A> value) => condition ? F.some(value()) : Option<A>.None;
+
+    /// <summary>A reactive reference holding the value.</summary>
+    public static Reactive.IRxRef<A> toRxRef<A>(this A value) => Reactive.RxRef.a(value);
   }
 }

@@ -4,6 +4,9 @@ using UnityEngine;
 
 namespace com.beltelor.TLPLib.Extensions {
   public static class ComponentExts {
+    /// <summary>The transform as the RectTransform a UI object has.</summary>
+    public static RectTransform asRectTransform(this Transform transform) => (RectTransform) transform;
+
     /// <summary>The component of this type on the same object, None when it has none.</summary>
     public static Option<A> GetComponentOption<A>(this Component c) where A : Object => F.opt(c.GetComponent<A>()).filter(a => a);
 

@@ -67,5 +67,38 @@ namespace com.beltelor.TLPLib.Extensions {
       var list = enumerable as IList<A> ?? enumerable.ToList();
       return list.Count == 0 ? F.none<A>() : F.some(list[rng.nextIntInRange(new Data.Range(0, list.Count - 1), ref rng)]);
     }
+
+    /// <summary>The elements ordered by a key computed once for each element (so a key drawn at random is safe);
+    /// equal keys keep their order.</summary>
+    public static IEnumerable<A> OrderBySafe<A, K>(this IEnumerable<A> enumerable, Func<A, K> key) =>
+      enumerable.Select(a => (a, key: key(a))).ToList().OrderBy(t => t.key).Select(t => t.a);
+
+    /// <summary>The index of the first element that matches; None when none does.</summary>
+    public static Option<int> indexWhere<A>(this IEnumerable<A> enumerable, Func<A, bool> predicate) {
+      var idx = 0;
+      foreach (var a in enumerable) {
+        if (predicate(a)) return F.some(idx);
+        idx++;
+      }
+      return Option<int>.None;
+    }
+
+    /// <summary>The elements that match, and those that do not, each in their order.</summary>
+    public static Tpl<System.Collections.Immutable.ImmutableList<A>, System.Collections.Immutable.ImmutableList<A>> partition<A>(
+      this IEnumerable<A> enumerable, Func<A, bool> predicate
+    ) {
+      var all = enumerable.ToList();
+      return F.t(
+        System.Collections.Immutable.ImmutableList.CreateRange(all.Where(predicate)),
+        System.Collections.Immutable.ImmutableList.CreateRange(all.Where(a => !predicate(a)))
+      );
+    }
+
+    /// <summary>The elements of both paired in order, as long as both have elements.</summary>
+    public static IEnumerable<Tpl<A, B>> zip<A, B>(this IEnumerable<A> enumerable, IEnumerable<B> other) =>
+      enumerable.Zip(other, F.t);
+
+    /// <summary>The same elements, as ones of a base type.</summary>
+    public static IEnumerable<B> upcast<A, B>(this IEnumerable<A> enumerable) where A : B => enumerable.Select(a => (B) a);
   }
 }

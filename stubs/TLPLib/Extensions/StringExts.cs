@@ -3,6 +3,9 @@ using com.beltelor.TLPLib.Functional;
 
 namespace com.beltelor.TLPLib.Extensions {
   public static class StringExts {
+    /// <summary>StartsWith comparing the characters as they are (no culture rules).</summary>
+    public static bool StartsWithFast(this string s, string prefix) => s.StartsWith(prefix, System.StringComparison.Ordinal);
+
     /// <summary>Both joined by the separator, or the one that is not empty.</summary>
     public static string joinOpt(this string s, string other, string separator) =>
       string.IsNullOrEmpty(other) ? s : string.IsNullOrEmpty(s) ? other : s + separator + other;

@@ -21,6 +21,25 @@ namespace com.beltelor.TLPLib.Functional {
     public static These<A, B> thiz<A, B>(A a) => new These<A, B>(a, Option<B>.None);
 
     public static LazyVal<A> lazy<A>(Func<A> get) => new LazyValImpl<A>(get);
+
+    /// <summary>A lazy value that logs (at debug level) when it is computed, by the name given.</summary>
+    public static LazyVal<A> loggedLazy<A>(string name, Func<A> get) => lazy(() => {
+      if (Logger.ILogExts.isDebug(Logger.Log.d)) Logger.ILogExts.debug(Logger.Log.d, $"Computing lazy value: {name}");
+      return get();
+    });
+
+    /// <summary>A lazy value that is computed already.</summary>
+    public static LazyVal<A> lazyLift<A>(A value) {
+      var lazyVal = lazy(() => value);
+      var _ = lazyVal.strict;
+      return lazyVal;
+    }
+
+    /// <summary>A list of the values given.</summary>
+    public static System.Collections.Generic.List<A> list<A>(params A[] values) => new System.Collections.Generic.List<A>(values);
+
+    /// <summary>A successful result (its error would be an ErrorMsg).</summary>
+    public static Either<ErrorMsg, B> right<B>(B value) => new Either<ErrorMsg, B>(value);
     /// <summary>Or as a function value.</summary>
     public static bool or2(bool a, bool b) => a || b;
     /// <summary>A dictionary entry.</summary>

@@ -33,6 +33,10 @@ namespace com.beltelor.TLPLib.Functional {
     public A getOrElse(A orElse) => isSome ? value : orElse;
     public A getOrElse(Func<A> orElse) => isSome ? value : orElse();
     public A getOrThrow(Func<Exception> error) => isSome ? value : throw error();
+    /// <summary>The value; on None, an error with the message.</summary>
+    public A getOrThrow(string message) => isSome ? value : throw new InvalidOperationException(message);
+    /// <summary>Runs the action on the value, if there is one.</summary>
+    public void each(Action<A> action) { if (isSome) action(value); }
     public Option<A> orElse(Func<Option<A>> other) => isSome ? this : other();
     public Option<A> or(Option<A> other) => isSome ? this : other;
 

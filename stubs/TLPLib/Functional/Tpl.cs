@@ -8,6 +8,8 @@ namespace com.beltelor.TLPLib.Functional {
     public readonly B _2;
     public Tpl(A a, B b) { _1 = a; _2 = b; }
     public void Deconstruct(out A a, out B b) { a = _1; b = _2; }
+    /// <summary>Runs the action with both values.</summary>
+    public void ua(Action<A, B> action) => action(_1, _2);
 
     public bool Equals(Tpl<A, B> other) =>
       other != null && EqualityComparer<A>.Default.Equals(_1, other._1) && EqualityComparer<B>.Default.Equals(_2, other._2);

@@ -48,6 +48,9 @@ namespace com.beltelor.TLPLib.Logger {
     public static void info(this ILog log, string message, Object context = null) => log.log(Log.Level.INFO, message, context);
     public static void warn(this ILog log, string message, Object context = null) => log.log(Log.Level.WARN, message, context);
     public static void error(this ILog log, string message, Object context = null) => log.log(Log.Level.ERROR, message, context);
+    /// <summary>The message and the exception that caused it.</summary>
+    public static void error(this ILog log, string message, Exception exception, Object context = null) =>
+      log.log(Log.Level.ERROR, $"{message}\n{exception}", context);
     public static void error(this ILog log, ErrorMsg message) => log.log(Log.Level.ERROR, message.s, message.context);
     public static void error(this ILog log, LogEntry entry) => log.log(Log.Level.ERROR, entry.ToString(), null);
     public static void error(this ILog log, Exception exception, Object context = null) =>

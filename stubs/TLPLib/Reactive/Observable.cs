@@ -79,6 +79,19 @@ namespace com.beltelor.TLPLib.Reactive {
         return subscription;
       });
 
+    /// <summary>The events of the observable that <paramref name="mapper"/> gives for the future's value, once it completes.</summary>
+    public static IObservable<B> flatMap<A, B>(this Future<A> future, Func<A, IObservable<B>> mapper) =>
+      new AnonymousObservable<B>((tracker, onEvent) => {
+        var inner = Subscription.empty;
+        var waiting = future.onCompleteCancellable(a => inner = mapper(a).subscribe(NoOpDisposableTracker.instance, onEvent));
+        var subscription = new Subscription(() => {
+          waiting.unsubscribe();
+          inner.unsubscribe();
+        });
+        tracker.track(subscription);
+        return subscription;
+      });
+
     /// <summary>The events that <paramref name="collector"/> turns into Some, as their values.</summary>
     public static IObservable<B> collect<A, B>(this IObservable<A> o, Func<A, Option<B>> collector) =>
       new AnonymousObservable<B>((tracker, onEvent) => o.subscribe(tracker, a => {

@@ -134,6 +134,12 @@ namespace com.beltelor.TLPLib.Components.ui {
         p.wrapper = Option<RectTransform>.None;
       }
 
+      /// <summary>None when the element is not in the list; else its view while it shows.</summary>
+      public Option<Option<IElementView>> get(IElementData element) {
+        foreach (var p in placed) if (ReferenceEquals(p.data, element)) return F.some(p.view);
+        return Option<Option<IElementView>>.None;
+      }
+
       public void Dispose() {
         updates.stop();
         foreach (var p in placed) hide(p);

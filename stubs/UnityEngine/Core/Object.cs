@@ -48,8 +48,8 @@ namespace UnityEngine {
 
     public static T Instantiate<T>(T original) where T : Object => (T) Cloning.instantiate(original, null, false);
     public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
-    public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object =>
-      (T) Cloning.instantiate(original, parent, instantiateInWorldSpace);
+    public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
+      (T) Cloning.instantiate(original, parent, worldPositionStays);
     public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
       (T) Cloning.instantiate(original, null, false, position, rotation);
     public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>

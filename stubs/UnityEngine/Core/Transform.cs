@@ -86,6 +86,16 @@ namespace UnityEngine {
       return t;
     }
 
+    /// <summary>The place of this transform among its parent's children (0 for a root).</summary>
+    public int GetSiblingIndex() => _parent == null ? 0 : _parent.children.IndexOf(this);
+
+    /// <summary>Moves this transform to that place among its parent's children.</summary>
+    public void SetSiblingIndex(int index) {
+      if (_parent == null) return;
+      _parent.children.Remove(this);
+      _parent.children.Insert(Mathf.Clamp(index, 0, _parent.children.Count), this);
+    }
+
     /// <summary>Moves this transform to the start of its parent's children (drawn first in the UI).</summary>
     public void SetAsFirstSibling() {
       if (_parent == null) return;

@@ -22,6 +22,15 @@ namespace UnityEngine {
     /// <summary>Width over height of the view: the whole screen's.</summary>
     public float aspect => (float) Screen.width / Screen.height;
 
+    /// <summary>Where the world point is seen, as a share of the view from its bottom-left corner (0 to 1 inside it),
+    /// and z its distance in front of the camera.</summary>
+    public Vector3 WorldToViewportPoint(Vector3 position) {
+      var local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+      var halfHeight = orthographic ? orthographicSize : local.z * Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2);
+      var halfWidth = halfHeight * aspect;
+      return new Vector3(0.5f + local.x / (2 * halfWidth), 0.5f + local.y / (2 * halfHeight), local.z);
+    }
+
     /// <summary>The world point seen at the screen position (pixels), z world units in front of the camera.</summary>
     public Vector3 ScreenToWorldPoint(Vector3 position) {
       var halfHeight = orthographic ? orthographicSize : position.z * Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2);

@@ -9,5 +9,6 @@ namespace UnityEngine {
     public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
     public bool overrideSorting { get => m_OverrideSorting; set => m_OverrideSorting = value; }
     public string sortingLayerName { get => m_SortingLayerName; set => m_SortingLayerName = value; }
+    public int sortingLayerID { get => SortingLayer.NameToID(m_SortingLayerName); set => m_SortingLayerName = SortingLayer.IDToName(value); }
   }
 }

@@ -10,5 +10,11 @@ namespace UnityEngine {
       if (!ids.TryGetValue(name, out var id)) ids[name] = id = ids.Count;
       return id;
     }
+
+    /// <summary>The name of the layer with this id; "" for an id no layer has.</summary>
+    public static string IDToName(int id) {
+      foreach (var pair in ids) if (pair.Value == id) return pair.Key;
+      return "";
+    }
   }
 }

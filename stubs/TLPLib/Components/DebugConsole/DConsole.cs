@@ -41,6 +41,28 @@ namespace com.beltelor.TLPLib.Components.DebugConsole {
 
     public void register<A>(string name, Fn<A> run) => register(name, () => $"{run()}");
 
+    /// <summary>A command for each value of the flag, setting it (and telling <paramref name="onSet"/>, when given).</summary>
+    public void registerBools(string name, Data.Ref<bool> flag, Action<bool> onSet) {
+      foreach (var value in DConsole.bools)
+        register($"{name}: {value}", () => {
+          flag.value = value;
+          onSet?.Invoke(value);
+        });
+    }
+
+    /// <summary>Commands setting the optional flag to None or to each value.</summary>
+    public void registerBools(string name, Data.Ref<Functional.Option<bool>> flag, Action<Functional.Option<bool>> onSet) {
+      register($"{name}: None", () => {
+        flag.value = Functional.Option<bool>.None;
+        onSet?.Invoke(flag.value);
+      });
+      foreach (var value in DConsole.bools)
+        register($"{name}: {value}", () => {
+          flag.value = Functional.F.some(value);
+          onSet?.Invoke(flag.value);
+        });
+    }
+
     /// <summary>A command on an object that may not be there yet: it runs only when it is.</summary>
     public void register<Obj>(string name, Fn<Option<Obj>> obj, Action<Obj> run) =>
       register(name, () => obj().fold("not there", o => { run(o); return ""; }));

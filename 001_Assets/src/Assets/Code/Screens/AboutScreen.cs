@@ -26,7 +26,7 @@ namespace Assets.Code.Screens
 
         AboutScreen() { }
 
-        public class Init : DefaultScreen
+        public class Init : DefaultScreen, GameUsableScreen
         {
             readonly AboutScreen backing;
 

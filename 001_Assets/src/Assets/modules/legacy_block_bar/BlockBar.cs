@@ -18,7 +18,7 @@ namespace Assets.modules.legacy_block_bar {
 
     readonly List<Image> blocks = new List<Image>();
     readonly Subject<int> _click = new Subject<int>();
-    uint _activeActions;
+    long _activeActions;
 
     public IObservable<int> click => _click;
 
@@ -40,7 +40,8 @@ namespace Assets.modules.legacy_block_bar {
       }
     }
 
-    public uint activeActions {
+    /// <summary>As a long: it is set from counts kept as uint (hit points, ammo) and from int page numbers.</summary>
+    public long activeActions {
       get => _activeActions;
       set {
         _activeActions = value;

@@ -175,7 +175,7 @@ namespace Assets.Code.Screens.CarCustomization {
 
       public override bool recordInHistory(IScreen<ScreensEnum> nextScreen) => false;
 
-      private static readonly Duration PART_INIT_FRAME_THRESHOLD = DurationExts.millis(10);
+      private static readonly Duration PART_INIT_FRAME_THRESHOLD = DurationExts.milli(10);
       public class RefreshInit : ForwardedScreen<Init>, GameUsableScreen, IScreenWithCoinsView {
         private const float PART_LAYOUT_ITEM_HEIGHT = 150;
         private static readonly Percentage PART_LAYOUT_ITEM_WIDTH = new Percentage(0.25f);
@@ -486,7 +486,7 @@ namespace Assets.Code.Screens.CarCustomization {
         ) where Binding : CarPartBinding {
           var usableParts = group.Where(a => a.isUsable(car, allDefault, isEverythingInGameUnlocked)).ToArray();
           if (usableParts.isEmpty()) return Option<CarPartModel<Binding>>.None;
-          var range = new Range(0, usableParts.Length - (type.removable ? 0 : 1));
+          var range = new com.beltelor.TLPLib.Data.Range(0, usableParts.Length - (type.removable ? 0 : 1));
           var idx = rng.nextIntInRange(range, ref rng);
           return idx == usableParts.Length
             ? Option<CarPartModel<Binding>>.None
@@ -1044,7 +1044,7 @@ namespace Assets.Code.Screens.CarCustomization {
           private readonly IRxVal<CarPartListItemBase.RefreshInit.ButtonStateData> buttonState;
           private readonly IRxVal<bool> adAvailable;
           private readonly Func<IDisposable<CarPartListItemSelect.Init>> getInitFn;
-          private readonly Action<CarPartListItemSelect.ButtonAction, RectTransform> onClick;
+          private readonly Act<CarPartListItemSelect.ButtonAction, RectTransform> onClick;
           private readonly Action<CarPartListItemSelect.Init.RefreshInit> onItemPlaced;
           private readonly int price;
           public float height => PART_LAYOUT_ITEM_HEIGHT;
@@ -1056,7 +1056,7 @@ namespace Assets.Code.Screens.CarCustomization {
             CarPartModel data, IRxVal<CarPartListItemBase.RefreshInit.ButtonStateData> buttonState,
             IRxVal<bool> adAvailable,
             int price, Func<IDisposable<CarPartListItemSelect.Init>> getInitFn,
-            Action<CarPartListItemSelect.ButtonAction, RectTransform> onClick,
+            Act<CarPartListItemSelect.ButtonAction, RectTransform> onClick,
             Action<CarPartListItemSelect.Init.RefreshInit> onItemPlaced
           ) {
             this.data = data;

@@ -177,7 +177,7 @@ namespace Assets.Code.Screens.Forwarded
         numbers.Clear();
         timeCurrent.value = 0;
 
-        numbers.Add(new LinearTweenData(timeCurrent, Mathf.FloorToInt(data.commonData.time), 330.millis(),
+        numbers.Add(new LinearTweenData(timeCurrent, Mathf.FloorToInt(data.commonData.time), 330.milli(),
             () => promise.complete(Unit.instance)));
         return f;
       }

@@ -1,6 +1,7 @@
 using Assets.Code.Models;
 using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Events;
+using Assets.modules.screen_controller;
 using com.beltelor.TLPLib.Components;
 using com.beltelor.TLPLib.dispose;
 using com.beltelor.TLPLib.Functional;
@@ -32,6 +33,7 @@ namespace Assets.Code.Screens.Forwarded {
       public IObservable<Unit> showInterstitial => _showInterstitial;
       public IObservable<Unit> showRateUs => _showRateUs;
       public override GameObject gameObject => backing.gameObject;
+      public string analyticsScreenName() => IScreenExts.analyticsScreenName(this);
 
       /// <summary>What the home button asks for.</summary>
       protected abstract ScreenEvent onHomeClicked { get; }

@@ -1,10 +1,8 @@
 using com.beltelor.TLPLib.Components;
-using UnityEngine;
 
 namespace Assets.Code.Screens.Unlock {
   /// <summary>A screen with a button that buys the whole game (every world and car).</summary>
-  public interface IHasBuyWholeGameButton {
-    GameObject gameObject { get; }
+  public interface IHasBuyWholeGameButton : GameUsableScreen {
     UIClickForwarder buyAllContent { get; }
     /// <summary>Whether the button is shown (it is not once everything is unlocked).</summary>
     bool buyAllContentActive { get; set; }

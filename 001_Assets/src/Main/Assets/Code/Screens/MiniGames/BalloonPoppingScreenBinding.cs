@@ -199,13 +199,13 @@ namespace Assets.Code.Screens
       {
         var created = Object.Instantiate(backing.carPrefab);
         created.init(
-          isPlayer: true,
-          playerHp: F.none_,
-          initData: new BaseCar.CarInitData(
-            sprites: car.binding.sprites,
+          realPlayer: true,
+          startingHealth: F.none_,
+          carInitData: new BaseCar.CarInitData(
+            carSpritesPrefab: car.binding.sprites,
             carParts: car.binding.sprites.defaultCarParts(),
             carMaterialFactory: carMaterialFactory,
-            playerSpecificData: F.none_
+            specificInitData: F.none_
           ).some()
         );
         created.transform.position = position;
