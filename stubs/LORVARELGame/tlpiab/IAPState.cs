@@ -15,7 +15,7 @@ namespace com.beltelor.LORVARELGame.tlpiab {
       isPurchased = purchased.map(owned => owned ? F.some(new PurchaseResult(iap)) : Option<PurchaseResult>.None);
     }
 
-    /// <summary>The product's price as the store shows it (its listed price: there is no store to ask here).</summary>
+    /// <summary>The product's price in the store: the one it is listed at.</summary>
     public Future<Price> storePrice => Future.successful(iap.price);
 
     public IRxVal<bool> isPurchasedBool() => isPurchased.map(purchase => purchase.isSome);

@@ -72,7 +72,10 @@ namespace com.beltelor.LORVARELGame.tlpiab {
         }
         if (!StoreAccount.pay(iap.uniqueId)) return Future.successful(Option<PurchaseResult>.None);
         purchasedPref(iap).value = true;
-        return Future.successful(F.some(new PurchaseResult(iap)));
+        return Future.successful(F.some(new PurchaseResult(iap, () => {
+          StoreAccount.consume(iap.uniqueId);
+          purchasedPref(iap).value = false;
+        })));
       }
 
       public void trackStoreView() => StoreAccount.viewed();

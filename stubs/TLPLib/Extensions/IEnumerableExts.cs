@@ -42,6 +42,14 @@ namespace com.beltelor.TLPLib.Extensions {
     }
 
     public static IEnumerable<A> flatten<A>(this IEnumerable<IEnumerable<A>> enumerable) => enumerable.SelectMany(a => a);
+    /// <summary>The values of the Somes.</summary>
+    public static IEnumerable<A> flatten<A>(this IEnumerable<Option<A>> enumerable) => enumerable.SelectMany(a => a);
+    public static IEnumerable<A> asEnumerable<A>(this IEnumerable<A> enumerable) => enumerable;
+    /// <summary>Both sequences, one after the other, as a sequence of their common type.</summary>
+    public static IEnumerable<A> Concat3<A>(this IEnumerable<A> enumerable, IEnumerable<A> other) => Enumerable.Concat(enumerable, other);
+    /// <summary>Pairs of elements at the same place, as long as the shorter sequence.</summary>
+    public static IEnumerable<Tpl<A, B>> zip<A, B>(this IEnumerable<A> enumerable, IEnumerable<B> other) =>
+      enumerable.Zip(other, (a, b) => new Tpl<A, B>(a, b));
 
     public static Option<A> headOption<A>(this IEnumerable<A> enumerable) {
       foreach (var a in enumerable) return F.some(a);
@@ -93,10 +101,6 @@ namespace com.beltelor.TLPLib.Extensions {
         System.Collections.Immutable.ImmutableList.CreateRange(all.Where(a => !predicate(a)))
       );
     }
-
-    /// <summary>The elements of both paired in order, as long as both have elements.</summary>
-    public static IEnumerable<Tpl<A, B>> zip<A, B>(this IEnumerable<A> enumerable, IEnumerable<B> other) =>
-      enumerable.Zip(other, F.t);
 
     /// <summary>The same elements, as ones of a base type.</summary>
     public static IEnumerable<B> upcast<A, B>(this IEnumerable<A> enumerable) where A : B => enumerable.Select(a => (B) a);

@@ -5,6 +5,9 @@ namespace com.beltelor.TLPLib.Extensions {
   public static class StringExts {
     /// <summary>StartsWith comparing the characters as they are (no culture rules).</summary>
     public static bool StartsWithFast(this string s, string prefix) => s.StartsWith(prefix, System.StringComparison.Ordinal);
+    /// <summary>The string without the suffix at its end, when it has it.</summary>
+    public static string ensureDoesNotEndWith(this string s, string suffix) =>
+      s.EndsWith(suffix, System.StringComparison.Ordinal) ? s.Substring(0, s.Length - suffix.Length) : s;
 
     /// <summary>Both joined by the separator, or the one that is not empty.</summary>
     public static string joinOpt(this string s, string other, string separator) =>

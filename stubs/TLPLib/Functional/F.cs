@@ -1,5 +1,6 @@
 // Replacement of the library's F: constructors of the functional types.
 using System;
+using com.beltelor.TLPLib.Logger;
 
 namespace com.beltelor.TLPLib.Functional {
   public static class F {
@@ -22,12 +23,6 @@ namespace com.beltelor.TLPLib.Functional {
 
     public static LazyVal<A> lazy<A>(Func<A> get) => new LazyValImpl<A>(get);
 
-    /// <summary>A lazy value that logs (at debug level) when it is computed, by the name given.</summary>
-    public static LazyVal<A> loggedLazy<A>(string name, Func<A> get) => lazy(() => {
-      if (Logger.ILogExts.isDebug(Logger.Log.d)) Logger.ILogExts.debug(Logger.Log.d, $"Computing lazy value: {name}");
-      return get();
-    });
-
     /// <summary>A lazy value that is computed already.</summary>
     public static LazyVal<A> lazyLift<A>(A value) {
       var lazyVal = lazy(() => value);
@@ -48,6 +43,11 @@ namespace com.beltelor.TLPLib.Functional {
 
     /// <summary>Addition as a function, to combine two values (e.g. two zipped reactive values).</summary>
     public static float add2F(float a, float b) => a + b;
+    /// <summary>A lazy value that logs (debug) when it is computed.</summary>
+    public static LazyVal<A> loggedLazy<A>(string name, Func<A> get) => lazy(() => {
+      if (Logger.Log.d.isDebug()) Logger.Log.d.debug($"Computing lazy value '{name}'");
+      return get();
+    });
 
     /// <summary>Runs the action, catching what it throws.</summary>
     public static Try<Unit> doTry(Action action) {

@@ -52,7 +52,6 @@ namespace com.beltelor.TLPLib.Logger {
     public static void error(this ILog log, string message, Exception exception, Object context = null) =>
       log.log(Log.Level.ERROR, $"{message}\n{exception}", context);
     public static void error(this ILog log, ErrorMsg message) => log.log(Log.Level.ERROR, message.s, message.context);
-    public static void error(this ILog log, LogEntry entry) => log.log(Log.Level.ERROR, entry.ToString(), null);
     public static void error(this ILog log, Exception exception, Object context = null) =>
       log.log(Log.Level.ERROR, exception.ToString(), context);
     public static void error(this ILog log, LogEntry entry, Object context = null) =>

@@ -17,6 +17,7 @@ namespace UnityEngine {
     public bool isPlaying { get; private set; }
     /// <summary>Seconds into the system's playback.</summary>
     public float time { get; set; }
+    /// <summary>Starts the system (it emits nothing here: it only counts as playing).</summary>
     public void Play() => isPlaying = true;
     public void Stop() => isPlaying = false;
 

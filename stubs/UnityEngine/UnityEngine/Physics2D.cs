@@ -4,6 +4,8 @@ namespace UnityEngine {
   public static class Physics2D {
     /// <summary>Whether raycasts hit trigger colliders.</summary>
     public static bool queriesHitTriggers = true;
+    /// <summary>The world's gravity (kept; bodies are not simulated).</summary>
+    public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
 
     /// <summary>The active colliders whose bounds reach within radius of the point.</summary>
     public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) => OverlapCircleAll(point, radius, ~0);

@@ -39,6 +39,12 @@ namespace com.beltelor.TLPLib.Components.DebugConsole {
 
     public ISubscription register(string name, Action run) => register(name, () => { run(); return ""; });
 
+    /// <summary>A command showing the setting and one turning it over.</summary>
+    public void registerToggle(string name, Reactive.IRxRef<bool> setting) {
+      register($"{name}?", () => setting.value);
+      register($"Toggle {name}", () => { setting.value = !setting.value; return $"{setting.value}"; });
+    }
+
     public void register<A>(string name, Fn<A> run) => register(name, () => $"{run()}");
 
     /// <summary>A command for each value of the flag, setting it (and telling <paramref name="onSet"/>, when given).</summary>
