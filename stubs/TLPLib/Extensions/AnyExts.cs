@@ -40,5 +40,8 @@ namespace com.beltelor.TLPLib.Extensions {
       public B to<B>() where B : class =>
         a as B ?? throw new System.InvalidCastException($"Can't cast {a?.GetType().FullName ?? "null"} to {typeof(B).FullName}");
     }
+
+    /// <summary>A reactive reference holding the value.</summary>
+    public static Reactive.IRxRef<A> toRxRef<A>(this A value) => Reactive.RxRef.a(value);
   }
 }
