@@ -20,11 +20,12 @@ namespace com.beltelor.LORVARELGame.tlpiab {
 
     internal static bool owns(string productId) => owned.Contains(productId);
 
+    internal static void consume(string productId) => owned.Remove(productId);
+
     /// <summary>How many times the game showed the store's products.</summary>
     public static int storeViews { get; private set; }
 
     internal static void viewed() => storeViews++;
-    internal static void consume(string productId) => owned.Remove(productId);
 
     /// <summary>A new account: nothing approved, nothing owned.</summary>
     public static void reset() {
