@@ -6,13 +6,13 @@ using com.beltelor.TLPLib.Functional;
 
 namespace com.beltelor.LORVARELGame.tlpiab {
   public interface ITLPSupportedIAB : IAPStateProvider {
-    /// <summary>Tells the store (and SweetPricing) that the player looks at the game's prices.</summary>
-    void trackStoreView();
-
     /// <summary>Some when the player paid for the product; None when the purchase was refused.</summary>
     Future<Option<PurchaseResult>> purchase(IAP iap);
 
     /// <summary>Asks the store what the player owns and marks it as purchased.</summary>
     void restorePurchases();
+
+    /// <summary>Tells the store that the game is showing its products (the store counts the views).</summary>
+    void trackStoreView();
   }
 }

@@ -49,6 +49,9 @@ namespace com.beltelor.TLPLib.Functional {
     public bool exists(A a) => contains(a);
     public Option<Tpl<A, B>> zip<B>(Option<B> other) =>
       isSome && other.isSome ? new Option<Tpl<A, B>>(F.t(value, other.value)) : Option<Tpl<A, B>>.None;
+    /// <summary>Both values combined, when both are there.</summary>
+    public Option<C> zip<B, C>(Option<B> other, Func<A, B, C> combine) =>
+      isSome && other.isSome ? new Option<C>(combine(value, other.value)) : Option<C>.None;
     /// <summary>Runs the action on the value, if there is one; gives this option on.</summary>
     public Option<A> tap(Action<A> action) {
       if (isSome) action(value);
@@ -64,6 +67,11 @@ namespace com.beltelor.TLPLib.Functional {
 
     // LINQ query syntax over options
     public Option<B> Select<B>(Func<A, B> f) => map(f);
+    public Option<C> SelectMany<B, C>(Func<A, Option<B>> f, Func<A, B, C> result) {
+      if (!isSome) return Option<C>.None;
+      var a = value;
+      return f(a).map(b => result(a, b));
+    }
 
     public void voidFold(Action ifEmpty, Action<A> ifNonEmpty) {
       if (isSome) ifNonEmpty(value);
@@ -76,11 +84,11 @@ namespace com.beltelor.TLPLib.Functional {
     public Either<A, R> toLeft<R>(Func<R> right) => isSome ? new Either<A, R>(value) : new Either<A, R>(right());
 
     public static implicit operator Option<A>(None _) => None;
-    /// <summary>The first of the two that is Some (with ||, the second is only evaluated when the first is None).</summary>
+
+    /// <summary>With true/false, `a || b` is a when it is Some, else b.</summary>
     public static Option<A> operator |(Option<A> a, Option<A> b) => a.isSome ? a : b;
     public static bool operator true(Option<A> a) => a.isSome;
     public static bool operator false(Option<A> a) => a.isNone;
-
     /// <summary>Both values joined when both are there, else the one that is; None when neither is.</summary>
     public Option<A> join(Option<A> other, Func<A, A, A> joiner) =>
       isSome ? (other.isSome ? new Option<A>(joiner(value, other.value)) : this) : other;
