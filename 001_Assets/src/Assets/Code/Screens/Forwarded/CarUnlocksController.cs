@@ -15,8 +15,6 @@ namespace Code.Screens.Forwarded {
   public class CarUnlocksController {
     public readonly NewCarUnlockingModelCfg config;
     readonly Fn<bool> anyCarsLeftToUnlock;
-    readonly LocalNotifications notifications;
-    readonly LORVARELAnalytics analytics;
     readonly PrefVal<DateTime> _carAvailableAt;
     readonly PrefVal<int> _unlockedCarTimes;
 
@@ -31,8 +29,6 @@ namespace Code.Screens.Forwarded {
     ) {
       this.config = config;
       this.anyCarsLeftToUnlock = anyCarsLeftToUnlock;
-      this.notifications = notifications;
-      this.analytics = analytics;
       _carAvailableAt = PrefVal.player.dateTime("car-unlock-available-at", new DateTime(2000, 1, 1));
       _unlockedCarTimes = PrefVal.player.integer("car-unlock-times", 0);
     }
