@@ -379,7 +379,7 @@ namespace Assets.Code {
       achievements.find(a =>
           a.levelNumber == (LevelNumber) levelId
       ).getOrElse(() => {
-        if (Log.d.isWarn) Log.d.warn($"No achievements for {levelId}!");
+        if (Log.d.isWarn()) Log.d.warn($"No achievements for {levelId}!");
         return new LevelAchievments();
       });
 

@@ -30,6 +30,8 @@ namespace com.beltelor.LORVARELGame.Purchases {
     public readonly Option<SweetPricingGroup> sweetPricing;
 
     public IAPListing listing => _listing;
+    /// <summary>The store listing (title) in the game's default language: the one listing kept here.</summary>
+    public IAPListing defaultLanguageListing => _listing;
     public Price price => _price;
     /// <summary>The product's id in the store.</summary>
     public string uniqueId => _uniqueId;

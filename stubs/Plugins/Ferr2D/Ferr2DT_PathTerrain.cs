@@ -16,6 +16,9 @@ public class Ferr2DT_PathTerrain : MonoBehaviour {
   /// <summary>The height the terrain's fill reaches down to.</summary>
   public float fillY;
 
+  /// <summary>Whether the terrain makes a collider along its path.</summary>
+  public bool createCollider = true;
+
   public void ForceMaterial(Ferr2DT_TerrainMaterial material, bool force, bool recreate) => terrainMaterial = material;
 
   /// <summary>Would rebuild the terrain's mesh from its path: nothing is drawn here, the path is the terrain.</summary>

@@ -1,5 +1,6 @@
 // Replacement of the library's NonEmpty: a collection known to hold at least one element.
 using System.Collections.Immutable;
+using System.Linq;
 using com.beltelor.TLPLib.Functional;
 
 namespace com.beltelor.TLPLib.Collection {
@@ -14,9 +15,12 @@ namespace com.beltelor.TLPLib.Collection {
     /// <summary>Some when the collection has elements, None when it is empty.</summary>
     public static A head<A>(this NonEmpty<ImmutableArray<A>> nonEmpty) => nonEmpty.a[0];
 
-    /// <summary>One of the elements, picked with the generator.</summary>
-    public static A random<A>(this NonEmpty<ImmutableList<A>> nonEmpty, ref Data.Rng rng) =>
-      nonEmpty.a[rng.nextIntInRange(new Data.Range(0, nonEmpty.a.Count - 1), ref rng)];
+    /// <summary>The elements mapped, in their order (still at least one).</summary>
+    public static NonEmpty<ImmutableList<B>> map<A, B>(this NonEmpty<ImmutableList<A>> nonEmpty, System.Func<A, B> mapper) =>
+      new NonEmpty<ImmutableList<B>>(nonEmpty.a.Select(mapper).ToImmutableList());
+
+    public static NonEmpty<ImmutableArray<A>> ToImmutableArray<A>(this NonEmpty<ImmutableList<A>> nonEmpty) =>
+      new NonEmpty<ImmutableArray<A>>(nonEmpty.a.ToImmutableArray());
 
     public static Option<NonEmpty<A[]>> toNonEmpty<A>(this A[] array) =>
       array.Length == 0 ? F.none<NonEmpty<A[]>>() : F.some(new NonEmpty<A[]>(array));

@@ -32,6 +32,8 @@ namespace com.beltelor.TLPLib.Data {
     public static Duration seconds(this float seconds) => Duration.fromSeconds(seconds);
     public static Duration seconds(this int seconds) => new Duration(seconds * 1000);
     public static Duration milli(this int millis) => new Duration(millis);
+    public static Duration millis(this int millis) => new Duration(millis);
+    public static Duration second(this int seconds) => seconds.seconds();
     public static Duration minutes(this int minutes) => new Duration(minutes * 60 * 1000);
     public static Duration hours(this int hours) => new Duration(hours * 60 * 60 * 1000);
   }

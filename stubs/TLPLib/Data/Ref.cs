@@ -10,7 +10,7 @@ namespace com.beltelor.TLPLib.Data {
     public static Ref<A> a<A>(A value) => new SimpleRef<A> { value = value };
 
     /// <summary>A view of <paramref name="backing"/> as B: reads convert with <paramref name="get"/>, writes with <paramref name="set"/>.</summary>
-    public static Ref<B> map<A, B>(Ref<A> backing, Func<A, B> get, Func<B, A> set) => new MappedRef<A, B>(backing, get, set);
+    public static Ref<B> map<A, B>(this Ref<A> backing, Func<A, B> get, Func<B, A> set) => new MappedRef<A, B>(backing, get, set);
 
     sealed class SimpleRef<A> : Ref<A> {
       public A value { get; set; }

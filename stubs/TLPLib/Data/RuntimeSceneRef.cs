@@ -8,6 +8,10 @@ namespace com.beltelor.TLPLib.Data {
   public class RuntimeSceneRef {
     [SerializeField] string _scenePath;
 
+    public RuntimeSceneRef() { }
+    /// <summary>A reference to the scene asset given; the stand-in has no asset database, so its name is its path.</summary>
+    public RuntimeSceneRef(UnityEngine.Object scene) { _scenePath = scene.name; }
+
     public ScenePath scenePath => new ScenePath(_scenePath);
     /// <summary>The file name of the scene, without ".unity".</summary>
     public SceneName sceneName => scenePath.toSceneName;

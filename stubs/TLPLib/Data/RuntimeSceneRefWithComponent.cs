@@ -9,6 +9,9 @@ using UnityEngine.SceneManagement;
 namespace com.beltelor.TLPLib.Data {
   [Serializable]
   public class RuntimeSceneRefWithComponent<A> : RuntimeSceneRef where A : Component {
+    public RuntimeSceneRefWithComponent() { }
+    public RuntimeSceneRefWithComponent(UnityEngine.Object scene) : base(scene) { }
+
     /// <summary>Loads the scene (beside the loaded ones unless told otherwise) and completes with the component on its
     /// root objects, once loaded; a scene without one is an error, and the future then never completes.</summary>
     public Future<A> load(LoadSceneMode mode = LoadSceneMode.Additive) => Future.a<A>(promise => {

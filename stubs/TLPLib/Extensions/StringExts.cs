@@ -17,6 +17,7 @@ namespace com.beltelor.TLPLib.Extensions {
     public static Option<string> nonEmptyOpt(this string s) => string.IsNullOrEmpty(s) ? Option<string>.None : F.some(s);
 
     public static bool isNullOrEmpty(this string s) => string.IsNullOrEmpty(s);
+    public static bool isEmpty(this string s) => s.Length == 0;
     /// <summary>Whether it starts or ends with white space.</summary>
     public static bool isTrimmable(this string s) => s.Trim().Length != s.Length;
   }

@@ -18,6 +18,9 @@ namespace com.beltelor.TLPLib.Reactive {
     public static readonly Observable<A> empty = new AnonymousObservable<A>((tracker, onEvent) => Subscription.empty);
 
     public abstract ISubscription subscribe(IDisposableTracker tracker, Action<A> onEvent);
+
+    /// <summary>The events of both.</summary>
+    public static IObservable<A> operator |(IObservable<A> a, Observable<A> b) => a.join(b);
   }
 
   /// <summary>An observable that pushes what it is given to its subscribers, in subscription order.</summary>
@@ -102,6 +105,18 @@ namespace com.beltelor.TLPLib.Reactive {
 
     public static IObservable<A> joinAll<A>(this IObservable<A> o, IEnumerable<IObservable<A>> others) =>
       new[] { o }.Concat(others).joinAll();
+
+    /// <summary>An event, then none until <paramref name="duration"/> (unscaled time) has passed since it.</summary>
+    public static IObservable<A> onceEvery<A>(this IObservable<A> o, Data.Duration duration) =>
+      new AnonymousObservable<A>((tracker, onEvent) => {
+        var nextAllowed = float.MinValue;
+        return o.subscribe(tracker, a => {
+          var now = UnityEngine.Time.unscaledTime;
+          if (now < nextAllowed) return;
+          nextAllowed = now + duration.seconds;
+          onEvent(a);
+        });
+      });
 
     public static IObservable<A> filter<A>(this IObservable<A> o, Func<A, bool> predicate) =>
       new AnonymousObservable<A>((tracker, onEvent) => o.subscribe(tracker, a => { if (predicate(a)) onEvent(a); }));

@@ -9,6 +9,7 @@ namespace com.beltelor.TLPLib.Data.typeclasses {
 
   public static class Str {
     public static string s(this int a) => a.ToString(CultureInfo.InvariantCulture);
+    public static string s(this scenes.SceneName a) => a.name;
     public static string s<A>(this A a, Str<A> str) => str.s(a);
 
     public static Str<A> lambda<A>(System.Func<A, string> show) => new LambdaStr<A>(show);

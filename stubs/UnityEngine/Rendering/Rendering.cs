@@ -11,6 +11,7 @@ namespace UnityEngine {
     [SerializeField] Color _color = Color.white;
     [SerializeField] Texture _mainTexture;
     [SerializeField] List<TextureTransform> _textureTransforms = new List<TextureTransform>();
+    [SerializeField] List<NamedInt> _namedInts = new List<NamedInt>();
 
     public Material(Material source) {
       _shader = source._shader;
@@ -20,6 +21,7 @@ namespace UnityEngine {
       _mainTexture = source._mainTexture;
       _textureTransforms = source._textureTransforms
         .Select(t => new TextureTransform { name = t.name, offset = t.offset, scale = t.scale }).ToList();
+      _namedInts = new List<NamedInt>(source._namedInts);
     }
     internal Material() { }
     public Material(Shader shader) { _shader = shader; }
@@ -32,6 +34,12 @@ namespace UnityEngine {
       }
       _namedColors.RemoveAll(c => c.name == name);
       _namedColors.Add(new NamedColor { name = name, color = value });
+    }
+
+    /// <summary>Sets an integer property of the shader (such as a stencil reference).</summary>
+    public void SetInt(string name, int value) {
+      _namedInts.RemoveAll(i => i.name == name);
+      _namedInts.Add(new NamedInt { name = name, value = value });
     }
 
     /// <summary>The placement of a texture property of the shader on the mesh: its offset and scale.</summary>
@@ -49,6 +57,11 @@ namespace UnityEngine {
       public Vector2 offset, scale;
     }
 
+    [Serializable] struct NamedInt {
+      public string name;
+      public int value;
+    }
+
     [Serializable] struct NamedColor {
       public string name;
       public Color color;
@@ -62,6 +75,8 @@ namespace UnityEngine {
     public Texture2D texture { get; private set; }
     public Rect rect { get; private set; }
     public Vector2 pivot { get; private set; }
+    /// <summary>The sliced sprite's borders (left, bottom, right, top) in pixels; none on a sprite made in code.</summary>
+    public Vector4 border { get; private set; }
 
     /// <summary>A sprite showing that part of the texture; the pivot is relative to the part (0..1).</summary>
     public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>

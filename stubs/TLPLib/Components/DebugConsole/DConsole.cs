@@ -47,6 +47,13 @@ namespace com.beltelor.TLPLib.Components.DebugConsole {
 
     public void register<A>(string name, Fn<A> run) => register(name, () => $"{run()}");
 
+    /// <summary>Commands showing the number and adding or taking one.</summary>
+    public void registerNumeric<A>(string name, Data.Ref<A> number, Data.typeclasses.Numeric<A> numeric) {
+      register($"{name}?", () => number.value);
+      register($"{name} + 1", () => number.value = numeric.add(number.value, numeric.one));
+      register($"{name} - 1", () => number.value = numeric.subtract(number.value, numeric.one));
+    }
+
     /// <summary>A command for each value of the flag, setting it (and telling <paramref name="onSet"/>, when given).</summary>
     public void registerBools(string name, Data.Ref<bool> flag, Action<bool> onSet) {
       foreach (var value in DConsole.bools)

@@ -9,6 +9,7 @@ using JetBrains.Annotations;
 using com.beltelor.LORVARELGame.LocalNotifications;
 using com.beltelor.TLPLib.Components;
 using com.beltelor.TLPLib.Components.animations;
+using com.beltelor.TLPLib.Components.dispose;
 using com.beltelor.TLPLib.Components.Interfaces;
 using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Data;
