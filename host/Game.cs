@@ -1,0 +1,50 @@
+using System;
+using Assets.Code;
+using Assets.Code.Init;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace Host {
+  /// <summary>The game started in the built scene, run frame by frame as the engine would, with pointer clicks.</summary>
+  public class Game {
+    public readonly Loader loader;
+    /// <summary>Called after each frame.</summary>
+    public event Action onFrame;
+
+    public Game(GameFlavor flavor) { loader = Scene.build(flavor); }
+
+    /// <summary>The screen the player is on, once the game knows it.</summary>
+    public string screen => loader.currentScreen.fold((string) null, s => s.screenName);
+
+    public void frames(int n) {
+      for (var i = 0; i < n; i++) {
+        EngineLoop.frame();
+        onFrame?.Invoke();
+      }
+    }
+
+    /// <summary>Runs frames until the start screen is up (at most maxFrames); whether it is.</summary>
+    public bool runUntilStarted(int maxFrames = 1000) {
+      for (var i = 0; i < maxFrames && !loader.finished; i++) frames(1);
+      if (loader.finished) frames(1);
+      return loader.finished;
+    }
+
+    /// <summary>A pointer click at the middle of the active object at the path ("Main/screens/start/_start");
+    /// false when there is none.</summary>
+    public bool click(string path) {
+      var go = GameObject.Find(path);
+      if (go == null) return false;
+      var at = go.transform.position;
+      if (go.transform is RectTransform rt) {
+        var r = rt.rect;
+        at = rt.TransformPoint(new Vector3(r.x + r.width / 2, r.y + r.height / 2));
+      }
+      Mouse.press(at);
+      frames(1);
+      Mouse.release();
+      frames(1);
+      return true;
+    }
+  }
+}
