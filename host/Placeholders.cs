@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using com.beltelor.TLPLib.Components;
+using com.beltelor.TLPLib.validations;
+using Spine;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
@@ -12,39 +15,65 @@ namespace Host {
   /// object named after the field (a game object with the field's component, a data asset, a blank sprite or clip),
   /// whose own fields are filled the same way, to a depth. Placeholders of scene objects go under their owner's
   /// object; prefabs (fields named so, and what data assets hold) under the inactive prefabs' root, as assets stay out
-  /// of the scene. A clickable placeholder gets a graphic the event system can hit.
+  /// of the scene. A field gets the type the scene names for the field's type (an abstract one stays empty else). A
+  /// clickable placeholder gets a graphic the event system can hit.
   /// </summary>
-  public static class Placeholders {
-    public static void fill(object owner, Transform parent, Transform prefabs, int depth) {
+  public class Placeholders {
+    readonly Transform prefabs;
+    readonly IReadOnlyDictionary<Type, Type> concrete;
+
+    public Placeholders(Transform prefabs, IReadOnlyDictionary<Type, Type> concrete) {
+      this.prefabs = prefabs;
+      this.concrete = concrete;
+    }
+
+    public void fill(object owner, Transform parent, int depth) {
       foreach (var f in serializedFields(owner.GetType())) {
         var t = f.FieldType;
         var value = f.GetValue(owner);
         if (typeof(Object).IsAssignableFrom(t)) {
           if (depth <= 0 || (value is Object o && o != null)) continue;
           var prefab = parent == null || f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-          var placeholder = make(t, f.Name, prefab ? prefabs : parent, prefabs, depth - 1);
+          var placeholder = make(t, f.Name, prefab ? prefabs : parent, depth - 1);
           if (placeholder != null) f.SetValue(owner, placeholder);
         }
-        else if (value != null && !t.IsValueType && t != typeof(string) && t.IsDefined(typeof(SerializableAttribute), false)
-                 && !isUnityOption(t))
-          fill(value, parent, prefabs, depth);
+        else if (f.IsDefined(typeof(UniqueGuidAttribute), false) && t == typeof(byte[]) && (value == null || ((byte[]) value).Length == 0))
+          f.SetValue(owner, Guid.NewGuid().ToByteArray()); // as the editor gives each asset its own
+        else if (value == null && (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
+          f.SetValue(owner, t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : Activator.CreateInstance(t));
+        else if (value == null && t == typeof(string)) f.SetValue(owner, "");
+        else if (!t.IsValueType && t != typeof(string) && t.IsDefined(typeof(SerializableAttribute), false) && !isUnityOption(t))
+          f.SetValue(owner, blank(value, t, parent, depth));
       }
     }
 
-    static Object make(Type t, string name, Transform parent, Transform prefabs, int depth) {
+    /// <summary>A value of a serializable class with its fields filled (value itself when there is one).</summary>
+    public object blank(object value, Type t, Transform parent, int depth) {
+      if (value == null && (t.IsAbstract || depth <= 0)) return null;
+      value = value ?? Activator.CreateInstance(t, true);
+      fill(value, parent, depth);
+      return value;
+    }
+
+    Object make(Type t, string name, Transform parent, int depth) {
+      if (concrete.TryGetValue(t, out var named)) t = named;
       if (t.IsAbstract) return null;
       if (t == typeof(GameObject)) return child(name, parent);
       if (typeof(Component).IsAssignableFrom(t)) {
         var go = child(name, parent);
         var c = t == typeof(Transform) ? go.transform : go.AddComponent(t);
         if (c is UIClickForwarder) go.AddComponent<Image>();
-        fill(c, go.transform, prefabs, depth);
+        fill(c, go.transform, depth);
         return c;
       }
       if (typeof(ScriptableObject).IsAssignableFrom(t)) {
         var so = ScriptableObject.CreateInstance(t);
         so.name = name;
-        fill(so, null, prefabs, depth);
+        if (so is AtlasAsset atlas) { // one blank page with a blank region, named as a blank field names it
+          var page = new AtlasPage { name = name };
+          atlas.Initialize(new Atlas(new List<AtlasPage> { page }, new List<AtlasRegion> { new AtlasRegion { page = page, name = "" } }));
+        }
+        fill(so, null, depth);
         return so;
       }
       if (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
