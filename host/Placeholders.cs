@@ -16,11 +16,13 @@ namespace Host {
   /// whose own fields are filled the same way, to a depth. Placeholders of scene objects go under their owner's
   /// object; prefabs (fields named so, and what data assets hold) under the inactive prefabs' root, as assets stay out
   /// of the scene. A field gets the type the scene names for the field's type (an abstract one stays empty else). A
-  /// clickable placeholder gets a graphic the event system can hit.
+  /// placeholder of a button or a UI place (RectTransform) gets an image the event system can hit, on a spot of its own (the
+  /// other graphics take no clicks).
   /// </summary>
   public class Placeholders {
     readonly Transform prefabs;
     readonly IReadOnlyDictionary<Type, Type> concrete;
+    int clickables;
 
     public Placeholders(Transform prefabs, IReadOnlyDictionary<Type, Type> concrete) {
       this.prefabs = prefabs;
@@ -62,7 +64,12 @@ namespace Host {
       if (typeof(Component).IsAssignableFrom(t)) {
         var go = child(name, parent);
         var c = t == typeof(Transform) ? go.transform : go.AddComponent(t);
-        if (c is UIClickForwarder) go.AddComponent<Image>();
+        if (c is Graphic graphic) graphic.raycastTarget = false;
+        else if (c is UIClickForwarder || c is RectTransform) { // a button (or a place the game makes one), on its own spot
+          go.AddComponent<Image>();
+          clickables++; // spots far apart, in no row, so that a clone's (at an offset from its prefab's) seldom meets one
+          go.transform.position = new Vector3(1000 * clickables, 1000 * (clickables * clickables % 101));
+        }
         fill(c, go.transform, depth);
         return c;
       }
@@ -98,7 +105,7 @@ namespace Host {
     static IEnumerable<FieldInfo> serializedFields(Type type) {
       for (var t = type; t != null && t != typeof(object) && t != typeof(Object); t = t.BaseType)
         foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-          if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
+          if (!f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
             yield return f;
     }
   }
