@@ -66,6 +66,7 @@ namespace UnityEngine.StandIn {
       DrawnGUI.boxes.Clear();
       GUI.reset();
       ResourceFolder.clear();
+      SceneContents.clear();
       Coroutines.clear();
       Time.reset();
       PlayerPrefs.unload();

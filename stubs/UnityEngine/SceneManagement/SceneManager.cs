@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.SceneManagement.SceneManager: the loaded scenes, one of them active; objects kept with
 // DontDestroyOnLoad are in the "DontDestroyOnLoad" scene, as in Unity. Scenes are not written: loading one by a
-// name or path gives an empty scene (its path is the string it was loaded by); unloading destroys its objects.
+// name or path gives the objects StandIn.SceneContents builds for its name, else an empty scene (its path is the
+// string it was loaded by); unloading destroys its objects.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -48,6 +49,13 @@ namespace UnityEngine.SceneManagement {
         active = scene;
       }
       loaded.Add((scene, sceneName));
+      var build = StandIn.SceneContents.find(scene.name);
+      if (build != null) { // its objects are made in it
+        var wasActive = active;
+        active = scene;
+        try { build(); }
+        finally { active = mode == LoadSceneMode.Single ? scene : wasActive; }
+      }
       return new AsyncOperation();
     }
 

@@ -1,0 +1,49 @@
+using System;
+using Assets.Code;
+using Assets.Code.Screens.PlayUI;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace Host {
+  /// <summary>
+  /// The levels: each level's scene, built in code when the game loads it (<see cref="SceneContents"/>), and what the
+  /// world gives a level (the car's physics prefab and the play UI). A level scene holds the root "Level" with its
+  /// <see cref="Level"/> component, the car's "Start Position" and the "Finish" trigger ahead of it.
+  /// </summary>
+  public static partial class Scene {
+    /// <summary>How far ahead of the start the finish is.</summary>
+    public const float finishDistance = 100;
+
+    /// <summary>The world's car and play UI (a wheeled car and the standard play UI), and its levels' scenes.</summary>
+    static void levels(WorldBinding world, Placeholders placeholders) {
+      set(world, "_carPhysics", prefab(typeof(Car), "carPhysics", world.transform, placeholders));
+      set(world, "_playUIPrefab", prefab(typeof(StandardPlayUI), "playUIPrefab", world.transform, placeholders));
+      foreach (var label in world.getAllLevelLabels()) {
+        var name = (string) label;
+        SceneContents.put(name, () => level(name, placeholders));
+      }
+    }
+
+    /// <summary>A prefab of the type (a component on its own object under parent), its references blank placeholders.</summary>
+    public static Component prefab(Type type, string name, Transform parent, Placeholders placeholders) {
+      var c = Placeholders.child(name, parent).AddComponent(type);
+      placeholders.fill(c, c.transform, depth);
+      return c;
+    }
+
+    /// <summary>A level scene's objects.</summary>
+    static Level level(string name, Placeholders placeholders) {
+      var root = new GameObject("Level");
+      root.SetActive(false);
+      var level = root.AddComponent<Level>();
+      placeholders.fill(level, root.transform, depth);
+      Placeholders.child("Start Position", root.transform);
+      var finish = Placeholders.child("Finish", root.transform);
+      finish.tag = unity_setting_handles.Tags.Finish;
+      finish.transform.position = new Vector3(finishDistance, 0);
+      finish.AddComponent<BoxCollider2D>().isTrigger = true;
+      root.SetActive(true);
+      return level;
+    }
+  }
+}
