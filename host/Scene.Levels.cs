@@ -1,5 +1,7 @@
 using System;
 using Assets.Code;
+using Assets.Code.Cars;
+using Assets.Code.Cars.assets;
 using Assets.Code.Screens.PlayUI;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -14,8 +16,12 @@ namespace Host {
     /// <summary>How far ahead of the start the finish is.</summary>
     public const float finishDistance = 100;
 
-    /// <summary>The world's car and play UI (a wheeled car and the standard play UI), and its levels' scenes.</summary>
-    static void levels(WorldBinding world, Placeholders placeholders) {
+    /// <summary>The world's car physics and play UI (a wheeled car and the standard play UI), its car's assets (in
+    /// Resources, "CarAssets/&lt;car id&gt;") and its levels' scenes.</summary>
+    static void levels(WorldBinding world, CarBinding car, Placeholders placeholders) {
+      var assets = ScriptableObject.CreateInstance<CarAssetsReference>();
+      placeholders.fill(assets, null, depth);
+      ResourceFolder.put("CarAssets/" + car.uniqueIdentifier, assets);
       set(world, "_carPhysics", prefab(typeof(Car), "carPhysics", world.transform, placeholders));
       set(world, "_playUIPrefab", prefab(typeof(StandardPlayUI), "playUIPrefab", world.transform, placeholders));
       foreach (var label in world.getAllLevelLabels()) {
