@@ -33,6 +33,16 @@ namespace Host {
     /// <summary>A pointer click at the middle of the active object at the path ("Main/screens/start/_start");
     /// false when there is none.</summary>
     public bool click(string path) {
+      if (!press(path)) return false;
+      frames(1);
+      Mouse.release();
+      frames(1);
+      return true;
+    }
+
+    /// <summary>The pointer pressed at the middle of the active object at the path and held there (until
+    /// Mouse.release()); false when there is none.</summary>
+    public bool press(string path) {
       var go = GameObject.Find(path);
       if (go == null) return false;
       var at = go.transform.position;
@@ -41,9 +51,6 @@ namespace Host {
         at = rt.TransformPoint(new Vector3(r.x + r.width / 2, r.y + r.height / 2));
       }
       Mouse.press(at);
-      frames(1);
-      Mouse.release();
-      frames(1);
       return true;
     }
   }

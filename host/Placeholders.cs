@@ -16,7 +16,8 @@ namespace Host {
   /// whose own fields are filled the same way, to a depth. Placeholders of scene objects go under their owner's
   /// object; prefabs (fields named so, and what data assets hold) under the inactive prefabs' root, as assets stay out
   /// of the scene. A field gets the type the scene names for the field's type (an abstract one stays empty else). A
-  /// placeholder of a button or a UI place (RectTransform) gets an image the event system can hit, on a spot of its own (the
+  /// placeholder of a button or a UI place (RectTransform) gets an image the event system can hit (a touch area is hit
+  /// itself), on a spot of its own (the
   /// other graphics take no clicks).
   /// </summary>
   public class Placeholders {
@@ -64,9 +65,9 @@ namespace Host {
       if (typeof(Component).IsAssignableFrom(t)) {
         var go = child(name, parent);
         var c = t == typeof(Transform) ? go.transform : go.AddComponent(t);
-        if (c is Graphic graphic) graphic.raycastTarget = false;
-        else if (c is UIClickForwarder || c is RectTransform) { // a button (or a place the game makes one), on its own spot
-          go.AddComponent<Image>();
+        if (c is Graphic graphic && !(c is UIDownUp)) graphic.raycastTarget = false;
+        else if (c is UIClickForwarder || c is RectTransform || c is UIDownUp) { // a button (or a place the game makes one, or a touch area), on its own spot
+          if (!(c is UIDownUp)) go.AddComponent<Image>();
           clickables++; // spots far apart, in no row, so that a clone's (at an offset from its prefab's) seldom meets one
           go.transform.position = new Vector3(1000 * clickables, 1000 * (clickables * clickables % 101));
         }

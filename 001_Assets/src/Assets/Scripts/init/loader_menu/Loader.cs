@@ -32,6 +32,7 @@ namespace Assets.Code.Init {
   /// (no known age, no geocoding, no SweetPricing, the global data-collection law). While the game starts it shows a
   /// loading view over the canvas, styled by its <see cref="LoaderStyle"/> when it has one, and ignores the back key;
   /// once the game has started it takes the view away and runs what the game gave it to finish (the start screen).
+  /// Its object outlives the scenes that load later (the levels).
   /// </summary>
   public class Loader : MonoBehaviour, IMB_Start {
     #pragma warning disable 649
@@ -50,7 +51,10 @@ namespace Assets.Code.Init {
     /// <summary>The screen the player is on, once the game has started.</summary>
     public Option<CurrentScreenInfo> currentScreen => screenData.value.map(info => info());
 
-    public void Start() => StartCoroutine(load());
+    public void Start() {
+      DontDestroyOnLoad(gameObject); // the game's scene root stays while the level scenes load in its place
+      StartCoroutine(load());
+    }
 
     IEnumerator load() {
       var main = GetComponent<Main>();
