@@ -65,11 +65,7 @@ namespace Host {
         var go = child(name, parent);
         var c = t == typeof(Transform) ? go.transform : go.AddComponent(t);
         if (c is Graphic graphic) graphic.raycastTarget = false;
-        else if (c is UIClickForwarder || c is RectTransform) { // a button (or a place the game makes one), on its own spot
-          go.AddComponent<Image>();
-          clickables++; // spots far apart, in no row, so that a clone's (at an offset from its prefab's) seldom meets one
-          go.transform.position = new Vector3(1000 * clickables, 1000 * (clickables * clickables % 101));
-        }
+        else if (c is UIClickForwarder || c is RectTransform) clickable(go); // a button (or a place the game makes one)
         fill(c, go.transform, depth);
         return c;
       }
@@ -88,6 +84,14 @@ namespace Host {
       var asset = (Object) Activator.CreateInstance(t, true);
       asset.name = name;
       return asset;
+    }
+
+    /// <summary>Makes the object take clicks (its image, or a new one) on a spot of its own.</summary>
+    public void clickable(GameObject go) {
+      var graphic = go.GetComponent<Graphic>() ?? go.AddComponent<Image>();
+      graphic.raycastTarget = true;
+      clickables++; // spots far apart, in no row, so that a clone's (at an offset from its prefab's) seldom meets one
+      go.transform.position = new Vector3(1000 * clickables, 1000 * (clickables * clickables % 101));
     }
 
     public static GameObject child(string name, Transform parent) {
