@@ -2,8 +2,9 @@
 // config server, so the remote config text is None and the defaults the game ships are used. Given text (a JSON
 // document with a "common" and a "game" part) is parsed; a part that can't be read falls back to its default and
 // the error is logged. The framework's own config and the cross-promotion config have no server either: their parts
-// start (tryInit) with what the framework ships: no links and no promoted games. The ads part starts with the
-// framework's config; it has the ad networks that config sets up, none so far, so no ad is ever ready.
+// start (tryInit) with what the framework ships: no links, the shipped ad units and no promoted games. The ads part
+// starts with the framework's config, over the ad networks the game's start gives (their adapters are the game's);
+// a network fills only what its stand-in server was stocked with, so no ad is ready unless a test stocked one.
 using System;
 using System.Collections.Immutable;
 using com.beltelor.LORVARELGame.AdNetworks;
@@ -38,7 +39,14 @@ namespace com.beltelor.LORVARELGame {
           ImmutableArray<XPromoGridButtonSettings>.Empty, new TLPXPromoSharedConfig(new Url("")))
         ));
 
-      public ParseConfigsStageResult(ImmediateConfigs<Common, Game> immediateConfigs) { this.immediateConfigs = immediateConfigs; }
+      readonly ImmutableArray<AdNetworkProvider.IFactory> adNetworks;
+
+      public ParseConfigsStageResult(
+        ImmediateConfigs<Common, Game> immediateConfigs, ImmutableArray<AdNetworkProvider.IFactory> adNetworks
+      ) {
+        this.immediateConfigs = immediateConfigs;
+        this.adNetworks = adNetworks;
+      }
 
       /// <summary>The ads part: it starts once the framework's config is there (starting that part too), in the mode
       /// the game gives.</summary>
@@ -49,7 +57,7 @@ namespace com.beltelor.LORVARELGame {
       ) => new DelayedInitSubsystem<LORVARELAds>(() =>
         lorvarelCfgSubsystem.tryInit().map(cfg => {
           var ads = new LORVARELAds(
-            ImmutableArray<AdNetworkProvider.IFactory>.Empty,
+            adNetworks,
             new AdNetworkProvider.InitData(cfg, new AdNetworkProvider.Deps(targetingData))
           );
           ads.mode.value = mode();
@@ -62,7 +70,8 @@ namespace com.beltelor.LORVARELGame {
     public static ParseConfigsStageResult<Common, Game> parseConfigs<Common, Game>(
       Option<string> remoteConfig,
       Config.Parser<object, Common> commonParser, Common commonDefault,
-      Config.Parser<object, Game> gameParser, Game gameDefault
+      Config.Parser<object, Game> gameParser, Game gameDefault,
+      ImmutableArray<AdNetworkProvider.IFactory> adNetworks = default
     ) {
       var root = remoteConfig.map(Config.parseJson);
       A part<A>(string key, Config.Parser<object, A> parser, A defaultValue) {
@@ -76,7 +85,7 @@ namespace com.beltelor.LORVARELGame {
       }
       return new ParseConfigsStageResult<Common, Game>(new ImmediateConfigs<Common, Game>(
         part("common", commonParser, commonDefault), part("game", gameParser, gameDefault)
-      ));
+      ), adNetworks.IsDefault ? ImmutableArray<AdNetworkProvider.IFactory>.Empty : adNetworks);
     }
   }
 }

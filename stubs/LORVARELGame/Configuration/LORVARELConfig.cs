@@ -1,5 +1,7 @@
 // Replacement of the framework's LORVARELConfig: the framework's own config (there is no config server, so it holds
-// what it is made with); so far its links.
+// what it is made with): its links and the game's AdMob ad units, which the AdMob adapter reads.
+using com.beltelor.TLPLib.Functional;
+
 namespace com.beltelor.LORVARELGame.Configuration {
   public class LORVARELConfig {
     public class Links {
@@ -8,7 +10,17 @@ namespace com.beltelor.LORVARELGame.Configuration {
       public Links(string rate) { this.rate = rate; }
     }
 
+    /// <summary>The ad units the framework ships for the game (AdMob's are asked for ads only when a network of
+    /// the game's start runs on the platform).</summary>
+    public static readonly AdmobCfg shippedAdmob =
+      new AdmobCfg("kidsracer-banner", "kidsracer-interstitial", "kidsracer-rewarded", Option<bool>.None);
+
     public readonly Links links;
-    public LORVARELConfig(Links links) { this.links = links; }
+    public readonly AdmobCfg admob;
+
+    public LORVARELConfig(Links links, AdmobCfg admob = null) {
+      this.links = links;
+      this.admob = admob ?? shippedAdmob;
+    }
   }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Immutable;
 using Assets.Code.Ads.GreedyGame;
 using Assets.Code.Configuration;
 using Assets.Code.GameType;
@@ -28,8 +29,9 @@ namespace Assets.Code.Init {
   /// <summary>
   /// Starts the game. It sits beside <see cref="Main"/> on the scene's root object and, on Start, runs
   /// <see cref="InitializationController.init"/> as a coroutine with what it takes: the framework's parts (the configs
-  /// the game ships, analytics, stage reporting, timing), what the scene holds (Main) and the player's situation
-  /// (no known age, no geocoding, no SweetPricing, the global data-collection law). While the game starts it shows a
+  /// the game ships, analytics, stage reporting, timing; its ads over the game's ad network, AdMob, whose adapter
+  /// reads its ad units from the framework's config), what the scene holds (Main) and the player's situation (no
+  /// known age, no geocoding, no SweetPricing, the global data-collection law). While the game starts it shows a
   /// loading view over the canvas, styled by its <see cref="LoaderStyle"/> when it has one, and ignores the back key;
   /// once the game has started it takes the view away and runs what the game gave it to finish (the start screen).
   /// </summary>
@@ -60,7 +62,8 @@ namespace Assets.Code.Init {
 
       var parseConfigsStage = LORVARELGameLoader.parseConfigs(
         Option<string>.None, GameConfigCommon.parser, DefaultGameConfigs.common,
-        gameConfigParser(flavor), defaultGameConfig(flavor, main.gameData)
+        gameConfigParser(flavor), defaultGameConfig(flavor, main.gameData),
+        ImmutableArray.Create(AdMobAdNet.factory(AdNetwork.AdMob, cfg => cfg.admob))
       );
 
       var loadingView = createLoadingView(main.canvas.transform);
