@@ -9,32 +9,54 @@ using UnityEngine.StandIn;
 namespace Host {
   /// <summary>
   /// The levels: each level's scene, built in code when the game loads it (<see cref="SceneContents"/>), and what the
-  /// world gives a level (the car's physics prefab and the play UI). A level scene holds the root "Level" with its
-  /// <see cref="Level"/> component, the car's "Start Position" and the "Finish" trigger ahead of it.
+  /// world gives a level: the car's physics prefab and the play UI (a wheeled car and the standard play UI unless a
+  /// test calls <see cref="vehicle"/>). A level scene holds the root "Level" with its <see cref="Level"/> component,
+  /// the car's "Start Position" and the "Finish" trigger ahead of it.
   /// </summary>
   public static partial class Scene {
     /// <summary>How far ahead of the start the finish is.</summary>
     public const float finishDistance = 100;
 
-    /// <summary>The world's car physics and play UI (a wheeled car and the standard play UI), its car's assets (in
-    /// Resources, "CarAssets/&lt;car id&gt;") and its levels' scenes.</summary>
+    static Placeholders levelPlaceholders;
+
+    /// <summary>The world's car and play UI, its car's assets (in Resources, "CarAssets/&lt;car id&gt;") and its
+    /// levels' scenes.</summary>
     static void levels(WorldBinding world, CarBinding car, Placeholders placeholders) {
+      levelPlaceholders = placeholders;
       var assets = ScriptableObject.CreateInstance<CarAssetsReference>();
       placeholders.fill(assets, null, depth);
       ResourceFolder.put("CarAssets/" + car.uniqueIdentifier, assets);
-      set(world, "_carPhysics", prefab(typeof(Car), "carPhysics", world.transform, placeholders));
-      set(world, "_playUIPrefab", prefab(typeof(StandardPlayUI), "playUIPrefab", world.transform, placeholders));
+      vehicle(world, typeof(Car), typeof(StandardPlayUI));
       foreach (var label in world.getAllLevelLabels()) {
         var name = (string) label;
         SceneContents.put(name, () => level(name, placeholders));
       }
     }
 
+    /// <summary>Gives the world a car physics prefab of the car type and a play UI of the play UI type.</summary>
+    public static void vehicle(WorldBinding world, Type car, Type playUI) {
+      set(world, "_carPhysics", carPrefab(car, world.transform));
+      set(world, "_playUIPrefab", prefab(playUI, "playUIPrefab", world.transform));
+    }
+
     /// <summary>A prefab of the type (a component on its own object under parent), its references blank placeholders.</summary>
-    public static Component prefab(Type type, string name, Transform parent, Placeholders placeholders) {
+    public static Component prefab(Type type, string name, Transform parent) {
       var c = Placeholders.child(name, parent).AddComponent(type);
-      placeholders.fill(c, c.transform, depth);
+      levelPlaceholders.fill(c, c.transform, depth);
       return c;
+    }
+
+    /// <summary>A car's physics prefab: its body, centre of mass and parts blank placeholders; a car with wheels has
+    /// each wheel on a motored joint of its body.</summary>
+    static BaseCar carPrefab(Type type, Transform parent) {
+      var car = (BaseCar) prefab(type, "carPhysics", parent);
+      if (car is BaseCarWithWheels wheeled)
+        foreach (var wheel in new[] { wheeled.leftWheel, wheeled.rightWheel }) {
+          var joint = car.body.gameObject.AddComponent<WheelJoint2D>();
+          joint.connectedBody = wheel;
+          joint.useMotor = true;
+        }
+      return car;
     }
 
     /// <summary>A level scene's objects.</summary>

@@ -162,7 +162,7 @@ namespace Assets.Code.Screens {
                 private Vector3 cameraOffsetVelocity;
                 private bool autoMovementOn;
 
-                public bool moveCamera;
+                public bool moveCamera = true;
                 private CameraOffsetData customCameraOffset;
                 public Option<float> customCameraZoom = Option<float>.None;
                 public Option<float> customCameraZoomSpeed = Option<float>.None;
