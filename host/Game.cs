@@ -32,9 +32,11 @@ namespace Host {
 
     /// <summary>A pointer click at the middle of the active object at the path ("Main/screens/start/_start");
     /// false when there is none.</summary>
-    public bool click(string path) {
-      var go = GameObject.Find(path);
-      if (go == null) return false;
+    public bool click(string path) => click(GameObject.Find(path));
+
+    /// <summary>A pointer click at the middle of the object (one of several of a name); false when there is none.</summary>
+    public bool click(GameObject go) {
+      if (go == null || !go.activeInHierarchy) return false;
       var at = go.transform.position;
       if (go.transform is RectTransform rt) {
         var r = rt.rect;

@@ -90,8 +90,13 @@ namespace Host {
     public void clickable(GameObject go) {
       var graphic = go.GetComponent<Graphic>() ?? go.AddComponent<Image>();
       graphic.raycastTarget = true;
+      spot(go.transform);
+    }
+
+    /// <summary>Puts the object on a spot of its own.</summary>
+    public void spot(Transform t) {
       clickables++; // spots far apart, in no row, so that a clone's (at an offset from its prefab's) seldom meets one
-      go.transform.position = new Vector3(1000 * clickables, 1000 * (clickables * clickables % 101));
+      t.position = new Vector3(1000 * clickables, 1000 * (clickables * clickables % 101));
     }
 
     public static GameObject child(string name, Transform parent) {

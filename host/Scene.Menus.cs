@@ -2,7 +2,9 @@ using Assets.Code;
 using Assets.Code.GameType;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Forwarded;
+using Assets.Code.Screens.ScreenElements;
 using Assets.Code.UI;
+using com.beltelor.LORVARELGame.Purchases;
 using UnityEngine;
 
 namespace Host {
@@ -10,12 +12,30 @@ namespace Host {
   /// take clicks.</summary>
   public static partial class Scene {
     static partial void menus(GameFlavor flavor, Main main, DataForGameType data, Placeholders placeholders) {
-      var screens = main.screens;
-      var worldButton = get<WorldButton>(get<WorldSelectScreen>(screens, "worldSelect"), "_worldButtonPrefab");
-      placeholders.clickable(get<Component>(worldButton, "background").gameObject);
+      if (data is DataForGameTypeFKR) // a second world, locked, which its unlock screen sells
+        data.worlds = new[] { data.worlds[0], world(2, data.transform, placeholders) };
+      // The subscription plans asset: plan 2's code default (Unlimited) is a period the plan's button cannot show
+      // (it throws), so the asset holds one it shows.
+      set(get<SubscriptionPlan>(data.gameIAPs.subscriptionPlans, "_plan2"), "_googlePlayBillingPeriod",
+        SubscriptionIAP.GooglePlay.BillingPeriod.Quarterly);
+      data.gamePrefabs.dialogPrefab.gameObject.AddComponent<RectTransform>(); // a UI window, sized when shown
+      var gate = get<ParentalGateScreen>(main.screens, "parentalGate"); // the answers in a row
+      placeholders.spot(get<GameObject>(gate, "grid").transform);
+      get<GameObject>(gate, "grid").AddComponent<Row>();
+      placeholders.clickable(get<ParentalButton>(gate, "button").gameObject);
+      var worldSelect = get<WorldSelectScreen>(main.screens, "worldSelect");
+      get<RectTransform>(worldSelect, "_worldsParent").gameObject.AddComponent<Row>(); // a button a world, in a row
+      placeholders.clickable(get<Component>(get<WorldButton>(worldSelect, "_worldButtonPrefab"), "background").gameObject);
       foreach (var world in data.worlds)
         if (world.carSelectScreenPrefab is CarSelectScreen carSelect)
           placeholders.clickable(get<CarButton>(carSelect, "buttonPrefab").gameObject);
+      foreach (var world in data.worlds)
+        foreach (var panel in world.levelSelectScreenPrefab.GetComponentsInChildren<LevelSelectPanelBase>(true)) {
+          var buttons = get<Transform>(panel, "_buttonsParent"); // the level buttons in a row
+          placeholders.spot(buttons);
+          buttons.gameObject.AddComponent<Row>();
+          placeholders.clickable(get<LevelButtonBase>(panel, "_buttonPrefab").gameObject);
+        }
     }
   }
 }
