@@ -1,0 +1,97 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Assets.Code;
+using Assets.Code.Screens.Dialog;
+using Code.Screens.Dialog;
+using com.beltelor.LORVARELGame.tlpiab;
+using GoogleMobileAds.StandIn;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests.Menus {
+  /// <summary>
+  /// The game started as the host starts it (its scene, the loader), of a flavour, played by clicks through the event
+  /// system: a fresh store account and ad network, and no open dialogs, as a new start of the game finds them.
+  /// </summary>
+  public abstract class MenuTest : EngineTest {
+    protected const string S = "Main/screens/";
+    protected const string worlds = S + "worldSelect/_worldsParent", carSelect = S + "_carSelectScreenPrefab(Clone)/",
+      levels = S + "_levelSelectScreenPrefab(Clone)/levelSelectPanel/_buttonsParent",
+      worldUnlock = S + "worldUnlock/", settings = S + "settings/";
+    protected Host.Game game;
+
+    protected MenuTest() {
+      StoreAccount.reset();
+      AdMobServer.reset();
+      ((IList) typeof(ModalDialog).GetField("dialogList", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)).Clear();
+    }
+
+    public override void Dispose() {
+      Environment.SetEnvironmentVariable("KIDSRACER_FLAVOR", null);
+      base.Dispose();
+    }
+
+    /// <summary>Starts the game (again, over what the last run saved): a returning player unless first, on an
+    /// Android phone (billing and ads) when phone.</summary>
+    protected void start(string flavor = "fkrs", bool phone = false, bool first = false) {
+      if (game != null) EngineLoop.reset(); // quitting: the saved data stays
+      Environment.SetEnvironmentVariable("KIDSRACER_FLAVOR", flavor);
+      if (phone) EngineLoop.platform = RuntimePlatform.Android;
+      if (!first && PlayerPrefs.GetInt("game-sessions", 0) == 0) PlayerPrefs.SetInt("game-sessions", 1);
+      game = new Host.Game(FKRsGeneratedBuildInfo.flavor);
+      Assert.True(game.runUntilStarted());
+    }
+
+    protected void click(string path, int frames = 2) {
+      Assert.True(game.click(path.StartsWith("Main/") ? path : S + path), path);
+      game.frames(frames);
+    }
+
+    /// <summary>Clicks the i-th of the buttons under the path (the levels), or its part at the sub-path.</summary>
+    protected void click(string parent, int i, string sub = null, int frames = 2) {
+      var t = GameObject.Find(parent).transform.GetChild(i);
+      Assert.True(game.click((sub == null ? t : t.Find(sub)).gameObject), $"{parent} #{i}");
+      game.frames(frames);
+    }
+
+    protected void clickWorld(int i) => click(worlds, i, "background");
+
+    /// <summary>Clicks the open dialog's button of that label, once the dialog has come in.</summary>
+    protected void dialog(string button) {
+      game.frames(30);
+      var b = UnityEngine.Object.FindObjectsOfType<DialogButton>().LastOrDefault(d => d.text.text == button);
+      Assert.True(b != null, $"no dialog button {button}");
+      game.click(b.clickForwarder.gameObject);
+      game.frames(30);
+    }
+
+    /// <summary>The text of the dialog on top, or null.</summary>
+    protected static string dialogText =>
+      UnityEngine.Object.FindObjectsOfType<Assets.Code.Screens.DialogBinding>().Select(d => get<Text>(d, "_text").text)
+        .LastOrDefault();
+
+    /// <summary>Answers the parental gate's question (N x 5), rightly or not.</summary>
+    protected void gate(bool right = true) {
+      Assert.Equal("ParentalGate", game.screen);
+      var answer = (int.Parse(GameObject.Find(S + "parentalGate/questionText").GetComponent<Text>().text.Split(' ')[0]) * 5).ToString();
+      var buttons = GameObject.Find(S + "parentalGate/grid").GetComponentsInChildren<ParentalButton>();
+      game.click(buttons.First(b => (b.label.text == answer) == right).gameObject);
+      game.frames(2);
+    }
+
+    /// <summary>The reported analytics events of a name, their Flurry parameters.</summary>
+    protected IReadOnlyList<IReadOnlyDictionary<string, string>> events(string name) =>
+      game.loader.analytics.reported.Where(e => e.eventName == name).Select(e => e.flurryParams).ToArray();
+
+    protected void gotoWorldSelect() {
+      click("start/_start");
+      if (game.screen == "DailyReward") click("_prefab(Clone)/collect", 200);
+      Assert.Equal("WorldSelect", game.screen);
+    }
+  }
+}
