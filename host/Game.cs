@@ -32,8 +32,11 @@ namespace Host {
 
     /// <summary>A pointer click at the middle of the active object at the path ("Main/screens/start/_start");
     /// false when there is none.</summary>
-    public bool click(string path) {
-      if (!press(path)) return false;
+    public bool click(string path) => click(GameObject.Find(path));
+
+    /// <summary>A pointer click at the middle of the object (one of several of a name); false when there is none.</summary>
+    public bool click(GameObject go) {
+      if (!press(go)) return false;
       frames(1);
       Mouse.release();
       frames(1);
@@ -42,9 +45,11 @@ namespace Host {
 
     /// <summary>The pointer pressed at the middle of the active object at the path and held there (until
     /// Mouse.release()); false when there is none.</summary>
-    public bool press(string path) {
-      var go = GameObject.Find(path);
-      if (go == null) return false;
+    public bool press(string path) => press(GameObject.Find(path));
+
+    /// <summary>The pointer pressed at the middle of the object and held there; false when there is none.</summary>
+    public bool press(GameObject go) {
+      if (go == null || !go.activeInHierarchy) return false;
       var at = go.transform.position;
       if (go.transform is RectTransform rt) {
         var r = rt.rect;

@@ -1,6 +1,11 @@
 using System;
+using System.Collections;
+using System.Reflection;
 using Assets.Code;
 using Assets.Code.Screens;
+using Assets.Code.Screens.Dialog;
+using com.beltelor.LORVARELGame.tlpiab;
+using GoogleMobileAds.StandIn;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -15,6 +20,12 @@ namespace Game.Tests.Play {
     protected BaseCar car => play.car;
     protected WorldBinding world => game.loader.GetComponent<Main>().gameData.worlds[0];
 
+    protected PlayTest() { // a fresh store account and ad network, and no open dialogs, as a new start finds them
+      StoreAccount.reset();
+      AdMobServer.reset();
+      ((IList) typeof(ModalDialog).GetField("dialogList", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)).Clear();
+    }
+
     /// <summary>The game started in the flavour; before the start, setUp may change the scene the host built.</summary>
     protected void startLevel(string flavor = "fkrs", Action setUp = null) {
       Environment.SetEnvironmentVariable("KIDSRACER_FLAVOR", flavor);
@@ -22,7 +33,7 @@ namespace Game.Tests.Play {
       setUp?.Invoke();
       if (!game.runUntilStarted()) throw new Exception("the game did not start");
       game.click("Main/screens/start/_start");
-      for (var i = 0; i < 100 && PlayScreen.instance.isNone; i++) game.frames(1);
+      for (var i = 0; i < 100 && game.screen != "Play"; i++) game.frames(1);
     }
 
     /// <summary>Where the play UI is.</summary>
