@@ -36,6 +36,18 @@ namespace Host {
 
     /// <summary>A pointer click at the middle of the object (one of several of a name); false when there is none.</summary>
     public bool click(GameObject go) {
+      if (!press(go)) return false;
+      frames(1);
+      Mouse.release();
+      frames(1);
+      return true;
+    }
+
+    /// <summary>The pointer pressed at the middle of the active object at the path and held there (until
+    /// Mouse.release()); false when there is none.</summary>
+    public bool press(string path) => press(GameObject.Find(path));
+
+    public bool press(GameObject go) {
       if (go == null || !go.activeInHierarchy) return false;
       var at = go.transform.position;
       if (go.transform is RectTransform rt) {
@@ -43,9 +55,6 @@ namespace Host {
         at = rt.TransformPoint(new Vector3(r.x + r.width / 2, r.y + r.height / 2));
       }
       Mouse.press(at);
-      frames(1);
-      Mouse.release();
-      frames(1);
       return true;
     }
   }
