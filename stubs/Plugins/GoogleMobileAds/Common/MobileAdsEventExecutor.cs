@@ -1,5 +1,6 @@
 // Stand-in for GoogleMobileAds.Common.MobileAdsEventExecutor: a script on its own object that runs the actions
-// queued to it (ad events) in its next Update, on the engine's main loop.
+// queued to it (ad events) in its next Update, on the engine's main loop. Its object outlives the scenes that load
+// (the ads it answers for do).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,6 +13,7 @@ namespace GoogleMobileAds.Common {
     public static void Initialize() {
       if (instance) return;
       instance = new GameObject("MobileAdsMainThreadExecuter").AddComponent<MobileAdsEventExecutor>();
+      DontDestroyOnLoad(instance.gameObject);
     }
 
     public static void ExecuteInUpdate(Action action) {
