@@ -70,7 +70,9 @@ namespace Assets.Code.Screens {
         foreach (var mention in backing._noAdsMentions) mention.SetActive(false);
       }
 
-      public void Dispose() => tracker.Dispose();
+      /// <summary>The screen is made once and shown again after the screen controller disposes it (on leaving the
+      /// history): it keeps what it subscribed to.</summary>
+      public void Dispose() { }
       public Option<IScreenWithCoinsView> asScreenWithCoinsView => F.none_;
     }
   }

@@ -118,7 +118,9 @@ namespace Assets.Code.Screens.Lottery {
         base.disable();
       }
 
-      public void Dispose() => tracker.Dispose();
+      /// <summary>The screen is made once and shown again after the screen controller disposes it (on leaving the
+      /// history): it keeps what it subscribed to.</summary>
+      public void Dispose() { }
     }
   }
 }

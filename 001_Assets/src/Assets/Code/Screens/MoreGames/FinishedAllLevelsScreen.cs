@@ -37,7 +37,9 @@ namespace Assets.Code.Screens.MoreGames {
         finishedAllLevelsSound.playIfSet();
       }
 
-      public void Dispose() => tracker.Dispose();
+      /// <summary>The screen is made once and shown again after the screen controller disposes it (on leaving the
+      /// history): it keeps what it subscribed to.</summary>
+      public void Dispose() { }
       public Option<IScreenWithCoinsView> asScreenWithCoinsView => F.none_;
     }
   }

@@ -64,7 +64,9 @@ namespace Assets.Code.Screens.Unlock {
         });
       }
 
-      public override void Dispose() => tracker.Dispose();
+      /// <summary>The screen is made once and shown again after the screen controller disposes it (on leaving the
+      /// history): it keeps what it subscribed to.</summary>
+      public override void Dispose() { }
     }
   }
 }
