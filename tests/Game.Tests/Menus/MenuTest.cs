@@ -52,6 +52,9 @@ namespace Game.Tests.Menus {
       game.frames(frames);
     }
 
+    /// <summary>Whether the object at the path is shown (active in the scene).</summary>
+    protected static bool shown(string path) => GameObject.Find(path.StartsWith("Main/") ? path : S + path) != null;
+
     /// <summary>Clicks the i-th of the buttons under the path (the levels), or its part at the sub-path.</summary>
     protected void click(string parent, int i, string sub = null, int frames = 2) {
       var t = GameObject.Find(parent).transform.GetChild(i);
@@ -87,6 +90,24 @@ namespace Game.Tests.Menus {
     /// <summary>The reported analytics events of a name, their Flurry parameters.</summary>
     protected IReadOnlyList<IReadOnlyDictionary<string, string>> events(string name) =>
       game.loader.analytics.reported.Where(e => e.eventName == name).Select(e => e.flurryParams).ToArray();
+
+    protected const string playUI = S + "play/playUIParent/playUIPrefab(Clone)/";
+
+    /// <summary>From the world select: the first world's car, its first level, played (the game starts its ads at
+    /// the first level's load).</summary>
+    protected void playFirstLevel() {
+      clickWorld(0);
+      click(carSelect + "carousel/gridPrefab(Clone)/buttonPrefab(Clone)");
+      click(levels, 0, frames: 100);
+      Assert.Equal("Play", game.screen);
+    }
+
+    /// <summary>Pauses the level and goes home, to the start screen.</summary>
+    protected void home() {
+      click(playUI + "_pauseButton", 20);
+      click(playUI + "_prefab(Clone)/_home", 50);
+      Assert.Equal("Start", game.screen);
+    }
 
     protected void gotoWorldSelect() {
       click("start/_start");

@@ -51,7 +51,7 @@ namespace Game.Tests.Menus {
     public void theSubscriptionsPlansShowToAGrownUpAndOneBoughtOpensEveryWorld() {
       start(phone: true);
       click(subscription + "_openKey");
-      Assert.False(UnityEngine.GameObject.Find(subscription + "_plans")?.activeInHierarchy ?? false);
+      Assert.False(shown(subscription + "_plans"));
       click(subscription + "_authorize");
       gate();
       StoreAccount.approvePayment("subscription_plan_1");

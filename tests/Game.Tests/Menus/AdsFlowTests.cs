@@ -1,0 +1,73 @@
+using com.beltelor.LORVARELGame.Configuration;
+using com.beltelor.LORVARELGame.tlpiab;
+using GoogleMobileAds.StandIn;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Menus {
+  /// <summary>Job 8: the game's ads over AdMob on a phone, started at the first level's load: a rewarded video opens a
+  /// locked world for a while; the banner shows on the screens the config names, until no ads is bought.</summary>
+  public class AdsFlowTests : MenuTest {
+    static readonly AdmobCfg units = LORVARELConfig.shippedAdmob;
+
+    [Fact]
+    public void aVideoWatchedToTheEndOpensALockedWorldForTheConfigsTime() {
+      AdMobServer.fill(units.rewardedId, 2);
+      start(phone: true);
+      gotoWorldSelect();
+      clickWorld(1);
+      Assert.False(shown(worldUnlock + "_watchAd")); // no ads before the first level
+      click("Main/additionalButtonsPanel/backButton(Clone)");
+      playFirstLevel();
+      home();
+      gotoWorldSelect();
+      clickWorld(1);
+      click(worldUnlock + "_watchAd");
+      AdMobServer.close(); // closed before its end: no reward
+      game.frames(2);
+      Assert.Equal("WorldUnlock", game.screen);
+
+      game.frames(1);
+      click(worldUnlock + "_watchAd");
+      AdMobServer.watchToEnd();
+      AdMobServer.close();
+      game.frames(2);
+      Assert.Equal("CarSelect", game.screen);
+      Assert.Equal("world2", events("rv_watched_for_world")[0]["world"]);
+
+      click("Main/additionalButtonsPanel/backButton(Clone)");
+      game.frames(90 * 50); // 90 s later the world is locked again
+      clickWorld(1);
+      Assert.Equal("WorldUnlock", game.screen);
+    }
+
+    [Fact]
+    public void theBannerShowsOnTheCarSelectNotOnTheWorldSelectAndNeverOnceNoAdsIsBought() {
+      AdMobServer.fill(units.bannerId, 5);
+      start(phone: true);
+      gotoWorldSelect();
+      playFirstLevel();
+      home();
+      gotoWorldSelect();
+      Assert.Empty(AdMobServer.bannersOnScreen);
+      clickWorld(0);
+      Assert.Single(AdMobServer.bannersOnScreen);
+      click("Main/additionalButtonsPanel/backButton(Clone)");
+      Assert.Empty(AdMobServer.bannersOnScreen);
+
+      click("Main/additionalButtonsPanel/backButton(Clone)");
+      click("start/_settings");
+      click(settings + "noAds");
+      Assert.Equal("NoAds", game.screen);
+      StoreAccount.approvePayment("no_ads");
+      click(S + "noAds/_buyOneItem");
+      gate();
+      Assert.Equal("Settings", game.screen);
+      Assert.False(shown(settings + "noAds"));
+      click(settings + "close");
+      gotoWorldSelect();
+      clickWorld(0);
+      Assert.Empty(AdMobServer.bannersOnScreen);
+    }
+  }
+}
