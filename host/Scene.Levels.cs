@@ -2,6 +2,8 @@ using System;
 using Assets.Code;
 using Assets.Code.Cars;
 using Assets.Code.Cars.assets;
+using Assets.Code.GameType;
+using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.PlayUI;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -11,7 +13,7 @@ namespace Host {
   /// The levels: each level's scene, built in code when the game loads it (<see cref="SceneContents"/>), and what the
   /// world gives a level: the car's physics prefab and the play UI (a wheeled car and the standard play UI unless a
   /// test calls <see cref="vehicle"/>). A level scene holds the root "Level" with its <see cref="Level"/> component,
-  /// the car's "Start Position" and the "Finish" trigger ahead of it.
+  /// the car's "Start Position", the "Revive Points" along the way and the "Finish" trigger ahead.
   /// </summary>
   public static partial class Scene {
     /// <summary>How far ahead of the start the finish is.</summary>
@@ -33,6 +35,18 @@ namespace Host {
       }
     }
 
+    /// <summary>What the game data gives every level: the revive offer.</summary>
+    static void plays(GamePrefabs prefabs) =>
+      some(prefabs, "_revivePopupPrefab", prefab(typeof(RevivePopupBinding), "revivePopupPrefab", prefabs.transform));
+
+    /// <summary>Sets the owner's serialized option field (a UnityOption) to hold the value.</summary>
+    public static void some(object owner, string field, object value) {
+      var option = Activator.CreateInstance(fieldOf(owner, field).FieldType, true);
+      set(option, "_value", value);
+      set(option, "_isSome", true);
+      set(owner, field, option);
+    }
+
     /// <summary>Gives the world a car physics prefab of the car type and a play UI of the play UI type.</summary>
     public static void vehicle(WorldBinding world, Type car, Type playUI) {
       set(world, "_carPhysics", carPrefab(car, world.transform));
@@ -50,6 +64,7 @@ namespace Host {
     /// each wheel on a motored joint of its body.</summary>
     static BaseCar carPrefab(Type type, Transform parent) {
       var car = (BaseCar) prefab(type, "carPhysics", parent);
+      set(car, "_canRevive", type == typeof(Car)); // a simple car
       if (car is BaseCarWithWheels wheeled)
         foreach (var wheel in new[] { wheeled.leftWheel, wheeled.rightWheel }) {
           var joint = car.body.gameObject.AddComponent<WheelJoint2D>();
@@ -66,6 +81,9 @@ namespace Host {
       var level = root.AddComponent<Level>();
       placeholders.fill(level, root.transform, depth);
       Placeholders.child("Start Position", root.transform);
+      var revivePoints = Placeholders.child("Revive Points", root.transform).AddComponent<Ferr2D_Path>();
+      for (var x = 0f; x < finishDistance; x += finishDistance / 4) revivePoints.pathVerts.Add(new Vector2(x, 0));
+      some(level, "_revivePoints", revivePoints);
       var finish = Placeholders.child("Finish", root.transform);
       finish.tag = unity_setting_handles.Tags.Finish;
       finish.transform.position = new Vector3(finishDistance, 0);

@@ -1,32 +1,70 @@
 using Assets.Code;
 using Assets.Code.Screens;
+using Assets.MiniScripts.PlayerCarEffects;
+using Code.Cars.events;
+using com.beltelor.LORVARELGame.Configuration;
+using GoogleMobileAds.StandIn;
+using UnityEngine.Events;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests.Play {
   public class LevelTests : PlayTest {
-    // Job 26: a level started from the start screen has the car at its start and the camera on it; the go button
-    // drives it, the camera follows, a coin it meets is collected; the finish line ends the level on the
-    // level-finished screen
+    // Job 26: a level picked on the level select has the car at its start; the go button drives it, the camera
+    // follows, a coin it meets is collected; the finish line ends the level on the level-finished screen
     [Fact]
-    public void aLevelStartedFromTheStartScreenIsDrivenToItsFinish() {
+    public void aLevelPickedOnTheLevelSelectIsDrivenToItsFinish() {
       startLevel();
-      Assert.Equal("Play", game.screen);
       near(Vector3.zero, car.transform.position);
       hold("goZone", 20);
       Assert.True(car.body.velocity.x > 0, $"{car.body.velocity}");
       car.body.transform.position = new Vector3(50, 0);
       var coin = collider("coin", tag: "coin");
-      car.body.SendMessage("OnTriggerEnter2D", coin);
+      meet(coin);
       game.frames(2);
       Assert.False(coin.gameObject.activeSelf);
       Assert.Equal(1u, play.getCollectibleRx(PlayScreen.Collectible.COINS).value);
       var camera = game.loader.GetComponent<Main>().mainCamera.transform.position;
       Assert.True(camera.x > 50, $"{camera}");
 
-      car.body.SendMessage("OnTriggerEnter2D", GameObject.Find("Level/Finish").GetComponent<Collider2D>());
+      meet(GameObject.Find("Level/Finish").GetComponent<Collider2D>());
       game.frames(50);
       Assert.Equal("LevelFinished", game.screen);
+    }
+  
+    // Job 37: the car's HP, lost through a level's script, reaches its effects; at no HP it is lost and a watched
+    // video revives it at the last revive point it passed with its HP back; lost again with no video, the level ends
+    [Fact]
+    public void aCarOutOfHpIsRevivedByAVideoAndTheLevelEndsWhenItIsLostAgain() {
+      AdMobServer.fill(LORVARELConfig.shippedAdmob.rewardedId);
+      startLevel(phone: true, setUp: () => Host.Scene.some(world, "_playerStartingHp", 2));
+      var script = new GameObject("level script");
+      var functions = script.AddComponent<CarFunctions>();
+      var gameOver = new UnityEvent();
+      gameOver.AddListener(functions.gameOver);
+      script.SetActive(false);
+      set(script.AddComponent<CarEvents>(), "onHpChanged", new CarEventOnHpChange[] { add<DoUnityEventOnHp>(script, ("onHp", 0), ("evt", gameOver)) });
+      script.SetActive(true);
+
+      car.body.transform.position = new Vector3(60, 0);
+      functions.addHealth(-1);
+      game.frames(2);
+      Assert.Equal("Play", game.screen);
+      functions.addHealth(-1);
+      game.frames(2);
+      Assert.Equal(PlayScreen.PlayState.REVIVING, play.playState.value);
+      click(S + "play/reviveParent/revivePopupPrefab(Clone)/_watchAd");
+      AdMobServer.watchToEnd();
+      AdMobServer.close();
+      game.frames(5);
+      Assert.Equal(PlayScreen.PlayState.PLAYING, play.playState.value);
+      near(new Vector3(50, 0), car.body.transform.position);
+      Assert.Equal(2u, car.healthOpt.get.currentHealth.value);
+
+      functions.gameOver();
+      game.frames(50);
+      Assert.Equal("LevelFinished", game.screen);
+      Assert.Equal("False", events("level_finished")[0]["won"]);
     }
   }
 }
