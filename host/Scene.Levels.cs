@@ -35,9 +35,13 @@ namespace Host {
       }
     }
 
-    /// <summary>What the game data gives every level: the revive offer.</summary>
-    static void plays(GamePrefabs prefabs) =>
-      some(prefabs, "_revivePopupPrefab", prefab(typeof(RevivePopupBinding), "revivePopupPrefab", prefabs.transform));
+    /// <summary>What the game data gives every level: the revive offer; the advanced flavour's worlds drive its
+    /// motorbike with its play UI.</summary>
+    static void plays(GameFlavor flavor, DataForGameType data) {
+      some(data.gamePrefabs, "_revivePopupPrefab", prefab(typeof(RevivePopupBinding), "revivePopupPrefab", data.gamePrefabs.transform));
+      if (flavor == GameFlavor.ADVANCED)
+        foreach (var world in data.worlds) vehicle(world, typeof(AdvancedCar), typeof(AdvancedPlayUI));
+    }
 
     /// <summary>Sets the owner's serialized option field (a UnityOption) to hold the value.</summary>
     public static void some(object owner, string field, object value) {
