@@ -5,6 +5,8 @@ using Assets.Code.Cars.assets;
 using Assets.Code.GameType;
 using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.PlayUI;
+using Spine;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -36,11 +38,25 @@ namespace Host {
     }
 
     /// <summary>What the game data gives every level: the revive offer; the advanced flavour's worlds drive its
-    /// motorbike with its play UI.</summary>
+    /// motorbike with its play UI, the pony flavour's the pony.</summary>
     static void plays(GameFlavor flavor, DataForGameType data) {
       some(data.gamePrefabs, "_revivePopupPrefab", prefab(typeof(RevivePopupBinding), "revivePopupPrefab", data.gamePrefabs.transform));
-      if (flavor == GameFlavor.ADVANCED)
-        foreach (var world in data.worlds) vehicle(world, typeof(AdvancedCar), typeof(AdvancedPlayUI));
+      foreach (var world in data.worlds)
+        if (flavor == GameFlavor.ADVANCED) vehicle(world, typeof(AdvancedCar), typeof(AdvancedPlayUI));
+        else if (flavor == GameFlavor.CRASH) { // the pony, whose skeleton runs, idles and jumps
+          vehicle(world, typeof(Car).Assembly.GetType("Assets.Code.PonyCar"), typeof(StandardPlayUI));
+          var names = new[] { "runAnimation", "idleAnimation", "jumpAnimation" };
+          foreach (var name in names) set(world.carPhysics, name, name);
+          animated(get<SkeletonAnimation>(world.carPhysics, "ponyAnimation"), names);
+        }
+    }
+
+    /// <summary>The skeleton's data gets the animations (each a second long); it plays the first.</summary>
+    public static void animated(SkeletonAnimation skeleton, params string[] animations) {
+      var data = new SkeletonData();
+      foreach (var a in animations) data.animations.Add(new Spine.Animation(a, 1));
+      skeleton.skeletonDataAsset.Initialize(data);
+      set(skeleton, "_animationName", animations[0]);
     }
 
     /// <summary>Sets the owner's serialized option field (a UnityOption) to hold the value.</summary>

@@ -1,5 +1,11 @@
 using Assets.Code;
+using Assets.Code.Cars;
+using Assets.Code.Cars.Projectiles;
+using Assets.Code.Screens.PlayUI;
+using Assets.Code.Utils;
+using Spine.Unity;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -31,13 +37,86 @@ namespace Game.Tests.Play {
       turn(270, 180, 90, 0);
       Assert.Equal((1, 1), (wheeled.backflips.value, wheeled.frontflips.value));
 
-      var ground = collider("ground");
-      var onBackWheel = new Collision2D(ground, wheeled.leftWheel.GetComponent<Collider2D>());
-      game.onFrame += () => wheeled.leftWheel.SendMessage("OnCollisionStay2D", onBackWheel);
+      onGround();
       game.frames(60);
       Assert.Equal(0, wheeled.wheelies.value);
       game.frames(30);
       Assert.Equal(1, wheeled.wheelies.value);
+    }
+  
+    // Job 30: each special vehicle drives its own way: the boat's motor pushes in the water only, the dragon flies
+    // on by itself, rises while go is held and shoots, a tap on go drives the train and its wagons a while, the pony
+    // runs, the skateboard's skater is knocked down by an obstacle
+    [Theory]
+    [InlineData("boat")]
+    [InlineData("dragon")]
+    [InlineData("train")]
+    [InlineData("pony")]
+    [InlineData("skateboard")]
+    public void eachSpecialVehicleDrivesItsWay(string kind) {
+      switch (kind) {
+        case "boat":
+          drive(typeof(Car).Assembly.GetType("Assets.Code.BoatCar"), typeof(StandardPlayUI));
+          var motor = get<Trigger2DStay>(car, "motorTrigger");
+          game.press(playUI + "goZone");
+          game.frames(2);
+          var v0 = car.body.velocity.x;
+          game.frames(2);
+          var dry = car.body.velocity.x - v0;
+          motor.SendMessage("OnTriggerEnter2D", collider("water"));
+          game.frames(2);
+          Assert.True(car.body.velocity.x - v0 - dry > 1.5f * dry, $"{dry} {car.body.velocity}");
+          Assert.True(get<ParticleSystem>(car, "motorParticles").emission.enabled);
+          break;
+        case "dragon":
+          drive(typeof(DragonCar), typeof(StandardPlayUI), (c, _) =>
+            set(c, "projectiles", new[] { (CarProjectileBinding) Host.Scene.prefab(typeof(CarProjectileBinding), "fire", c.transform) }));
+          game.frames(5);
+          Assert.True(car.body.velocity.x >= 10 && car.body.velocity.y == 0, $"{car.body.velocity}");
+          game.press(playUI + "goZone");
+          game.frames(5);
+          Assert.True(car.body.velocity.y >= 15, $"{car.body.velocity}");
+          Assert.NotEmpty(Object.FindObjectsOfType<ProjectileMovement>());
+          break;
+        case "train":
+          drive(typeof(TrainCar), typeof(TrainsPlayUI), (c, _) =>
+            {
+            set(c, "wagons", new[] { (Rigidbody2D) Host.Scene.prefab(typeof(Rigidbody2D), "wagon", c.transform) });
+            set(c, "wagonForce", 100f);
+            set(c, "wagonFullMaxSpeed", 10f);
+          });
+          click(playUI + "goZone", 10);
+          var wagon = get<Rigidbody2D[]>(car, "wagons")[0];
+          Assert.True(car.body.GetComponent<WheelJoint2D>().motor.motorSpeed < 0 && wagon.velocity.x > 0, $"{wagon.velocity}");
+          game.frames(20);
+          Assert.Equal(0, car.body.GetComponent<WheelJoint2D>().motor.motorSpeed);
+          break;
+        case "pony":
+          startLevel("pony");
+          var pony = get<SkeletonAnimation>(car, "ponyAnimation");
+          Assert.Equal("jumpAnimation", pony.AnimationName); // not on the ground yet
+          onGround();
+          game.frames(2);
+          Assert.Equal("idleAnimation", pony.AnimationName);
+          hold("goZone", 5);
+          Assert.Equal("runAnimation", pony.AnimationName);
+          break;
+        case "skateboard":
+          drive(typeof(SkateboardCar), typeof(SkateboardPlayUI), (c, _) => {
+            set(c, "obstacleLayers", (LayerMask) (1 << 9));
+            bodyAnimation<SkateboardAnimations>();
+          });
+          onGround();
+          game.press(playUI + "goZone");
+          game.frames(5);
+          Assert.True(car.body.velocity.x > 0);
+          car.body.SendMessage("OnCollisionEnter2D", new Collision2D(collider("rock", layer: 9), null));
+          game.frames(40); // it sways, then falls
+          Assert.Equal(Vector2.zero, car.body.velocity);
+          game.frames(5);
+          Assert.Equal(Vector2.zero, car.body.velocity);
+          break;
+      }
     }
   }
 }

@@ -8,21 +8,12 @@ using Assets.Code.Firefighters;
 using Assets.Code.Screens.PlayUI;
 using Assets.Code.Transformers;
 using Assets.Code.UI;
-using Spine;
-using Spine.Unity;
 using UnityEngine;
 using Xunit;
 using static Host.Scene;
 
 namespace Game.Tests.Play {
   public class HudTests : PlayTest {
-    /// <summary>The world given the car and play UI types; parts adds to the car's prefab.</summary>
-    void drive(Type carType, Type hud, Action<BaseCar, PlayUI> parts = null) =>
-      startLevel(setUp: () => {
-        vehicle(world, carType, hud);
-        parts?.Invoke(world.carPhysics, world.playUIPrefab);
-      });
-
     // Job 27: each play HUD, picked by the world, drives its vehicle: its action button does the vehicle's trick
     [Theory]
     [InlineData("standard")]
@@ -76,9 +67,8 @@ namespace Game.Tests.Play {
           break;
         case "skateboard":
           drive(typeof(SkateboardCar), typeof(SkateboardPlayUI),
-            (_, ui) => prefab(typeof(SkateboardAnimations), "animations", carSprites.transform));
-          var ground = collider("ground");
-          game.onFrame += () => ((Car) car).leftWheel.SendMessage("OnCollisionStay2D", new Collision2D(ground, null));
+            (_, ui) => bodyAnimation<SkateboardAnimations>());
+          onGround();
           game.frames(2);
           click(playUI + "jumpButton");
           Assert.True(car.body.velocity.y > 5, $"{car.body.velocity}");
@@ -103,14 +93,5 @@ namespace Game.Tests.Play {
       }
     }
 
-    /// <summary>The skeleton gets data with one animation, which it plays.</summary>
-    static void animated(SkeletonAnimation skeleton, string animation) {
-      var data = new SkeletonData();
-      data.animations.Add(new global::Spine.Animation(animation, 1));
-      skeleton.skeletonDataAsset.Initialize(data);
-      set(skeleton, "_animationName", animation);
-    }
-
-    static CarSprites carSprites => Resources.Load<CarsGroup>("World Cars/world1").cars[0].sprites;
   }
 }
