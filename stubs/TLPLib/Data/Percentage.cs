@@ -1,4 +1,5 @@
-// Replacement of the library's Percentage: a fraction from 0 to 1.
+// Replacement of the library's Percentage: a fraction from 0 to 1; a value past either end is taken as that end (the
+// block-mining HUD shows a block's damage over its hit points, which its last hit takes past 1).
 using System;
 
 namespace com.beltelor.TLPLib.Data {
@@ -6,8 +7,7 @@ namespace com.beltelor.TLPLib.Data {
     public readonly float value;
 
     public Percentage(float value) {
-      if (value < 0 || value > 1) throw new ArgumentOutOfRangeException(nameof(value), value, "must be within [0, 1]");
-      this.value = value;
+      this.value = Math.Clamp(value, 0f, 1f);
     }
 
     public override string ToString() => $"{value * 100:F1}%";

@@ -1,0 +1,77 @@
+using System;
+using System.Linq;
+using Assets.Code;
+using Code.Blocks;
+using com.beltelor.TLPLib.Data;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests.Blocks {
+  /// <summary>
+  /// The game started in the host's block-mining world (KIDSRACER_WORLD=minecraft) by a first-session player, whose
+  /// play goes straight into level 1 (host/Scene.Minecraft.cs holds what the level has); the player's taps, holds and
+  /// button clicks go through the event system.
+  /// </summary>
+  public class MinecraftGame : Host.Game {
+    public const string hud = "Main/screens/play/playUIParent/playUIPrefab(Clone)";
+
+    MinecraftGame() : base(GameFlavor.FKRS) { }
+
+    /// <summary>Started and in level 1, with these mining tools owned (a returning player would have them saved).</summary>
+    public static MinecraftGame play(params MiningTools.MiningTool[] tools) {
+      MiningToolsTests.noTools();
+      foreach (var tool in tools) MiningTools.addItem(tool);
+      Environment.SetEnvironmentVariable("KIDSRACER_WORLD", "minecraft");
+      MinecraftGame game;
+      try { game = new MinecraftGame(); }
+      finally { Environment.SetEnvironmentVariable("KIDSRACER_WORLD", null); }
+      Assert.True(game.runUntilStarted());
+      Assert.True(game.click("Main/screens/start/_start"));
+      game.frames(5);
+      Assert.Equal("Play", game.screen);
+      return game;
+    }
+
+    public static BlockType type(string name) => Host.Scene.blockTypes[name];
+
+    /// <summary>The block at the cell, if any.</summary>
+    public static Block blockAt(int x, int y) =>
+      Object.FindObjectsOfType<Block>().FirstOrDefault(b => BlockGridData.worldToGridPos(b.transform.position) == new Point2D(x, y));
+
+    public static string typeAt(int x, int y) => blockAt(x, y)?.blockType.name;
+
+    /// <summary>Where the cell is seen on the screen, in pixels.</summary>
+    public static Vector2 onScreen(int x, int y) {
+      var camera = GameObject.Find("Main/_mainCamera").GetComponent<Camera>();
+      var v = camera.WorldToViewportPoint(BlockGridData.gridToWorldPos(new Point2D(x, y)));
+      return new Vector2(v.x * Screen.width, v.y * Screen.height);
+    }
+
+    /// <summary>Touches the cell and holds it for the seconds (a tap when 0).</summary>
+    public void hold(int x, int y, float seconds = 0) {
+      Mouse.press(onScreen(x, y));
+      frames(1 + (int) Math.Ceiling(seconds / 0.02f));
+      Mouse.release();
+      frames(1);
+    }
+
+    /// <summary>A click in the middle of the object (a button of the HUD).</summary>
+    public void click(GameObject go) {
+      var at = go.transform.position;
+      if (go.transform is RectTransform rt) at = rt.TransformPoint(new Vector3(rt.rect.x + rt.rect.width / 2, rt.rect.y + rt.rect.height / 2));
+      Mouse.press(at);
+      frames(1);
+      Mouse.release();
+      frames(1);
+    }
+
+    /// <summary>The HUD's inventory slots, in the carousel's order, and the counts they show.</summary>
+    public static BlockInventorySlot[] slots =>
+      Object.FindObjectsOfType<BlockInventorySlot>().OrderBy(Object.FindObjectOfType<BlockInventoryCarousel>().indexOf).ToArray();
+    public static string count(BlockInventorySlot slot) => Host.Scene.get<UnityEngine.UI.Text>(slot, "blockCountText").text;
+
+    public void seconds(float s) => frames((int) Math.Ceiling(s / 0.02f));
+  }
+}
