@@ -1,10 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using Assets.Code;
 using Assets.Code.Cars;
 using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.PlayUI;
+using Assets.Code.Utils;
 using Code.Blocks;
+using Code.Blocks.MinecraftUpgradables;
+using Code.Blocks.tweens;
+using com.beltelor.TLPLib.Components.Forwarders;
+using com.beltelor.TLPLib.Tween.fun_tween.serialization.manager;
 using com.beltelor.TLPLib.Data;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -25,10 +31,11 @@ namespace Host {
       string.Equals(Environment.GetEnvironmentVariable("KIDSRACER_WORLD"), "minecraft", StringComparison.OrdinalIgnoreCase);
 
     /// <summary>The play zone's frame of bedrock: its bottom-left and top-right cells.</summary>
-    public static readonly Point2D frameMin = new Point2D(-2, -2), frameMax = new Point2D(12, 8);
+    public static readonly Point2D frameMin = new Point2D(-6, -2), frameMax = new Point2D(6, 4);
 
     /// <summary>The block types of the minecraft world, by name.</summary>
     public static readonly Dictionary<string, BlockType> blockTypes = new Dictionary<string, BlockType>();
+    static Creature creature;
 
     static void minecraftLevels(WorldBinding world, Placeholders placeholders) {
       blockTypes.Clear();
@@ -41,6 +48,12 @@ namespace Host {
       blockType<BlockTypeReplaceable, SandBlock>("sand", types, placeholders, MiningTool.Shovel);
       blockType<BlockTypeReplaceable, LiquidBlock>("water", types, placeholders, MiningTool.WaterBucket);
       blockType<BlockTypeCraftable, Block>("gem", types, placeholders, MiningTool.Pickaxe);
+      var lightSource = torch.baseBlock.gameObject.AddComponent<BlockLightSource>();
+      set(lightSource, "_lightDistance", 10f);
+      creature = Placeholders.child("creature", types).AddComponent<Creature>();
+      var body = Placeholders.child("body", creature.transform);
+      body.AddComponent<BoxCollider2D>().size = BlockGridData.blockDimensions;
+      set(creature, "_bodyTransform", body.transform);
 
       set(world, "_carPhysics", prefab(typeof(MinecraftCar), "carPhysics", world.transform, placeholders));
       var ui = (MinecraftPlayUI) prefab(typeof(MinecraftPlayUI), "playUIPrefab", world.transform, placeholders);
@@ -68,7 +81,7 @@ namespace Host {
 
       foreach (var label in world.getAllLevelLabels()) {
         var name = (string) label;
-        SceneContents.put(name, () => minecraftLevel(bedrock, dirt, placeholders));
+        SceneContents.put(name, () => minecraftLevel(placeholders));
       }
     }
 
@@ -93,7 +106,11 @@ namespace Host {
       var sprites = Placeholders.child("sprites", go.transform);
       set(block, "_blockType", type);
       set(block, "_spritesParent", sprites.transform);
-      set(block, "_spriteRenderers", new[] { sprites.AddComponent<SpriteRenderer>() });
+      var sprite = sprites.AddComponent<SpriteRenderer>();
+      set(block, "_spriteRenderers", new[] { sprite });
+      var lit = go.AddComponent<BlockLightReceiver>(); // its sprite's colour, by the light on it
+      set(lit, "sprites", new[] { sprite });
+      set(lit, "baseColor", Color.white);
       go.AddComponent<BoxCollider2D>().size = BlockGridData.blockDimensions;
       set(type, "_baseBlock", block);
       if (tool is MiningTool t) {
@@ -114,26 +131,134 @@ namespace Host {
       set(option, "_value", value);
     }
 
+    /// <summary>Level 1's blocks inside the frame, a row a string from the top (y = 3) down to the ground (y = -1), x from
+    /// -5 to 5: d dirt, p stone, a wood, s sand, w water, g the gem to collect.</summary>
+    static readonly string[] layout = {
+      "...........",
+      "...........",
+      "...........",
+      "w.ds.......",
+      "dpadddddgdd",
+    };
+
+    /// <summary>Where things of the level are, in cells: the black hole, the block stream above it, the finish portal,
+    /// the mining tutorial's block and place, the shop tutorial's place.</summary>
+    public static readonly Point2D blackHole = new Point2D(3, 1), blockStream = new Point2D(3, 3), portal = new Point2D(5, 0),
+      tutorialBlock = new Point2D(1, -1), tutorialPlace = new Point2D(1, 1), shopTutorialPlace = new Point2D(2, 1);
+
     /// <summary>A minecraft level scene's objects.</summary>
-    static MinecraftLevel minecraftLevel(BlockType bedrock, BlockType dirt, Placeholders placeholders) {
+    static MinecraftLevel minecraftLevel(Placeholders placeholders) {
       var root = new GameObject("Level");
       root.SetActive(false);
       var level = root.AddComponent<MinecraftLevel>();
       placeholders.fill(level, root.transform, depth);
       set(level, "_currentLevelIsSaveable", true);
       Placeholders.child("Start Position", root.transform);
+      var blocks = new Dictionary<Point2D, Block>();
       for (var x = frameMin.x; x <= frameMax.x; x++)
         for (var y = frameMin.y; y <= frameMax.y; y++) {
-          if (x == frameMin.x || x == frameMax.x || y == frameMin.y || y == frameMax.y) placeBlock(bedrock, x, y, root.transform);
-          else if (y == frameMin.y + 1) placeBlock(dirt, x, y, root.transform);
+          var cell = new Point2D(x, y);
+          if (x == frameMin.x || x == frameMax.x || y == frameMin.y || y == frameMax.y) blocks[cell] = placeBlock("bedrock", cell, root.transform);
+          else {
+            var name = layoutNames[layout[3 - y][x + 5]];
+            if (name != null) blocks[cell] = placeBlock(name, cell, root.transform);
+          }
         }
+
+      object at(string name, Point2D cell) {
+        var go = Placeholders.child(name, root.transform);
+        go.transform.position = BlockGridData.gridToWorldPos(cell);
+        return go;
+      }
+      ((GameObject) at("blackHole", blackHole)).AddComponent<BlackHole>();
+      var stream = ((GameObject) at("blockStream", blockStream)).AddComponent<BlockStream>();
+      set(stream, "spawn", blockTypes["sand"].baseBlock);
+      set(stream, "_spawnTime", 1f);
+
+      var items = Placeholders.child("itemsToCollect", root.transform).AddComponent<ItemsToCollect>();
+      set(items, "_collectables", new[] { blocks[new Point2D(3, -1)].gameObject.AddComponent<OnDestroyForwarder>() });
+      some(level.itemsToCollect, items);
+      var finish = Placeholders.child("finish", root.transform).AddComponent<MinecraftFinishBinding>();
+      var portalGO = (GameObject) at("portal", portal);
+      portalGO.tag = unity_setting_handles.Tags.Finish;
+      portalGO.AddComponent<BoxCollider2D>().isTrigger = true;
+      set(finish, "_portal", portalGO);
+      some(level.finish, finish);
+
+      var lights = Placeholders.child("lights", root.transform).AddComponent<BlockLightManager>();
+      var gradient = get<Gradient>(lights, "colorGradient");
+      gradient.colorKeys = new[] { new GradientColorKey(Color.black, 0), new GradientColorKey(Color.white, 1) };
+      set(lights, "renderDistance", 100f);
+      set(lights, "lightDistance", 10f);
+
+      var days = level.dayCycleBindings;
+      set(days, "_dayDuration", 3f);
+      set(days, "_nightDuration", 3f);
+      set(days, "_transitionDuration", 1f);
+      var spawner = Placeholders.child("creatureSpawner", root.transform).AddComponent<CreatureSpawner>();
+      set(spawner, "_runOn", DayCycle.State.Night);
+      some(spawner.killUponState, DayCycle.State.Day);
+      set(spawner, "creatures", new[] { creature });
+      set(spawner, "maxSpawnedCreatures", 2u);
+      set(spawner, "spawnTimer", 0.5f);
+      set(spawner, "distanceToSpawn", 100f);
+      set(days, "_creatureSpawners", new[] { spawner });
+      var transitions = Placeholders.child("dayCycleTransitions", root.transform);
+      var light = transitions.AddComponent<BlockLightManager_GlobalLightValue>(); // the day's light fades out at night
+      set(light, "_target", lights);
+      set(light, "_start", 1f);
+      set(light, "_end", 0f);
+      var element = new FunTweenManager.Element();
+      set(element, "_element", light);
+      set(transitions.AddComponent<DayCycleTransitions>(), "_funTweenManager", transitions.AddComponent<FunTweenManager>());
+      set(get<FunTweenManager>(transitions.GetComponent<DayCycleTransitions>(), "_funTweenManager"), "_elements", new[] { element });
+
+      var mining = Placeholders.child("miningTutorial", root.transform).AddComponent<BlockMiningTutorial>();
+      var toMine = new BlockMiningTutorial.BlockToMine();
+      set(toMine, "_blockToMine", blocks[tutorialBlock]);
+      set(toMine, "_pointer", Placeholders.child("pointer", mining.transform));
+      set(mining, "_blocksToMine", new[] { toMine });
+      some(get<object>(mining, "_maybeBlockPlacingTutorial"), placingTutorial("placingTutorial", tutorialPlace, mining.transform));
+      set(mining, "_triggerEnter2DForwarder", trigger(mining.transform));
+      some(level.miningTutorial, mining);
+      var shop = Placeholders.child("shopTutorial", root.transform).AddComponent<ShopTutorialTrigger>();
+      set(shop, "_itemToIntroduce", Consumables.Type.Rocket);
+      set(shop, "_cameraTarget", shop.transform);
+      set(shop, "_blockPlacingTutorial", placingTutorial("placingTutorial", shopTutorialPlace, shop.transform));
+      set(shop, "_triggerEnter2DForwarder", trigger(shop.transform));
+      some(level.shopTutorial, shop);
+
       root.SetActive(true);
       return level;
     }
 
-    static Block placeBlock(BlockType type, int x, int y, Transform parent) {
-      var block = UnityEngine.Object.Instantiate(type.baseBlock, parent);
-      block.transform.position = BlockGridData.gridToWorldPos(new Point2D(x, y));
+    static readonly Dictionary<char, string> layoutNames = new Dictionary<char, string> {
+      { '.', null }, { 'd', "dirt" }, { 'p', "stone" }, { 'a', "wood" }, { 's', "sand" }, { 'w', "water" }, { 'g', "gem" }
+    };
+
+    /// <summary>A tutorial's trigger zone (the car entering it starts the tutorial).</summary>
+    static TriggerEnter2D trigger(Transform parent) {
+      var go = Placeholders.child("trigger", parent);
+      go.AddComponent<BoxCollider2D>().isTrigger = true;
+      return go.AddComponent<TriggerEnter2D>();
+    }
+
+    static BlockPlacingTutorial placingTutorial(string name, Point2D place, Transform parent) {
+      var tutorial = Placeholders.child(name, parent).AddComponent<BlockPlacingTutorial>();
+      var spot = Placeholders.child("place", tutorial.transform);
+      spot.transform.position = BlockGridData.gridToWorldPos(place);
+      var entry = Activator.CreateInstance(typeof(BlockPlacingTutorial).GetNestedType("PlaceWithEvents", BindingFlags.NonPublic));
+      set(entry, "_blockPlace", spot.transform);
+      set(entry, "_pointer", Placeholders.child("pointer", spot.transform));
+      var places = Array.CreateInstance(entry.GetType(), 1);
+      places.SetValue(entry, 0);
+      set(tutorial, "_placesWithEvents", places);
+      return tutorial;
+    }
+
+    static Block placeBlock(string type, Point2D cell, Transform parent) {
+      var block = UnityEngine.Object.Instantiate(blockTypes[type].baseBlock, parent);
+      block.transform.position = BlockGridData.gridToWorldPos(cell);
       return block;
     }
   }

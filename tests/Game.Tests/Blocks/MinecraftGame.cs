@@ -9,6 +9,15 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 namespace Game.Tests.Blocks {
+  /// <summary>A test in a minecraft level: the level ends with the test (its grid stops watching the blocks, which the
+  /// game's statics hold), as it ends when the player leaves it.</summary>
+  public abstract class MinecraftTest : EngineTest {
+    public override void Dispose() {
+      foreach (var level in Assets.Code.Screens.PlayScreen.instance) level.Dispose();
+      base.Dispose();
+    }
+  }
+
   /// <summary>
   /// The game started in the host's block-mining world (KIDSRACER_WORLD=minecraft) by a first-session player, whose
   /// play goes straight into level 1 (host/Scene.Minecraft.cs holds what the level has); the player's taps, holds and
@@ -29,7 +38,7 @@ namespace Game.Tests.Blocks {
       finally { Environment.SetEnvironmentVariable("KIDSRACER_WORLD", null); }
       Assert.True(game.runUntilStarted());
       Assert.True(game.click("Main/screens/start/_start"));
-      game.frames(5);
+      game.seconds(0.5f); // no mining the first 0.3 s, as after a block is placed
       Assert.Equal("Play", game.screen);
       return game;
     }
