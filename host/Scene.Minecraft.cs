@@ -42,6 +42,7 @@ namespace Host {
       var types = world.transform;
       var bedrock = blockType<BlockTypeUndestroyable, Block>("bedrock", types, placeholders, null);
       var dirt = blockType<BlockTypeReplaceable, Block>("dirt", types, placeholders, MiningTool.Shovel);
+      set(dirt, "_maxSizeInInventory", 2u);
       var stone = blockType<BlockTypeCraftable, Block>("stone", types, placeholders, MiningTool.Pickaxe);
       var wood = blockType<BlockTypeCraftable, Block>("wood", types, placeholders, MiningTool.Axe);
       var torch = blockType<BlockTypeReplaceable, Block>("torch", types, placeholders, MiningTool.Axe);
@@ -77,11 +78,33 @@ namespace Host {
       foreach (var tab in new[] { "toolsTab", "shopTab", "settingsTab" }) // serialized structs, which placeholders leave be
         set(pausePanel, tab, placeholders.blank(get<object>(pausePanel, tab), typeof(MinecraftPausePanelBinding.Tab), pausePanel.transform, depth));
       hittable(get<Component>(ui, "miningToggleButton"));
+      set(get<NoToolIndicator>(get<BlockActionIndicator>(ui, "miningGridIndicatorPrefab"), "noToolIndicator"), "_activeTime", new Duration(1000));
+      var shop = get<Component>(pausePanel, "minecraftUpgradesAndConsumablesBinding");
+      get<Transform>(shop, "toolsGridLayout").gameObject.AddComponent<RowLayout>();
+      var consumables = get<Transform>(shop, "purchasablesGridLayout");
+      consumables.gameObject.AddComponent<RowLayout>();
+      consumables.localPosition += new Vector3(0, 300);
+      var pickaxe = get<UpgradablePickaxe>(ui, "pickaxe"); // two levels, each mining twice as fast
+      set(pickaxe, "_levels", new[] { new MiningSpeedDataWithPrice(speed(0.5f), 100), new MiningSpeedDataWithPrice(speed(0.25f), 300) });
       set(world, "_playUIPrefab", ui);
 
       foreach (var label in world.getAllLevelLabels()) {
         var name = (string) label;
         SceneContents.put(name, () => minecraftLevel(placeholders));
+      }
+    }
+
+    static MiningSpeedData speed(float multiplier) {
+      var data = new MiningSpeedData();
+      set(data, "_miningSpeedMultiplier", multiplier);
+      set(data, "_visual", new Sprite { name = $"speed {multiplier}" });
+      return data;
+    }
+
+    /// <summary>What a layout group does in the scene: its children side by side in a row, in their order.</summary>
+    public class RowLayout : MonoBehaviour {
+      void LateUpdate() {
+        for (var i = 0; i < transform.childCount; i++) transform.GetChild(i).localPosition = new Vector3(150 * i, 0);
       }
     }
 
@@ -138,7 +161,7 @@ namespace Host {
       "...........",
       "...........",
       "w.ds.......",
-      "dpadddddgdd",
+      "ddpaddddgdd",
     };
 
     /// <summary>Where things of the level are, in cells: the black hole, the block stream above it, the finish portal,

@@ -29,7 +29,11 @@ namespace Game.Tests.Blocks {
     MinecraftGame() : base(GameFlavor.FKRS) { }
 
     /// <summary>Started and in level 1, with these mining tools owned (a returning player would have them saved).</summary>
-    public static MinecraftGame play(params MiningTools.MiningTool[] tools) {
+    public static MinecraftGame play(params MiningTools.MiningTool[] tools) => play(0, tools);
+
+    /// <summary>Started and in level 1 with these coins saved and mining tools owned.</summary>
+    public static MinecraftGame play(int coins, params MiningTools.MiningTool[] tools) {
+      PlayerPrefs.SetInt("currency-total", coins);
       MiningToolsTests.noTools();
       foreach (var tool in tools) MiningTools.addItem(tool);
       Environment.SetEnvironmentVariable("KIDSRACER_WORLD", "minecraft");
@@ -80,6 +84,21 @@ namespace Game.Tests.Blocks {
     public static BlockInventorySlot[] slots =>
       Object.FindObjectsOfType<BlockInventorySlot>().OrderBy(Object.FindObjectOfType<BlockInventoryCarousel>().indexOf).ToArray();
     public static string count(BlockInventorySlot slot) => Host.Scene.get<UnityEngine.UI.Text>(slot, "blockCountText").text;
+
+    /// <summary>The pause panel's shop: the upgrades and consumables.</summary>
+    public static Assets.Code.Blocks.MinecraftUpgradesAndConsumablesBinding shop =>
+      Object.FindObjectOfType<Assets.Code.Blocks.MinecraftUpgradesAndConsumablesBinding>();
+
+    /// <summary>The shop's tiles of tools (backpack, car speed, jump height, pickaxe, axe, shovel, water and lava
+    /// buckets) or of consumables (tnt, nuke, water and lava bombs, golden duck, creature spawner, rocket, drill, sponge,
+    /// turret, laser).</summary>
+    public static GameObject tile(bool tool, int index) =>
+      Host.Scene.get<Component>(
+        Host.Scene.get<Transform>(shop, tool ? "toolsGridLayout" : "purchasablesGridLayout").GetChild(index).GetComponent<Assets.Code.Blocks.MinecraftUpgradeBinding>(),
+        "_clickForwarder"
+      ).gameObject;
+
+    public static GameObject shopButton(string field) => Host.Scene.get<Component>(shop, field).gameObject;
 
     public void seconds(float s) => frames((int) Math.Ceiling(s / 0.02f));
   }
