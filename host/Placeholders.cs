@@ -17,8 +17,7 @@ namespace Host {
   /// object; prefabs (fields named so, and what data assets hold) under the inactive prefabs' root, as assets stay out
   /// of the scene. A field gets the type the scene names for the field's type (an abstract one stays empty else). A
   /// placeholder of a button or a UI place (RectTransform) gets an image the event system can hit (a touch area is hit
-  /// itself), on a spot of its own (the
-  /// other graphics take no clicks).
+  /// itself), on a spot of its own (the other graphics take no clicks).
   /// </summary>
   public class Placeholders {
     readonly Transform prefabs;
@@ -66,11 +65,7 @@ namespace Host {
         var go = child(name, parent);
         var c = t == typeof(Transform) ? go.transform : go.AddComponent(t);
         if (c is Graphic graphic && !(c is UIDownUp)) graphic.raycastTarget = false;
-        else if (c is UIClickForwarder || c is RectTransform || c is UIDownUp) { // a button (or a place the game makes one, or a touch area), on its own spot
-          if (!(c is UIDownUp)) go.AddComponent<Image>();
-          clickables++; // spots far apart, in no row, so that a clone's (at an offset from its prefab's) seldom meets one
-          go.transform.position = new Vector3(1000 * clickables, 1000 * (clickables * clickables % 101));
-        }
+        else if (c is UIClickForwarder || c is RectTransform || c is UIDownUp) clickable(go); // a button (or a place the game makes one, or a touch area)
         fill(c, go.transform, depth);
         return c;
       }
@@ -89,6 +84,19 @@ namespace Host {
       var asset = (Object) Activator.CreateInstance(t, true);
       asset.name = name;
       return asset;
+    }
+
+    /// <summary>Makes the object take clicks (its image, or a new one) on a spot of its own.</summary>
+    public void clickable(GameObject go) {
+      var graphic = go.GetComponent<Graphic>() ?? go.AddComponent<Image>();
+      graphic.raycastTarget = true;
+      spot(go.transform);
+    }
+
+    /// <summary>Puts the object on a spot of its own.</summary>
+    public void spot(Transform t) {
+      clickables++; // spots far apart, in no row, so that a clone's (at an offset from its prefab's) seldom meets one
+      t.position = new Vector3(1000 * clickables, 1000 * (clickables * clickables % 101));
     }
 
     public static GameObject child(string name, Transform parent) {
