@@ -7,6 +7,7 @@ using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.PlayUI;
 using Assets.Code.Utils;
 using Code.Blocks;
+using Code.Blocks.ConsumableItems;
 using Code.Blocks.MinecraftUpgradables;
 using Code.Blocks.tweens;
 using com.beltelor.TLPLib.Components.Forwarders;
@@ -19,7 +20,8 @@ using static Code.Blocks.MiningTools;
 
 namespace Host {
   /// <summary>
-  /// The block-mining ("minecraft") world, when KIDSRACER_WORLD is "minecraft": the world's car is a
+  /// The block-mining ("minecraft") world, which a test makes of the first world (<see cref="minecraft"/>) before it
+  /// plays: the world's car is a
   /// <see cref="MinecraftCar"/>, its play UI the <see cref="MinecraftPlayUI"/> with its block types, upgrades and shop,
   /// and each level's scene a <see cref="MinecraftLevel"/> in a frame of bedrock (the play zone) over a floor of dirt,
   /// with stone, wood, sand and water, a black hole, a block stream, a night creature spawner, a light and a gem to
@@ -27,17 +29,16 @@ namespace Host {
   /// starts at cell (0, 0).
   /// </summary>
   public static partial class Scene {
-    public static bool minecraftWorld =>
-      string.Equals(Environment.GetEnvironmentVariable("KIDSRACER_WORLD"), "minecraft", StringComparison.OrdinalIgnoreCase);
-
     /// <summary>The play zone's frame of bedrock: its bottom-left and top-right cells.</summary>
-    public static readonly Point2D frameMin = new Point2D(-6, -2), frameMax = new Point2D(6, 4);
+    public static readonly Point2D frameMin = new Point2D(-5, -2), frameMax = new Point2D(8, 4);
 
     /// <summary>The block types of the minecraft world, by name.</summary>
     public static readonly Dictionary<string, BlockType> blockTypes = new Dictionary<string, BlockType>();
     static Creature creature;
 
-    static void minecraftLevels(WorldBinding world, Placeholders placeholders) {
+    /// <summary>Makes the world a block-mining world: its car, play UI and levels' scenes.</summary>
+    public static void minecraft(WorldBinding world) {
+      var placeholders = levelPlaceholders;
       blockTypes.Clear();
       var types = world.transform;
       var bedrock = blockType<BlockTypeUndestroyable, Block>("bedrock", types, placeholders, null);
@@ -56,14 +57,23 @@ namespace Host {
       body.AddComponent<BoxCollider2D>().size = BlockGridData.blockDimensions;
       set(creature, "_bodyTransform", body.transform);
 
-      set(world, "_carPhysics", prefab(typeof(MinecraftCar), "carPhysics", world.transform, placeholders));
-      var ui = (MinecraftPlayUI) prefab(typeof(MinecraftPlayUI), "playUIPrefab", world.transform, placeholders);
+      vehicle(world, typeof(MinecraftCar), typeof(MinecraftPlayUI));
+      var ui = (MinecraftPlayUI) world.playUIPrefab;
       var all = ScriptableObject.CreateInstance<AllBlockTypes>();
       set(all, "_blockTypes", new List<BlockType>(blockTypes.Values).ToArray());
       set(ui, "allBlockTypes", all);
       foreach (var consumable in new[] {
-        "tnt", "nuke", "waterBomb", "lavaBomb", "goldenDuck", "creatureSpawner", "rocket", "drill", "sponge", "turret", "laser"
+        "tnt", "nuke", "waterBomb", "lavaBomb", "goldenDuck", "creatureSpawner", "rocket", "sponge", "turret", "laser"
       }) set(ui, consumable + "Type", blockType<BlockTypeReplaceable, Block>(consumable, types, placeholders, null));
+      // the drill: placed, it digs down through 2 blocks, one each 0.2 s, and goes; bought for 20 coins
+      var drill = blockType<BlockTypeReplaceable, BlockAnihilator>("drill", types, placeholders, null);
+      set(ui, "drillType", drill);
+      set(drill.baseBlock, "block", drill.baseBlock);
+      set(drill.baseBlock, "stepDirectionY", -1);
+      var drillData = get<UpgradableDrill>(ui, "drill").initialValue;
+      set(drillData, "_amountOfBlocksToDestroyInItsWay", 2u);
+      set(drillData, "_timeToWaitBeforeEachBlock", new Duration(200));
+      set(drillData.purchasable, "_purchasePrice", 20);
       var crafting = ScriptableObject.CreateInstance<BlocksCraftingTable>();
       var recipe = new BlocksCraftingTable.CraftingType((BlockTypeCraftable) wood, (BlockTypeCraftable) stone, torch, new UnityOptionParticleSystem());
       set(crafting, "_crafting", new[] { recipe });
@@ -80,13 +90,12 @@ namespace Host {
       hittable(get<Component>(ui, "miningToggleButton"));
       set(get<NoToolIndicator>(get<BlockActionIndicator>(ui, "miningGridIndicatorPrefab"), "noToolIndicator"), "_activeTime", new Duration(1000));
       var shop = get<Component>(pausePanel, "minecraftUpgradesAndConsumablesBinding");
-      get<Transform>(shop, "toolsGridLayout").gameObject.AddComponent<RowLayout>();
+      get<Transform>(shop, "toolsGridLayout").gameObject.AddComponent<Row>();
       var consumables = get<Transform>(shop, "purchasablesGridLayout");
-      consumables.gameObject.AddComponent<RowLayout>();
+      consumables.gameObject.AddComponent<Row>();
       consumables.localPosition += new Vector3(0, 300);
       var pickaxe = get<UpgradablePickaxe>(ui, "pickaxe"); // two levels, each mining twice as fast
       set(pickaxe, "_levels", new[] { new MiningSpeedDataWithPrice(speed(0.5f), 100), new MiningSpeedDataWithPrice(speed(0.25f), 300) });
-      set(world, "_playUIPrefab", ui);
 
       foreach (var label in world.getAllLevelLabels()) {
         var name = (string) label;
@@ -99,13 +108,6 @@ namespace Host {
       set(data, "_miningSpeedMultiplier", multiplier);
       set(data, "_visual", new Sprite { name = $"speed {multiplier}" });
       return data;
-    }
-
-    /// <summary>What a layout group does in the scene: its children side by side in a row, in their order.</summary>
-    public class RowLayout : MonoBehaviour {
-      void LateUpdate() {
-        for (var i = 0; i < transform.childCount; i++) transform.GetChild(i).localPosition = new Vector3(150 * i, 0);
-      }
     }
 
     static int hittables;
@@ -140,28 +142,22 @@ namespace Host {
         var obtainable = new BlockType.Mineable.ObtainableBlock();
         set(obtainable, "_blockType", type);
         set(obtainable, "_inventoryIsFullEffect", new UnityOptionBlockEffect());
-        var gives = new BlockType.Mineable.UnityOptionObtainableBlock();
-        some(gives, obtainable);
-        some(get<object>(type, "_mineable"), new BlockType.Mineable(1, gives, t, Color.white));
+        var mineable = new BlockType.Mineable(1, null, t, Color.white);
+        some(mineable, "_obtainableBlock", obtainable);
+        some(type, "_mineable", mineable);
       }
       blockTypes[name] = type;
       return type;
     }
 
-    /// <summary>Sets a serialized option (a UnityOption) to hold the value.</summary>
-    public static void some(object option, object value) {
-      set(option, "_isSome", true);
-      set(option, "_value", value);
-    }
-
-    /// <summary>Level 1's blocks inside the frame, a row a string from the top (y = 3) down to the ground (y = -1), x from
-    /// -5 to 5: d dirt, p stone, a wood, s sand, w water, g the gem to collect.</summary>
+    /// <summary>Level 1's blocks inside the frame (what the camera shows), a row a string from the top (y = 3) down to
+    /// the ground (y = -1), x from -4 to 7: d dirt, p stone, a wood, s sand, w water, g the gem to collect.</summary>
     static readonly string[] layout = {
-      "...........",
-      "...........",
-      "...........",
-      "w.ds.......",
-      "ddpaddddgdd",
+      "............",
+      "............",
+      "............",
+      "w.ds........",
+      "ddpddddgaddd",
     };
 
     /// <summary>Where things of the level are, in cells: the black hole, the block stream above it, the finish portal,
@@ -183,7 +179,7 @@ namespace Host {
           var cell = new Point2D(x, y);
           if (x == frameMin.x || x == frameMax.x || y == frameMin.y || y == frameMax.y) blocks[cell] = placeBlock("bedrock", cell, root.transform);
           else {
-            var name = layoutNames[layout[3 - y][x + 5]];
+            var name = layoutNames[layout[3 - y][x + 4]];
             if (name != null) blocks[cell] = placeBlock(name, cell, root.transform);
           }
         }
@@ -200,13 +196,13 @@ namespace Host {
 
       var items = Placeholders.child("itemsToCollect", root.transform).AddComponent<ItemsToCollect>();
       set(items, "_collectables", new[] { blocks[new Point2D(3, -1)].gameObject.AddComponent<OnDestroyForwarder>() });
-      some(level.itemsToCollect, items);
+      some(level, "_itemsToCollect", items);
       var finish = Placeholders.child("finish", root.transform).AddComponent<MinecraftFinishBinding>();
       var portalGO = (GameObject) at("portal", portal);
       portalGO.tag = unity_setting_handles.Tags.Finish;
       portalGO.AddComponent<BoxCollider2D>().isTrigger = true;
       set(finish, "_portal", portalGO);
-      some(level.finish, finish);
+      some(level, "_finish", finish);
 
       var lights = Placeholders.child("lights", root.transform).AddComponent<BlockLightManager>();
       var gradient = get<Gradient>(lights, "colorGradient");
@@ -220,7 +216,7 @@ namespace Host {
       set(days, "_transitionDuration", 1f);
       var spawner = Placeholders.child("creatureSpawner", root.transform).AddComponent<CreatureSpawner>();
       set(spawner, "_runOn", DayCycle.State.Night);
-      some(spawner.killUponState, DayCycle.State.Day);
+      some(spawner, "_killUponState", DayCycle.State.Day);
       set(spawner, "creatures", new[] { creature });
       set(spawner, "maxSpawnedCreatures", 2u);
       set(spawner, "spawnTimer", 0.5f);
@@ -241,15 +237,15 @@ namespace Host {
       set(toMine, "_blockToMine", blocks[tutorialBlock]);
       set(toMine, "_pointer", Placeholders.child("pointer", mining.transform));
       set(mining, "_blocksToMine", new[] { toMine });
-      some(get<object>(mining, "_maybeBlockPlacingTutorial"), placingTutorial("placingTutorial", tutorialPlace, mining.transform));
+      some(mining, "_maybeBlockPlacingTutorial", placingTutorial("placingTutorial", tutorialPlace, mining.transform));
       set(mining, "_triggerEnter2DForwarder", trigger(mining.transform));
-      some(level.miningTutorial, mining);
+      some(level, "_miningTutorial", mining);
       var shop = Placeholders.child("shopTutorial", root.transform).AddComponent<ShopTutorialTrigger>();
       set(shop, "_itemToIntroduce", Consumables.Type.Rocket);
       set(shop, "_cameraTarget", shop.transform);
       set(shop, "_blockPlacingTutorial", placingTutorial("placingTutorial", shopTutorialPlace, shop.transform));
       set(shop, "_triggerEnter2DForwarder", trigger(shop.transform));
-      some(level.shopTutorial, shop);
+      some(level, "_shopTutorial", shop);
 
       root.SetActive(true);
       return level;

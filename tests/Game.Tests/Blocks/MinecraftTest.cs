@@ -1,0 +1,83 @@
+using System;
+using System.Linq;
+using Assets.Code.Blocks;
+using Assets.Code.Screens;
+using Assets.Code.Screens.Bindings;
+using Code.Blocks;
+using com.beltelor.TLPLib.Data;
+using Game.Tests.Play;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests.Blocks {
+  /// <summary>
+  /// A level of the block-mining world (the host's first world made one, host/Scene.Minecraft.cs), started as the game
+  /// starts a level: the world select, the car, the first level. The player's taps and holds on the blocks and the
+  /// HUD's buttons go through the event system. The level ends with the test (its grid stops watching the blocks, which
+  /// the game's statics hold), as it ends when the player leaves it.
+  /// </summary>
+  public abstract class MinecraftTest : PlayTest {
+    protected const string toggle = playUI + "miningToggleButton", pause = playUI + "_pauseButton";
+
+    /// <summary>Level 1 started by a player with these coins saved and mining tools owned.</summary>
+    protected void begin(int coins, params MiningTools.MiningTool[] tools) {
+      PlayerPrefs.SetInt("currency-total", coins);
+      MiningToolsTests.noTools();
+      foreach (var tool in tools) MiningTools.addItem(tool);
+      startLevel(setUp: () => Host.Scene.minecraft(world));
+      seconds(0.5f); // no mining in the first 0.3 s, as after a block is placed
+    }
+
+    protected void begin(params MiningTools.MiningTool[] tools) => begin(0, tools);
+
+    public override void Dispose() {
+      foreach (var level in PlayScreen.instance) level.Dispose();
+      base.Dispose();
+    }
+
+    protected void seconds(float s) => game.frames((int) Math.Ceiling(s / 0.02f));
+
+    /// <summary>The name of the type of the block at the cell; null when there is none.</summary>
+    protected static string typeAt(int x, int y) =>
+      Object.FindObjectsOfType<Block>().FirstOrDefault(b => BlockGridData.worldToGridPos(b.transform.position) == new Point2D(x, y))
+        ?.blockType.name;
+
+    /// <summary>Where the cell is seen on the screen, in pixels.</summary>
+    protected static Vector2 onScreen(int x, int y) {
+      var camera = GameObject.Find("Main/_mainCamera").GetComponent<Camera>();
+      var v = camera.WorldToViewportPoint(BlockGridData.gridToWorldPos(new Point2D(x, y)));
+      return new Vector2(v.x * Screen.width, v.y * Screen.height);
+    }
+
+    /// <summary>Touches the cell and holds it for the seconds (a tap when 0).</summary>
+    protected void hold(int x, int y, float seconds = 0) {
+      Mouse.press(onScreen(x, y));
+      this.seconds(0.02f + seconds);
+      Mouse.release();
+      game.frames(1);
+    }
+
+    /// <summary>The HUD's inventory slots, in the carousel's order, and the counts they show.</summary>
+    protected static BlockInventorySlot[] slots =>
+      Object.FindObjectsOfType<BlockInventorySlot>().OrderBy(Object.FindObjectOfType<BlockInventoryCarousel>().indexOf).ToArray();
+    protected static string[] counts => slots.Select(s => get<Text>(s, "blockCountText").text).ToArray();
+    protected void tapSlot(BlockInventorySlot slot) => game.click(get<Component>(slot, "clickForwarder").gameObject);
+
+    /// <summary>The pause panel's shop of upgrades and consumables.</summary>
+    protected static MinecraftUpgradesAndConsumablesBinding shop => Object.FindObjectOfType<MinecraftUpgradesAndConsumablesBinding>();
+
+    /// <summary>Clicks the shop's tile of a tool (backpack, car speed, jump height, pickaxe, axe, shovel, water and lava
+    /// buckets) or of a consumable (tnt, nuke, water and lava bombs, golden duck, creature spawner, rocket, drill, sponge,
+    /// turret, laser).</summary>
+    protected void tapTile(bool tool, int index) => game.click(get<Component>(
+      get<Transform>(shop, tool ? "toolsGridLayout" : "purchasablesGridLayout").GetChild(index).GetComponent<MinecraftUpgradeBinding>(),
+      "_clickForwarder"
+    ).gameObject);
+
+    protected void tapShop(string button) => game.click(get<Component>(shop, button).gameObject);
+    protected void resume() => game.click(get<Component>(Object.FindObjectOfType<PausePanelBinding>(), "_resume").gameObject);
+    protected static int coins => PlayerPrefs.GetInt("currency-total");
+  }
+}
