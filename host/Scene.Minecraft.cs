@@ -227,6 +227,7 @@ namespace Host {
       set(light, "_target", lights);
       set(light, "_start", 1f);
       set(light, "_end", 0f);
+      set(light, "_duration", 0.9f); // within the transition's second
       var element = new FunTweenManager.Element();
       set(element, "_element", light);
       set(transitions.AddComponent<DayCycleTransitions>(), "_funTweenManager", transitions.AddComponent<FunTweenManager>());

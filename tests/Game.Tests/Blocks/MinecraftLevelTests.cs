@@ -130,5 +130,56 @@ namespace Game.Tests.Blocks {
       Assert.Equal("torch", typeAt(1, 1));
       Assert.Empty(slots);
     }
+  
+
+    [Fact]
+    public void job45_aLevelLeftForHomeIsPlayedAgainAsItWasLeftWithItsInventory() {
+      begin(Shovel);
+      hold(1, -1, 1.1f);
+      hold(2, -1, 1.1f);
+      click(toggle);
+      hold(2, 1);
+      click(pause);
+      pausePanel("_home", 50);
+
+      gotoWorldSelect();
+      playFirstLevel();
+      Assert.Equal(new[] { null, null, "dirt" }, new[] { typeAt(1, -1), typeAt(2, -1), typeAt(2, 1) });
+      Assert.Equal(new[] { "1" }, counts);
+    }
+  
+
+    [Fact]
+    public void job46_atNightfallCreaturesComeOverTheGroundAndAtDaybreakTheirSpawnerLetsThemGo() {
+      begin();
+      var spawner = Object.FindObjectOfType<CreatureSpawner>();
+      Assert.True(until(() => light.globalLightValue == 0)); // the night's light
+      seconds(1.2f);
+      var creatures = Object.FindObjectsOfType<Creature>();
+      Assert.Equal(2, creatures.Length);
+      Assert.All(creatures, c => Assert.True(c.transform.position.y >= 0)); // over the ground, on a block with room above
+      Assert.Equal(2, spawner.spawnedCreatures.Count);
+
+      Assert.True(until(() => light.globalLightValue == 1));
+      seconds(0.2f);
+      Assert.Empty(spawner.spawnedCreatures);
+    }
+
+    [Fact]
+    public void job47_atNightOnlyBlocksNearTheCarOrATorchAreLit() {
+      begin(Pickaxe, Axe);
+      hold(-2, -1, 1.1f);
+      hold(4, -1, 1.1f);
+      tapSlot(slots[0]);
+      hold(6, 0);
+      tapSlot(slots[0]);
+      hold(6, 0); // a torch
+      Assert.True(until(() => light.globalLightValue == 0));
+      seconds(0.1f);
+      Color grey(float v) => new Color(v, v, v);
+      near(grey(0), colour(-3, -1)); // 16 away from the car
+      near(grey(0.5f), colour(0, -1), 0.01f); // the car's light: 5 away of its 10
+      near(grey(1 - Mathf.Sqrt(50) / 10), colour(7, -1), 0.01f); // the torch's: 7.07 away of its 10
+    }
   }
 }

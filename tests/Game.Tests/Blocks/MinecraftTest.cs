@@ -39,10 +39,21 @@ namespace Game.Tests.Blocks {
 
     protected void seconds(float s) => game.frames((int) Math.Ceiling(s / 0.02f));
 
+    /// <summary>Runs frames until the condition holds (at most 15 seconds); whether it does.</summary>
+    protected bool until(Func<bool> condition) {
+      for (var i = 0; i < 750 && !condition(); i++) game.frames(1);
+      return condition();
+    }
+
+    /// <summary>The level's lights: the day's light and each block's colour by the light on it.</summary>
+    protected static BlockLightManager light => Object.FindObjectOfType<BlockLightManager>();
+    protected static Color colour(int x, int y) => block(x, y).GetComponentInChildren<SpriteRenderer>().color;
+
+    protected static Block block(int x, int y) =>
+      Object.FindObjectsOfType<Block>().FirstOrDefault(b => BlockGridData.worldToGridPos(b.transform.position) == new Point2D(x, y));
+
     /// <summary>The name of the type of the block at the cell; null when there is none.</summary>
-    protected static string typeAt(int x, int y) =>
-      Object.FindObjectsOfType<Block>().FirstOrDefault(b => BlockGridData.worldToGridPos(b.transform.position) == new Point2D(x, y))
-        ?.blockType.name;
+    protected static string typeAt(int x, int y) => block(x, y)?.blockType.name;
 
     /// <summary>Where the cell is seen on the screen, in pixels.</summary>
     protected static Vector2 onScreen(int x, int y) {
@@ -77,7 +88,13 @@ namespace Game.Tests.Blocks {
     ).gameObject);
 
     protected void tapShop(string button) => game.click(get<Component>(shop, button).gameObject);
-    protected void resume() => game.click(get<Component>(Object.FindObjectOfType<PausePanelBinding>(), "_resume").gameObject);
+    protected void resume() => pausePanel("_resume");
+
+    /// <summary>Clicks a button of the open pause panel.</summary>
+    protected void pausePanel(string button, int frames = 2) {
+      game.click(get<Component>(Object.FindObjectOfType<PausePanelBinding>(), button).gameObject);
+      game.frames(frames);
+    }
     protected static int coins => PlayerPrefs.GetInt("currency-total");
   }
 }
