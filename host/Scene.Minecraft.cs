@@ -1,0 +1,285 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Assets.Code;
+using Assets.Code.Cars;
+using Assets.Code.Screens.Bindings;
+using Assets.Code.Screens.PlayUI;
+using Assets.Code.Utils;
+using Code.Blocks;
+using Code.Blocks.ConsumableItems;
+using Code.Blocks.MinecraftUpgradables;
+using Code.Blocks.tweens;
+using com.beltelor.TLPLib.Components.Forwarders;
+using com.beltelor.TLPLib.Tween.fun_tween.serialization.manager;
+using com.beltelor.TLPLib.Data;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using static Code.Blocks.MiningTools;
+
+namespace Host {
+  /// <summary>
+  /// The block-mining ("minecraft") world, which a test makes of the first world (<see cref="minecraft"/>) before it
+  /// plays: the world's car is a
+  /// <see cref="MinecraftCar"/>, its play UI the <see cref="MinecraftPlayUI"/> with its block types, upgrades and shop,
+  /// and each level's scene a <see cref="MinecraftLevel"/> in a frame of bedrock (the play zone) over a floor of dirt,
+  /// with stone, wood, sand and water, a black hole, a block stream, a night creature spawner, a light and a gem to
+  /// collect before the finish portal opens. Grid cells are <see cref="BlockGridData.BLOCK_WIDTH"/> wide; the car
+  /// starts at cell (0, 0).
+  /// </summary>
+  public static partial class Scene {
+    /// <summary>The play zone's frame of bedrock: its bottom-left and top-right cells.</summary>
+    public static readonly Point2D frameMin = new Point2D(-5, -2), frameMax = new Point2D(8, 4);
+
+    /// <summary>The block types of the minecraft world, by name.</summary>
+    public static readonly Dictionary<string, BlockType> blockTypes = new Dictionary<string, BlockType>();
+    static Creature creature;
+
+    /// <summary>Makes the world a block-mining world: its car, play UI and levels' scenes.</summary>
+    public static void minecraft(WorldBinding world) {
+      var placeholders = levelPlaceholders;
+      blockTypes.Clear();
+      var types = world.transform;
+      var bedrock = blockType<BlockTypeUndestroyable, Block>("bedrock", types, placeholders, null);
+      var dirt = blockType<BlockTypeReplaceable, Block>("dirt", types, placeholders, MiningTool.Shovel);
+      set(dirt, "_maxSizeInInventory", 2u);
+      var stone = blockType<BlockTypeCraftable, Block>("stone", types, placeholders, MiningTool.Pickaxe);
+      var wood = blockType<BlockTypeCraftable, Block>("wood", types, placeholders, MiningTool.Axe);
+      var torch = blockType<BlockTypeReplaceable, Block>("torch", types, placeholders, MiningTool.Axe);
+      blockType<BlockTypeReplaceable, SandBlock>("sand", types, placeholders, MiningTool.Shovel);
+      blockType<BlockTypeReplaceable, LiquidBlock>("water", types, placeholders, MiningTool.WaterBucket);
+      blockType<BlockTypeCraftable, Block>("gem", types, placeholders, MiningTool.Pickaxe);
+      var lightSource = torch.baseBlock.gameObject.AddComponent<BlockLightSource>();
+      set(lightSource, "_lightDistance", 10f);
+      creature = Placeholders.child("creature", types).AddComponent<Creature>();
+      var body = Placeholders.child("body", creature.transform);
+      body.AddComponent<BoxCollider2D>().size = BlockGridData.blockDimensions;
+      set(creature, "_bodyTransform", body.transform);
+
+      vehicle(world, typeof(MinecraftCar), typeof(MinecraftPlayUI));
+      var ui = (MinecraftPlayUI) world.playUIPrefab;
+      var all = ScriptableObject.CreateInstance<AllBlockTypes>();
+      set(all, "_blockTypes", new List<BlockType>(blockTypes.Values).ToArray());
+      set(ui, "allBlockTypes", all);
+      foreach (var consumable in new[] {
+        "tnt", "nuke", "waterBomb", "lavaBomb", "goldenDuck", "creatureSpawner", "rocket", "sponge", "turret", "laser"
+      }) set(ui, consumable + "Type", blockType<BlockTypeReplaceable, Block>(consumable, types, placeholders, null));
+      // the drill: placed, it digs down through 2 blocks, one each 0.2 s, and goes; bought for 20 coins
+      var drill = blockType<BlockTypeReplaceable, BlockAnihilator>("drill", types, placeholders, null);
+      set(ui, "drillType", drill);
+      set(drill.baseBlock, "block", drill.baseBlock);
+      set(drill.baseBlock, "stepDirectionY", -1);
+      var drillData = get<UpgradableDrill>(ui, "drill").initialValue;
+      set(drillData, "_amountOfBlocksToDestroyInItsWay", 2u);
+      set(drillData, "_timeToWaitBeforeEachBlock", new Duration(200));
+      set(drillData.purchasable, "_purchasePrice", 20);
+      var crafting = ScriptableObject.CreateInstance<BlocksCraftingTable>();
+      var recipe = new BlocksCraftingTable.CraftingType((BlockTypeCraftable) wood, (BlockTypeCraftable) stone, torch, new UnityOptionParticleSystem());
+      set(crafting, "_crafting", new[] { recipe });
+      set(get<BlockGridManagerParameters>(ui, "_blockGridManagerParameters"), "_craftingTable", crafting);
+      // the zone where blocks are touched covers the screen, behind the other controls
+      var zone = get<Component>(ui, "blockPlacementZone").gameObject;
+      zone.AddComponent<Image>();
+      var rect = (RectTransform) zone.transform;
+      rect.sizeDelta = new Vector2(Screen.width, Screen.height);
+      rect.position = new Vector3(Screen.width / 2f, Screen.height / 2f);
+      var pausePanel = ui.minecraftPausePanel.prefab;
+      foreach (var tab in new[] { "toolsTab", "shopTab", "settingsTab" }) // serialized structs, which placeholders leave be
+        set(pausePanel, tab, placeholders.blank(get<object>(pausePanel, tab), typeof(MinecraftPausePanelBinding.Tab), pausePanel.transform, depth));
+      hittable(get<Component>(ui, "miningToggleButton"));
+      set(get<NoToolIndicator>(get<BlockActionIndicator>(ui, "miningGridIndicatorPrefab"), "noToolIndicator"), "_activeTime", new Duration(1000));
+      var shop = get<Component>(pausePanel, "minecraftUpgradesAndConsumablesBinding");
+      get<Transform>(shop, "toolsGridLayout").gameObject.AddComponent<Row>();
+      var consumables = get<Transform>(shop, "purchasablesGridLayout");
+      consumables.gameObject.AddComponent<Row>();
+      consumables.localPosition += new Vector3(0, 300);
+      var pickaxe = get<UpgradablePickaxe>(ui, "pickaxe"); // two levels, each mining twice as fast
+      set(pickaxe, "_levels", new[] { new MiningSpeedDataWithPrice(speed(0.5f), 100), new MiningSpeedDataWithPrice(speed(0.25f), 300) });
+
+      foreach (var label in world.getAllLevelLabels()) {
+        var name = (string) label;
+        SceneContents.put(name, () => minecraftLevel(placeholders));
+      }
+    }
+
+    static MiningSpeedData speed(float multiplier) {
+      var data = new MiningSpeedData();
+      set(data, "_miningSpeedMultiplier", multiplier);
+      set(data, "_visual", new Sprite { name = $"speed {multiplier}" });
+      return data;
+    }
+
+    static int hittables;
+
+    /// <summary>A button the game makes clickable itself (uiClick) gets an image the event system hits, on a spot of
+    /// its own (below the screen, where the placeholders' spots are not).</summary>
+    static void hittable(Component button) {
+      button.gameObject.AddComponent<Image>();
+      button.transform.position = new Vector3(-1000 * ++hittables, -1000);
+    }
+
+    /// <summary>A block type with its block prefab; mined with the tool (none: not mineable), it gives itself.</summary>
+    static BlockType blockType<T, B>(string name, Transform parent, Placeholders placeholders, MiningTool? tool)
+      where T : BlockType where B : Block {
+      var type = ScriptableObject.CreateInstance<T>();
+      type.name = name;
+      set(type, "_guid", Guid.NewGuid().ToByteArray());
+      set(type, "_UIRepresentation", new Sprite { name = name });
+      var go = Placeholders.child(name, parent);
+      var block = go.AddComponent<B>();
+      var sprites = Placeholders.child("sprites", go.transform);
+      set(block, "_blockType", type);
+      set(block, "_spritesParent", sprites.transform);
+      var sprite = sprites.AddComponent<SpriteRenderer>();
+      set(block, "_spriteRenderers", new[] { sprite });
+      var lit = go.AddComponent<BlockLightReceiver>(); // its sprite's colour, by the light on it
+      set(lit, "sprites", new[] { sprite });
+      set(lit, "baseColor", Color.white);
+      go.AddComponent<BoxCollider2D>().size = BlockGridData.blockDimensions;
+      set(type, "_baseBlock", block);
+      if (tool is MiningTool t) {
+        var obtainable = new BlockType.Mineable.ObtainableBlock();
+        set(obtainable, "_blockType", type);
+        set(obtainable, "_inventoryIsFullEffect", new UnityOptionBlockEffect());
+        var mineable = new BlockType.Mineable(1, null, t, Color.white);
+        some(mineable, "_obtainableBlock", obtainable);
+        some(type, "_mineable", mineable);
+      }
+      blockTypes[name] = type;
+      return type;
+    }
+
+    /// <summary>Level 1's blocks inside the frame (what the camera shows), a row a string from the top (y = 3) down to
+    /// the ground (y = -1), x from -4 to 7: d dirt, p stone, a wood, s sand, w water, g the gem to collect.</summary>
+    static readonly string[] layout = {
+      "............",
+      "............",
+      "............",
+      "w.ds........",
+      "ddpddddgaddd",
+    };
+
+    /// <summary>Where things of the level are, in cells: the black hole, the block stream above it, the finish portal,
+    /// the mining tutorial's block and place, the shop tutorial's place.</summary>
+    public static readonly Point2D blackHole = new Point2D(3, 1), blockStream = new Point2D(3, 3), portal = new Point2D(5, 0),
+      tutorialBlock = new Point2D(1, -1), tutorialPlace = new Point2D(1, 1), shopTutorialPlace = new Point2D(2, 1);
+
+    /// <summary>A minecraft level scene's objects.</summary>
+    static MinecraftLevel minecraftLevel(Placeholders placeholders) {
+      var root = new GameObject("Level");
+      root.SetActive(false);
+      var level = root.AddComponent<MinecraftLevel>();
+      placeholders.fill(level, root.transform, depth);
+      set(level, "_currentLevelIsSaveable", true);
+      Placeholders.child("Start Position", root.transform);
+      var blocks = new Dictionary<Point2D, Block>();
+      for (var x = frameMin.x; x <= frameMax.x; x++)
+        for (var y = frameMin.y; y <= frameMax.y; y++) {
+          var cell = new Point2D(x, y);
+          if (x == frameMin.x || x == frameMax.x || y == frameMin.y || y == frameMax.y) blocks[cell] = placeBlock("bedrock", cell, root.transform);
+          else {
+            var name = layoutNames[layout[3 - y][x + 4]];
+            if (name != null) blocks[cell] = placeBlock(name, cell, root.transform);
+          }
+        }
+
+      object at(string name, Point2D cell) {
+        var go = Placeholders.child(name, root.transform);
+        go.transform.position = BlockGridData.gridToWorldPos(cell);
+        return go;
+      }
+      ((GameObject) at("blackHole", blackHole)).AddComponent<BlackHole>();
+      var stream = ((GameObject) at("blockStream", blockStream)).AddComponent<BlockStream>();
+      set(stream, "spawn", blockTypes["sand"].baseBlock);
+      set(stream, "_spawnTime", 1f);
+
+      var items = Placeholders.child("itemsToCollect", root.transform).AddComponent<ItemsToCollect>();
+      set(items, "_collectables", new[] { blocks[new Point2D(3, -1)].gameObject.AddComponent<OnDestroyForwarder>() });
+      some(level, "_itemsToCollect", items);
+      var finish = Placeholders.child("finish", root.transform).AddComponent<MinecraftFinishBinding>();
+      var portalGO = (GameObject) at("portal", portal);
+      portalGO.tag = unity_setting_handles.Tags.Finish;
+      portalGO.AddComponent<BoxCollider2D>().isTrigger = true;
+      set(finish, "_portal", portalGO);
+      some(level, "_finish", finish);
+
+      var lights = Placeholders.child("lights", root.transform).AddComponent<BlockLightManager>();
+      var gradient = get<Gradient>(lights, "colorGradient");
+      gradient.colorKeys = new[] { new GradientColorKey(Color.black, 0), new GradientColorKey(Color.white, 1) };
+      set(lights, "renderDistance", 100f);
+      set(lights, "lightDistance", 10f);
+
+      var days = level.dayCycleBindings;
+      set(days, "_dayDuration", 3f);
+      set(days, "_nightDuration", 3f);
+      set(days, "_transitionDuration", 1f);
+      var spawner = Placeholders.child("creatureSpawner", root.transform).AddComponent<CreatureSpawner>();
+      set(spawner, "_runOn", DayCycle.State.Night);
+      some(spawner, "_killUponState", DayCycle.State.Day);
+      set(spawner, "creatures", new[] { creature });
+      set(spawner, "maxSpawnedCreatures", 2u);
+      set(spawner, "spawnTimer", 0.5f);
+      set(spawner, "distanceToSpawn", 100f);
+      set(days, "_creatureSpawners", new[] { spawner });
+      var transitions = Placeholders.child("dayCycleTransitions", root.transform);
+      var light = transitions.AddComponent<BlockLightManager_GlobalLightValue>(); // the day's light fades out at night
+      set(light, "_target", lights);
+      set(light, "_start", 1f);
+      set(light, "_end", 0f);
+      set(light, "_duration", 0.9f); // within the transition's second
+      var element = new FunTweenManager.Element();
+      set(element, "_element", light);
+      set(transitions.AddComponent<DayCycleTransitions>(), "_funTweenManager", transitions.AddComponent<FunTweenManager>());
+      set(get<FunTweenManager>(transitions.GetComponent<DayCycleTransitions>(), "_funTweenManager"), "_elements", new[] { element });
+
+      var mining = Placeholders.child("miningTutorial", root.transform).AddComponent<BlockMiningTutorial>();
+      var toMine = new BlockMiningTutorial.BlockToMine();
+      set(toMine, "_blockToMine", blocks[tutorialBlock]);
+      set(toMine, "_pointer", Placeholders.child("pointer", mining.transform));
+      set(mining, "_blocksToMine", new[] { toMine });
+      some(mining, "_maybeBlockPlacingTutorial", placingTutorial("placingTutorial", tutorialPlace, mining.transform));
+      set(mining, "_triggerEnter2DForwarder", trigger(mining.transform));
+      some(level, "_miningTutorial", mining);
+      var shop = Placeholders.child("shopTutorial", root.transform).AddComponent<ShopTutorialTrigger>();
+      set(shop, "_itemToIntroduce", Consumables.Type.Rocket);
+      set(shop, "_cameraTarget", shop.transform);
+      set(shop, "_blockPlacingTutorial", placingTutorial("placingTutorial", shopTutorialPlace, shop.transform));
+      set(shop, "_triggerEnter2DForwarder", trigger(shop.transform));
+      some(level, "_shopTutorial", shop);
+
+      root.SetActive(true);
+      return level;
+    }
+
+    static readonly Dictionary<char, string> layoutNames = new Dictionary<char, string> {
+      { '.', null }, { 'd', "dirt" }, { 'p', "stone" }, { 'a', "wood" }, { 's', "sand" }, { 'w', "water" }, { 'g', "gem" }
+    };
+
+    /// <summary>A tutorial's trigger zone (the car entering it starts the tutorial).</summary>
+    static TriggerEnter2D trigger(Transform parent) {
+      var go = Placeholders.child("trigger", parent);
+      go.AddComponent<BoxCollider2D>().isTrigger = true;
+      return go.AddComponent<TriggerEnter2D>();
+    }
+
+    static BlockPlacingTutorial placingTutorial(string name, Point2D place, Transform parent) {
+      var tutorial = Placeholders.child(name, parent).AddComponent<BlockPlacingTutorial>();
+      var spot = Placeholders.child("place", tutorial.transform);
+      spot.transform.position = BlockGridData.gridToWorldPos(place);
+      var entry = Activator.CreateInstance(typeof(BlockPlacingTutorial).GetNestedType("PlaceWithEvents", BindingFlags.NonPublic));
+      set(entry, "_blockPlace", spot.transform);
+      set(entry, "_pointer", Placeholders.child("pointer", spot.transform));
+      var places = Array.CreateInstance(entry.GetType(), 1);
+      places.SetValue(entry, 0);
+      set(tutorial, "_placesWithEvents", places);
+      return tutorial;
+    }
+
+    static Block placeBlock(string type, Point2D cell, Transform parent) {
+      var block = UnityEngine.Object.Instantiate(blockTypes[type].baseBlock, parent);
+      block.transform.position = BlockGridData.gridToWorldPos(cell);
+      return block;
+    }
+  }
+}

@@ -1,0 +1,185 @@
+using Code.Blocks;
+using com.beltelor.TLPLib.Data;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+using static Code.Blocks.MiningTools.MiningTool;
+
+namespace Game.Tests.Blocks {
+  /// <summary>The block-mining jobs, each played in level 1 of the minecraft world, started from the start screen.</summary>
+  public class MinecraftLevelTests : MinecraftTest {
+    [Fact]
+    public void job40_aBlockHeldLongEnoughIsMinedIntoTheInventoryAndPlacedWhereTheModeSwitchThenTaps() {
+      begin(Shovel);
+      hold(1, -1, 0.5f);
+      Assert.Equal("dirt", typeAt(1, -1)); // not held long enough
+
+      hold(1, -1, 1.1f);
+      Assert.Null(typeAt(1, -1));
+      Assert.Equal(new[] { "1" }, counts);
+
+      click(toggle);
+      hold(2, 1);
+      Assert.Equal("dirt", typeAt(2, 1));
+      Assert.Empty(slots);
+    }
+
+    [Fact]
+    public void job40_placedSandFallsAndSinksUnderWaterWhichRunsAsideAndTheStreamsSandFallsIntoTheBlackHole() {
+      begin(Shovel);
+      hold(-1, 0, 1.1f);
+      click(toggle);
+      hold(-4, 2);
+      Assert.Equal("sand", typeAt(-4, 2));
+      seconds(2);
+      Assert.Equal(new[] { "sand", "water", null, null }, new[] { typeAt(-4, 0), typeAt(-3, 0), typeAt(-4, 1), typeAt(-4, 2) });
+
+      var streamed = 0;
+      game.onFrame += () => { if (typeAt(3, 3) == "sand") streamed++; };
+      seconds(3);
+      Assert.True(streamed > 0);
+      Assert.Null(typeAt(3, 0)); // the black hole at (3, 1) took them all
+    }
+
+    [Fact]
+    public void job41_eachMinedTypeHasASlotUpToItsCapAndATappedSlotIsTheTypePlaced() {
+      begin(Shovel);
+      hold(1, -1, 1.1f);
+      hold(-1, 0, 1.1f);
+      Assert.Equal(new[] { "1", "1" }, counts);
+      hold(2, -1, 1.1f);
+      hold(-1, -1, 1.1f); // dirt holds 2
+      Assert.Null(typeAt(-1, -1));
+      Assert.Equal(new[] { "max", "1" }, counts);
+
+      tapSlot(slots[0]); // also switches to placing
+      hold(1, 1);
+      Assert.Equal("dirt", typeAt(1, 1));
+      Assert.Equal(new[] { "1", "1" }, counts);
+    }
+
+    [Fact]
+    public void job42_aBlockNeedsItsToolWhichTheIndicatorShowsAndTheBreakingBarFillsWhileHeld() {
+      begin(Shovel);
+      var indicator = Object.FindObjectOfType<BlockActionIndicator>();
+      var noTool = get<NoToolIndicator>(indicator, "noToolIndicator");
+      hold(-2, -1, 1.1f);
+      Assert.Equal("stone", typeAt(-2, -1));
+      Assert.True(get<GameObject>(noTool, "_pickaxe").activeSelf);
+      near(BlockGridData.gridToWorldPos(new Point2D(-2, -1)), indicator.transform.position);
+
+      Mouse.press(onScreen(2, -1));
+      seconds(0.52f);
+      Assert.False(get<GameObject>(noTool, "_pickaxe").activeSelf);
+      var bar = get<Image>(indicator, "breakingIndicatorImage");
+      near(0.5f, bar.fillAmount, 0.05f);
+      Assert.True(get<GameObject>(indicator, "breakingIndicatorGameObject").activeSelf);
+      Mouse.release();
+      seconds(1);
+      Assert.Equal("dirt", typeAt(2, -1));
+      Assert.False(get<GameObject>(indicator, "breakingIndicatorGameObject").activeSelf);
+    }
+
+    [Fact]
+    public void job43_aPickaxeUpgradeBoughtWithCoinsInThePauseShopMinesStoneFaster() {
+      begin(150, Pickaxe);
+      click(pause);
+      tapTile(tool: true, 3);
+      var before = coins;
+      tapShop("upgradeClickForwarder");
+      Assert.Equal(before - 100, coins);
+      tapShop("upgradeClickForwarder"); // 300 more: not enough coins
+      Assert.Equal(before - 100, coins);
+      resume();
+      seconds(0.5f);
+
+      hold(-2, -1, 0.6f);
+      Assert.Null(typeAt(-2, -1));
+    }
+
+    [Fact]
+    public void job44_aDrillBoughtInTheShopIsPlacedAndDigsDownToTheBedrock() {
+      begin();
+      click(pause);
+      tapTile(tool: false, 7);
+      var before = coins;
+      tapShop("purchaseClickForwarder");
+      Assert.Equal(before - 20, coins);
+      resume();
+      Assert.Equal(new[] { "1" }, counts);
+
+      click(toggle);
+      hold(2, 0);
+      Assert.Equal("drill", typeAt(2, 0));
+      seconds(1);
+      Assert.Equal(new string[] { null, null, "bedrock" }, new[] { typeAt(2, 0), typeAt(2, -1), typeAt(2, -2) });
+      Assert.Empty(slots);
+    }
+
+    [Fact]
+    public void job44_woodPlacedOnStoneIsCraftedIntoATorch() {
+      begin(Pickaxe, Axe);
+      hold(-2, -1, 1.1f);
+      hold(4, -1, 1.1f);
+      var (stone, wood) = (slots[0], slots[1]);
+      tapSlot(stone);
+      hold(1, 1);
+      tapSlot(wood);
+      hold(1, 1);
+      Assert.Equal("torch", typeAt(1, 1));
+      Assert.Empty(slots);
+    }
+  
+
+    [Fact]
+    public void job45_aLevelLeftForHomeIsPlayedAgainAsItWasLeftWithItsInventory() {
+      begin(Shovel);
+      hold(1, -1, 1.1f);
+      hold(2, -1, 1.1f);
+      click(toggle);
+      hold(2, 1);
+      click(pause);
+      pausePanel("_home", 50);
+
+      gotoWorldSelect();
+      playFirstLevel();
+      Assert.Equal(new[] { null, null, "dirt" }, new[] { typeAt(1, -1), typeAt(2, -1), typeAt(2, 1) });
+      Assert.Equal(new[] { "1" }, counts);
+    }
+  
+
+    [Fact]
+    public void job46_atNightfallCreaturesComeOverTheGroundAndAtDaybreakTheirSpawnerLetsThemGo() {
+      begin();
+      var spawner = Object.FindObjectOfType<CreatureSpawner>();
+      Assert.True(until(() => light.globalLightValue == 0)); // the night's light
+      seconds(1.2f);
+      var creatures = Object.FindObjectsOfType<Creature>();
+      Assert.Equal(2, creatures.Length);
+      Assert.All(creatures, c => Assert.True(c.transform.position.y >= 0)); // over the ground, on a block with room above
+      Assert.Equal(2, spawner.spawnedCreatures.Count);
+
+      Assert.True(until(() => light.globalLightValue == 1));
+      seconds(0.2f);
+      Assert.Empty(spawner.spawnedCreatures);
+    }
+
+    [Fact]
+    public void job47_atNightOnlyBlocksNearTheCarOrATorchAreLit() {
+      begin(Pickaxe, Axe);
+      hold(-2, -1, 1.1f);
+      hold(4, -1, 1.1f);
+      tapSlot(slots[0]);
+      hold(6, 0);
+      tapSlot(slots[0]);
+      hold(6, 0); // a torch
+      Assert.True(until(() => light.globalLightValue == 0));
+      seconds(0.1f);
+      Color grey(float v) => new Color(v, v, v);
+      near(grey(0), colour(-3, -1)); // 16 away from the car
+      near(grey(0.5f), colour(0, -1), 0.01f); // the car's light: 5 away of its 10
+      near(grey(1 - Mathf.Sqrt(50) / 10), colour(7, -1), 0.01f); // the torch's: 7.07 away of its 10
+    }
+  }
+}
