@@ -5,7 +5,9 @@ using Assets.Code.Screens.Forwarded;
 using Assets.Code.Screens.ScreenElements;
 using Assets.Code.UI;
 using com.beltelor.LORVARELGame.Purchases;
+using Assets.Code.Cars;
 using UnityEngine;
+using UnityEngine.StandIn;
 
 namespace Host {
   /// <summary>What the menu screens hold in Unity beyond blank placeholders: the images the game makes buttons of
@@ -19,6 +21,12 @@ namespace Host {
       set(get<SubscriptionPlan>(data.gameIAPs.subscriptionPlans, "_plan2"), "_googlePlayBillingPeriod",
         SubscriptionIAP.GooglePlay.BillingPeriod.Quarterly);
       data.gamePrefabs.dialogPrefab.gameObject.AddComponent<RectTransform>(); // a UI window, sized when shown
+      if (data is DataForGameTypeFKR) { // the first world has two cars more, locked: the car unlock slot offers them
+        var cars = Resources.Load<CarsGroup>("World Cars/world1");
+        var first = cars.cars[0];
+        set(cars, "_cars", new[] { first, lockedCar(first, 2), lockedCar(first, 3) });
+        set(data.worlds[0], "_unlockedCars", 1);
+      }
       var gate = get<ParentalGateScreen>(main.screens, "parentalGate"); // the answers in a row
       placeholders.spot(get<GameObject>(gate, "grid").transform);
       get<GameObject>(gate, "grid").AddComponent<Row>();
@@ -36,6 +44,15 @@ namespace Host {
           buttons.gameObject.AddComponent<Row>();
           placeholders.clickable(get<LevelButtonBase>(panel, "_buttonPrefab").gameObject);
         }
+    }
+
+    /// <summary>A car like the first one (its looks and assets), another one to unlock.</summary>
+    static CarBinding lockedCar(CarBinding first, int n) {
+      var car = Object.Instantiate(first);
+      set(car, "_title", "Car 1." + n);
+      set(car, "_uniqueIdentifier", "car1." + n);
+      ResourceFolder.put("CarAssets/" + car.uniqueIdentifier, Resources.Load<Object>("CarAssets/" + first.uniqueIdentifier));
+      return car;
     }
   }
 }
