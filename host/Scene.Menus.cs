@@ -21,11 +21,11 @@ namespace Host {
       set(get<SubscriptionPlan>(data.gameIAPs.subscriptionPlans, "_plan2"), "_googlePlayBillingPeriod",
         SubscriptionIAP.GooglePlay.BillingPeriod.Quarterly);
       data.gamePrefabs.dialogPrefab.gameObject.AddComponent<RectTransform>(); // a UI window, sized when shown
-      if (data is DataForGameTypeFKR) { // the first world has two cars more, locked: the car unlock slot offers them
-        var cars = Resources.Load<CarsGroup>("World Cars/world1");
+      if (data is DataForGameTypeFKR) { // the second world has two cars more, locked: the car unlock slot offers them
+        var cars = Resources.Load<CarsGroup>("World Cars/world2");
         var first = cars.cars[0];
         set(cars, "_cars", new[] { first, lockedCar(first, 2), lockedCar(first, 3) });
-        set(data.worlds[0], "_unlockedCars", 1);
+        set(data.worlds[1], "_unlockedCars", 1);
       }
       var gate = get<ParentalGateScreen>(main.screens, "parentalGate"); // the answers in a row
       placeholders.spot(get<GameObject>(gate, "grid").transform);
@@ -49,8 +49,8 @@ namespace Host {
     /// <summary>A car like the first one (its looks and assets), another one to unlock.</summary>
     static CarBinding lockedCar(CarBinding first, int n) {
       var car = Object.Instantiate(first);
-      set(car, "_title", "Car 1." + n);
-      set(car, "_uniqueIdentifier", "car1." + n);
+      set(car, "_title", first.title + "." + n);
+      set(car, "_uniqueIdentifier", first.uniqueIdentifier + "." + n);
       ResourceFolder.put("CarAssets/" + car.uniqueIdentifier, Resources.Load<Object>("CarAssets/" + first.uniqueIdentifier));
       return car;
     }

@@ -35,6 +35,8 @@ namespace Game.Tests.Menus {
       Assert.Equal("CarSelect", game.screen);
       Assert.Equal("world2", events("rv_watched_for_world")[0]["world"]);
 
+      game.frames(100); // its first car to unlock is free, and taken before leaving
+      click(carSelect + "carousel/carUnlockPrefab(Clone)/_unlock", 150);
       click("Main/additionalButtonsPanel/backButton(Clone)");
       game.frames(90 * 50); // 90 s later the world is locked again
       clickWorld(1);

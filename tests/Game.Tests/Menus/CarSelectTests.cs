@@ -14,9 +14,10 @@ namespace Game.Tests.Menus {
     [Fact]
     public void theFirstCarIsFreeTheNextWaitsItsTimeOrIsBoughtWithCoins() {
       PlayerPrefs.SetInt("currency-total", 1000);
+      PlayerPrefs.SetInt("permanent|world2", 1); // the player has the second world, whose cars are to unlock
       start();
       gotoWorldSelect();
-      clickWorld(0);
+      clickWorld(1);
       Assert.Equal(1, cars);
       game.frames(100); // the carousel turns to the slot
       click(slot + "/_unlock", 150);
@@ -30,7 +31,7 @@ namespace Game.Tests.Menus {
       PlayerPrefs.SetInt("currency-total", 2000);
       start();
       gotoWorldSelect();
-      clickWorld(0);
+      clickWorld(1);
       Assert.Equal(2, cars);
       click(slot + "/_buyWithCoins");
       dialog("Yes");
