@@ -27,6 +27,11 @@ namespace Host {
         set(cars, "_cars", new[] { first, lockedCar(first, 2), lockedCar(first, 3) });
         set(data.worlds[1], "_unlockedCars", 1);
       }
+      // The settings screen's notifications toggle (a script placed in the screen, which no field names).
+      var toggle = Placeholders.child("notifications", get<SettingsScreen>(main.screens, "settings").transform);
+      var notifications = toggle.AddComponent(typeof(Main).Assembly.GetType("Assets.Code.Screens.Bindings.LocalNotificationsToggle"));
+      placeholders.fill(notifications, toggle.transform, depth);
+      placeholders.clickable(toggle);
       var gate = get<ParentalGateScreen>(main.screens, "parentalGate"); // the answers in a row
       placeholders.spot(get<GameObject>(gate, "grid").transform);
       get<GameObject>(gate, "grid").AddComponent<Row>();
