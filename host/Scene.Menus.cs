@@ -32,6 +32,14 @@ namespace Host {
       var notifications = toggle.AddComponent(typeof(Main).Assembly.GetType("Assets.Code.Screens.Bindings.LocalNotificationsToggle"));
       placeholders.fill(notifications, toggle.transform, depth);
       placeholders.clickable(toggle);
+      main.backgroundAudio.loop = true; // each world's backdrop (a picture) and its music, a minute long
+      foreach (var world in data.worlds) {
+        set(world.commonParams.backgroundEither, "_isA", true);
+        get<Sprite>(world.commonParams.backgroundEither, "_a").name = "backdrop " + world.prefix;
+        var music = world.commonParams.backgroundMusic;
+        set(music, "_isSome", true);
+        set(music, "_value", AudioClip.Create("music " + world.prefix, 44100 * 60, 2, 44100, false));
+      }
       var gate = get<ParentalGateScreen>(main.screens, "parentalGate"); // the answers in a row
       placeholders.spot(get<GameObject>(gate, "grid").transform);
       get<GameObject>(gate, "grid").AddComponent<Row>();
