@@ -47,6 +47,7 @@ namespace Host {
     /// Mouse.release()); false when there is none.</summary>
     public bool press(string path) => press(GameObject.Find(path));
 
+    /// <summary>The pointer pressed at the middle of the object and held there; false when there is none.</summary>
     public bool press(GameObject go) {
       if (go == null || !go.activeInHierarchy) return false;
       var at = go.transform.position;

@@ -2,6 +2,8 @@ using System;
 using Assets.Code;
 using Assets.Code.Cars;
 using Assets.Code.Cars.assets;
+using Assets.Code.GameType;
+using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.PlayUI;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -9,32 +11,71 @@ using UnityEngine.StandIn;
 namespace Host {
   /// <summary>
   /// The levels: each level's scene, built in code when the game loads it (<see cref="SceneContents"/>), and what the
-  /// world gives a level (the car's physics prefab and the play UI). A level scene holds the root "Level" with its
-  /// <see cref="Level"/> component, the car's "Start Position" and the "Finish" trigger ahead of it.
+  /// world gives a level: the car's physics prefab and the play UI (a wheeled car and the standard play UI unless a
+  /// test calls <see cref="vehicle"/>). A level scene holds the root "Level" with its <see cref="Level"/> component,
+  /// the car's "Start Position", the "Revive Points" along the way and the "Finish" trigger ahead.
   /// </summary>
   public static partial class Scene {
     /// <summary>How far ahead of the start the finish is.</summary>
     public const float finishDistance = 100;
 
-    /// <summary>The world's car physics and play UI (a wheeled car and the standard play UI), its car's assets (in
-    /// Resources, "CarAssets/&lt;car id&gt;") and its levels' scenes.</summary>
+    static Placeholders levelPlaceholders;
+
+    /// <summary>The world's car and play UI, its car's assets (in Resources, "CarAssets/&lt;car id&gt;") and its
+    /// levels' scenes.</summary>
     static void levels(WorldBinding world, CarBinding car, Placeholders placeholders) {
+      levelPlaceholders = placeholders;
       var assets = ScriptableObject.CreateInstance<CarAssetsReference>();
       placeholders.fill(assets, null, depth);
       ResourceFolder.put("CarAssets/" + car.uniqueIdentifier, assets);
-      set(world, "_carPhysics", prefab(typeof(Car), "carPhysics", world.transform, placeholders));
-      set(world, "_playUIPrefab", prefab(typeof(StandardPlayUI), "playUIPrefab", world.transform, placeholders));
+      vehicle(world, typeof(Car), typeof(StandardPlayUI));
       foreach (var label in world.getAllLevelLabels()) {
         var name = (string) label;
         SceneContents.put(name, () => level(name, placeholders));
       }
     }
 
+    /// <summary>What the game data gives every level: the revive offer; the advanced flavour's worlds drive its
+    /// motorbike with its play UI.</summary>
+    static void plays(GameFlavor flavor, DataForGameType data) {
+      some(data.gamePrefabs, "_revivePopupPrefab", prefab(typeof(RevivePopupBinding), "revivePopupPrefab", data.gamePrefabs.transform));
+      if (flavor == GameFlavor.ADVANCED)
+        foreach (var world in data.worlds) vehicle(world, typeof(AdvancedCar), typeof(AdvancedPlayUI));
+    }
+
+    /// <summary>Sets the owner's serialized option field (a UnityOption) to hold the value.</summary>
+    public static void some(object owner, string field, object value) {
+      var option = Activator.CreateInstance(fieldOf(owner, field).FieldType, true);
+      set(option, "_value", value);
+      set(option, "_isSome", true);
+      set(owner, field, option);
+    }
+
+    /// <summary>Gives the world a car physics prefab of the car type and a play UI of the play UI type.</summary>
+    public static void vehicle(WorldBinding world, Type car, Type playUI) {
+      set(world, "_carPhysics", carPrefab(car, world.transform));
+      set(world, "_playUIPrefab", prefab(playUI, "playUIPrefab", world.transform));
+    }
+
     /// <summary>A prefab of the type (a component on its own object under parent), its references blank placeholders.</summary>
-    public static Component prefab(Type type, string name, Transform parent, Placeholders placeholders) {
+    public static Component prefab(Type type, string name, Transform parent) {
       var c = Placeholders.child(name, parent).AddComponent(type);
-      placeholders.fill(c, c.transform, depth);
+      levelPlaceholders.fill(c, c.transform, depth);
       return c;
+    }
+
+    /// <summary>A car's physics prefab: its body, centre of mass and parts blank placeholders; a car with wheels has
+    /// each wheel on a motored joint of its body.</summary>
+    static BaseCar carPrefab(Type type, Transform parent) {
+      var car = (BaseCar) prefab(type, "carPhysics", parent);
+      set(car, "_canRevive", type == typeof(Car)); // a simple car
+      if (car is BaseCarWithWheels wheeled)
+        foreach (var wheel in new[] { wheeled.leftWheel, wheeled.rightWheel }) {
+          var joint = car.body.gameObject.AddComponent<WheelJoint2D>();
+          joint.connectedBody = wheel;
+          joint.useMotor = true;
+        }
+      return car;
     }
 
     /// <summary>A level scene's objects.</summary>
@@ -44,6 +85,9 @@ namespace Host {
       var level = root.AddComponent<Level>();
       placeholders.fill(level, root.transform, depth);
       Placeholders.child("Start Position", root.transform);
+      var revivePoints = Placeholders.child("Revive Points", root.transform).AddComponent<Ferr2D_Path>();
+      for (var x = 0f; x < finishDistance; x += finishDistance / 4) revivePoints.pathVerts.Add(new Vector2(x, 0));
+      some(level, "_revivePoints", revivePoints);
       var finish = Placeholders.child("Finish", root.transform);
       finish.tag = unity_setting_handles.Tags.Finish;
       finish.transform.position = new Vector3(finishDistance, 0);
