@@ -5,7 +5,9 @@ using Assets.Code.Screens.Forwarded;
 using Assets.Code.Screens.ScreenElements;
 using Assets.Code.UI;
 using com.beltelor.LORVARELGame.Purchases;
+using Assets.Code.Cars;
 using UnityEngine;
+using UnityEngine.StandIn;
 
 namespace Host {
   /// <summary>What the menu screens hold in Unity beyond blank placeholders: the images the game makes buttons of
@@ -19,6 +21,25 @@ namespace Host {
       set(get<SubscriptionPlan>(data.gameIAPs.subscriptionPlans, "_plan2"), "_googlePlayBillingPeriod",
         SubscriptionIAP.GooglePlay.BillingPeriod.Quarterly);
       data.gamePrefabs.dialogPrefab.gameObject.AddComponent<RectTransform>(); // a UI window, sized when shown
+      if (data is DataForGameTypeFKR) { // the second world has two cars more, locked: the car unlock slot offers them
+        var cars = Resources.Load<CarsGroup>("World Cars/world2");
+        var first = cars.cars[0];
+        set(cars, "_cars", new[] { first, lockedCar(first, 2), lockedCar(first, 3) });
+        set(data.worlds[1], "_unlockedCars", 1);
+      }
+      // The settings screen's notifications toggle (a script placed in the screen, which no field names).
+      var toggle = Placeholders.child("notifications", get<SettingsScreen>(main.screens, "settings").transform);
+      var notifications = toggle.AddComponent(typeof(Main).Assembly.GetType("Assets.Code.Screens.Bindings.LocalNotificationsToggle"));
+      placeholders.fill(notifications, toggle.transform, depth);
+      placeholders.clickable(toggle);
+      main.backgroundAudio.loop = true; // each world's backdrop (a picture) and its music, a minute long
+      foreach (var world in data.worlds) {
+        set(world.commonParams.backgroundEither, "_isA", true);
+        get<Sprite>(world.commonParams.backgroundEither, "_a").name = "backdrop " + world.prefix;
+        var music = world.commonParams.backgroundMusic;
+        set(music, "_isSome", true);
+        set(music, "_value", AudioClip.Create("music " + world.prefix, 44100 * 60, 2, 44100, false));
+      }
       var gate = get<ParentalGateScreen>(main.screens, "parentalGate"); // the answers in a row
       placeholders.spot(get<GameObject>(gate, "grid").transform);
       get<GameObject>(gate, "grid").AddComponent<Row>();
@@ -36,6 +57,15 @@ namespace Host {
           buttons.gameObject.AddComponent<Row>();
           placeholders.clickable(get<LevelButtonBase>(panel, "_buttonPrefab").gameObject);
         }
+    }
+
+    /// <summary>A car like the first one (its looks and assets), another one to unlock.</summary>
+    static CarBinding lockedCar(CarBinding first, int n) {
+      var car = Object.Instantiate(first);
+      set(car, "_title", first.title + "." + n);
+      set(car, "_uniqueIdentifier", first.uniqueIdentifier + "." + n);
+      ResourceFolder.put("CarAssets/" + car.uniqueIdentifier, Resources.Load<Object>("CarAssets/" + first.uniqueIdentifier));
+      return car;
     }
   }
 }
