@@ -65,7 +65,7 @@ namespace Host {
         var go = child(name, parent);
         var c = t == typeof(Transform) ? go.transform : go.AddComponent(t);
         if (c is Graphic graphic && !(c is UIDownUp)) graphic.raycastTarget = false;
-        else if (c is UIClickForwarder || c is RectTransform || c is UIDownUp) clickable(go); // a button (or a place the game makes one, or a touch area)
+        else if (c is UIClickForwarder || c is UIDownUpForwarder || c is RectTransform || c is UIDownUp) clickable(go); // a button (or a place the game makes one, or a touch area)
         fill(c, go.transform, depth);
         return c;
       }
