@@ -7,6 +7,7 @@ using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.PlayUI;
 using Spine;
 using Spine.Unity;
+using unity_setting_handles;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -80,13 +81,17 @@ namespace Host {
       return c;
     }
 
-    /// <summary>A car's physics prefab: its body, centre of mass and parts blank placeholders; a car with wheels has
-    /// each wheel on a motored joint of its body.</summary>
+    /// <summary>A car's physics prefab: its body (a box on the body layer), centre of mass and parts blank
+    /// placeholders; a car with wheels has each wheel (a circle on the wheel layer) on a motored joint of its body.</summary>
     static BaseCar carPrefab(Type type, Transform parent) {
       var car = (BaseCar) prefab(type, "carPhysics", parent);
       set(car, "_canRevive", type == typeof(Car)); // a simple car
+      car.body.gameObject.layer = (int) Layers.Body;
+      car.body.gameObject.AddComponent<BoxCollider2D>();
       if (car is BaseCarWithWheels wheeled)
         foreach (var wheel in new[] { wheeled.leftWheel, wheeled.rightWheel }) {
+          wheel.gameObject.layer = (int) Layers.Wheel;
+          wheel.gameObject.AddComponent<CircleCollider2D>();
           var joint = car.body.gameObject.AddComponent<WheelJoint2D>();
           joint.connectedBody = wheel;
           joint.useMotor = true;
@@ -105,7 +110,7 @@ namespace Host {
       for (var x = 0f; x < finishDistance; x += finishDistance / 4) revivePoints.pathVerts.Add(new Vector2(x, 0));
       some(level, "_revivePoints", revivePoints);
       var finish = Placeholders.child("Finish", root.transform);
-      finish.tag = unity_setting_handles.Tags.Finish;
+      finish.tag = Tags.Finish;
       finish.transform.position = new Vector3(finishDistance, 0);
       finish.AddComponent<BoxCollider2D>().isTrigger = true;
       root.SetActive(true);

@@ -1,6 +1,8 @@
 using Assets.Code;
 using Assets.Code.Cars;
+using Assets.Code.Cars.Customizable;
 using Assets.Code.Cars.Projectiles;
+using Assets.Code.CarVisuals;
 using Assets.Code.Screens.PlayUI;
 using Assets.Code.Utils;
 using Spine.Unity;
@@ -117,6 +119,40 @@ namespace Game.Tests.Play {
           Assert.Equal(Vector2.zero, car.body.velocity);
           break;
       }
+    }
+  
+    // Job 32: the car's sprites ride on its body with its body part spawned in place; the drawn wheel follows the
+    // physics wheel and turns with it (and stays at its place in the car while a level script locks the wheels); the
+    // body part's animation follows the car's speed
+    [Fact]
+    public void theCarsPartsAreSpawnedOnItAndFollowItsWheelsAndSpeed() {
+      startLevel(setUp: () => {
+        var animation = bodyAnimation<CarAnimationWithAnimator>();
+        animation.animatorSpeedType = CarSprites.AnimatorSpeedType.BodyVelocityX;
+        animation.animatorSpeedRatio = 2;
+        Host.Scene.some(carSprites, "leftWheelOpt", Host.Scene.prefab(typeof(Transform), "wheel", carSprites.transform).gameObject);
+      });
+      var sprites = car.maybePlayerCar.get.sprites;
+      Assert.Same(car.body.transform, sprites.transform.parent);
+      Assert.NotNull(sprites.GetComponentInChildren<CarPartSprites>());
+
+      var wheel = ((BaseCarWithWheels) car).leftWheel.transform;
+      var drawn = sprites.leftWheelSprite.get.transform;
+      var inCar = drawn.localPosition;
+      wheel.position = new Vector3(3, 1);
+      wheel.rotation = Quaternion.Euler(0, 0, 90);
+      game.frames(1);
+      near(new Vector3(3, 1), drawn.position);
+      near(90, drawn.eulerAngles.z);
+      new GameObject("level script").AddComponent<CarFunctions>().lockWheelPositions(true);
+      wheel.position = new Vector3(9, 9);
+      game.frames(1);
+      near(inCar, drawn.localPosition);
+
+      car.body.velocity = new Vector2(5, 0);
+      game.frames(1);
+      var animator = car.GetComponentInChildren<CarAnimationWithAnimator>().animator;
+      Assert.Equal(10f, get<System.Collections.Generic.Dictionary<string, float>>(animator, "floats")["speed"]);
     }
   }
 }

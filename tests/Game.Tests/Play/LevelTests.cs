@@ -1,5 +1,6 @@
 using Assets.Code;
 using Assets.Code.Screens;
+using Assets.modules.code_events_fkr.Triggers;
 using Assets.MiniScripts.PlayerCarEffects;
 using Code.Cars.events;
 using com.beltelor.LORVARELGame.Configuration;
@@ -65,6 +66,41 @@ namespace Game.Tests.Play {
       game.frames(50);
       Assert.Equal("LevelFinished", game.screen);
       Assert.Equal("False", events("level_finished")[0]["won"]);
+    }
+  
+    // Job 38: a level's trigger calls the car functions once the car's body enters it (nothing else sets it off):
+    // the controls go off and the camera stops following; the next one gives them back
+    [Fact]
+    public void aLevelsTriggersCallTheCarFunctionsWhenTheCarEntersThem() {
+      startLevel();
+      UnityEventOnTrigger trigger(bool on) {
+        var go = inactive("trigger");
+        var functions = go.AddComponent<CarFunctions>();
+        var e = new UnityEvent();
+        e.AddListener(() => functions.setControlsActive(on));
+        e.AddListener(() => functions.setCameraMove(on));
+        var t = add<UnityEventOnTrigger>(go, ("unityEvent", e));
+        go.SetActive(true);
+        return t;
+      }
+      var joint = car.body.GetComponent<WheelJoint2D>();
+      var camera = game.loader.GetComponent<Main>().mainCamera.transform;
+      var stop = trigger(false);
+      stop.SendMessage("OnTriggerEnter2D", collider("rock"));
+      stop.SendMessage("OnTriggerEnter2D", ((BaseCarWithWheels) car).leftWheel.GetComponent<Collider2D>());
+      hold("goZone", 3);
+      Assert.True(joint.motor.motorSpeed < 0);
+
+      stop.SendMessage("OnTriggerEnter2D", car.body.GetComponent<Collider2D>());
+      car.body.transform.position = new Vector3(30, 0);
+      var at = camera.position;
+      hold("goZone", 3);
+      Assert.Equal(0, joint.motor.motorSpeed);
+      Assert.Equal(at, camera.position);
+
+      trigger(true).SendMessage("OnTriggerEnter2D", car.body.GetComponent<Collider2D>());
+      hold("goZone", 3);
+      Assert.True(joint.motor.motorSpeed < 0 && camera.position.x > 30, $"{camera.position}");
     }
   }
 }
