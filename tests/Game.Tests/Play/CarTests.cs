@@ -154,5 +154,25 @@ namespace Game.Tests.Play {
       var animator = car.GetComponentInChildren<CarAnimationWithAnimator>().animator;
       Assert.Equal(10f, get<System.Collections.Generic.Dictionary<string, float>>(animator, "floats")["speed"]);
     }
+  
+    // Job 34: the car's engine sound loops the world's drive clip from the start; its pitch rises with the speed
+    // while go is held and falls back when it is let go
+    [Fact]
+    public void theEngineSoundFollowsTheDrive() {
+      startLevel();
+      var engine = car.GetComponent<AudioSource>();
+      Assert.True(engine.isPlaying && engine.loop);
+      Assert.Same(game.loader.GetComponent<Main>().defaultCarDriveAudio.audioClip, engine.clip);
+      near(0.8f, engine.pitch);
+      game.press(playUI + "goZone");
+      game.frames(2);
+      car.body.velocity = new Vector2(10, 0);
+      game.frames(1);
+      near(0.8f + car.body.velocity.magnitude * 0.05f, engine.pitch);
+      Assert.True(engine.pitch > 1.3f);
+      Mouse.release();
+      game.frames(3);
+      near(0.8f, engine.pitch);
+    }
   }
 }
