@@ -50,6 +50,10 @@ namespace Host {
       foreach (var world in data.worlds)
         if (world.carSelectScreenPrefab is CarSelectScreen carSelect)
           placeholders.clickable(get<CarButton>(carSelect, "buttonPrefab").gameObject);
+      foreach (var world in data.worlds) // the finish screen's buttons are in the group that shows them
+        if (world.finishScreenPrefab is LevelFinishedScreenBase finish)
+          foreach (var button in new[] { "_home", "_restart", "_next", "_levelSelect", "_carSelect" })
+            get<Component>(finish, button).transform.SetParent(get<GameObject>(finish, "_buttons").transform, true);
       foreach (var world in data.worlds)
         foreach (var panel in world.levelSelectScreenPrefab.GetComponentsInChildren<LevelSelectPanelBase>(true)) {
           var buttons = get<Transform>(panel, "_buttonsParent"); // the level buttons in a row

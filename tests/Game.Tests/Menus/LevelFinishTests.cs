@@ -1,0 +1,67 @@
+using Assets.Code.Screens;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Menus {
+  /// <summary>Jobs 19, 18 and 9: a level driven to its finish ends on the world's level-finished screen (with coins and
+  /// a prize box in the kids racer, plain in the pony game), whose buttons lead on; the next level opens on the level
+  /// select, also after a restart.</summary>
+  public class LevelFinishTests : MenuTest {
+    const string finish = S + "_finishScreenPrefab(Clone)/";
+
+    void finishLevel() {
+      var car = PlayScreen.instance.get.car.body;
+      var line = GameObject.Find("Level/Finish");
+      car.transform.position = line.transform.position; // driven there
+      game.frames(2);
+      car.SendMessage("OnTriggerEnter2D", line.GetComponent<Collider2D>());
+      game.frames(300);
+      Assert.Equal("LevelFinished", game.screen);
+    }
+
+    [Fact]
+    public void aLevelWonGivesCoinsFromItsPrizeBoxAndOpensTheNextLevelForGood() {
+      start();
+      gotoWorldSelect();
+      playFirstLevel();
+      finishLevel();
+      var coins = PlayerPrefs.GetInt("currency-total");
+      Assert.True(coins > 75, $"{coins}"); // the daily reward's and the level's
+      Assert.False(shown(finish + "_buttons/_next")); // the box first
+      click(finish + "winningsBox/coinsToClick/next", 300);
+      click(finish + "_buttons/_next", 100);
+      Assert.Equal("Play", game.screen);
+      Assert.Equal("world1 Level 2", events("level_started")[1]["level"]);
+
+      start();
+      gotoWorldSelect();
+      clickWorld(0);
+      click(carSelect + "carousel/gridPrefab(Clone)/buttonPrefab(Clone)");
+      click(levels, 1, frames: 100);
+      Assert.Equal("Play", game.screen);
+    }
+
+    [Fact]
+    public void theLevelSelectKeepsALevelLockedUntilTheOneBeforeIsWon() {
+      start();
+      gotoWorldSelect();
+      clickWorld(0);
+      click(carSelect + "carousel/gridPrefab(Clone)/buttonPrefab(Clone)");
+      click(levels, 1, frames: 100);
+      Assert.Equal("LevelSelect", game.screen);
+    }
+
+    [Fact]
+    public void aPonyLevelEndsOnThePlainFinishScreenWhoseHomeLeadsToTheStart() {
+      start("pony");
+      click("start/_start");
+      Assert.True(game.click("ponyScreenPrefab(Clone)/play"));
+      game.frames(20);
+      click(levels, 0, frames: 100);
+      finishLevel();
+      Assert.Equal("True", events("level_finished")[0]["won"]);
+      click(finish + "_buttons/_home", 50);
+      Assert.Equal("Start", game.screen);
+    }
+  }
+}
