@@ -5,7 +5,13 @@ using Assets.Code.Screens.Forwarded;
 using Assets.Code.Screens.ScreenElements;
 using Assets.Code.UI;
 using com.beltelor.LORVARELGame.Purchases;
+using System.Collections.Generic;
+using System.Linq;
 using Assets.Code.Cars;
+using Assets.Code.Currency;
+using Assets.Code.Screens.Lottery;
+using com.beltelor.LORVARELGame.Purchases.sweet_pricing;
+using com.beltelor.TLPLib.Functional;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -40,6 +46,7 @@ namespace Host {
         set(music, "_isSome", true);
         set(music, "_value", AudioClip.Create("music " + world.prefix, 44100 * 60, 2, 44100, false));
       }
+      if (data is DataForGameTypeFKR fkr) shop(fkr.currencyModule, placeholders);
       var gate = get<ParentalGateScreen>(main.screens, "parentalGate"); // the answers in a row
       placeholders.spot(get<GameObject>(gate, "grid").transform);
       get<GameObject>(gate, "grid").AddComponent<Row>();
@@ -61,6 +68,26 @@ namespace Host {
           buttons.gameObject.AddComponent<Row>();
           placeholders.clickable(get<LevelButtonBase>(panel, "_buttonPrefab").gameObject);
         }
+    }
+
+    /// <summary>The coin shop's two packs (and the dialog's buttons for them), the lottery's three boxes, the coins
+    /// view's and the lottery button's clicks.</summary>
+    static void shop(CurrencyModule currency, Placeholders placeholders) {
+      get<List<VirtualCurrencyIAP>>(currency, "_buyCoins").AddRange(new[] {
+        new VirtualCurrencyIAP(new IAPListing { title = "1000 coins" }, new Price(99), "coins_1000", Option<SweetPricingGroup>.None, 1000),
+        new VirtualCurrencyIAP(new IAPListing { title = "5000 coins" }, new Price(399), "coins_5000", Option<SweetPricingGroup>.None, 5000)
+      });
+      var dialog = currency.buyCoinsDialog.prefab;
+      set(dialog, "_coinPacks", new[] { 0, 1 }.Select(_ =>
+        (BuyCoinsDialogBinding.CoinPackButton) placeholders.blank(null, typeof(BuyCoinsDialogBinding.CoinPackButton), dialog.transform, depth)
+      ).ToArray());
+      var lottery = currency.lotteryScreen.prefab;
+      set(lottery, "_boxes", new[] { 1, 2, 3 }.Select(n => {
+        var box = (LotteryBoxBinding) prefab(typeof(LotteryBoxBinding), "box" + n, lottery.transform);
+        placeholders.clickable(box.box);
+        return box;
+      }).ToArray());
+      placeholders.clickable(currency.lotteryButton.prefab.gameObject);
     }
 
     /// <summary>A car like the first one (its looks and assets), another one to unlock.</summary>

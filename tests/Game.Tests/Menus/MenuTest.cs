@@ -52,6 +52,13 @@ namespace Game.Tests.Menus {
       game.frames(frames);
     }
 
+    /// <summary>Clicks the shown object of the type (a screen cloned from its prefab), or its part at the sub-path.</summary>
+    protected void click<T>(string sub = null, int frames = 2) where T : Component {
+      var t = UnityEngine.Object.FindObjectOfType<T>().transform;
+      Assert.True(game.click((sub == null ? t : t.Find(sub)).gameObject), $"{typeof(T).Name} {sub}");
+      game.frames(frames);
+    }
+
     /// <summary>Whether the object at the path is shown (active in the scene).</summary>
     protected static bool shown(string path) => GameObject.Find(path.StartsWith("Main/") ? path : S + path) != null;
 

@@ -1,0 +1,64 @@
+using System.Linq;
+using Assets.Code.Currency;
+using Assets.Code.Screens.Coins;
+using Assets.Code.Screens.Lottery;
+using com.beltelor.LORVARELGame.tlpiab;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Menus {
+  /// <summary>Jobs 20 and 7: the surprise box bought with coins on the car select opens in the lottery and gives a car
+  /// still locked; another box costs more coins than the player has; coin packs bought in the store.</summary>
+  public class ShopTests : MenuTest {
+    /// <summary>The second world's car select (the player has it), its free car taken: one car is left to win.</summary>
+    void secondWorldsCars() {
+      gotoWorldSelect();
+      clickWorld(1);
+      game.frames(100);
+      click(carSelect + "carousel/carUnlockPrefab(Clone)/_unlock", 150);
+    }
+
+    [Fact]
+    public void aBoxBoughtWithCoinsGivesALockedCarAndAnotherBoxNeedsMoreCoins() {
+      PlayerPrefs.SetInt("currency-total", 600);
+      PlayerPrefs.SetInt("permanent|world2", 1);
+      start();
+      secondWorldsCars();
+      click<BuyBoxButton>();
+      Assert.Equal("BuyBox", game.screen);
+      game.frames(60);
+      click<BuySupriseBoxBinding>("buyBoxButton");
+      Assert.Equal("Lottery", game.screen);
+      Assert.Equal(600 + 75 - 500, PlayerPrefs.GetInt("currency-total")); // with the day's reward
+      click<LotteryScreen>("box1/box", 100);
+      Assert.NotNull(Object.FindObjectOfType<CarButtonLottery>());
+      Assert.Equal(2, PlayerPrefs.GetInt("car-permanent|car2.2") + PlayerPrefs.GetInt("car-permanent|car2.3"));
+      click<LotteryScreen>("box2/box");
+      Assert.Equal("Not enough coins.", dialogText);
+    }
+
+    [Fact]
+    public void aCoinPackIsRefusedUnpaidAndAddsItsCoinsOncePaid() {
+      start(phone: true);
+      gotoWorldSelect();
+      clickWorld(0);
+      click<GameCoinsView>("_buyCoins");
+      Assert.Equal("BuyCoins", game.screen);
+      var pack = get<BuyCoinsDialogBinding.CoinPackButton[]>(Object.FindObjectOfType<BuyCoinsDialogBinding>(), "_coinPacks")[0];
+      Assert.Equal("1000", pack.amount.text);
+      game.frames(30);
+      game.click(pack.button.gameObject);
+      gate();
+      Assert.StartsWith("Purchase failed", dialogText);
+      dialog("Close");
+      Assert.Equal(75, PlayerPrefs.GetInt("currency-total"));
+
+      StoreAccount.approvePayment("coins_1000");
+      game.click(pack.button.gameObject);
+      gate();
+      Assert.Equal(1075, PlayerPrefs.GetInt("currency-total"));
+      game.frames(250);
+      Assert.Equal("CarSelect", game.screen);
+    }
+  }
+}
