@@ -5,6 +5,7 @@ using Assets.Code.Screens.Forwarded;
 using Assets.Code.Screens.ScreenElements;
 using Assets.Code.UI;
 using com.beltelor.LORVARELGame.Purchases;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Code.Cars;
@@ -47,6 +48,17 @@ namespace Host {
         set(music, "_value", AudioClip.Create("music " + world.prefix, 44100 * 60, 2, 44100, false));
       }
       if (data is DataForGameTypeFKR fkr) shop(fkr.currencyModule, placeholders);
+      if (data is DataForGameTypePony pony) { // the dress-up's tab has four items in one colour; its items in a row
+        var screen = pony.ponyScreenPrefab;
+        screen.colorTabData.Add(new PonyCustomizeScreen.ColorTabData());
+        var items = get<List<PonyCustomizeScreen.ItemData>>(get<IList>(screen, "tabsData")[0], "items");
+        items.AddRange(new[] { 1, 2, 3, 4 }.Select(n => new PonyCustomizeScreen.ItemData {
+          name = "bow" + n, additionalNames = new string[0], atlasRegion = ""
+        }));
+        placeholders.spot(screen.itemsPanel);
+        screen.itemsPanel.gameObject.AddComponent<Row>();
+        placeholders.clickable(screen.itemButtonPrefab.gameObject);
+      }
       var gate = get<ParentalGateScreen>(main.screens, "parentalGate"); // the answers in a row
       placeholders.spot(get<GameObject>(gate, "grid").transform);
       get<GameObject>(gate, "grid").AddComponent<Row>();
