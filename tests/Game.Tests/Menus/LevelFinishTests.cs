@@ -1,4 +1,3 @@
-using Assets.Code.Screens;
 using UnityEngine;
 using Xunit;
 
@@ -8,16 +7,6 @@ namespace Game.Tests.Menus {
   /// select, also after a restart.</summary>
   public class LevelFinishTests : MenuTest {
     const string finish = S + "_finishScreenPrefab(Clone)/";
-
-    void finishLevel() {
-      var car = PlayScreen.instance.get.car.body;
-      var line = GameObject.Find("Level/Finish");
-      car.transform.position = line.transform.position; // driven there
-      game.frames(2);
-      car.SendMessage("OnTriggerEnter2D", line.GetComponent<Collider2D>());
-      game.frames(300);
-      Assert.Equal("LevelFinished", game.screen);
-    }
 
     [Fact]
     public void aLevelWonGivesCoinsFromItsPrizeBoxAndOpensTheNextLevelForGood() {

@@ -116,6 +116,17 @@ namespace Game.Tests.Menus {
       Assert.Equal("Start", game.screen);
     }
 
+    /// <summary>The car crosses the level's finish line.</summary>
+    protected void finishLevel() {
+      var car = Assets.Code.Screens.PlayScreen.instance.get.car.body;
+      var line = GameObject.Find("Level/Finish");
+      car.transform.position = line.transform.position; // driven there
+      game.frames(2);
+      car.SendMessage("OnTriggerEnter2D", line.GetComponent<Collider2D>());
+      game.frames(300);
+      Assert.Equal("LevelFinished", game.screen);
+    }
+
     protected void gotoWorldSelect() {
       click("start/_start");
       if (game.screen == "DailyReward") click("_prefab(Clone)/collect", 200);
