@@ -59,6 +59,9 @@ namespace Host {
 
       vehicle(world, typeof(MinecraftCar), typeof(MinecraftPlayUI));
       var ui = (MinecraftPlayUI) world.playUIPrefab;
+      var carBody = world.carPhysics.body.gameObject; // the car's body takes up most of its cell
+      carBody.layer = (int) unity_setting_handles.Layers.Body;
+      carBody.AddComponent<BoxCollider2D>().size = new Vector2(4, 2);
       var all = ScriptableObject.CreateInstance<AllBlockTypes>();
       set(all, "_blockTypes", new List<BlockType>(blockTypes.Values).ToArray());
       set(ui, "allBlockTypes", all);
@@ -243,7 +246,10 @@ namespace Host {
       some(level, "_miningTutorial", mining);
       var shop = Placeholders.child("shopTutorial", root.transform).AddComponent<ShopTutorialTrigger>();
       set(shop, "_itemToIntroduce", Consumables.Type.Rocket);
+      shop.transform.position = BlockGridData.gridToWorldPos(shopTutorialPlace); // the camera looks at its spot meanwhile
       set(shop, "_cameraTarget", shop.transform);
+      set(shop, "_cameraChaseDuration", 0.5f);
+      set(shop, "_cameraZoom", -28.3f);
       set(shop, "_blockPlacingTutorial", placingTutorial("placingTutorial", shopTutorialPlace, shop.transform));
       set(shop, "_triggerEnter2DForwarder", trigger(shop.transform));
       some(level, "_shopTutorial", shop);

@@ -1,3 +1,4 @@
+using Assets.Code.Utils;
 using Code.Blocks;
 using com.beltelor.TLPLib.Data;
 using UnityEngine;
@@ -180,6 +181,67 @@ namespace Game.Tests.Blocks {
       near(grey(0), colour(-3, -1)); // 16 away from the car
       near(grey(0.5f), colour(0, -1), 0.01f); // the car's light: 5 away of its 10
       near(grey(1 - Mathf.Sqrt(50) / 10), colour(7, -1), 0.01f); // the torch's: 7.07 away of its 10
+    }
+  
+
+    [Fact]
+    public void job48_theMiningTutorialLetsOnlyItsBlockBeMinedThenOnlyItsPlaceBeBuiltOn() {
+      begin(Shovel);
+      var tutorial = Object.FindObjectOfType<BlockMiningTutorial>();
+      enter(get<TriggerEnter2D>(tutorial, "_triggerEnter2DForwarder"));
+      var (mine, place) = (pointer(tutorial), pointer(tutorial.GetComponentInChildren<BlockPlacingTutorial>()));
+      Assert.True(mine.activeSelf);
+      hold(2, -1, 1.1f);
+      Assert.Equal("dirt", typeAt(2, -1));
+      hold(1, -1, 1.1f);
+      Assert.Null(typeAt(1, -1));
+      Assert.False(mine.activeSelf);
+
+      click(toggle);
+      Assert.True(place.activeSelf);
+      hold(3, 2);
+      Assert.Null(typeAt(3, 2));
+      hold(1, 1);
+      Assert.Equal("dirt", typeAt(1, 1));
+      Assert.False(place.activeSelf);
+    }
+
+    [Fact]
+    public void job48_theShopTutorialLeadsToTheShopGivesARocketFreeAndHasItPlacedOnItsSpot() {
+      begin();
+      var tutorial = Object.FindObjectOfType<ShopTutorialTrigger>();
+      enter(get<TriggerEnter2D>(tutorial, "_triggerEnter2DForwarder"));
+      Assert.True(get<GameObject>(ui, "pauseHand").activeSelf);
+      click(pause);
+      Assert.True(get<GameObject>(shop, "tutorialItemHand").activeSelf);
+      tapTile(tool: false, 6);
+      Assert.Equal("<size=50>Free</size>", get<Text>(shop, "purchasePrice").text);
+      var before = coins;
+      tapShop("purchaseClickForwarder");
+      Assert.Equal(before, coins);
+      Assert.Equal(new[] { "1" }, counts);
+      seconds(1); // back in the level
+
+      tapSlot(slots[0]);
+      hold(3, 2);
+      Assert.Null(typeAt(3, 2));
+      hold(2, 1);
+      Assert.Equal("rocket", typeAt(2, 1));
+      Assert.False(get<GameObject>(ui, "inventoryHand").activeSelf);
+    }
+  
+
+    [Fact]
+    public void job49_thePortalOpensOnceTheGemIsMinedAndTheCarGoingInFinishesTheLevel() {
+      begin(Pickaxe);
+      var portal = Object.FindObjectOfType<MinecraftFinishBinding>().portal;
+      Assert.False(portal.activeSelf);
+
+      hold(3, -1, 1.1f);
+      Assert.True(portal.activeSelf);
+      meet(portal.GetComponent<Collider2D>());
+      game.frames(100);
+      Assert.Equal("LevelFinished", game.screen);
     }
   }
 }

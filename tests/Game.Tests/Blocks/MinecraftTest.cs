@@ -1,9 +1,12 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Assets.Code.Blocks;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Bindings;
+using Assets.Code.Screens.PlayUI;
 using Code.Blocks;
+using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Data;
 using Game.Tests.Play;
 using UnityEngine;
@@ -25,6 +28,9 @@ namespace Game.Tests.Blocks {
     protected void begin(int coins, params MiningTools.MiningTool[] tools) {
       PlayerPrefs.SetInt("currency-total", coins);
       MiningToolsTests.noTools();
+      // the game keeps whether the shop tutorial was done in a static too: a new player has not
+      ((LazyVal<PrefVal<bool>>) typeof(MinecraftPlayUI.Init.LoadingFinishedInit)
+        .GetField("shopTutorialFinished", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)).strict.value = false;
       foreach (var tool in tools) MiningTools.addItem(tool);
       startLevel(setUp: () => Host.Scene.minecraft(world));
       seconds(0.5f); // no mining in the first 0.3 s, as after a block is placed
@@ -86,6 +92,19 @@ namespace Game.Tests.Blocks {
       get<Transform>(shop, tool ? "toolsGridLayout" : "purchasablesGridLayout").GetChild(index).GetComponent<MinecraftUpgradeBinding>(),
       "_clickForwarder"
     ).gameObject);
+
+    /// <summary>The car drives into the tutorial's zone, as the physics engine tells it.</summary>
+    protected void enter(Component trigger) {
+      trigger.SendMessage("OnTriggerEnter2D", car.body.GetComponent<Collider2D>());
+      game.frames(1);
+    }
+
+    /// <summary>The pointer a tutorial shows over its first block or place.</summary>
+    protected static GameObject pointer(Component tutorial) => tutorial.transform.Find("pointer") != null
+      ? tutorial.transform.Find("pointer").gameObject
+      : tutorial.transform.Find("place/pointer").gameObject;
+
+    protected static MinecraftPlayUI ui => Object.FindObjectOfType<MinecraftPlayUI>();
 
     protected void tapShop(string button) => game.click(get<Component>(shop, button).gameObject);
     protected void resume() => pausePanel("_resume");
