@@ -5,11 +5,13 @@ using Assets.Code;
 using Assets.Code.Cars;
 using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.PlayUI;
+using Assets.Code.Endless;
 using Assets.Code.Utils;
 using Code.Blocks;
 using Code.Blocks.ConsumableItems;
 using Code.Blocks.MinecraftUpgradables;
 using Code.Blocks.tweens;
+using Code.LevelBlocks;
 using com.beltelor.TLPLib.Components.Forwarders;
 using com.beltelor.TLPLib.Tween.fun_tween.serialization.manager;
 using com.beltelor.TLPLib.Data;
@@ -286,6 +288,53 @@ namespace Host {
       var block = UnityEngine.Object.Instantiate(blockTypes[type].baseBlock, parent);
       block.transform.position = BlockGridData.gridToWorldPos(cell);
       return block;
+    }
+
+    /// <summary>Level 1 of a world of levels made of chunks: chunk A, then B 10 further on, then A again (a clone), each
+    /// a scene of its own under the world's data scene (the Level, with an endless background terrain).</summary>
+    public static readonly (string scene, Vector2 end, Vector2 offset)[] chunks = {
+      ("Assets/Levels/Chunks/chunk A.unity", new Vector2(50, 10), Vector2.zero),
+      ("Assets/Levels/Chunks/chunk B.unity", new Vector2(40, -5), new Vector2(10, 0)),
+      ("Assets/Levels/Chunks/chunk A.unity", new Vector2(50, 10), Vector2.zero)
+    };
+
+    /// <summary>Makes the world's levels of level chunks (both levels: those of <see cref="chunks"/>).</summary>
+    public static void chunkLevels(WorldBinding world) {
+      const string data = "Assets/Levels/Chunks/world chunks.unity";
+      WorldBinding.LevelFromBlocks.BlockData part((string scene, Vector2 end, Vector2 offset) chunk) {
+        var reference = new WorldBinding.LevelFromBlocks.LevelBlockBindingSceneRef(world);
+        set(reference, "_scenePath", chunk.scene);
+        SceneContents.put(chunk.scene, () => levelChunk(chunk.scene, chunk.end));
+        return new WorldBinding.LevelFromBlocks.BlockData(reference, chunk.offset);
+      }
+      var level = new WorldBinding.LevelFromBlocks(Array.ConvertAll(chunks, part));
+      var levels = new WorldBinding.LevelsFromBlocks { worldDataScene = new RuntimeSceneRef(world), levels = new[] { level, level } };
+      set(levels.worldDataScene, "_scenePath", data);
+      some(world, "_levelsFromBlocks", levels);
+      SceneContents.put(data, () => {
+        var root = new GameObject("Level");
+        root.SetActive(false);
+        levelPlaceholders.fill(root.AddComponent<Level>(), root.transform, depth);
+        var backgrounds = Placeholders.child("backgrounds", root.transform).AddComponent<BlockLevelBackgroundTerrains>();
+        var terrain = Placeholders.child("terrain", backgrounds.transform);
+        terrain.AddComponent<Ferr2D_Path>();
+        set(backgrounds, "backgroundTerrains", new[] { terrain.AddComponent<Ferr2DT_PathTerrain>() });
+        root.SetActive(true);
+      });
+    }
+
+    /// <summary>A level chunk's scene: its one root, the chunk, from its start at (0, 0) to its end, the car's spawn point
+    /// 5 in.</summary>
+    static void levelChunk(string scene, Vector2 end) {
+      var chunk = new GameObject(scene.Substring(scene.LastIndexOf('/') + 1).Replace(".unity", "")).AddComponent<LevelBlockBinding>();
+      Transform point(string name, Vector2 at) {
+        var t = Placeholders.child(name, chunk.transform).transform;
+        t.localPosition = at;
+        return t;
+      }
+      chunk.startPos = point("start", Vector2.zero);
+      chunk.endPos = point("end", end);
+      chunk.spawnPos = point("spawn", new Vector2(5, 2));
     }
   }
 }

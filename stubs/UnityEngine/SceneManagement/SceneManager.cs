@@ -48,7 +48,7 @@ namespace UnityEngine.SceneManagement {
         loaded.Clear();
         active = scene;
       }
-      loaded.Add((scene, sceneName));
+      loaded.Add((scene, StandIn.SceneContents.pathOf(scene.name) ?? sceneName));
       var build = StandIn.SceneContents.find(scene.name);
       if (build != null) { // its objects are made in it
         var wasActive = active;

@@ -504,7 +504,7 @@ namespace Assets.Code.Screens {
                     }
 
                     foreach (var levelPart in levelParts) {
-                        levelPart.gameObject.SetActive(true);
+                        levelPart.activate();
                     }
 
                     void updateLevelBottomY(float carPosX) {
