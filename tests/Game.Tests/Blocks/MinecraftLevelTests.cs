@@ -1,3 +1,5 @@
+using System.IO;
+using System.Linq;
 using Assets.Code.Utils;
 using Code.Blocks;
 using com.beltelor.TLPLib.Data;
@@ -41,6 +43,20 @@ namespace Game.Tests.Blocks {
       seconds(3);
       Assert.True(streamed > 0);
       Assert.Null(typeAt(3, 0)); // the black hole at (3, 1) took them all
+    }
+
+    [Fact]
+    public void aBlockPlacedOntoStoneOrTheCarIsNotPlacedAndOntoDirtTakesItsPlace() {
+      begin(Shovel);
+      hold(-1, 0, 1.1f);
+      click(toggle);
+      hold(-2, -1);
+      hold(0, 0);
+      Assert.Equal(new[] { "stone", null }, new[] { typeAt(-2, -1), typeAt(0, 0) });
+      Assert.Equal(new[] { "1" }, counts);
+      hold(2, -1);
+      Assert.Equal("sand", typeAt(2, -1));
+      Assert.Empty(slots);
     }
 
     [Fact]
@@ -149,6 +165,20 @@ namespace Game.Tests.Blocks {
       Assert.Equal(new[] { "1" }, counts);
     }
   
+
+    [Fact]
+    public void aSaveCutShortIsLeftAsideAndTheLevelStartsAsBuilt() {
+      begin(Shovel);
+      hold(1, -1, 1.1f);
+      click(pause);
+      pausePanel("_home", 50);
+      var save = Path.Combine(Application.persistentDataPath, "Minecraft-level-world1 Level 1.dat");
+      File.WriteAllBytes(save, File.ReadAllBytes(save).Take(20).ToArray());
+
+      gotoWorldSelect();
+      playFirstLevel();
+      Assert.Equal("dirt", typeAt(1, -1));
+    }
 
     [Fact]
     public void job46_atNightfallCreaturesComeOverTheGroundAndAtDaybreakTheirSpawnerLetsThemGo() {
