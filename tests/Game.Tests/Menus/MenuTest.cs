@@ -52,6 +52,13 @@ namespace Game.Tests.Menus {
       game.frames(frames);
     }
 
+    /// <summary>Clicks the shown object of the type (a screen cloned from its prefab), or its part at the sub-path.</summary>
+    protected void click<T>(string sub = null, int frames = 2) where T : Component {
+      var t = UnityEngine.Object.FindObjectOfType<T>().transform;
+      Assert.True(game.click((sub == null ? t : t.Find(sub)).gameObject), $"{typeof(T).Name} {sub}");
+      game.frames(frames);
+    }
+
     /// <summary>Whether the object at the path is shown (active in the scene).</summary>
     protected static bool shown(string path) => GameObject.Find(path.StartsWith("Main/") ? path : S + path) != null;
 
@@ -107,6 +114,17 @@ namespace Game.Tests.Menus {
       click(playUI + "_pauseButton", 20);
       click(playUI + "_prefab(Clone)/_home", 50);
       Assert.Equal("Start", game.screen);
+    }
+
+    /// <summary>The car crosses the level's finish line.</summary>
+    protected void finishLevel() {
+      var car = Assets.Code.Screens.PlayScreen.instance.get.car.body;
+      var line = GameObject.Find("Level/Finish");
+      car.transform.position = line.transform.position; // driven there
+      game.frames(2);
+      car.SendMessage("OnTriggerEnter2D", line.GetComponent<Collider2D>());
+      game.frames(300);
+      Assert.Equal("LevelFinished", game.screen);
     }
 
     protected void gotoWorldSelect() {
