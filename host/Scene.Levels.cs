@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Assets.Code;
 using Assets.Code.Cars;
 using Assets.Code.Cars.assets;
@@ -66,6 +67,13 @@ namespace Host {
       set(option, "_value", value);
       set(option, "_isSome", true);
       set(owner, field, option);
+    }
+
+    /// <summary>Adds a world to the game data, made as the others are (before the game starts).</summary>
+    public static WorldBinding addWorld(DataForGameType data) {
+      var added = world(data.worlds.Length + 1, data.transform, levelPlaceholders);
+      data.worlds = data.worlds.Append(added).ToArray();
+      return added;
     }
 
     /// <summary>Gives the world a car physics prefab of the car type and a play UI of the play UI type.</summary>

@@ -37,13 +37,14 @@ namespace Game.Tests.Menus {
     }
 
     /// <summary>Starts the game (again, over what the last run saved): a returning player unless first, on an
-    /// Android phone (billing and ads) when phone.</summary>
-    protected void start(string flavor = "fkrs", bool phone = false, bool first = false) {
+    /// Android phone (billing and ads) when phone; built may change what the host built before the game starts.</summary>
+    protected void start(string flavor = "fkrs", bool phone = false, bool first = false, Action built = null) {
       if (game != null) EngineLoop.reset(); // quitting: the saved data stays
       Environment.SetEnvironmentVariable("KIDSRACER_FLAVOR", flavor);
       if (phone) EngineLoop.platform = RuntimePlatform.Android;
       if (!first && PlayerPrefs.GetInt("game-sessions", 0) == 0) PlayerPrefs.SetInt("game-sessions", 1);
       game = new Host.Game(FKRsGeneratedBuildInfo.flavor);
+      built?.Invoke(); // what the scene holds changed before the game starts
       Assert.True(game.runUntilStarted());
     }
 

@@ -14,7 +14,8 @@ using Xunit;
 namespace Game.Tests.Play {
   /// <summary>
   /// A level started as the game starts it: the host's scene and loader, the world select, the first world's car and
-  /// its first level picked on the level select; setUp may first change what the host built (the world's vehicle).
+  /// its first level picked on the level select; setUp may first change what the host built (the world's vehicle)
+  /// before the game starts.
   /// </summary>
   public abstract class PlayTest : MenuTest {
     protected PlayScreen.Init.LevelInit play => PlayScreen.instance.get;
@@ -22,8 +23,7 @@ namespace Game.Tests.Play {
     protected WorldBinding world => game.loader.GetComponent<Main>().gameData.worlds[0];
 
     protected void startLevel(string flavor = "fkrs", Action setUp = null, bool phone = false) {
-      start(flavor, phone);
-      setUp?.Invoke();
+      start(flavor, phone, built: setUp);
       if (flavor == "pony") { // the pony's dress-up leads to the levels
         click("start/_start");
         Assert.True(game.click("ponyScreenPrefab(Clone)/play"));
