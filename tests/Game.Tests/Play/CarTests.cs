@@ -40,6 +40,8 @@ namespace Game.Tests.Play {
       Assert.Equal((1, 1), (wheeled.backflips.value, wheeled.frontflips.value));
 
       onGround();
+      turn(90, 180, 270, 0); // not in the air: no flip
+      Assert.Equal(1, wheeled.backflips.value);
       game.frames(60);
       Assert.Equal(0, wheeled.wheelies.value);
       game.frames(30);

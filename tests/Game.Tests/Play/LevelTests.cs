@@ -1,3 +1,4 @@
+using System.Linq;
 using Assets.Code;
 using Assets.Code.Screens;
 using Assets.modules.code_events_fkr.Triggers;
@@ -28,9 +29,28 @@ namespace Game.Tests.Play {
       var camera = game.loader.GetComponent<Main>().mainCamera.transform.position;
       Assert.True(camera.x > 50, $"{camera}");
 
-      meet(GameObject.Find("Level/Finish").GetComponent<Collider2D>());
+      var finish = GameObject.Find("Level/Finish").GetComponent<Collider2D>();
+      meet(finish);
+      game.frames(5);
+      meet(finish); // crossed again before the level ends: counted once
       game.frames(50);
       Assert.Equal("LevelFinished", game.screen);
+      Assert.Equal(new[] { "True" }, events("level_finished").Select(e => e["won"]));
+    }
+
+    // A boost pad the car's body meets raises its top speed by the pad's multiplier for the pad's time, once
+    [Fact]
+    public void aBoostPadRaisesTheCarsTopSpeedForItsTimeOnce() {
+      startLevel();
+      var pad = new GameObject("boost").AddComponent<CarBoostOnTrigger>();
+      pad.speedMultiplier = 2;
+      pad.boostDuration = 1;
+      pad.SendMessage("OnTriggerEnter2D", car.body.GetComponent<Collider2D>());
+      Assert.Equal(2 * car.maxSpeed, car.calculatedMaxSpeed);
+      game.frames(51);
+      Assert.Equal(car.maxSpeed, car.calculatedMaxSpeed);
+      pad.SendMessage("OnTriggerEnter2D", car.body.GetComponent<Collider2D>());
+      Assert.Equal(car.maxSpeed, car.calculatedMaxSpeed);
     }
   
     // Job 37: the car's HP, lost through a level's script, reaches its effects; at no HP it is lost and a watched
