@@ -33,6 +33,9 @@ namespace Game.Tests.Menus {
 
     public override void Dispose() {
       Environment.SetEnvironmentVariable("KIDSRACER_FLAVOR", null);
+      // a level still played ends with the test, as when the player leaves it (the play screen is a static, which
+      // the next game's level scripts would find)
+      foreach (var level in Assets.Code.Screens.PlayScreen.instance) level.Dispose();
       base.Dispose();
     }
 
