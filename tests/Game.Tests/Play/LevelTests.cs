@@ -38,6 +38,15 @@ namespace Game.Tests.Play {
       Assert.Equal(new[] { "True" }, events("level_finished").Select(e => e["won"]));
     }
 
+    // A first session's play on the start screen goes straight into the first world's first level, with its first car
+    [Fact]
+    public void aFirstSessionsPlayGoesStraightIntoTheFirstLevel() {
+      start(first: true);
+      click("start/_start", 20);
+      Assert.Equal("Play", game.screen);
+      Assert.Equal("world1 Level 1", events("level_started")[0]["level"]);
+    }
+
     // A boost pad the car's body meets raises its top speed by the pad's multiplier for the pad's time, once
     [Fact]
     public void aBoostPadRaisesTheCarsTopSpeedForItsTimeOnce() {
