@@ -12,6 +12,9 @@ namespace UnityEngine {
     public static void LogException(Exception exception) => write("Exception", exception);
     public static void LogException(Exception exception, Object context) => write("Exception", exception);
 
+    /// <summary>Whether the game is a development build: the stand-in's EngineLoop.developmentBuild.</summary>
+    public static bool isDebugBuild => StandIn.EngineLoop.developmentBuild;
+
     /// <summary>Draws nothing: there is no scene view.</summary>
     public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0) { }

@@ -30,6 +30,11 @@ namespace UnityEngine.StandIn {
     /// may make it a phone. Reset to Linux with the scene.</summary>
     public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
 
+    /// <summary>The game is a development build (`Debug.isDebugBuild`): the KIDSRACER_DEVELOPMENT setting ("1"), which
+    /// a test may change; back to the setting with the scene.</summary>
+    public static bool developmentBuild = developmentSetting;
+    static bool developmentSetting => Environment.GetEnvironmentVariable("KIDSRACER_DEVELOPMENT") == "1";
+
     /// <summary>The game asked to quit (Application.Quit). Cleared with the scene.</summary>
     public static bool quitRequested;
 
@@ -75,6 +80,7 @@ namespace UnityEngine.StandIn {
       Mouse.reset();
       Accelerometer.acceleration = new Vector3(0, 0, -1);
       platform = RuntimePlatform.LinuxPlayer;
+      developmentBuild = developmentSetting;
       quitRequested = false;
       Physics2D.gravity = new Vector2(0, -9.81f);
       onReset?.Invoke();

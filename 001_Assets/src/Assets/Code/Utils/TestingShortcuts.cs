@@ -3,12 +3,13 @@ using UnityEngine;
 
 namespace Assets.Code.Utils {
   /// <summary>
-  /// The developers' shortcuts (auto-drive, finish, lose, quicker unlocks...), on only in the editor.
+  /// The developers' shortcuts (auto-drive, finish, lose, quicker unlocks...), on in the editor and in development
+  /// builds.
   /// </summary>
   public static class TestingShortcuts {
     public static bool enabled { get; private set; }
 
-    public static void init() => enabled = Application.isEditor;
+    public static void init() => enabled = Application.isEditor || Debug.isDebugBuild;
 
     /// <summary>Shows or hides the play screen's HUD.</summary>
     public static bool playUiEnabled {

@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests.Menus {
+  /// <summary>Job 60: Main's developer tools, in a development build only: F12 saves a screenshot into the game's data
+  /// folder, F finishes the level being played.</summary>
+  public class DevToolsTests : MenuTest {
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void aDevelopmentBuildTakesScreenshotsAndFinishesLevelsByKeys(bool development) {
+      EngineLoop.developmentBuild = development;
+      start();
+      Keyboard.press(KeyCode.F12);
+      game.frames(2);
+      Assert.Equal(development ? 1 : 0, Screenshots.all.FindAll(f => f.StartsWith(Application.persistentDataPath)).Count);
+      gotoWorldSelect();
+      playFirstLevel();
+      Keyboard.press(KeyCode.F);
+      game.frames(300);
+      Assert.Equal(development ? "LevelFinished" : "Play", game.screen);
+    }
+  }
+}
