@@ -79,6 +79,7 @@ namespace Host {
       set(drillData, "_amountOfBlocksToDestroyInItsWay", 2u);
       set(drillData, "_timeToWaitBeforeEachBlock", new Duration(200));
       set(drillData.purchasable, "_purchasePrice", 20);
+      set(get<UpgradableRocket>(ui, "rocket").initialValue.purchasable, "_purchasePrice", 30);
       var crafting = ScriptableObject.CreateInstance<BlocksCraftingTable>();
       var recipe = new BlocksCraftingTable.CraftingType((BlockTypeCraftable) wood, (BlockTypeCraftable) stone, torch, new UnityOptionParticleSystem());
       set(crafting, "_crafting", new[] { recipe });
