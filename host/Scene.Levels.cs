@@ -5,6 +5,9 @@ using Assets.Code.Cars.assets;
 using Assets.Code.GameType;
 using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.PlayUI;
+using Spine;
+using Spine.Unity;
+using unity_setting_handles;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -35,9 +38,27 @@ namespace Host {
       }
     }
 
-    /// <summary>What the game data gives every level: the revive offer.</summary>
-    static void plays(GamePrefabs prefabs) =>
-      some(prefabs, "_revivePopupPrefab", prefab(typeof(RevivePopupBinding), "revivePopupPrefab", prefabs.transform));
+    /// <summary>What the game data gives every level: the revive offer; the advanced flavour's worlds drive its
+    /// motorbike with its play UI, the pony flavour's the pony.</summary>
+    static void plays(GameFlavor flavor, DataForGameType data) {
+      some(data.gamePrefabs, "_revivePopupPrefab", prefab(typeof(RevivePopupBinding), "revivePopupPrefab", data.gamePrefabs.transform));
+      foreach (var world in data.worlds)
+        if (flavor == GameFlavor.ADVANCED) vehicle(world, typeof(AdvancedCar), typeof(AdvancedPlayUI));
+        else if (flavor == GameFlavor.CRASH) { // the pony, whose skeleton runs, idles and jumps
+          vehicle(world, typeof(Car).Assembly.GetType("Assets.Code.PonyCar"), typeof(StandardPlayUI));
+          var names = new[] { "runAnimation", "idleAnimation", "jumpAnimation" };
+          foreach (var name in names) set(world.carPhysics, name, name);
+          animated(get<SkeletonAnimation>(world.carPhysics, "ponyAnimation"), names);
+        }
+    }
+
+    /// <summary>The skeleton's data gets the animations (each a second long); it plays the first.</summary>
+    public static void animated(SkeletonAnimation skeleton, params string[] animations) {
+      var data = new SkeletonData();
+      foreach (var a in animations) data.animations.Add(new Spine.Animation(a, 1));
+      skeleton.skeletonDataAsset.Initialize(data);
+      set(skeleton, "_animationName", animations[0]);
+    }
 
     /// <summary>Sets the owner's serialized option field (a UnityOption) to hold the value.</summary>
     public static void some(object owner, string field, object value) {
@@ -60,13 +81,17 @@ namespace Host {
       return c;
     }
 
-    /// <summary>A car's physics prefab: its body, centre of mass and parts blank placeholders; a car with wheels has
-    /// each wheel on a motored joint of its body.</summary>
+    /// <summary>A car's physics prefab: its body (a box on the body layer), centre of mass and parts blank
+    /// placeholders; a car with wheels has each wheel (a circle on the wheel layer) on a motored joint of its body.</summary>
     static BaseCar carPrefab(Type type, Transform parent) {
       var car = (BaseCar) prefab(type, "carPhysics", parent);
       set(car, "_canRevive", type == typeof(Car)); // a simple car
+      car.body.gameObject.layer = (int) Layers.Body;
+      car.body.gameObject.AddComponent<BoxCollider2D>();
       if (car is BaseCarWithWheels wheeled)
         foreach (var wheel in new[] { wheeled.leftWheel, wheeled.rightWheel }) {
+          wheel.gameObject.layer = (int) Layers.Wheel;
+          wheel.gameObject.AddComponent<CircleCollider2D>();
           var joint = car.body.gameObject.AddComponent<WheelJoint2D>();
           joint.connectedBody = wheel;
           joint.useMotor = true;
@@ -85,7 +110,7 @@ namespace Host {
       for (var x = 0f; x < finishDistance; x += finishDistance / 4) revivePoints.pathVerts.Add(new Vector2(x, 0));
       some(level, "_revivePoints", revivePoints);
       var finish = Placeholders.child("Finish", root.transform);
-      finish.tag = unity_setting_handles.Tags.Finish;
+      finish.tag = Tags.Finish;
       finish.transform.position = new Vector3(finishDistance, 0);
       finish.AddComponent<BoxCollider2D>().isTrigger = true;
       root.SetActive(true);

@@ -5,7 +5,16 @@ using Assets.Code.Screens.Forwarded;
 using Assets.Code.Screens.ScreenElements;
 using Assets.Code.UI;
 using com.beltelor.LORVARELGame.Purchases;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Code.Cars;
+using Assets.Code.Currency;
+using Assets.Code.Screens.Lottery;
+using com.beltelor.LORVARELGame.Purchases.sweet_pricing;
+using com.beltelor.TLPLib.Functional;
 using UnityEngine;
+using UnityEngine.StandIn;
 
 namespace Host {
   /// <summary>What the menu screens hold in Unity beyond blank placeholders: the images the game makes buttons of
@@ -19,6 +28,37 @@ namespace Host {
       set(get<SubscriptionPlan>(data.gameIAPs.subscriptionPlans, "_plan2"), "_googlePlayBillingPeriod",
         SubscriptionIAP.GooglePlay.BillingPeriod.Quarterly);
       data.gamePrefabs.dialogPrefab.gameObject.AddComponent<RectTransform>(); // a UI window, sized when shown
+      if (data is DataForGameTypeFKR) { // the second world has two cars more, locked: the car unlock slot offers them
+        var cars = Resources.Load<CarsGroup>("World Cars/world2");
+        var first = cars.cars[0];
+        set(cars, "_cars", new[] { first, lockedCar(first, 2), lockedCar(first, 3) });
+        set(data.worlds[1], "_unlockedCars", 1);
+      }
+      // The settings screen's notifications toggle (a script placed in the screen, which no field names).
+      var toggle = Placeholders.child("notifications", get<SettingsScreen>(main.screens, "settings").transform);
+      var notifications = toggle.AddComponent(typeof(Main).Assembly.GetType("Assets.Code.Screens.Bindings.LocalNotificationsToggle"));
+      placeholders.fill(notifications, toggle.transform, depth);
+      placeholders.clickable(toggle);
+      main.backgroundAudio.loop = true; // each world's backdrop (a picture) and its music, a minute long
+      foreach (var world in data.worlds) {
+        set(world.commonParams.backgroundEither, "_isA", true);
+        get<Sprite>(world.commonParams.backgroundEither, "_a").name = "backdrop " + world.prefix;
+        var music = world.commonParams.backgroundMusic;
+        set(music, "_isSome", true);
+        set(music, "_value", AudioClip.Create("music " + world.prefix, 44100 * 60, 2, 44100, false));
+      }
+      if (data is DataForGameTypeFKR fkr) shop(fkr.currencyModule, placeholders);
+      if (data is DataForGameTypePony pony) { // the dress-up's tab has four items in one colour; its items in a row
+        var screen = pony.ponyScreenPrefab;
+        screen.colorTabData.Add(new PonyCustomizeScreen.ColorTabData());
+        var items = get<List<PonyCustomizeScreen.ItemData>>(get<IList>(screen, "tabsData")[0], "items");
+        items.AddRange(new[] { 1, 2, 3, 4 }.Select(n => new PonyCustomizeScreen.ItemData {
+          name = "bow" + n, additionalNames = new string[0], atlasRegion = ""
+        }));
+        placeholders.spot(screen.itemsPanel);
+        screen.itemsPanel.gameObject.AddComponent<Row>();
+        placeholders.clickable(screen.itemButtonPrefab.gameObject);
+      }
       var gate = get<ParentalGateScreen>(main.screens, "parentalGate"); // the answers in a row
       placeholders.spot(get<GameObject>(gate, "grid").transform);
       get<GameObject>(gate, "grid").AddComponent<Row>();
@@ -29,6 +69,10 @@ namespace Host {
       foreach (var world in data.worlds)
         if (world.carSelectScreenPrefab is CarSelectScreen carSelect)
           placeholders.clickable(get<CarButton>(carSelect, "buttonPrefab").gameObject);
+      foreach (var world in data.worlds) // the finish screen's buttons are in the group that shows them
+        if (world.finishScreenPrefab is LevelFinishedScreenBase finish)
+          foreach (var button in new[] { "_home", "_restart", "_next", "_levelSelect", "_carSelect" })
+            get<Component>(finish, button).transform.SetParent(get<GameObject>(finish, "_buttons").transform, true);
       foreach (var world in data.worlds)
         foreach (var panel in world.levelSelectScreenPrefab.GetComponentsInChildren<LevelSelectPanelBase>(true)) {
           var buttons = get<Transform>(panel, "_buttonsParent"); // the level buttons in a row
@@ -36,6 +80,35 @@ namespace Host {
           buttons.gameObject.AddComponent<Row>();
           placeholders.clickable(get<LevelButtonBase>(panel, "_buttonPrefab").gameObject);
         }
+    }
+
+    /// <summary>The coin shop's two packs (and the dialog's buttons for them), the lottery's three boxes, the coins
+    /// view's and the lottery button's clicks.</summary>
+    static void shop(CurrencyModule currency, Placeholders placeholders) {
+      get<List<VirtualCurrencyIAP>>(currency, "_buyCoins").AddRange(new[] {
+        new VirtualCurrencyIAP(new IAPListing { title = "1000 coins" }, new Price(99), "coins_1000", Option<SweetPricingGroup>.None, 1000),
+        new VirtualCurrencyIAP(new IAPListing { title = "5000 coins" }, new Price(399), "coins_5000", Option<SweetPricingGroup>.None, 5000)
+      });
+      var dialog = currency.buyCoinsDialog.prefab;
+      set(dialog, "_coinPacks", new[] { 0, 1 }.Select(_ =>
+        (BuyCoinsDialogBinding.CoinPackButton) placeholders.blank(null, typeof(BuyCoinsDialogBinding.CoinPackButton), dialog.transform, depth)
+      ).ToArray());
+      var lottery = currency.lotteryScreen.prefab;
+      set(lottery, "_boxes", new[] { 1, 2, 3 }.Select(n => {
+        var box = (LotteryBoxBinding) prefab(typeof(LotteryBoxBinding), "box" + n, lottery.transform);
+        placeholders.clickable(box.box);
+        return box;
+      }).ToArray());
+      placeholders.clickable(currency.lotteryButton.prefab.gameObject);
+    }
+
+    /// <summary>A car like the first one (its looks and assets), another one to unlock.</summary>
+    static CarBinding lockedCar(CarBinding first, int n) {
+      var car = Object.Instantiate(first);
+      set(car, "_title", first.title + "." + n);
+      set(car, "_uniqueIdentifier", first.uniqueIdentifier + "." + n);
+      ResourceFolder.put("CarAssets/" + car.uniqueIdentifier, Resources.Load<Object>("CarAssets/" + first.uniqueIdentifier));
+      return car;
     }
   }
 }
