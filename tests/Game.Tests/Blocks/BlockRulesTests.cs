@@ -47,8 +47,10 @@ namespace Game.Tests.Blocks {
 
     [Fact]
     public void aBlocksLightAddsItsSourcesByDistanceADarkOneTakingAwayAndOnesTurnedOffOrGoneNoMore() {
+      var level = new GameObject("level");
       GameObject at(float x, string name) {
         var go = inactive(name);
+        go.transform.SetParent(level.transform);
         go.transform.position = new Vector3(x, 0);
         return go;
       }
@@ -74,6 +76,7 @@ namespace Game.Tests.Blocks {
       Object.Destroy(torch.gameObject);
       frames(1);
       near(0.8f, receiver.staticLightComputed);
+      level.SetActive(false); // the lights leave the game's lists, as when a level ends
     }
   }
 }

@@ -38,9 +38,16 @@ namespace Game.Tests.Blocks {
 
     protected void begin(params MiningTools.MiningTool[] tools) => begin(0, tools);
 
+    // A level another test left running is ended first (the block lights would follow its car).
+    protected MinecraftTest() => endLevel();
+
     public override void Dispose() {
-      foreach (var level in PlayScreen.instance) level.Dispose();
+      endLevel();
       base.Dispose();
+    }
+
+    static void endLevel() {
+      foreach (var level in PlayScreen.instance) level.Dispose();
     }
 
     protected void seconds(float s) => game.frames((int) Math.Ceiling(s / 0.02f));
