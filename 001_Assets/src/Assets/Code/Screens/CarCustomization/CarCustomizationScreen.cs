@@ -975,7 +975,7 @@ namespace Assets.Code.Screens.CarCustomization {
                   )
                 );
               }
-            ).Concat(new DynamicVerticalLayout.EmptyElement(PART_LAYOUT_ITEM_HEIGHT, new Percentage(1))).ToArray(),
+            ).Concat(new DynamicVerticalLayout.EmptyElement(PART_LAYOUT_ITEM_HEIGHT, new Percentage(100))).ToArray(),
             false
           );
           reevaluateLayout.push(F.unit);
