@@ -5,11 +5,17 @@ using Assets.Code.Screens.Forwarded;
 using Assets.Code.Screens.ScreenElements;
 using Assets.Code.UI;
 using com.beltelor.LORVARELGame.Purchases;
+using System;
 using System.Collections;
+using System.Reflection;
+using Object = UnityEngine.Object;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Code.Cars;
 using Assets.Code.Currency;
+using Assets.Code.MiniGames;
+using Assets.Code.Screens.puzzle;
+using com.beltelor.TLPLib.Data;
 using Assets.Code.Screens.Lottery;
 using com.beltelor.LORVARELGame.Purchases.sweet_pricing;
 using com.beltelor.TLPLib.Functional;
@@ -47,7 +53,10 @@ namespace Host {
         set(music, "_isSome", true);
         set(music, "_value", AudioClip.Create("music " + world.prefix, 44100 * 60, 2, 44100, false));
       }
-      if (data is DataForGameTypeFKR fkr) shop(fkr.currencyModule, placeholders);
+      if (data is DataForGameTypeFKR fkr) {
+        shop(fkr.currencyModule, placeholders);
+        miniGames(fkr, placeholders);
+      }
       if (data is DataForGameTypePony pony) { // the dress-up's tab has four items in one colour; its items in a row
         var screen = pony.ponyScreenPrefab;
         screen.colorTabData.Add(new PonyCustomizeScreen.ColorTabData());
@@ -100,6 +109,37 @@ namespace Host {
         return box;
       }).ToArray());
       placeholders.clickable(currency.lotteryButton.prefab.gameObject);
+    }
+
+    /// <summary>The mini-games (their screen, buttons and each game's scene, whose root holds the game's binding).</summary>
+    static void miniGames(DataForGameTypeFKR data, Placeholders placeholders) {
+      var miniGames = ScriptableObject.CreateInstance<MiniGamesData>();
+      placeholders.fill(miniGames, null, depth);
+      some(data, "_miniGamesData", miniGames);
+      foreach (var (field, binding) in new[] {
+        ("memory", typeof(MemoryScreenBinding)), ("puzzle", typeof(PuzzleSelectionScreenBinding)),
+        ("coloring", typeof(ColoringBookBinding)), ("balloonPopping", typeof(BalloonPoppingScreenBinding)),
+        ("matchShapes", typeof(MatchShapesScreenBinding))
+      }) {
+        var scene = "MiniGame " + field;
+        set(get<RuntimeSceneRef>(get<object>(miniGames.screenPrefab, field), "_sceneRef"), "_scenePath", scene);
+        SceneContents.put(scene, () => {
+          var root = new GameObject(scene);
+          root.SetActive(false);
+          var game = root.AddComponent(binding);
+          placeholders.fill(game, root.transform, depth);
+          foreach (var f in binding.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)) {
+            var type = f.FieldType.GetElementType(); // the game's pictures, cards, balloons...: one of each
+            if (!f.FieldType.IsArray || type.IsAbstract || ((Array) f.GetValue(game))?.Length > 0) continue;
+            var one = Array.CreateInstance(type, 1);
+            if (typeof(Component).IsAssignableFrom(type)) one.SetValue(prefab(type, f.Name, root.transform), 0);
+            else if (type.IsDefined(typeof(SerializableAttribute), false)) one.SetValue(placeholders.blank(null, type, root.transform, depth), 0);
+            else continue;
+            f.SetValue(game, one);
+          }
+          root.SetActive(true);
+        });
+      }
     }
 
     /// <summary>A car like the first one (its looks and assets), another one to unlock.</summary>
