@@ -1,8 +1,8 @@
 // Stand-in for UnityEngine.EventSystems.EventSystem with its standalone input module and raycasters: in its Update
 // it reads the pointer from Input, finds the object under it and sends the pointer messages as the engine does.
 // Under the pointer: first the UI graphics that take raycasts (canvases are taken as screen-space overlay, so a
-// graphic's world rectangle is in screen pixels; the one drawn last wins), then the 2D colliders seen by the
-// cameras that have a Physics2DRaycaster.
+// graphic's world rectangle is in screen pixels; the one drawn last wins; one scaled to nothing covers nothing),
+// then the 2D colliders seen by the cameras that have a Physics2DRaycaster.
 using System;
 using System.Linq;
 
@@ -41,7 +41,8 @@ namespace UnityEngine.EventSystems {
 
     static GameObject raycast(Vector2 screen) {
       var graphic = FindObjectsOfType<UI.Graphic>()
-        .Where(g => g.enabled && g.raycastTarget && g.rectTransform != null)
+        .Where(g => g.enabled && g.raycastTarget && g.rectTransform != null && g.rectTransform.lossyScale.x != 0
+                    && g.rectTransform.lossyScale.y != 0) // scaled to nothing, it covers no pixel
         .Where(g => g.rectTransform.rect.Contains((Vector2) g.rectTransform.InverseTransformPoint(screen)))
         .OrderBy(g => g.GetComponentInParent<Canvas>()?.sortingOrder ?? 0)
         .ThenBy(g => drawOrder(g.transform))

@@ -10,7 +10,7 @@ namespace Game.Tests.Menus {
     [Fact]
     public void theRewardIsCollectedOnceADayOnTheWayToTheWorlds() {
       start();
-      click("start/_start");
+      click("start/_start", 30);
       Assert.Equal("DailyReward", game.screen);
       click("_prefab(Clone)/collect", 200);
       Assert.Equal("WorldSelect", game.screen);
@@ -31,7 +31,7 @@ namespace Game.Tests.Menus {
       PlayerPrefs.SetInt("daily-reward-streak", streak);
       PlayerPrefs.SetInt("claimed-todays-reward", 1);
       start();
-      click("start/_start");
+      click("start/_start", 30);
       click("_prefab(Clone)/collect", 250);
       Assert.Equal("WorldSelect", game.screen);
       Assert.Equal((coins, boxes), (PlayerPrefs.GetInt("currency-total"), PlayerPrefs.GetInt("free-boxes")));

@@ -128,7 +128,7 @@ namespace Game.Tests.Menus {
     }
 
     protected void gotoWorldSelect() {
-      click("start/_start");
+      click("start/_start", 30); // the daily reward's collect button grows in
       if (game.screen == "DailyReward") click("_prefab(Clone)/collect", 200);
       Assert.Equal("WorldSelect", game.screen);
     }
