@@ -12,6 +12,7 @@ using Object = UnityEngine.Object;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Code.Cars;
+using Assets.Code.Cars.Customizable;
 using Assets.Code.Currency;
 using Assets.Code.MiniGames;
 using Assets.Code.Screens.puzzle;
@@ -56,6 +57,7 @@ namespace Host {
       if (data is DataForGameTypeFKR fkr) {
         shop(fkr.currencyModule, placeholders);
         miniGames(fkr, placeholders);
+        garage(fkr, placeholders);
       }
       if (data is DataForGameTypePony pony) { // the dress-up's tab has four items in one colour; its items in a row
         var screen = pony.ponyScreenPrefab;
@@ -140,6 +142,39 @@ namespace Host {
           root.SetActive(true);
         });
       }
+    }
+
+    /// <summary>The car customization (the garage): its screen, two hats sold for every car, and a spot for a hat on
+    /// the second world's cars (those of the first have none: they go straight to the levels).</summary>
+    static void garage(DataForGameTypeFKR data, Placeholders placeholders) {
+      var hats = ScriptableObject.CreateInstance<AccessoryType>();
+      placeholders.fill(hats, null, depth);
+      set(hats, "_partTitle", "Hats");
+      var car = Resources.Load<CarsGroup>("World Cars/world2").cars[0];
+      var group = new CarSprites.AccessoryPlacementGroup {
+        defaultPart = new CarSprites.UnityOptionAccessoryCarPartBinding(Option<AccessoryPartBinding>.None),
+        defaultColor = new UnityOptionColorData(Option<ColorData>.None), placements = new[] {
+        new CarSprites.AccessoryPlacementGroup.Placement { type = hats, placementSpots = new[] { Placeholders.child("hat", car.sprites.transform).transform } }
+      } };
+      placeholders.fill(group, car.sprites.transform, depth);
+      set(car.sprites, "_accessoryPlacementsGroups", new[] { group });
+      var parts = ScriptableObject.CreateInstance<CarPartGroup>();
+      set(parts, "_parts", new[] { 1, 2 }.Select(n => {
+        var hat = ScriptableObject.CreateInstance<AccessoryPartBinding>();
+        hat.name = "hat " + n;
+        placeholders.fill(hat, null, depth);
+        set(hat, "_type", hats);
+        var looks = ScriptableObject.CreateInstance<CarPartSpritesReference>();
+        placeholders.fill(looks, null, depth);
+        ResourceFolder.put("CarParts/" + hat.guid, looks);
+        return (CarPartBinding) hat;
+      }).ToArray());
+      ResourceFolder.put("CustomizableCarParts", parts);
+      var customization = new CustomizationData();
+      var prefabs = ScriptableObject.CreateInstance<CarCustomizationPrefabs>();
+      placeholders.fill(prefabs, null, depth);
+      set(customization, "_customizationPrefabs", prefabs);
+      some(data, "_customizableCarData", customization);
     }
 
     /// <summary>A car like the first one (its looks and assets), another one to unlock.</summary>
