@@ -51,7 +51,7 @@ namespace Game.Tests.Blocks {
       hold(-1, 0, 1.1f);
       click(toggle);
       hold(-2, -1);
-      hold(0, 0);
+      hold(0, 0); // the car's
       Assert.Equal(new[] { "stone", null }, new[] { typeAt(-2, -1), typeAt(0, 0) });
       Assert.Equal(new[] { "1" }, counts);
       hold(2, -1);
