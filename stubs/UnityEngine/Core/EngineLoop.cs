@@ -58,8 +58,10 @@ namespace UnityEngine.StandIn {
     public static event Action onReset;
 
     /// <summary>Drops every object, resets time and unloads PlayerPrefs (saving them): as quitting and starting again,
-    /// with an empty scene.</summary>
+    /// with an empty scene. As at quitting, the scripts get OnDisable and OnDestroy first (the game's static lists of
+    /// live objects let go of them); Random starts over from its seed.</summary>
     public static void reset() {
+      foreach (var go in rootObjects()) destroyNow(go);
       foreach (var go in gameObjects) go.destroyed = true;
       foreach (var c in components) c.destroyed = true;
       gameObjects.Clear();
@@ -74,6 +76,7 @@ namespace UnityEngine.StandIn {
       SceneContents.clear();
       Coroutines.clear();
       Time.reset();
+      Random.InitState(0);
       PlayerPrefs.unload();
       SceneManagement.SceneManager.reset();
       Keyboard.downFrame.Clear();

@@ -88,7 +88,7 @@ namespace Game.Tests.Screens {
       var bubble = floating(500);
       var path = new List<Vector2>();
       var last = bubble.anchoredPosition;
-      for (var i = 0; i < 200; i++) {
+      for (var i = 0; i < 250; i++) { // 5 s: up, down and up again take up to 4.7 s, wherever the bubble heads
         frames(1);
         var p = bubble.anchoredPosition;
         Assert.InRange(p.x, 50, 750);
