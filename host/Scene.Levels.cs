@@ -44,7 +44,10 @@ namespace Host {
     static void plays(GameFlavor flavor, DataForGameType data) {
       some(data.gamePrefabs, "_revivePopupPrefab", prefab(typeof(RevivePopupBinding), "revivePopupPrefab", data.gamePrefabs.transform));
       foreach (var world in data.worlds)
-        if (flavor == GameFlavor.ADVANCED) vehicle(world, typeof(AdvancedCar), typeof(AdvancedPlayUI));
+        if (flavor == GameFlavor.ADVANCED) {
+          vehicle(world, typeof(AdvancedCar), typeof(AdvancedPlayUI));
+          advanced(world);
+        }
         else if (flavor == GameFlavor.CRASH) { // the pony, whose skeleton runs, idles and jumps
           vehicle(world, typeof(Car).Assembly.GetType("Assets.Code.PonyCar"), typeof(StandardPlayUI));
           var names = new[] { "runAnimation", "idleAnimation", "jumpAnimation" };

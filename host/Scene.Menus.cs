@@ -1,6 +1,7 @@
 using Assets.Code;
 using Assets.Code.GameType;
 using Assets.Code.Screens;
+using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.Forwarded;
 using Assets.Code.Screens.ScreenElements;
 using Assets.Code.UI;
@@ -78,7 +79,7 @@ namespace Host {
       get<RectTransform>(worldSelect, "_worldsParent").gameObject.AddComponent<Row>(); // a button a world, in a row
       placeholders.clickable(get<Component>(get<WorldButton>(worldSelect, "_worldButtonPrefab"), "background").gameObject);
       foreach (var world in data.worlds)
-        if (world.carSelectScreenPrefab is CarSelectScreen carSelect)
+        if (world.carSelectScreenPrefab is CarSelectScreenNormal carSelect) // both kinds have a car button
           placeholders.clickable(get<CarButton>(carSelect, "buttonPrefab").gameObject);
       foreach (var world in data.worlds) // the finish screen's buttons are in the group that shows them
         if (world.finishScreenPrefab is LevelFinishedScreenBase finish)
@@ -89,7 +90,14 @@ namespace Host {
           var buttons = get<Transform>(panel, "_buttonsParent"); // the level buttons in a row
           placeholders.spot(buttons);
           buttons.gameObject.AddComponent<Row>();
-          placeholders.clickable(get<LevelButtonBase>(panel, "_buttonPrefab").gameObject);
+          var button = get<LevelButtonBase>(panel, "_buttonPrefab");
+          placeholders.clickable(button.gameObject);
+          if (flavor == GameFlavor.ADVANCED) { // the map's buttons: the world's levels on one background
+            set(button, "levelsPerWorld", world.numberOfLevels);
+            set(button, "backgrounds", new[] { new Sprite { name = "map " + world.prefix } });
+          }
+          if (world.levelSelectScreenPrefab is LevelSelectScreenAdvanced advanced) // the level's play button
+            placeholders.clickable(get<LevelInfoPanelBinding>(advanced, "levelInfoPanel").playButton);
         }
     }
 
