@@ -81,10 +81,8 @@ namespace Host {
       foreach (var world in data.worlds)
         if (world.carSelectScreenPrefab is CarSelectScreenNormal carSelect) // both kinds have a car button
           placeholders.clickable(get<CarButton>(carSelect, "buttonPrefab").gameObject);
-      foreach (var world in data.worlds) // the finish screen's buttons are in the group that shows them
-        if (world.finishScreenPrefab is LevelFinishedScreenBase finish)
-          foreach (var button in new[] { "_home", "_restart", "_next", "_levelSelect", "_carSelect" })
-            get<Component>(finish, button).transform.SetParent(get<GameObject>(finish, "_buttons").transform, true);
+      foreach (var world in data.worlds)
+        if (world.finishScreenPrefab is LevelFinishedScreenBase finish) grouped(finish);
       foreach (var world in data.worlds)
         foreach (var panel in world.levelSelectScreenPrefab.GetComponentsInChildren<LevelSelectPanelBase>(true)) {
           var buttons = get<Transform>(panel, "_buttonsParent"); // the level buttons in a row
@@ -99,6 +97,12 @@ namespace Host {
           if (world.levelSelectScreenPrefab is LevelSelectScreenAdvanced advanced) // the level's play button
             placeholders.clickable(get<LevelInfoPanelBinding>(advanced, "levelInfoPanel").playButton);
         }
+    }
+
+    /// <summary>The finish screen's buttons are in the group that shows them.</summary>
+    static void grouped(LevelFinishedScreenBase finish) {
+      foreach (var button in new[] { "_home", "_restart", "_next", "_levelSelect", "_carSelect" })
+        get<Component>(finish, button).transform.SetParent(get<GameObject>(finish, "_buttons").transform, true);
     }
 
     /// <summary>The coin shop's two packs (and the dialog's buttons for them), the lottery's three boxes, the coins

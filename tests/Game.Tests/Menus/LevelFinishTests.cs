@@ -1,10 +1,11 @@
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests.Menus {
   /// <summary>Jobs 19, 18 and 9: a level driven to its finish ends on the world's level-finished screen (with coins and
-  /// a prize box in the kids racer, plain in the pony game), whose buttons lead on; the next level opens on the level
-  /// select, also after a restart.</summary>
+  /// a prize box in the kids racer, the place and its trophy in a race, plain in the pony game), whose buttons lead on;
+  /// the next level opens on the level select, also after a restart.</summary>
   public class LevelFinishTests : MenuTest {
     const string finish = S + "_finishScreenPrefab(Clone)/";
 
@@ -38,6 +39,18 @@ namespace Game.Tests.Menus {
       click(carSelect + "carousel/gridPrefab(Clone)/buttonPrefab(Clone)");
       click(levels, 1, frames: 100);
       Assert.Equal("LevelSelect", game.screen);
+    }
+
+    [Fact]
+    public void aRaceWhoseOpponentFinishedFirstEndsOnTheRaceScreenWithSecondPlaceAndItsTrophy() {
+      start(built: () => Host.Scene.race(game.loader.GetComponent<Assets.Code.Main>().gameData.worlds[0]));
+      gotoWorldSelect();
+      playFirstLevel();
+      var opponent = GameObject.Find("Level/opponent").GetComponent<Assets.Code.BaseCar>().body;
+      opponent.SendMessage("OnTriggerEnter2D", GameObject.Find("Level/Finish").GetComponent<Collider2D>());
+      finishLevel();
+      Assert.Equal("2nd", GameObject.Find(finish + "winningBoxRc/placeText").GetComponent<Text>().text);
+      Assert.Equal("trophy_second", GameObject.Find(finish + "winningBoxRc/placeTrophy").GetComponent<Image>().sprite.name);
     }
 
     [Fact]
