@@ -3,7 +3,8 @@
 // video is available when some network has one, and shown from the first network that has. Interstitials are loaded
 // the same way and shown from the first network that has one; a banner is shown from the first network whose banner
 // has loaded. The mode says what may be shown: everything (Default), only rewarded videos the player asks for
-// (UpsellVideosWithTimeout) or no ads at all (NoAds). None of the networks here has an offerwall.
+// (UpsellVideosWithTimeout) or no ads at all (NoAds). No network offers its offerwall unless a test's own call says
+// one does (offerwallOffered); the game then shows it from its own button, and each opening is counted.
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Immutable;
@@ -33,7 +34,12 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     public readonly AdNetworkSignals signals;
     /// <summary>The network whose banner is on the screen.</summary>
     public IRxVal<Option<AdNetwork>> bannerShowing => _bannerShowing;
-    public readonly Option<LazyVal<LorvarelOfferwall>> offerwall = Option<LazyVal<LorvarelOfferwall>>.None;
+    /// <summary>Stand-in only: the network that offers its offerwall, if any, and how many times it was opened.</summary>
+    public static Option<AdNetwork> offerwallOffered = Option<AdNetwork>.None;
+    public static int offerwallShows;
+    public readonly Option<LazyVal<LorvarelOfferwall>> offerwall = offerwallOffered.map(network => F.lazy(() => new LorvarelOfferwall(
+      new GameHandledOfferwallFns(network, RxRef.a(true), () => offerwallShows++), new OfferwallMoreExpensiveThanBanner(false)
+    )));
 
     public LORVARELAds(IEnumerable<AdNetworkProvider.IFactory> factories, AdNetworkProvider.InitData initData) {
       providers = factories.SelectMany(factory => factory.create(initData)).ToImmutableArray();

@@ -1,5 +1,8 @@
+using System.Linq;
+using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.LORVARELGame.tlpiab;
+using com.beltelor.TLPLib.Functional;
 using GoogleMobileAds.StandIn;
 using UnityEngine;
 using Xunit;
@@ -9,6 +12,7 @@ namespace Game.Tests.Menus {
   /// locked world for a while; the banner shows on the screens the config names, until no ads is bought.</summary>
   public class AdsFlowTests : MenuTest {
     static readonly AdmobCfg units = LORVARELConfig.shippedAdmob;
+    const string offerwall = "Main/_offerwallButtonPositions/_normalPosition/_button/button";
 
     [Fact]
     public void aVideoWatchedToTheEndOpensALockedWorldForTheConfigsTime() {
@@ -41,6 +45,21 @@ namespace Game.Tests.Menus {
       game.frames(90 * 50); // 90 s later the world is locked again
       clickWorld(1);
       Assert.Equal("WorldUnlock", game.screen);
+    }
+
+    [Fact]
+    public void anOfferwallANetworkOffersOpensFromItsButtonOnTheScreensTheConfigNames() {
+      LORVARELAds.offerwallOffered = F.some(AdNetwork.TapJoy);
+      start(phone: true);
+      gotoWorldSelect();
+      playFirstLevel();
+      home();
+      Assert.True(shown(offerwall));
+      click(offerwall);
+      Assert.Equal(1, LORVARELAds.offerwallShows);
+      Assert.Equal("Offerwall-click-fixed", events("ui_button_click").Last()["button_name"]);
+      click("start/_settings");
+      Assert.False(shown(offerwall)); // not on the settings screen
     }
 
     [Fact]

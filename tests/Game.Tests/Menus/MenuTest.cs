@@ -6,7 +6,9 @@ using System.Reflection;
 using Assets.Code;
 using Assets.Code.Screens.Dialog;
 using Code.Screens.Dialog;
+using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.tlpiab;
+using com.beltelor.TLPLib.Functional;
 using GoogleMobileAds.StandIn;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -28,6 +30,7 @@ namespace Game.Tests.Menus {
     protected MenuTest() {
       StoreAccount.reset();
       AdMobServer.reset();
+      (LORVARELAds.offerwallOffered, LORVARELAds.offerwallShows) = (Option<AdNetwork>.None, 0);
       ((IList) typeof(ModalDialog).GetField("dialogList", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)).Clear();
     }
 
