@@ -1,5 +1,5 @@
-// Replacement of the framework's game loader, its config stage: the configs the game starts with. There is no
-// config server, so the remote config text is None and the defaults the game ships are used. Given text (a JSON
+// Replacement of the framework's game loader, its config stage: the configs the game starts with. The config server
+// has no document unless a test's own call gives one (remoteConfig), so the defaults the game ships are used. Given text (a JSON
 // document with a "common" and a "game" part) is parsed; a part that can't be read falls back to its default and
 // the error is logged. The framework's own config and the cross-promotion config have no server either: their parts
 // start (tryInit) with what the framework ships: no links, the shipped ad units and no promoted games. The ads part
@@ -20,6 +20,10 @@ using com.beltelor.TLPLib.Utilities;
 
 namespace com.beltelor.LORVARELGame {
   public static class LORVARELGameLoader {
+    /// <summary>Stand-in only: the config server's document, which the game's loader reads; none unless a test's own
+    /// call gives one.</summary>
+    public static Option<string> remoteConfig = Option<string>.None;
+
     public class ImmediateConfigs<Common, Game> {
       public readonly Common gameCommon;
       public readonly Game game;

@@ -27,7 +27,7 @@ namespace Game.Tests.Configs {
       'subscription-ui-enabled': false, 'worlds-display-mode': 'BThenAUnlocked'
     }";
 
-    const string GAME = @"{
+    internal const string GAME = @"{
       'car-select': {
         'wrap-carousel-around': false, 'selected-page-items-scale': 1.2, 'adjacent-to-selected-page-items-scale': 0.8,
         'other-pages-items-scale': 0.6, 'space-between-selected-and-adjacent-pages': 700, 'space-between-other-pages': 500,

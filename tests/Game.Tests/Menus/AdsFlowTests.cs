@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using com.beltelor.LORVARELGame;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.LORVARELGame.tlpiab;
@@ -9,7 +11,8 @@ using Xunit;
 
 namespace Game.Tests.Menus {
   /// <summary>Job 8: the game's ads over AdMob on a phone, started at the first level's load: a rewarded video opens a
-  /// locked world for a while; the banner shows on the screens the config names, until no ads is bought.</summary>
+  /// locked world for a while; the banner shows on the screens the config names, until no ads is bought; an offerwall a
+  /// network offers opens from its button; the remote config may open a world of the day.</summary>
   public class AdsFlowTests : MenuTest {
     static readonly AdmobCfg units = LORVARELConfig.shippedAdmob;
     const string offerwall = "Main/_offerwallButtonPositions/_normalPosition/_button/button";
@@ -60,6 +63,24 @@ namespace Game.Tests.Menus {
       Assert.Equal("Offerwall-click-fixed", events("ui_button_click").Last()["button_name"]);
       click("start/_settings");
       Assert.False(shown(offerwall)); // not on the settings screen
+    }
+
+    [Fact]
+    public void withDayUnlocksInTheRemoteConfigTheWorldOfTheDayIsOpenTillMidnight() {
+      LORVARELGameLoader.remoteConfig = F.some($"{{ 'game': {Configs.GameConfigTests.GAME} }}".Replace('\'', '"'));
+      // the day's world is the day of the year's rest over the worlds: with enough worlds it is one after the second
+      // (or the second of two), locked and not the week's (there is none with two worlds; it is the second at first)
+      var day = DateTime.Now.DayOfYear;
+      var count = Enumerable.Range(2, 400).First(n => day % n > (n == 2 ? 0 : 1));
+      start(built: () => {
+        var data = game.loader.GetComponent<Assets.Code.Main>().gameData;
+        while (data.worlds.Length < count) Host.Scene.addWorld(data);
+      });
+      gotoWorldSelect();
+      var button = GameObject.Find(worlds).transform.GetChild(day % count).GetComponent<Assets.Code.WorldButton>();
+      Assert.Matches(@"^(1?\d|2[0-3]) h$|^\d+:\d\d$", get<UnityEngine.UI.Text>(button, "timeText").text); // under a day
+      clickWorld(day % count);
+      Assert.Equal("CarSelect", game.screen);
     }
 
     [Fact]

@@ -6,6 +6,7 @@ using System.Reflection;
 using Assets.Code;
 using Assets.Code.Screens.Dialog;
 using Code.Screens.Dialog;
+using com.beltelor.LORVARELGame;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.tlpiab;
 using com.beltelor.TLPLib.Functional;
@@ -31,6 +32,7 @@ namespace Game.Tests.Menus {
       StoreAccount.reset();
       AdMobServer.reset();
       (LORVARELAds.offerwallOffered, LORVARELAds.offerwallShows) = (Option<AdNetwork>.None, 0);
+      LORVARELGameLoader.remoteConfig = Option<string>.None;
       ((IList) typeof(ModalDialog).GetField("dialogList", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)).Clear();
     }
 

@@ -65,7 +65,7 @@ namespace Assets.Code.Init {
       if (log.isInfo()) log.info($"Starting the {flavor} flavour");
 
       var parseConfigsStage = LORVARELGameLoader.parseConfigs(
-        Option<string>.None, GameConfigCommon.parser, DefaultGameConfigs.common,
+        LORVARELGameLoader.remoteConfig, GameConfigCommon.parser, DefaultGameConfigs.common,
         gameConfigParser(flavor), defaultGameConfig(flavor, main.gameData),
         ImmutableArray.Create(AdMobAdNet.factory(AdNetwork.AdMob, cfg => cfg.admob))
       );
