@@ -1,7 +1,7 @@
 // Replacement of the framework's game loader, its config stage: the configs the game starts with. The config server
-// has no document unless a test's own call gives one (remoteConfig), so the defaults the game ships are used. Given text (a JSON
-// document with a "common" and a "game" part) is parsed; a part that can't be read falls back to its default and
-// the error is logged. The framework's own config and the cross-promotion config have no server either: their parts
+// has no document unless a test's own call gives one (remoteConfig), so the defaults the game ships are used. Given
+// text (a JSON document with a "common" and a "game" part) is parsed; a part that can't be read falls back to its
+// default and the error is logged. The framework's own config and the cross-promotion config have no server either: their parts
 // start (tryInit) with what the framework ships: no links, the shipped ad units and no promoted games. The ads part
 // starts with the framework's config, over the ad networks the game's start gives (their adapters are the game's);
 // a network fills only what its stand-in server was stocked with, so no ad is ready unless a test stocked one.
