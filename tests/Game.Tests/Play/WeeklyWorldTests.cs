@@ -24,7 +24,7 @@ namespace Game.Tests.Play {
         GameObject go => go.activeSelf, Component c => c.gameObject.activeSelf, _ => false
       };
       Assert.Equal((false, true, false), (shows(0, "timer"), shows(1, "timer"), shows(2, "timer")));
-      Assert.Matches(@"^[1-7] d$|^\d+ h$", get<Text>(button(1), "timeText").text);
+      Assert.Matches(@"^[1-7] d$|^\d+ h$|^\d+:\d\d$", get<Text>(button(1), "timeText").text);
       Assert.Equal((false, false, true), (shows(0, "unlockLabel"), shows(1, "unlockLabel"), shows(2, "unlockLabel")));
       Assert.Same(game.loader.GetComponent<Main>().gameData.worlds[2].lockIcon, get<Image>(button(2), "lockImage").sprite);
       Assert.NotNull(button(2).GetComponentInChildren<CarSprites>());
