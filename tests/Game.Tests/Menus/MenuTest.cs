@@ -9,6 +9,7 @@ using Code.Screens.Dialog;
 using com.beltelor.LORVARELGame;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.tlpiab;
+using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Functional;
 using GoogleMobileAds.StandIn;
 using UnityEngine;
@@ -34,6 +35,10 @@ namespace Game.Tests.Menus {
       (LORVARELAds.offerwallOffered, LORVARELAds.offerwallShows) = (Option<AdNetwork>.None, 0);
       LORVARELGameLoader.remoteConfig = Option<string>.None;
       ((IList) typeof(ModalDialog).GetField("dialogList", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)).Clear();
+      // the week's world, which the game reads once a run: a new player's (another test's week unlock stayed with it)
+      static FieldInfo weekly(string name) => typeof(WorldUnlocker).GetField(name, BindingFlags.NonPublic | BindingFlags.Static)!;
+      ((PrefVal<DateTime>) weekly("worldUnlockedTill").GetValue(null)).value = DateTime.Now.Date;
+      ((PrefVal<int>) weekly("unlockedWorldIdx").GetValue(null)).value = 0;
     }
 
     public override void Dispose() {
