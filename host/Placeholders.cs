@@ -76,6 +76,7 @@ namespace Host {
           var page = new AtlasPage { name = name };
           atlas.Initialize(new Atlas(new List<AtlasPage> { page }, new List<AtlasRegion> { new AtlasRegion { page = page, name = "" } }));
         }
+        else if (so is SkeletonDataAsset skeleton) skeleton.Initialize(new SkeletonData()); // a blank skeleton
         fill(so, null, depth);
         return so;
       }
