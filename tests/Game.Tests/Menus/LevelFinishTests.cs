@@ -6,7 +6,7 @@ namespace Game.Tests.Menus {
   /// <summary>Jobs 19, 18 and 9: a level driven to its finish ends on the world's level-finished screen (with coins and
   /// a prize box in the kids racer, the place and its trophy in a race, plain in the pony game), whose buttons lead on;
   /// the next level opens on the level select, also after a restart.</summary>
-  public class LevelFinishTests : MenuTest {
+  public class LevelFinishTests : Play.PlayTest {
     const string finish = S + "_finishScreenPrefab(Clone)/";
 
     [Fact]
@@ -55,11 +55,7 @@ namespace Game.Tests.Menus {
 
     [Fact]
     public void aPonyLevelEndsOnThePlainFinishScreenWhoseHomeLeadsToTheStart() {
-      start("pony");
-      click("start/_start");
-      Assert.True(game.click("ponyScreenPrefab(Clone)/play"));
-      game.frames(20);
-      click(levels, 0, frames: 100);
+      startLevel("pony");
       finishLevel();
       Assert.Equal("True", events("level_finished")[0]["won"]);
       click(finish + "_buttons/_home", 50);

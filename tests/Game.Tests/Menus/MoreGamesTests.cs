@@ -4,14 +4,10 @@ using Xunit;
 namespace Game.Tests.Menus {
   /// <summary>Job 23: the last level of the last world won, next leads to the finished-all-levels screen, whose more
   /// games button opens the more games screen (the maker's other games, none without the cross-promotion server).</summary>
-  public class MoreGamesTests : MenuTest {
+  public class MoreGamesTests : Play.PlayTest {
     [Fact]
     public void theLastLevelWonLeadsToTheMoreGames() {
-      start("pony");
-      click("start/_start");
-      Assert.True(game.click("ponyScreenPrefab(Clone)/play"));
-      game.frames(20);
-      click(levels, 0, frames: 100);
+      startLevel("pony");
       finishLevel();
       click(S + "_finishScreenPrefab(Clone)/_buttons/_next", 100);
       finishLevel();
