@@ -3,7 +3,6 @@ using Assets.Code.Cars.Projectiles;
 using Assets.Code.Transformers;
 using com.beltelor.LORVARELGame.Components.Controller;
 using com.beltelor.TLPLib.Components;
-using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.dispose;
 using com.beltelor.TLPLib.Functional;
@@ -35,17 +34,14 @@ namespace Assets.Code.Screens.PlayUI.Modules {
       ) {
         fireButtonVisuals = backing._fireButtonVisuals;
         var targets = new TargetAreaCollider<Target>(tracker, colliderTargetArea, Tags.Enemy);
-        float shotAt = 0, readyAt = 0;
-        float cooldownDone() => Time.time >= readyAt ? 1 : Mathf.InverseLerp(shotAt, readyAt, Time.time);
+        var cooldown = new FireCooldown(backing, backing._cooldownImage, tracker);
 
         var fire = new PlayUI.PlayUIButton(
           backing, new[] { backing._fireButton.gameObject }, new[] { InputController.playerActions.y },
           isActive: () => actionsActive.value && canShoot.value
         );
         fire.onDown.subscribe(tracker, _ => {
-          if (cooldownDone() < 1) return;
-          shotAt = Time.time;
-          readyAt = shotAt + projectileBinding.attackCooldown;
+          if (!cooldown.tryShoot(projectileBinding.attackCooldown)) return;
           projectileBinding.fire(
             targets.closestTarget(car.body.position).fold(
               () => Either<Target, Vector3>.Right(nonSeekingDirection.right), Either<Target, Vector3>.Left
@@ -53,11 +49,6 @@ namespace Assets.Code.Screens.PlayUI.Modules {
             enableMovementControlsFn
           );
         });
-
-        tracker.track(ASync.EveryFrame(backing, () => {
-          backing._cooldownImage.fillAmount = cooldownDone();
-          return true;
-        }));
       }
 
       public void Dispose() => tracker.Dispose();

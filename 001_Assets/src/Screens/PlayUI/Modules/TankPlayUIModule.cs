@@ -2,7 +2,6 @@ using System;
 using Assets.Code.Cars.Projectiles;
 using com.beltelor.LORVARELGame.Components.Controller;
 using com.beltelor.TLPLib.Components;
-using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.dispose;
 using com.beltelor.TLPLib.Functional;
@@ -39,23 +38,16 @@ namespace Assets.Code.Screens.PlayUI.Modules {
         CarProjectileBinding projectileBinding, Val<bool> actionsActive,
         PlayScreen.EnableMovementControls enableMovementControlsFn
       ) {
-        float shotAt = 0, readyAt = 0;
-        float cooldownDone() => Time.time >= readyAt ? 1 : Mathf.InverseLerp(shotAt, readyAt, Time.time);
+        var cooldown = new FireCooldown(backing, backing._cooldownImage, tracker);
 
         var fire = new PlayUI.PlayUIButton(
           backing, new[] { backing._fireButton.gameObject }, new[] { InputController.playerActions.x },
           isActive: () => actionsActive.value
         );
         fire.onDown.subscribe(tracker, _ => {
-          if (cooldownDone() < 1) return;
-          shotAt = Time.time;
-          readyAt = shotAt + projectileBinding.attackCooldown;
+          if (!cooldown.tryShoot(projectileBinding.attackCooldown)) return;
           projectileBinding.attack(parameters.car, enableMovementControlsFn);
         });
-        tracker.track(ASync.EveryFrame(backing, () => {
-          backing._cooldownImage.fillAmount = cooldownDone();
-          return true;
-        }));
       }
 
       public void Dispose() => tracker.Dispose();
