@@ -36,7 +36,7 @@ namespace com.beltelor.TLPLib.Functional {
     /// <summary>The value; on None, an error with the message.</summary>
     public A getOrThrow(string message) => isSome ? value : throw new InvalidOperationException(message);
     /// <summary>Runs the action on the value, if there is one.</summary>
-    public void each(Action<A> action) { if (isSome) action(value); }
+    public void each(Action<A> action) => forEach(action);
     public Option<A> orElse(Func<Option<A>> other) => isSome ? this : other();
     public Option<A> or(Option<A> other) => isSome ? this : other;
 
@@ -86,7 +86,7 @@ namespace com.beltelor.TLPLib.Functional {
     public static implicit operator Option<A>(None _) => None;
 
     /// <summary>With true/false, `a || b` is a when it is Some, else b.</summary>
-    public static Option<A> operator |(Option<A> a, Option<A> b) => a.isSome ? a : b;
+    public static Option<A> operator |(Option<A> a, Option<A> b) => a.or(b);
     public static bool operator true(Option<A> a) => a.isSome;
     public static bool operator false(Option<A> a) => a.isNone;
     /// <summary>Both values joined when both are there, else the one that is; None when neither is.</summary>
