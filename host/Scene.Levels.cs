@@ -93,7 +93,8 @@ namespace Host {
     }
 
     /// <summary>A car's physics prefab: its body (a box on the body layer), centre of mass and parts blank
-    /// placeholders; a car with wheels has each wheel (a circle on the wheel layer) on a motored joint of its body.</summary>
+    /// placeholders; a car with wheels has each wheel (a circle on the wheel layer) under its body, on a motored joint
+    /// of it.</summary>
     static BaseCar carPrefab(Type type, Transform parent) {
       var car = (BaseCar) prefab(type, "carPhysics", parent);
       set(car, "_canRevive", type == typeof(Car)); // a simple car
@@ -101,6 +102,7 @@ namespace Host {
       car.body.gameObject.AddComponent<BoxCollider2D>();
       if (car is BaseCarWithWheels wheeled)
         foreach (var wheel in new[] { wheeled.leftWheel, wheeled.rightWheel }) {
+          wheel.transform.SetParent(car.body.transform, false);
           wheel.gameObject.layer = (int) Layers.Wheel;
           wheel.gameObject.AddComponent<CircleCollider2D>();
           var joint = car.body.gameObject.AddComponent<WheelJoint2D>();

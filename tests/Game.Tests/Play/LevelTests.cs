@@ -1,5 +1,6 @@
 using System.Linq;
 using Assets.Code;
+using Assets.Code.Cars;
 using Assets.Code.Screens;
 using Assets.modules.code_events_fkr.Triggers;
 using Assets.MiniScripts.PlayerCarEffects;
@@ -130,6 +131,39 @@ namespace Game.Tests.Play {
       trigger(true).SendMessage("OnTriggerEnter2D", car.body.GetComponent<Collider2D>());
       hold("goZone", 3);
       Assert.True(joint.motor.motorSpeed < 0 && camera.position.x > 30, $"{camera.position}");
+    }
+
+    // Job 38: a teleport the car's body enters (not its wheel) moves the car, its wheels with it, to its target and
+    // sets the velocity of each of its bodies
+    [Fact]
+    public void aTeleportMovesTheCarWithItsWheelsToItsTarget() {
+      startLevel();
+      var teleport = new GameObject("teleport").AddComponent<CarTeleport>();
+      var target = new GameObject("target").transform;
+      target.position = new Vector3(40, 5);
+      set(teleport, "target", target);
+      Host.Scene.some(teleport, "setVelocityTo", new Vector2(3, 1));
+      var wheeled = (BaseCarWithWheels) car;
+      teleport.SendMessage("OnTriggerEnter2D", wheeled.leftWheel.GetComponent<Collider2D>());
+      near(Vector3.zero, car.body.position);
+      teleport.SendMessage("OnTriggerEnter2D", car.body.GetComponent<Collider2D>());
+      foreach (var body in new[] { car.body, wheeled.leftWheel, wheeled.rightWheel }) {
+        near(new Vector3(40, 5), body.position);
+        near(new Vector3(3, 1), body.velocity);
+      }
+    }
+
+    // Job 53: a force the car's wheel hits pushes the car's body, once within its cooldown
+    [Fact]
+    public void aForceTheCarsWheelHitsPushesItsBody() {
+      startLevel();
+      var force = new GameObject("spring").AddComponent<ForceOnCollision>();
+      var wheel = ((BaseCarWithWheels) car).leftWheel.GetComponent<Collider2D>();
+      var hit = new Collision2D(wheel, force.gameObject.AddComponent<BoxCollider2D>());
+      var before = car.body.velocity;
+      force.SendMessage("OnCollisionEnter2D", hit);
+      force.SendMessage("OnCollisionEnter2D", hit);
+      near(before + new Vector2(0, 10), car.body.velocity);
     }
   }
 }
