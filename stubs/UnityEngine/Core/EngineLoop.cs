@@ -213,7 +213,8 @@ namespace UnityEngine.StandIn {
 
     public static void runSeconds(float seconds) => frames(Mathf.CeilToInt(seconds / frameStep));
 
-    /// <summary>One frame: Start, FixedUpdate, Update with coroutines, LateUpdate, end of frame, destruction.</summary>
+    /// <summary>One frame: Start, FixedUpdate, Update with coroutines, LateUpdate, rendering, OnGUI, end of frame,
+    /// destruction.</summary>
     public static void frame() {
       Time.advance(frameStep);
 
@@ -233,6 +234,7 @@ namespace UnityEngine.StandIn {
       broadcast("Update");
       Coroutines.resume(Coroutines.Phase.Update);
       broadcast("LateUpdate");
+      broadcast("OnWillRenderObject", seen);
       DrawnGUI.boxes.Clear();
       broadcast("OnGUI");
       Coroutines.resume(Coroutines.Phase.EndOfFrame);
@@ -248,11 +250,15 @@ namespace UnityEngine.StandIn {
 
     static MonoBehaviour[] scripts() => components.OfType<MonoBehaviour>().ToArray();
 
-    static void broadcast(string message) {
+    static void broadcast(string message, Func<MonoBehaviour, bool> to = null) {
       foreach (var mb in scripts())
-        if (mb.started && mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy)
+        if (mb.started && mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy && (to == null || to(mb)))
           Messages.send(mb, message, null);
     }
+
+    /// <summary>The script's object is rendered (its renderer enabled): nothing is culled, so every such object is
+    /// seen by the camera.</summary>
+    static bool seen(MonoBehaviour mb) => mb.gameObject.components.Any(c => c is Renderer r && r.enabled);
 
     #endregion
   }

@@ -1,11 +1,13 @@
 using System.Linq;
 using Assets.Code;
 using Assets.Code.Screens;
+using Assets.Code.Spine;
 using Assets.modules.code_events_fkr.Triggers;
 using Assets.MiniScripts.PlayerCarEffects;
 using Code.Cars.events;
 using com.beltelor.LORVARELGame.Configuration;
 using GoogleMobileAds.StandIn;
+using Spine.Unity;
 using UnityEngine.Events;
 using UnityEngine;
 using Xunit;
@@ -62,6 +64,17 @@ namespace Game.Tests.Play {
       Assert.Equal(car.maxSpeed, car.calculatedMaxSpeed);
     }
   
+    // Job 56: a skeleton animated only while it is seen (the pony's, here) keeps animating through the level, where
+    // it is rendered each frame
+    [Fact]
+    public void aSkeletonAnimatedOnlyWhileSeenKeepsAnimating() {
+      SkeletonAnimation pony(object c) => get<SkeletonAnimation>(c, "ponyAnimation");
+      startLevel("pony", () => pony(world.carPhysics).gameObject.AddComponent<SpineAnimateOnlyVisible>());
+      var time = pony(car).state.GetCurrent(0).TrackTime;
+      game.frames(10);
+      Assert.True(pony(car).enabled && pony(car).state.GetCurrent(0).TrackTime > time);
+    }
+
     // Job 37: the car's HP, lost through a level's script, reaches its effects; at no HP it is lost and a watched
     // video revives it at the last revive point it passed with its HP back; lost again with no video, the level ends
     [Fact]
