@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.PlayerPrefs and Application.persistentDataPath: preferences kept in a file under the
-// data folder (EngineLoop.dataPath, from the KIDSRACER_DATA environment setting), saved on Save and at exit.
+// Stand-in for UnityEngine.PlayerPrefs and UnityEngine.Application: preferences kept in a file under the data folder
+// (EngineLoop.dataPath, from the KIDSRACER_DATA environment setting), saved on Save and at exit; the application's
+// data folder (persistentDataPath, that folder), platform, play state, OpenURL and Quit.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -63,7 +64,13 @@ namespace UnityEngine {
   }
 
   public static class Application {
-    public static string persistentDataPath => EngineLoop.dataPath;
+    /// <summary>The data folder, which exists.</summary>
+    public static string persistentDataPath {
+      get {
+        Directory.CreateDirectory(EngineLoop.dataPath);
+        return EngineLoop.dataPath;
+      }
+    }
     /// <summary>The game runs as a player, never inside the editor.</summary>
     public static bool isEditor => false;
     /// <summary>The platform the player runs on: the stand-in's `EngineLoop.platform`.</summary>

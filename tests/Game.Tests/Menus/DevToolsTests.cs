@@ -1,10 +1,11 @@
+using System.IO;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
 namespace Game.Tests.Menus {
-  /// <summary>Job 60: Main's developer tools, in a development build only: F12 saves a screenshot into the game's data
-  /// folder, F finishes the level being played.</summary>
+  /// <summary>Job 60: Main's developer tools, in a development build only: F12 saves a screenshot (a PNG file) into the
+  /// game's data folder, F finishes the level being played.</summary>
   public class DevToolsTests : MenuTest {
     [Theory]
     [InlineData(true)]
@@ -14,7 +15,7 @@ namespace Game.Tests.Menus {
       start();
       Keyboard.press(KeyCode.F12);
       game.frames(2);
-      Assert.Equal(development ? 1 : 0, Screenshots.all.FindAll(f => f.StartsWith(Application.persistentDataPath)).Count);
+      Assert.Equal(development ? 1 : 0, Directory.GetFiles(Application.persistentDataPath, "*.png").Length);
       gotoWorldSelect();
       playFirstLevel();
       Keyboard.press(KeyCode.F);
