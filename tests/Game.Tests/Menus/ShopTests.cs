@@ -7,8 +7,9 @@ using UnityEngine;
 using Xunit;
 
 namespace Game.Tests.Menus {
-  /// <summary>Jobs 20 and 7: the surprise box bought with coins on the car select opens in the lottery and gives a car
-  /// still locked; another box costs more coins than the player has; coin packs bought in the store.</summary>
+  /// <summary>Jobs 20 and 7: the surprise box bought with coins on the car select (its button there on a second start of
+  /// the day too) opens in the lottery and gives a car still locked; another box costs more coins than the player has;
+  /// coin packs bought in the store.</summary>
   public class ShopTests : MenuTest {
     /// <summary>The second world's car select (the player has it), its free car taken: one car is left to win.</summary>
     void secondWorldsCars() {
@@ -23,6 +24,8 @@ namespace Game.Tests.Menus {
       PlayerPrefs.SetInt("currency-total", 600);
       PlayerPrefs.SetInt("permanent|world2", 1);
       start();
+      gotoWorldSelect(); // the day's reward
+      start(); // later the same day
       secondWorldsCars();
       click<BuyBoxButton>();
       Assert.Equal("BuyBox", game.screen);
