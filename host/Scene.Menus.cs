@@ -19,6 +19,8 @@ using Assets.Code.MiniGames;
 using Assets.Code.Screens.puzzle;
 using com.beltelor.TLPLib.Data;
 using Assets.Code.Screens.Lottery;
+using Assets.Code.Screens.MoreGames;
+using com.beltelor.TLPLib.Components.ui;
 using com.beltelor.LORVARELGame.Purchases.sweet_pricing;
 using com.beltelor.TLPLib.Functional;
 using UnityEngine;
@@ -71,6 +73,11 @@ namespace Host {
         screen.itemsPanel.gameObject.AddComponent<Row>();
         placeholders.clickable(screen.itemButtonPrefab.gameObject);
       }
+      // the more games list's content lies in its mask (the scroll view's viewport), where its games (UI places) show
+      var moreGames = get<LORVARELMoreGamesScreen>(data.tryMoreGamesLORVARELModule, "moreGamesScreen");
+      var list = get<DynamicVerticalLayout>(moreGames, "dynamicLayout");
+      get<RectTransform>(list, "_container").position = get<RectTransform>(list, "_maskRect").position;
+      get<GamePlaceBinding>(moreGames, "prefabBinding").gameObject.AddComponent<RectTransform>();
       var gate = get<ParentalGateScreen>(main.screens, "parentalGate"); // the answers in a row
       placeholders.spot(get<GameObject>(gate, "grid").transform);
       get<GameObject>(gate, "grid").AddComponent<Row>();

@@ -1,12 +1,15 @@
-// Replacement of the framework's game loader, its config stage: the configs the game starts with. The config server
-// has no document unless a test's own call gives one (remoteConfig), so the defaults the game ships are used. Given
-// text (a JSON document with a "common" and a "game" part) is parsed; a part that can't be read falls back to its
-// default and the error is logged. The framework's own config and the cross-promotion config have no server either: their parts
-// start (tryInit) with what the framework ships: no links, the shipped ad units and no promoted games. The ads part
-// starts with the framework's config, over the ad networks the game's start gives (their adapters are the game's);
-// a network fills only what its stand-in server was stocked with, so no ad is ready unless a test stocked one.
+// Replacement of the framework's game loader, its config stage: the configs the game starts with. The config server's
+// document is the file the KIDSRACER_REMOTE_CONFIG setting names, else there is none unless a test's own call gives
+// one (remoteConfig); without it the defaults the game ships are used. Given text (a JSON document with a "common" and
+// a "game" part, and the framework's own parts: "lorvarel", its links, and "xpromo", the cross-promoted games) is
+// parsed; a missing part falls back to its default, as does one that can't be read, its error logged. The
+// framework's parts are read when the game starts them (tryInit); their defaults are what the framework ships: no
+// links, the shipped ad units and no promoted games. The ads part starts with the framework's config, over the ad
+// networks the game's start gives (their adapters are the game's); a network fills only what its stand-in server was
+// stocked with, so no ad is ready unless a test stocked one.
 using System;
 using System.Collections.Immutable;
+using System.IO;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELGame.Configuration;
@@ -20,9 +23,21 @@ using com.beltelor.TLPLib.Utilities;
 
 namespace com.beltelor.LORVARELGame {
   public static class LORVARELGameLoader {
-    /// <summary>Stand-in only: the config server's document, which the game's loader reads; none unless a test's own
-    /// call gives one.</summary>
-    public static Option<string> remoteConfig = Option<string>.None;
+    /// <summary>Stand-in only: the config server's document, which the game's loader reads: the file the
+    /// KIDSRACER_REMOTE_CONFIG setting names, else none, unless a test's own call gives one.</summary>
+    public static Option<string> remoteConfig = documentNamedBySetting();
+
+    static Option<string> documentNamedBySetting() {
+      var path = Environment.GetEnvironmentVariable("KIDSRACER_REMOTE_CONFIG");
+      if (string.IsNullOrEmpty(path)) return Option<string>.None;
+      try {
+        return F.some(File.ReadAllText(path));
+      }
+      catch (Exception e) {
+        Log.d.error($"The config server's document {path} can't be read: {e.Message}");
+        return Option<string>.None;
+      }
+    }
 
     public class ImmediateConfigs<Common, Game> {
       public readonly Common gameCommon;
@@ -36,19 +51,18 @@ namespace com.beltelor.LORVARELGame {
 
     public class ParseConfigsStageResult<Common, Game> {
       public readonly ImmediateConfigs<Common, Game> immediateConfigs;
-      public readonly IDelayedInitSubsystem<LORVARELConfig> lorvarelCfgSubsystem =
-        new DelayedInitSubsystem<LORVARELConfig>(() => F.some(new LORVARELConfig(new LORVARELConfig.Links(""))));
-      public readonly IDelayedInitSubsystem<TLPXPromoConfig> lorvarelXPromoCfgSubsystem =
-        new DelayedInitSubsystem<TLPXPromoConfig>(() => F.some(new TLPXPromoConfig(
-          ImmutableArray<XPromoGridButtonSettings>.Empty, new TLPXPromoSharedConfig(new Url("")))
-        ));
+      public readonly IDelayedInitSubsystem<LORVARELConfig> lorvarelCfgSubsystem;
+      public readonly IDelayedInitSubsystem<TLPXPromoConfig> lorvarelXPromoCfgSubsystem;
 
       readonly ImmutableArray<AdNetworkProvider.IFactory> adNetworks;
 
       public ParseConfigsStageResult(
-        ImmediateConfigs<Common, Game> immediateConfigs, ImmutableArray<AdNetworkProvider.IFactory> adNetworks
+        ImmediateConfigs<Common, Game> immediateConfigs, Fn<LORVARELConfig> lorvarelConfig,
+        Fn<TLPXPromoConfig> xpromoConfig, ImmutableArray<AdNetworkProvider.IFactory> adNetworks
       ) {
         this.immediateConfigs = immediateConfigs;
+        lorvarelCfgSubsystem = new DelayedInitSubsystem<LORVARELConfig>(() => F.some(lorvarelConfig()));
+        lorvarelXPromoCfgSubsystem = new DelayedInitSubsystem<TLPXPromoConfig>(() => F.some(xpromoConfig()));
         this.adNetworks = adNetworks;
       }
 
@@ -82,14 +96,19 @@ namespace com.beltelor.LORVARELGame {
         if (root.isNone) return defaultValue;
         var parsed = root.get.flatMapRight(cfg => Config.opt(parser)(key, cfg.get(key, Config.idParser<object>())));
         if (parsed.isLeft) {
-          Log.d.error($"Config '{key}' can't be read, using the defaults the game ships: {parsed.__unsafeGetLeft.s}");
+          Log.d.error($"Config '{key}' can't be read, using the shipped defaults: {parsed.__unsafeGetLeft.s}");
           return defaultValue;
         }
         return parsed.__unsafeGetRight.getOrElse(defaultValue);
       }
-      return new ParseConfigsStageResult<Common, Game>(new ImmediateConfigs<Common, Game>(
-        part("common", commonParser, commonDefault), part("game", gameParser, gameDefault)
-      ), adNetworks.IsDefault ? ImmutableArray<AdNetworkProvider.IFactory>.Empty : adNetworks);
+      return new ParseConfigsStageResult<Common, Game>(
+        new ImmediateConfigs<Common, Game>(part("common", commonParser, commonDefault), part("game", gameParser, gameDefault)),
+        () => part("lorvarel", LORVARELConfig.parser, new LORVARELConfig(new LORVARELConfig.Links(""))),
+        () => part("xpromo", TLPXPromoConfig.parser, new TLPXPromoConfig(
+          ImmutableArray<XPromoGridButtonSettings>.Empty, new TLPXPromoSharedConfig(new Url(""))
+        )),
+        adNetworks.IsDefault ? ImmutableArray<AdNetworkProvider.IFactory>.Empty : adNetworks
+      );
     }
   }
 }

@@ -1,5 +1,6 @@
-// Replacement of the framework's LORVARELConfig: the framework's own config (there is no config server, so it holds
-// what it is made with): its links and the game's AdMob ad units, which the AdMob adapter reads.
+// Replacement of the framework's LORVARELConfig: the framework's own config, as made or read from the config server's
+// document: its links and the game's AdMob ad units, which the AdMob adapter reads.
+using com.beltelor.TLPLib.Configuration;
 using com.beltelor.TLPLib.Functional;
 
 namespace com.beltelor.LORVARELGame.Configuration {
@@ -17,6 +18,10 @@ namespace com.beltelor.LORVARELGame.Configuration {
 
     public readonly Links links;
     public readonly AdmobCfg admob;
+
+    /// <summary>The config in the server's document: its links (the ad units are the shipped ones).</summary>
+    public static readonly Config.Parser<object, LORVARELConfig> parser =
+      Config.configParser.flatMapTry((path, cfg) => new LORVARELConfig(new Links(cfg.getString("links.rate"))));
 
     public LORVARELConfig(Links links, AdmobCfg admob = null) {
       this.links = links;

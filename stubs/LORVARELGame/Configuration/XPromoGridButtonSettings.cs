@@ -1,6 +1,7 @@
 // Replacement of the framework's XPromoGridButtonSettings: one of the maker's other games as the cross-promotion
-// config lists it (config data; there is no config server, so it holds what it is made with).
+// config lists it (config data, as made or read from the config server's document).
 using System.Collections.Immutable;
+using com.beltelor.TLPLib.Configuration;
 using com.beltelor.TLPLib.Functional;
 
 namespace com.beltelor.LORVARELGame.Configuration {
@@ -12,6 +13,19 @@ namespace com.beltelor.LORVARELGame.Configuration {
     public readonly Option<ImmutableArray<string>> countryWhitelist, appWhitelist;
     /// <summary>Addresses told when the icon is seen and when it is clicked.</summary>
     public readonly ImmutableArray<string> trackingIconView, trackingIconClick;
+
+    static readonly Config.Parser<object, ImmutableArray<string>> strings =
+      Config.listParser(Config.stringParser).map(list => list.ToImmutableArray());
+
+    /// <summary>A game in the document: its name, bundle identifier, icon path and whether it is an ad; whitelists and
+    /// tracking addresses where it has them.</summary>
+    public static readonly Config.Parser<object, XPromoGridButtonSettings> parser =
+      Config.configParser.flatMapTry((path, cfg) => new XPromoGridButtonSettings(
+        cfg.getString("name"), cfg.getString("bundle-identifier"), cfg.getString("icon-url"), cfg.getBool("is-ad"),
+        cfg.get("country-whitelist", Config.opt(strings)), cfg.get("app-whitelist", Config.opt(strings)),
+        cfg.get("tracking-icon-view", Config.opt(strings)).getOrElse(ImmutableArray<string>.Empty),
+        cfg.get("tracking-icon-click", Config.opt(strings)).getOrElse(ImmutableArray<string>.Empty)
+      ));
 
     public XPromoGridButtonSettings(
       string name, string bundleIdentifier, string iconUrl, bool isAd,

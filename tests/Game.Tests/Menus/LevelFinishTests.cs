@@ -1,3 +1,5 @@
+using com.beltelor.LORVARELGame;
+using com.beltelor.TLPLib.Functional;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -60,6 +62,17 @@ namespace Game.Tests.Menus {
       Assert.Equal("True", events("level_finished")[0]["won"]);
       click(finish + "_buttons/_home", 50);
       Assert.Equal("Start", game.screen);
+    }
+
+    // Job 15 from the start: with a rate link in the config server's document, the rate-us mascot comes out on a won
+    // level's finish once the player has played its time (two minutes)
+    [Fact]
+    public void withARateLinkTheMascotComesOnAWonLevelOnceItsTimeIsPlayed() {
+      LORVARELGameLoader.remoteConfig = F.some(@"{ ""lorvarel"": { ""links"": { ""rate"": ""market://details?id=kids.racer"" } } }");
+      PlayerPrefs.SetInt("total-time-v2", 119_000);
+      startLevel("pony");
+      finishLevel();
+      Assert.True(game.loader.GetComponent<Assets.Code.Main>().rateUs.gameObject.activeSelf);
     }
   }
 }
