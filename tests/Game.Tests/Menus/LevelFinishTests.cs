@@ -5,9 +5,9 @@ using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests.Menus {
-  /// <summary>Jobs 19, 18 and 9: a level driven to its finish ends on the world's level-finished screen (with coins and
-  /// a prize box in the kids racer, the place and its trophy in a race, plain in the pony game), whose buttons lead on;
-  /// the next level opens on the level select, also after a restart.</summary>
+  /// <summary>Jobs 19, 18, 9 and 15: a level driven to its finish ends on the world's level-finished screen (with coins
+  /// and a prize box in the kids racer, the place and its trophy in a race, plain in the pony game), whose buttons lead
+  /// on; the next level opens on the level select, also after a restart; the rate-us mascot may come on a won level.</summary>
   public class LevelFinishTests : Play.PlayTest {
     const string finish = S + "_finishScreenPrefab(Clone)/";
 
