@@ -1,11 +1,13 @@
+using com.beltelor.LORVARELGame;
+using com.beltelor.TLPLib.Functional;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests.Menus {
-  /// <summary>Jobs 19, 18 and 9: a level driven to its finish ends on the world's level-finished screen (with coins and
-  /// a prize box in the kids racer, the place and its trophy in a race, plain in the pony game), whose buttons lead on;
-  /// the next level opens on the level select, also after a restart.</summary>
+  /// <summary>Jobs 19, 18, 9 and 15: a level driven to its finish ends on the world's level-finished screen (with coins
+  /// and a prize box in the kids racer, the place and its trophy in a race, plain in the pony game), whose buttons lead
+  /// on; the next level opens on the level select, also after a restart; the rate-us mascot may come on a won level.</summary>
   public class LevelFinishTests : Play.PlayTest {
     const string finish = S + "_finishScreenPrefab(Clone)/";
 
@@ -60,6 +62,17 @@ namespace Game.Tests.Menus {
       Assert.Equal("True", events("level_finished")[0]["won"]);
       click(finish + "_buttons/_home", 50);
       Assert.Equal("Start", game.screen);
+    }
+
+    // Job 15 from the start: with a rate link in the config server's document, the rate-us mascot comes out on a won
+    // level's finish once the player has played its time (two minutes)
+    [Fact]
+    public void withARateLinkTheMascotComesOnAWonLevelOnceItsTimeIsPlayed() {
+      LORVARELGameLoader.remoteConfig = F.some(@"{ ""lorvarel"": { ""links"": { ""rate"": ""market://details?id=kids.racer"" } } }");
+      PlayerPrefs.SetInt("total-time-v2", 119_000);
+      startLevel("pony");
+      finishLevel();
+      Assert.True(game.loader.GetComponent<Assets.Code.Main>().rateUs.gameObject.activeSelf);
     }
   }
 }
