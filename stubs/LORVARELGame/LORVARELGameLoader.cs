@@ -2,11 +2,11 @@
 // document is the file the KIDSRACER_REMOTE_CONFIG setting names, else there is none unless a test's own call gives
 // one (remoteConfig); without it the defaults the game ships are used. Given text (a JSON document with a "common" and
 // a "game" part, and the framework's own parts: "lorvarel", its links, and "xpromo", the cross-promoted games) is
-// parsed; a missing part falls back to its default, as does one that can't be read, its error logged. The
-// framework's parts are read when the game starts them (tryInit); their defaults are what the framework ships: no
-// links, the shipped ad units and no promoted games. The ads part starts with the framework's config, over the ad
-// networks the game's start gives (their adapters are the game's); a network fills only what its stand-in server was
-// stocked with, so no ad is ready unless a test stocked one.
+// parsed; a missing part falls back to its default (the error logged for the framework's parts), as does one that
+// can't be read, its error logged. The framework's parts are read when the game starts them (tryInit); their
+// defaults are what the framework ships: no links, the shipped ad units and no promoted games. The ads part starts
+// with the framework's config, over the ad networks the game's start gives (their adapters are the game's); a
+// network fills only what its stand-in server was stocked with, so no ad is ready unless a test stocked one.
 using System;
 using System.Collections.Immutable;
 using System.IO;
@@ -92,21 +92,23 @@ namespace com.beltelor.LORVARELGame {
       ImmutableArray<AdNetworkProvider.IFactory> adNetworks = default
     ) {
       var root = remoteConfig.map(Config.parseJson);
-      A part<A>(string key, Config.Parser<object, A> parser, A defaultValue) {
+      A part<A>(string key, Config.Parser<object, A> parser, A defaultValue, bool missingLogged = false) {
         if (root.isNone) return defaultValue;
         var parsed = root.get.flatMapRight(cfg => Config.opt(parser)(key, cfg.get(key, Config.idParser<object>())));
         if (parsed.isLeft) {
           Log.d.error($"Config '{key}' can't be read, using the shipped defaults: {parsed.__unsafeGetLeft.s}");
           return defaultValue;
         }
+        if (missingLogged && parsed.__unsafeGetRight.isNone)
+          Log.d.error($"Config '{key}' is not in the document, using the shipped defaults");
         return parsed.__unsafeGetRight.getOrElse(defaultValue);
       }
       return new ParseConfigsStageResult<Common, Game>(
         new ImmediateConfigs<Common, Game>(part("common", commonParser, commonDefault), part("game", gameParser, gameDefault)),
-        () => part("lorvarel", LORVARELConfig.parser, new LORVARELConfig(new LORVARELConfig.Links(""))),
+        () => part("lorvarel", LORVARELConfig.parser, new LORVARELConfig(new LORVARELConfig.Links("")), true),
         () => part("xpromo", TLPXPromoConfig.parser, new TLPXPromoConfig(
           ImmutableArray<XPromoGridButtonSettings>.Empty, new TLPXPromoSharedConfig(new Url(""))
-        )),
+        ), true),
         adNetworks.IsDefault ? ImmutableArray<AdNetworkProvider.IFactory>.Empty : adNetworks
       );
     }
