@@ -2,7 +2,8 @@
 // it reads the pointer from Input, finds the object under it and sends the pointer messages as the engine does.
 // Under the pointer: first the UI graphics that take raycasts (canvases are taken as screen-space overlay, so a
 // graphic's world rectangle is in screen pixels; the one drawn last wins; one scaled to nothing covers nothing),
-// then the 2D colliders seen by the cameras that have a Physics2DRaycaster.
+// then the 2D colliders seen by the cameras that have a Physics2DRaycaster, then the 3D colliders seen by those that
+// have a PhysicsRaycaster.
 using System;
 using System.Linq;
 
@@ -49,7 +50,9 @@ namespace UnityEngine.EventSystems {
         .LastOrDefault();
       if (graphic != null) return graphic.gameObject;
       return FindObjectsOfType<Physics2DRaycaster>().Where(r => r.isActiveAndEnabled)
-        .Select(r => r.raycast(screen)).FirstOrDefault(c => c != null)?.gameObject;
+        .Select(r => r.raycast(screen)).FirstOrDefault(c => c != null)?.gameObject
+        ?? FindObjectsOfType<PhysicsRaycaster>().Where(r => r.isActiveAndEnabled)
+          .Select(r => r.raycast(screen)).FirstOrDefault(c => c != null)?.gameObject;
     }
 
     /// <summary>The path of sibling indices from the root: UI is drawn in this order.</summary>
