@@ -125,51 +125,21 @@ namespace Host {
       placeholders.clickable(currency.lotteryButton.prefab.gameObject);
     }
 
-    /// <summary>The mini-games (their screen, buttons and each game's scene, whose root holds the game's binding).</summary>
-    static void miniGames(DataForGameTypeFKR data, Placeholders placeholders) {
-      var miniGames = ScriptableObject.CreateInstance<MiniGamesData>();
-      placeholders.fill(miniGames, null, depth);
-      some(data, "_miniGamesData", miniGames);
-      foreach (var (field, binding) in new[] {
-        ("memory", typeof(MemoryScreenBinding)), ("puzzle", typeof(PuzzleSelectionScreenBinding)),
-        ("coloring", typeof(ColoringBookBinding)), ("balloonPopping", typeof(BalloonPoppingScreenBinding)),
-        ("matchShapes", typeof(MatchShapesScreenBinding))
-      }) {
-        var scene = "MiniGame " + field;
-        set(get<RuntimeSceneRef>(get<object>(miniGames.screenPrefab, field), "_sceneRef"), "_scenePath", scene);
-        SceneContents.put(scene, () => {
-          var root = new GameObject(scene);
-          root.SetActive(false);
-          var game = root.AddComponent(binding);
-          placeholders.fill(game, root.transform, depth);
-          foreach (var f in binding.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)) {
-            var type = f.FieldType.GetElementType(); // the game's pictures, cards, balloons...: one of each
-            if (!f.FieldType.IsArray || type.IsAbstract || ((Array) f.GetValue(game))?.Length > 0) continue;
-            var one = Array.CreateInstance(type, 1);
-            if (typeof(Component).IsAssignableFrom(type)) one.SetValue(prefab(type, f.Name, root.transform), 0);
-            else if (type.IsDefined(typeof(SerializableAttribute), false)) one.SetValue(placeholders.blank(null, type, root.transform, depth), 0);
-            else continue;
-            f.SetValue(game, one);
-          }
-          root.SetActive(true);
-        });
-      }
-    }
-
     /// <summary>The car customization (the garage): its screen, two hats sold for every car, and a spot for a hat on
     /// the second world's cars (those of the first have none: they go straight to the levels).</summary>
     static void garage(DataForGameTypeFKR data, Placeholders placeholders) {
       var hats = ScriptableObject.CreateInstance<AccessoryType>();
       placeholders.fill(hats, null, depth);
       set(hats, "_partTitle", "Hats");
-      var car = Resources.Load<CarsGroup>("World Cars/world2").cars[0];
-      var group = new CarSprites.AccessoryPlacementGroup {
-        defaultPart = new CarSprites.UnityOptionAccessoryCarPartBinding(Option<AccessoryPartBinding>.None),
-        defaultColor = new UnityOptionColorData(Option<ColorData>.None), placements = new[] {
-        new CarSprites.AccessoryPlacementGroup.Placement { type = hats, placementSpots = new[] { Placeholders.child("hat", car.sprites.transform).transform } }
-      } };
-      placeholders.fill(group, car.sprites.transform, depth);
-      set(car.sprites, "_accessoryPlacementsGroups", new[] { group });
+      foreach (var car in Resources.Load<CarsGroup>("World Cars/world2").cars) {
+        var group = new CarSprites.AccessoryPlacementGroup {
+          defaultPart = new CarSprites.UnityOptionAccessoryCarPartBinding(Option<AccessoryPartBinding>.None),
+          defaultColor = new UnityOptionColorData(Option<ColorData>.None), placements = new[] {
+          new CarSprites.AccessoryPlacementGroup.Placement { type = hats, placementSpots = new[] { Placeholders.child("hat", car.sprites.transform).transform } }
+        } };
+        placeholders.fill(group, car.sprites.transform, depth);
+        set(car.sprites, "_accessoryPlacementsGroups", new[] { group });
+      }
       var parts = ScriptableObject.CreateInstance<CarPartGroup>();
       set(parts, "_parts", new[] { 1, 2 }.Select(n => {
         var hat = ScriptableObject.CreateInstance<AccessoryPartBinding>();
@@ -189,9 +159,10 @@ namespace Host {
       some(data, "_customizableCarData", customization);
     }
 
-    /// <summary>A car like the first one (its looks and assets), another one to unlock.</summary>
+    /// <summary>A car like the first one (its assets, and looks of its own like the first's), another one to unlock.</summary>
     static CarBinding lockedCar(CarBinding first, int n) {
       var car = Object.Instantiate(first);
+      set(car, "_sprites", Object.Instantiate(first.sprites, first.sprites.transform.parent));
       set(car, "_title", first.title + "." + n);
       set(car, "_uniqueIdentifier", first.uniqueIdentifier + "." + n);
       ResourceFolder.put("CarAssets/" + car.uniqueIdentifier, Resources.Load<Object>("CarAssets/" + first.uniqueIdentifier));
