@@ -1,11 +1,16 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Assets.Code;
 using Assets.Code.Init;
+using com.beltelor.TLPLib.Components.DebugConsole;
+using com.beltelor.TLPLib.Functional;
 using UnityEngine;
 using UnityEngine.StandIn;
 
 namespace Host {
-  /// <summary>The game started in the built scene, run frame by frame as the engine would, with pointer clicks.</summary>
+  /// <summary>The game started in the built scene, run frame by frame as the engine would, with pointer clicks, keys
+  /// and the debug console.</summary>
   public class Game {
     public readonly Loader loader;
     /// <summary>Called after each frame.</summary>
@@ -34,6 +39,23 @@ namespace Host {
     /// false when there is none.</summary>
     public bool click(string path) => click(GameObject.Find(path));
 
+    /// <summary>A pointer click on the n-th (from 1) of the active objects at the path, in the order of the children
+    /// (the second world: "Main/screens/worldSelect/_worldsParent/_worldButtonPrefab(Clone)/background", 2); false
+    /// when there are fewer.</summary>
+    public bool click(string path, int n) {
+      var found = all(path);
+      return n >= 1 && n <= found.Length && click(found[n - 1]);
+    }
+
+    /// <summary>The active objects at the path, in the order of the children.</summary>
+    static GameObject[] all(string path) {
+      var names = path.Split('/');
+      var found = GameObject.FindObjectsOfType<GameObject>().Where(g => g.name == names[0]).Select(g => g.transform);
+      foreach (var name in names.Skip(1))
+        found = found.SelectMany(t => t.Cast<Transform>()).Where(c => c.name == name && c.gameObject.activeInHierarchy);
+      return found.Select(t => t.gameObject).ToArray();
+    }
+
     /// <summary>A pointer click at the middle of the object (one of several of a name); false when there is none.</summary>
     public bool click(GameObject go) {
       if (!press(go)) return false;
@@ -57,6 +79,25 @@ namespace Host {
       }
       Mouse.press(at);
       return true;
+    }
+
+    /// <summary>The key pressed for one frame (Escape is Android's back button).</summary>
+    public void key(KeyCode key) {
+      Keyboard.press(key);
+      frames(1);
+    }
+
+    /// <summary>Shows the debug console (its scripts add their commands); the commands by "group/name".</summary>
+    public IEnumerable<string> console() {
+      DConsole.instance.show();
+      return DConsole.instance.commands.Keys.OrderBy(k => k);
+    }
+
+    /// <summary>Runs the console's command ("FKRsStateModel/Add coins"), showing the console first when it does not
+    /// have it yet; its answer, None when there is no such command.</summary>
+    public Option<string> console(string command) {
+      if (!DConsole.instance.commands.ContainsKey(command)) DConsole.instance.show();
+      return DConsole.instance.commands.TryGetValue(command, out var run) ? F.some(run()) : Option<string>.None;
     }
   }
 }

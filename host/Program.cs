@@ -1,12 +1,14 @@
 using System;
 using System.Linq;
 using Assets.Code;
+using UnityEngine;
 
 namespace Host {
   /// <summary>
   /// Starts the game of the flavour KIDSRACER_FLAVOR names (fkrs, pony, advanced) in the built scene, runs frames
   /// until the start screen is up, printing each screen change and analytics event, then takes commands from
-  /// standard input: `click &lt;object path&gt;`, `frames &lt;n&gt;`, `quit`.
+  /// standard input: `click &lt;object path&gt; [n]`, `key &lt;KeyCode&gt;`, `console [group/name]`, `frames &lt;n&gt;`,
+  /// `quit`.
   /// </summary>
   public static class Program {
     public static int Main() {
@@ -33,10 +35,23 @@ namespace Host {
             game.frames(n);
             break;
           case "click" when words.Length == 2:
-            if (!game.click(words[1])) Console.WriteLine($"no active object at {words[1]}");
+            var space = words[1].LastIndexOf(' '); // "<path> <n>": the n-th of several at the path
+            var clicked = space > 0 && int.TryParse(words[1][(space + 1)..], out var nth)
+              ? game.click(words[1][..space], nth)
+              : game.click(words[1]);
+            if (!clicked) Console.WriteLine($"no active object at {words[1]}");
+            break;
+          case "key" when words.Length == 2 && Enum.TryParse<KeyCode>(words[1], out var key):
+            game.key(key);
+            break;
+          case "console" when words.Length == 1:
+            foreach (var command in game.console()) Console.WriteLine(command);
+            break;
+          case "console":
+            Console.WriteLine(game.console(words[1]).getOrElse($"no command {words[1]}"));
             break;
           default:
-            Console.WriteLine("commands: click <object path>, frames <n>, quit");
+            Console.WriteLine("commands: click <object path> [n], key <KeyCode>, console [group/name], frames <n>, quit");
             break;
         }
       }

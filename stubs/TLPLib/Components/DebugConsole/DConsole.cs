@@ -1,5 +1,6 @@
 // Replacement of the library's DConsole: the developers' in-game debug console. Scripts add their commands when it
-// is shown (onShow); each command is kept by its group and name with what it runs. Players never open it.
+// is shown (onShow, raised by show(): the library's gesture that opens it, here the host's `console` command); each
+// command is kept by its group and name with what it runs. Players never open it.
 using System;
 using System.Collections.Generic;
 using com.beltelor.TLPLib.Functional;
@@ -12,6 +13,9 @@ namespace com.beltelor.TLPLib.Components.DebugConsole {
     public static readonly bool[] bools = { false, true };
 
     public event Action<DConsole> onShow;
+
+    /// <summary>Opens the console: the scripts listening add their commands.</summary>
+    public void show() => onShow?.Invoke(this);
 
     /// <summary>Commands by "group/name"; running one gives the text the console shows.</summary>
     public readonly Dictionary<string, Fn<string>> commands = new Dictionary<string, Fn<string>>();
