@@ -99,6 +99,16 @@ namespace Game.Tests.Blocks {
     }
 
     [Fact]
+    public void job60_theDebugConsolesUnlockAllToolsGivesTheToolADirtBlockNeeds() {
+      begin();
+      hold(1, -1, 1.1f);
+      Assert.Equal("dirt", typeAt(1, -1)); // no shovel
+      Assert.Equal("", game.console("MiningTools/Unlock all tools").get);
+      hold(1, -1, 1.1f);
+      Assert.Null(typeAt(1, -1));
+    }
+
+    [Fact]
     public void job43_aPickaxeUpgradeBoughtWithCoinsInThePauseShopMinesStoneFaster() {
       begin(150, Pickaxe);
       click(pause);

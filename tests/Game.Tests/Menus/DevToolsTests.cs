@@ -4,7 +4,8 @@ using Xunit;
 
 namespace Game.Tests.Menus {
   /// <summary>Job 60: Main's developer tools, in a development build only: F12 saves a screenshot into the game's data
-  /// folder, F finishes the level being played.</summary>
+  /// folder, F finishes the level being played; Escape, Android's back button, goes back a screen in any build. Keys
+  /// pressed as the host's key command presses them.</summary>
   public class DevToolsTests : MenuTest {
     [Theory]
     [InlineData(true)]
@@ -12,12 +13,14 @@ namespace Game.Tests.Menus {
     public void aDevelopmentBuildTakesScreenshotsAndFinishesLevelsByKeys(bool development) {
       EngineLoop.developmentBuild = development;
       start();
-      Keyboard.press(KeyCode.F12);
-      game.frames(2);
+      game.key(KeyCode.F12);
       Assert.Equal(development ? 1 : 0, Screenshots.all.FindAll(f => f.StartsWith(Application.persistentDataPath)).Count);
       gotoWorldSelect();
+      clickWorld(0);
+      game.key(KeyCode.Escape);
+      Assert.Equal("WorldSelect", game.screen);
       playFirstLevel();
-      Keyboard.press(KeyCode.F);
+      game.key(KeyCode.F);
       game.frames(300);
       Assert.Equal(development ? "LevelFinished" : "Play", game.screen);
     }
