@@ -4,8 +4,7 @@ using Xunit;
 
 namespace Game.Tests.Menus {
   /// <summary>Job 60: Main's developer tools, in a development build only: F12 saves a screenshot into the game's data
-  /// folder, F finishes the level being played; Escape, Android's back button, goes back a screen in any build. Keys
-  /// pressed as the host's key command presses them.</summary>
+  /// folder, F finishes the level being played.</summary>
   public class DevToolsTests : MenuTest {
     [Theory]
     [InlineData(true)]
@@ -13,11 +12,12 @@ namespace Game.Tests.Menus {
     public void aDevelopmentBuildTakesScreenshotsAndFinishesLevelsByKeys(bool development) {
       EngineLoop.developmentBuild = development;
       start();
-      game.key(KeyCode.F12);
+      Keyboard.press(KeyCode.F12);
+      game.frames(2);
       Assert.Equal(development ? 1 : 0, Screenshots.all.FindAll(f => f.StartsWith(Application.persistentDataPath)).Count);
       gotoWorldSelect();
       clickWorld(0);
-      game.key(KeyCode.Escape);
+      game.key(KeyCode.Escape); // Android's back button, in any build; keys pressed as the host's key command does
       Assert.Equal("WorldSelect", game.screen);
       playFirstLevel();
       game.key(KeyCode.F);
