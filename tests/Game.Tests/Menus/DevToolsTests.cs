@@ -17,8 +17,11 @@ namespace Game.Tests.Menus {
       game.frames(2);
       Assert.Equal(development ? 1 : 0, Directory.GetFiles(Application.persistentDataPath, "*.png").Length);
       gotoWorldSelect();
+      clickWorld(0);
+      game.key(KeyCode.Escape); // Android's back button, in any build; keys pressed as the host's key command does
+      Assert.Equal("WorldSelect", game.screen);
       playFirstLevel();
-      Keyboard.press(KeyCode.F);
+      game.key(KeyCode.F);
       game.frames(300);
       Assert.Equal(development ? "LevelFinished" : "Play", game.screen);
     }
