@@ -87,15 +87,18 @@ namespace Host {
       frames(1);
     }
 
-    /// <summary>Shows the debug console (its scripts add their commands); the commands by "group/name".</summary>
+    /// <summary>Shows the debug console (its scripts add their commands); the commands by "group/name". The console is
+    /// a developers' tool: a development build's only, none in a player's.</summary>
     public IEnumerable<string> console() {
+      if (!Debug.isDebugBuild) return Enumerable.Empty<string>();
       DConsole.instance.show();
       return DConsole.instance.commands.Keys.OrderBy(k => k);
     }
 
     /// <summary>Runs the console's command ("FKRsStateModel/Add coins"), showing the console first when it does not
-    /// have it yet; its answer, None when there is no such command.</summary>
+    /// have it yet; its answer, None when there is no such command or no console (not a development build).</summary>
     public Option<string> console(string command) {
+      if (!Debug.isDebugBuild) return Option<string>.None;
       if (!DConsole.instance.commands.ContainsKey(command)) DConsole.instance.show();
       return DConsole.instance.commands.TryGetValue(command, out var run) ? F.some(run()) : Option<string>.None;
     }

@@ -44,6 +44,9 @@ namespace Host {
           case "key" when words.Length == 2 && Enum.TryParse<KeyCode>(words[1], out var key):
             game.key(key);
             break;
+          case "console" when !Debug.isDebugBuild:
+            Console.WriteLine("the debug console is a development build's (KIDSRACER_DEVELOPMENT=1)");
+            break;
           case "console" when words.Length == 1:
             foreach (var command in game.console()) Console.WriteLine(command);
             break;

@@ -100,6 +100,7 @@ namespace Game.Tests.Blocks {
 
     [Fact]
     public void job60_theDebugConsolesUnlockAllToolsGivesTheToolADirtBlockNeeds() {
+      EngineLoop.developmentBuild = true;
       begin();
       hold(1, -1, 1.1f);
       Assert.Equal("dirt", typeAt(1, -1)); // no shovel

@@ -1,5 +1,6 @@
 using Assets.Code.Currency;
 using UnityEngine;
+using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
@@ -21,6 +22,8 @@ namespace Game.Tests.Menus {
     [Fact]
     public void theConsoleShownListsTheCommandsRegisteredSoFarAndAddCoinsAddsToTheCoinsShown() {
       start();
+      Assert.Empty(game.console()); // a player's build has none
+      EngineLoop.developmentBuild = true;
       Assert.Contains("Unlock stuff/Unlock all worlds", game.console());
       gotoWorldSelect();
       clickWorld(0);
