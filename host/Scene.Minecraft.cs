@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
 using Assets.Code;
 using Assets.Code.Cars;
 using Assets.Code.Screens.Bindings;
@@ -64,9 +66,6 @@ namespace Host {
       var carBody = world.carPhysics.body.gameObject; // the car's body takes up most of its cell
       carBody.layer = (int) unity_setting_handles.Layers.Body;
       carBody.AddComponent<BoxCollider2D>().size = new Vector2(4, 2);
-      var all = ScriptableObject.CreateInstance<AllBlockTypes>();
-      set(all, "_blockTypes", new List<BlockType>(blockTypes.Values).ToArray());
-      set(ui, "allBlockTypes", all);
       foreach (var consumable in new[] {
         "tnt", "nuke", "waterBomb", "lavaBomb", "goldenDuck", "creatureSpawner", "rocket", "sponge", "turret", "laser"
       }) set(ui, consumable + "Type", blockType<BlockTypeReplaceable, Block>(consumable, types, placeholders, null));
@@ -80,6 +79,9 @@ namespace Host {
       set(drillData, "_timeToWaitBeforeEachBlock", new Duration(200));
       set(drillData.purchasable, "_purchasePrice", 20);
       set(get<UpgradableRocket>(ui, "rocket").initialValue.purchasable, "_purchasePrice", 30);
+      var all = ScriptableObject.CreateInstance<AllBlockTypes>(); // every type, by which the saved level and inventory name them
+      set(all, "_blockTypes", new List<BlockType>(blockTypes.Values).ToArray());
+      set(ui, "allBlockTypes", all);
       var crafting = ScriptableObject.CreateInstance<BlocksCraftingTable>();
       var recipe = new BlocksCraftingTable.CraftingType((BlockTypeCraftable) wood, (BlockTypeCraftable) stone, torch, new UnityOptionParticleSystem());
       set(crafting, "_crafting", new[] { recipe });
@@ -105,7 +107,7 @@ namespace Host {
 
       foreach (var label in world.getAllLevelLabels()) {
         var name = (string) label;
-        SceneContents.put(name, () => minecraftLevel(placeholders));
+        SceneContents.put(name, () => minecraftLevel(name, placeholders));
       }
     }
 
@@ -125,12 +127,15 @@ namespace Host {
       button.transform.position = new Vector3(-1000 * ++hittables, -1000);
     }
 
+    /// <summary>A guid as fixed as an asset's or a scene object's in Unity: derived from its name and place.</summary>
+    static byte[] guid(string place) => MD5.HashData(Encoding.UTF8.GetBytes(place));
+
     /// <summary>A block type with its block prefab; mined with the tool (none: not mineable), it gives itself.</summary>
     static BlockType blockType<T, B>(string name, Transform parent, Placeholders placeholders, MiningTool? tool)
       where T : BlockType where B : Block {
       var type = ScriptableObject.CreateInstance<T>();
       type.name = name;
-      set(type, "_guid", Guid.NewGuid().ToByteArray());
+      set(type, "_guid", guid("Minecraft/Block Types/" + name));
       set(type, "_UIRepresentation", new Sprite { name = name });
       var go = Placeholders.child(name, parent);
       var block = go.AddComponent<B>();
@@ -172,7 +177,7 @@ namespace Host {
       tutorialBlock = new Point2D(1, -1), tutorialPlace = new Point2D(1, 1), shopTutorialPlace = new Point2D(2, 1);
 
     /// <summary>A minecraft level scene's objects.</summary>
-    static MinecraftLevel minecraftLevel(Placeholders placeholders) {
+    static MinecraftLevel minecraftLevel(string scene, Placeholders placeholders) {
       var root = new GameObject("Level");
       root.SetActive(false);
       var level = root.AddComponent<MinecraftLevel>();
@@ -221,6 +226,7 @@ namespace Host {
       set(days, "_nightDuration", 3f);
       set(days, "_transitionDuration", 1f);
       var spawner = Placeholders.child("creatureSpawner", root.transform).AddComponent<CreatureSpawner>();
+      set(spawner, "_guid", guid(scene + "/Level/creatureSpawner"));
       set(spawner, "_runOn", DayCycle.State.Night);
       some(spawner, "_killUponState", DayCycle.State.Day);
       set(spawner, "creatures", new[] { creature });

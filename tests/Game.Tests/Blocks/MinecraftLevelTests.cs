@@ -150,20 +150,30 @@ namespace Game.Tests.Blocks {
   
 
     [Fact]
-    public void job45_aLevelLeftForHomeIsPlayedAgainAsItWasLeftWithItsInventory() {
+    public void job45_aLevelLeftForHomeIsPlayedAgainAfterARestartAsItWasLeftWithItsInventoryDrillAndCreatures() {
       begin(Shovel);
       hold(1, -1, 1.1f);
       hold(2, -1, 1.1f);
       click(toggle);
       hold(2, 1);
       click(pause);
+      tapTile(tool: false, 7);
+      tapShop("purchaseClickForwarder"); // a drill
+      resume();
+      Assert.True(until(() => creatures.Length == 2)); // the night's
+      var before = creatures;
+      click(pause);
       pausePanel("_home", 50);
 
+      start(built: () => Host.Scene.minecraft(world)); // the game quit and started again
       gotoWorldSelect();
       playFirstLevel();
       Assert.Equal(new[] { null, null, "dirt" }, new[] { typeAt(1, -1), typeAt(2, -1), typeAt(2, 1) });
-      Assert.Equal(new[] { "1" }, counts);
+      Assert.Equal(new[] { "1", "1" }, counts);
+      Assert.Equal(before, creatures);
     }
+
+    static Vector3[] creatures => Object.FindObjectsOfType<Creature>().Select(c => c.transform.position).OrderBy(p => p.x).ToArray();
   
 
     [Fact]
