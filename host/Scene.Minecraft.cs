@@ -8,6 +8,7 @@ using Assets.Code.Cars;
 using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.PlayUI;
 using Assets.Code.Endless;
+using Assets.modules.code_events.Events;
 using Assets.Code.Utils;
 using Code.Blocks;
 using Code.Blocks.ConsumableItems;
@@ -60,6 +61,7 @@ namespace Host {
       var body = Placeholders.child("body", creature.transform);
       body.AddComponent<BoxCollider2D>().size = BlockGridData.blockDimensions;
       set(creature, "_bodyTransform", body.transform);
+      set(creature, "_dieEvt", new CodeEvent[] { creature.gameObject.AddComponent<CodeEventDestroy>() }); // it goes
 
       vehicle(world, typeof(MinecraftCar), typeof(MinecraftPlayUI));
       var ui = (MinecraftPlayUI) world.playUIPrefab;
@@ -232,7 +234,8 @@ namespace Host {
       set(spawner, "creatures", new[] { creature });
       set(spawner, "maxSpawnedCreatures", 2u);
       set(spawner, "spawnTimer", 0.5f);
-      set(spawner, "distanceToSpawn", 100f);
+      set(spawner, "distanceFromPlayer", 2 * BlockGridData.BLOCK_WIDTH); // on blocks 2 to 3.5 cells from the car, short of
+      set(spawner, "distanceToSpawn", 3.5f * BlockGridData.BLOCK_WIDTH); // the frame's top, 4 cells above it
       set(days, "_creatureSpawners", new[] { spawner });
       var transitions = Placeholders.child("dayCycleTransitions", root.transform);
       var light = transitions.AddComponent<BlockLightManager_GlobalLightValue>(); // the day's light fades out at night

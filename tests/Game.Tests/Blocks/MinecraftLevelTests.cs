@@ -198,12 +198,17 @@ namespace Game.Tests.Blocks {
       seconds(1.2f);
       var creatures = Object.FindObjectsOfType<Creature>();
       Assert.Equal(2, creatures.Length);
-      Assert.All(creatures, c => Assert.True(c.transform.position.y >= 0)); // over the ground, on a block with room above
+      var top = BlockGridData.gridToWorldPos(Host.Scene.frameMax).y;
+      Assert.All(creatures, c => { // over the ground on a block with room above, inside the frame, 2 cells from the car or more
+        var at = c.transform.position;
+        Assert.True(at.y >= 0 && at.y < top && Vector2.Distance(at, car.body.position) >= 10, $"{at}");
+      });
       Assert.Equal(2, spawner.spawnedCreatures.Count);
 
       Assert.True(until(() => light.globalLightValue == 1));
       seconds(0.2f);
       Assert.Empty(spawner.spawnedCreatures);
+      Assert.Empty(Object.FindObjectsOfType<Creature>());
     }
 
     [Fact]
