@@ -81,6 +81,7 @@ namespace Host {
       set(drillData, "_timeToWaitBeforeEachBlock", new Duration(200));
       set(drillData.purchasable, "_purchasePrice", 20);
       set(get<UpgradableRocket>(ui, "rocket").initialValue.purchasable, "_purchasePrice", 30);
+      set(get<UpgradableCarJumpHeight>(ui, "carJumpHeight").initialValue, "_carJumpForce", 750f); // up at 15 a second
       var all = ScriptableObject.CreateInstance<AllBlockTypes>(); // every type, by which the saved level and inventory name them
       set(all, "_blockTypes", new List<BlockType>(blockTypes.Values).ToArray());
       set(ui, "allBlockTypes", all);

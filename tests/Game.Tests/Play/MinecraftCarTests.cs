@@ -1,3 +1,4 @@
+using Assets.Code;
 using Assets.Code.Cars;
 using Code.Blocks;
 using Game.Tests.Blocks;
@@ -28,6 +29,18 @@ namespace Game.Tests.Play {
       game.press(playUI + "jumpButton");
       game.frames(10);
       Assert.True(car.body.velocity.y > 1, $"{car.body.velocity}");
+    }
+
+    // Job 30: on the ground, jump throws the block car up with the force of its jump upgrade's level
+    [Fact]
+    public void theMinecraftCarJumpsOffTheGround() {
+      begin();
+      var wheel = ((BaseCarWithWheels) car).leftWheel;
+      wheel.SendMessage("OnCollisionStay2D", new Collision2D(block(0, -1).GetComponent<Collider2D>(), wheel.GetComponent<Collider2D>()));
+      car.body.velocity = Vector2.zero;
+      game.press(playUI + "jumpButton");
+      game.frames(2);
+      Assert.True(car.body.velocity.y > 10, $"{car.body.velocity}");
     }
   }
 }
