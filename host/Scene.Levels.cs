@@ -83,6 +83,9 @@ namespace Host {
     public static void vehicle(WorldBinding world, Type car, Type playUI) {
       set(world, "_carPhysics", carPrefab(car, world.transform));
       set(world, "_playUIPrefab", prefab(playUI, "playUIPrefab", world.transform));
+      if (car == typeof(TrainCar)) // a train's cars (their sprites) hold the colours of its wagons' parts
+        foreach (var c in Resources.Load<CarsGroup>("World Cars/" + world.iapData.uniqueId).cars)
+          levelPlaceholders.fill(c.sprites.gameObject.AddComponent<TrainColorsBinding>(), c.sprites.transform, depth);
     }
 
     /// <summary>A prefab of the type (a component on its own object under parent), its references blank placeholders.</summary>

@@ -49,8 +49,8 @@ namespace Game.Tests.Play {
     }
   
     // Job 30: each special vehicle drives its own way: the boat's motor pushes in the water only, the dragon flies
-    // on by itself, rises while go is held and shoots, a tap on go drives the train and its wagons a while, the pony
-    // runs, the skateboard's skater is knocked down by an obstacle
+    // on by itself, rises while go is held and shoots, the train's wagons wear its car's colours and a tap on go
+    // drives the train and its wagons a while, the pony runs, the skateboard's skater is knocked down by an obstacle
     [Theory]
     [InlineData("boat")]
     [InlineData("dragon")]
@@ -88,7 +88,11 @@ namespace Game.Tests.Play {
             set(c, "wagons", new[] { (Rigidbody2D) Host.Scene.prefab(typeof(Rigidbody2D), "wagon", c.transform) });
             set(c, "wagonForce", 100f);
             set(c, "wagonFullMaxSpeed", 10f);
+            var parts = get<TrainWagonPartsBinding>(c, "trainWagonPartsBinding");
+            set(parts, "frame", new[] { parts.gameObject.AddComponent<SpriteRenderer>() });
           });
+          var frame = get<SpriteRenderer[]>(get<TrainWagonPartsBinding>(car, "trainWagonPartsBinding"), "frame")[0];
+          Assert.Same(Object.FindObjectOfType<TrainColorsBinding>().frame, frame.sharedMaterial); // painted in the car's colours
           click(playUI + "goZone", 10);
           var wagon = get<Rigidbody2D[]>(car, "wagons")[0];
           Assert.True(car.body.GetComponent<WheelJoint2D>().motor.motorSpeed < 0 && wagon.velocity.x > 0, $"{wagon.velocity}");
