@@ -235,8 +235,9 @@ namespace Host {
       set(spawner, "creatures", new[] { creature });
       set(spawner, "maxSpawnedCreatures", 2u);
       set(spawner, "spawnTimer", 0.5f);
-      set(spawner, "distanceFromPlayer", 2 * BlockGridData.BLOCK_WIDTH); // on blocks 2 to 3.5 cells from the car, short of
-      set(spawner, "distanceToSpawn", 3.5f * BlockGridData.BLOCK_WIDTH); // the frame's top, 4 cells above it
+      // creatures come on blocks 2 to 3.5 cells from the car: off its cell, and short of the frame's top 4 cells above it
+      set(spawner, "distanceFromPlayer", 2 * BlockGridData.BLOCK_WIDTH);
+      set(spawner, "distanceToSpawn", 3.5f * BlockGridData.BLOCK_WIDTH);
       set(days, "_creatureSpawners", new[] { spawner });
       var transitions = Placeholders.child("dayCycleTransitions", root.transform);
       var light = transitions.AddComponent<BlockLightManager_GlobalLightValue>(); // the day's light fades out at night
