@@ -161,20 +161,30 @@ namespace Game.Tests.Blocks {
   
 
     [Fact]
-    public void job45_aLevelLeftForHomeIsPlayedAgainAsItWasLeftWithItsInventory() {
+    public void job45_aLevelLeftForHomeIsPlayedAgainAfterARestartAsItWasLeftWithItsInventoryDrillAndCreatures() {
       begin(Shovel);
       hold(1, -1, 1.1f);
       hold(2, -1, 1.1f);
       click(toggle);
       hold(2, 1);
       click(pause);
+      tapTile(tool: false, 7);
+      tapShop("purchaseClickForwarder"); // a drill
+      resume();
+      Assert.True(until(() => creatures.Length == 2)); // the night's
+      var before = creatures;
+      click(pause);
       pausePanel("_home", 50);
 
+      start(built: () => Host.Scene.minecraft(world)); // the game quit and started again
       gotoWorldSelect();
       playFirstLevel();
       Assert.Equal(new[] { null, null, "dirt" }, new[] { typeAt(1, -1), typeAt(2, -1), typeAt(2, 1) });
-      Assert.Equal(new[] { "1" }, counts);
+      Assert.Equal(new[] { "1", "1" }, counts);
+      Assert.Equal(before, creatures);
     }
+
+    static Vector3[] creatures => Object.FindObjectsOfType<Creature>().Select(c => c.transform.position).OrderBy(p => p.x).ToArray();
   
 
     [Fact]
@@ -199,12 +209,17 @@ namespace Game.Tests.Blocks {
       seconds(1.2f);
       var creatures = Object.FindObjectsOfType<Creature>();
       Assert.Equal(2, creatures.Length);
-      Assert.All(creatures, c => Assert.True(c.transform.position.y >= 0)); // over the ground, on a block with room above
+      var top = BlockGridData.gridToWorldPos(Host.Scene.frameMax).y;
+      Assert.All(creatures, c => { // over the ground on a block with room above, inside the frame, 2 cells from the car or more
+        var at = c.transform.position;
+        Assert.True(at.y >= 0 && at.y < top && Vector2.Distance(at, car.body.position) >= 10, $"{at}");
+      });
       Assert.Equal(2, spawner.spawnedCreatures.Count);
 
       Assert.True(until(() => light.globalLightValue == 1));
       seconds(0.2f);
       Assert.Empty(spawner.spawnedCreatures);
+      Assert.Empty(Object.FindObjectsOfType<Creature>());
     }
 
     [Fact]
