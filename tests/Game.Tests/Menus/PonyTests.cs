@@ -4,8 +4,8 @@ using Xunit;
 
 namespace Game.Tests.Menus {
   /// <summary>Job 22: the pony game's play leads to the dress-up, where the pony wears an open item (kept over a
-  /// restart) and a locked one asks for a video first.</summary>
-  public class PonyTests : MenuTest {
+  /// restart) and a locked one asks for a video first; the dress-up is there again after a level.</summary>
+  public class PonyTests : Play.PlayTest {
     const string items = "ponyScreenPrefab(Clone)/itemsPanel";
 
     GameObject item(int i) => GameObject.Find(items).transform.GetChild(i).gameObject;
@@ -29,6 +29,16 @@ namespace Game.Tests.Menus {
       Assert.True(worn(item(0)));
       Assert.True(game.click("ponyScreenPrefab(Clone)/play"));
       Assert.Equal("LevelSelect", game.screen);
+    }
+
+    [Fact]
+    public void afterALevelHomeAndPlayLeadToTheDressUpAgain() {
+      startLevel("pony");
+      home();
+      click("start/_start");
+      Assert.Equal("PonyCustomize", game.screen);
+      Assert.True(game.click(item(1)));
+      Assert.True(worn(item(1)));
     }
   }
 }

@@ -25,7 +25,7 @@ namespace Assets.Code.Init {
     public readonly PonyCustomizeScreen.Init ponyScreen;
 
     public ScreensInitPartPony(ScreensInitPartArgs args, PonyCustomizeScreen.Init ponyScreen)
-      : base(args, new[] { F.lazy(() => (IScreen<ScreensEnum>) ponyScreen) }) {
+      : base(args, new[] { F.lazyLift((IScreen<ScreensEnum>) ponyScreen) }) {
       this.ponyScreen = ponyScreen;
     }
 
