@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
 using com.beltelor.TLPLib.Components;
 using com.beltelor.TLPLib.validations;
 using Spine;
@@ -17,12 +19,15 @@ namespace Host {
   /// object; prefabs (fields named so, and what data assets hold) under the inactive prefabs' root, as assets stay out
   /// of the scene. A field gets the type the scene names for the field's type (an abstract one stays empty else). A
   /// placeholder of a button or a UI place (RectTransform) gets an image the event system can hit (a touch area is hit
-  /// itself), on a spot of its own (the other graphics take no clicks).
+  /// itself), on a spot of its own (the other graphics take no clicks). An asset's guid is derived from its name and
+  /// place (the fields that lead to it), the same on each start, as the editor keeps it.
   /// </summary>
   public class Placeholders {
     readonly Transform prefabs;
     readonly IReadOnlyDictionary<Type, Type> concrete;
     int clickables;
+    string place = ""; // the fields that lead to what is filled now, from what the scene fills
+    readonly Dictionary<string, int> guidsMade = new Dictionary<string, int>(); // how many of a name and place have one
 
     public Placeholders(Transform prefabs, IReadOnlyDictionary<Type, Type> concrete) {
       this.prefabs = prefabs;
@@ -30,7 +35,9 @@ namespace Host {
     }
 
     public void fill(object owner, Transform parent, int depth) {
+      var outer = place;
       foreach (var f in serializedFields(owner.GetType())) {
+        place = outer + "/" + f.Name;
         var t = f.FieldType;
         var value = f.GetValue(owner);
         if (typeof(Object).IsAssignableFrom(t)) {
@@ -40,13 +47,21 @@ namespace Host {
           if (placeholder != null) f.SetValue(owner, placeholder);
         }
         else if (f.IsDefined(typeof(UniqueGuidAttribute), false) && t == typeof(byte[]) && (value == null || ((byte[]) value).Length == 0))
-          f.SetValue(owner, Guid.NewGuid().ToByteArray()); // as the editor gives each asset its own
+          f.SetValue(owner, guid((owner as Object)?.name + place));
         else if (value == null && (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
           f.SetValue(owner, t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : Activator.CreateInstance(t));
         else if (value == null && t == typeof(string)) f.SetValue(owner, "");
         else if (!t.IsValueType && t != typeof(string) && t.IsDefined(typeof(SerializableAttribute), false) && !isUnityOption(t))
           f.SetValue(owner, blank(value, t, parent, depth));
       }
+      place = outer;
+    }
+
+    /// <summary>The guid of the asset of that name and place (the n-th of several gets its own).</summary>
+    byte[] guid(string key) {
+      guidsMade[key] = guidsMade.TryGetValue(key, out var n) ? n + 1 : 1;
+      using var md5 = MD5.Create();
+      return md5.ComputeHash(Encoding.UTF8.GetBytes(key + "#" + n));
     }
 
     /// <summary>A value of a serializable class with its fields filled (value itself when there is one).</summary>

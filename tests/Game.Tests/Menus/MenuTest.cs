@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Assets.Code;
+using Assets.Code.Cars.Customizable;
 using Assets.Code.Screens.Dialog;
 using Code.Screens.Dialog;
 using com.beltelor.LORVARELGame;
@@ -53,6 +54,9 @@ namespace Game.Tests.Menus {
     /// Android phone (billing and ads) when phone; built may change what the host built before the game starts.</summary>
     protected void start(string flavor = "fkrs", bool phone = false, bool first = false, Action built = null) {
       if (game != null) EngineLoop.reset(); // quitting: the saved data stays
+      // and so does the game's static cache of part models (it would give the last run's parts for the same guids)
+      foreach (var part in new[] { typeof(AccessoryPartBinding), typeof(BodyPartBinding), typeof(WheelPartBinding) })
+        ((IDictionary) typeof(CarPartModel<>).MakeGenericType(part).GetField("cache", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)).Clear();
       Environment.SetEnvironmentVariable("KIDSRACER_FLAVOR", flavor);
       if (phone) EngineLoop.platform = RuntimePlatform.Android;
       if (!first && PlayerPrefs.GetInt("game-sessions", 0) == 0) PlayerPrefs.SetInt("game-sessions", 1);
