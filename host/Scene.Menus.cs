@@ -97,6 +97,7 @@ namespace Host {
           if (world.levelSelectScreenPrefab is LevelSelectScreenAdvanced advanced) // the level's play button
             placeholders.clickable(get<LevelInfoPanelBinding>(advanced, "levelInfoPanel").playButton);
         }
+      menuParts(main, data, placeholders);
     }
 
     /// <summary>The finish screen's buttons are in the group that shows them.</summary>

@@ -1,17 +1,21 @@
 using System;
+using System.Linq;
+using Assets.Code.Daily;
 using com.beltelor.TLPLib.Data;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests.Menus {
   /// <summary>Jobs 25 and 9: the daily reward, collected on the way from the start screen once a day, grows with
-  /// the streak of days played in a row (each fifth day a box) and starts again after a missed day.</summary>
+  /// the streak of days played in a row (each fifth day a box) and starts again after a missed day; only the day's
+  /// reward is marked current.</summary>
   public class DailyRewardTests : MenuTest {
     [Fact]
     public void theRewardIsCollectedOnceADayOnTheWayToTheWorlds() {
       start();
       click("start/_start", 30);
       Assert.Equal("DailyReward", game.screen);
+      Assert.Equal("Day 1", UnityEngine.Object.FindObjectsOfType<DailyRewardDayBinding>().Single(d => d.activeBackground.activeSelf).dayText.text);
       click("_prefab(Clone)/collect", 200);
       Assert.Equal("WorldSelect", game.screen);
       Assert.Equal(75, PlayerPrefs.GetInt("currency-total"));

@@ -1,6 +1,15 @@
+using System.Linq;
+using Assets.Code;
+using Assets.Code.Configuration;
+using Assets.Code.Screens.Factories;
+using com.beltelor.LORVARELGame.Configuration;
+using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.TLPLib.Functional;
 using UnityEngine;
+using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests.Menus {
   /// <summary>Jobs 19, 18 and 9: a level driven to its finish ends on the world's level-finished screen (with coins and
@@ -29,6 +38,27 @@ namespace Game.Tests.Menus {
       click(carSelect + "carousel/gridPrefab(Clone)/buttonPrefab(Clone)");
       click(levels, 1, frames: 100);
       Assert.Equal("Play", game.screen);
+    }
+
+    // Jobs 15 and 14: after a won level's prize box, a player who has played long enough meets the rate-us mascot;
+    // one who does not like the game types where it can improve into the dialog's text field, which is sent
+    [Fact]
+    public void aDislikingPlayersFeedbackTypedIntoTheDialogIsSent() {
+      PlayerPrefs.SetInt("total-time-v2", 120_000); // two minutes played
+      start();
+      var rateUs = game.loader.GetComponent<Main>().rateUs; // the framework's config with a rate link (the stand-in's has none)
+      rateUs.init(Future.successful(new LORVARELConfig(new LORVARELConfig.Links("market://details?id=kids.racer"))),
+        DefaultGameConfigs.common, get<LazyVal<DialogFactory>>(rateUs, "dialogFactory"));
+      gotoWorldSelect();
+      playFirstLevel();
+      finishLevel();
+      click(finish + "winningsBox/coinsToClick/next", 300);
+      Assert.True(game.click(get<Transform>(rateUs, "mascotPosSmall").gameObject));
+      dialog("No");
+      Assert.Equal("Where can we improve?", dialogText);
+      Object.FindObjectsOfType<InputField>().Last().text = "More trucks";
+      dialog("Submit");
+      Assert.Equal("[Kids Racer] More trucks", WebRequests.sent.Single().formFields["data"]);
     }
 
     [Fact]

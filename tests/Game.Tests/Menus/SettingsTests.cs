@@ -1,13 +1,15 @@
 using System;
 using System.Linq;
 using com.beltelor.LORVARELGame.LocalNotifications;
+using com.beltelor.LORVARELGame.user_consent;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
 namespace Game.Tests.Menus {
-  /// <summary>Jobs 13 and 10: the settings and about screens from the start screen; the daily reward's reminder,
-  /// scheduled at the start, follows the settings' notifications toggle.</summary>
+  /// <summary>Jobs 13, 10 and 4: the settings and about screens from the start screen; the daily reward's reminder,
+  /// scheduled at the start, follows the settings' notifications toggle; the music toggle silences the next world's
+  /// music; About's data-collection toggle asks before it opts out.</summary>
   public class SettingsTests : MenuTest {
     [Fact]
     public void theReminderIsScheduledForTomorrowAndFollowsTheNotificationsToggle() {
@@ -24,6 +26,44 @@ namespace Game.Tests.Menus {
       Assert.Single(device.scheduled);
       click(settings + "close");
       Assert.Equal("Start", game.screen);
+    }
+
+    [Fact]
+    public void offTheMusicToggleSilencesTheNextWorldsMusicAndOnAgainItPlays() {
+      start();
+      click("start/_settings");
+      click(settings + "music");
+      click(settings + "close");
+      gotoWorldSelect();
+      clickWorld(1);
+      var source = GameObject.Find("Main/backgroundAudio").GetComponent<AudioSource>();
+      Assert.Equal(("music world2", false), (source.clip.name, source.isPlaying));
+      click("Main/additionalButtonsPanel/backButton(Clone)");
+      click("Main/additionalButtonsPanel/backButton(Clone)");
+      click("start/_settings");
+      click(settings + "music");
+      click(settings + "close");
+      gotoWorldSelect();
+      clickWorld(1);
+      Assert.Equal(("music world2", true), (source.clip.name, source.isPlaying));
+    }
+
+    [Fact]
+    public void aboutsDataCollectionToggleOptsOutOnceThePlayerConfirmsAndBackInAtOnce() {
+      start();
+      click("start/_settings");
+      click(settings + "about");
+      click("aboutPrefab(Clone)/dataCollection");
+      Assert.StartsWith("Are you sure you want to opt-out of data collection?", dialogText);
+      dialog("No");
+      Assert.True(GlobalConsent.dataCollectionAllowedGlobal.value);
+      click("aboutPrefab(Clone)/dataCollection");
+      dialog("Yes");
+      Assert.StartsWith("Opt-out successful.", dialogText);
+      dialog("Close");
+      Assert.Equal(0, PlayerPrefs.GetInt("data-collection-allowed-global", 1));
+      click("aboutPrefab(Clone)/dataCollection");
+      Assert.Equal(1, PlayerPrefs.GetInt("data-collection-allowed-global", 0));
     }
 
     [Theory]

@@ -17,7 +17,7 @@ namespace Game.Tests.Play {
       clickWorld(0);
       click(carSelect + "carousel/buttonPrefab(Clone)");
       Assert.Equal("LevelSelect", game.screen);
-      click(levels, 0);
+      click(levels, 0, frames: 2);
       click(S + "_levelSelectScreenPrefab(Clone)/levelInfoPanel/playButton", 100);
       Assert.Equal("Play", game.screen);
 

@@ -1,5 +1,7 @@
+using System.Linq;
 using Assets.Code;
 using Assets.Code.Screens;
+using com.beltelor.LORVARELGame.LocalNotifications;
 using com.beltelor.TLPLib.Functional;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,8 +10,9 @@ using Xunit;
 
 namespace Game.Tests.Play {
   public class WeeklyWorldTests : PlayTest {
-    // Job 39: with three worlds, each week one world after the first is open till Friday: its button on the world
-    // select shows the time left and leads to its cars; the next world's button shows its lock, and a car drives by
+    // Jobs 39 and 10: with three worlds, each week one world after the first is open till Friday: its button on the
+    // world select shows the time left and leads to its cars; the next world's button shows its lock, and a car drives
+    // by; a reminder in the next world's words is due when it opens
     [Fact]
     public void thisWeeksWorldIsOpenTillFridayAndItsButtonShowsTheTimeLeft() {
       start(built: () => {
@@ -28,6 +31,8 @@ namespace Game.Tests.Play {
       Assert.Equal((false, false, true), (shows(0, "unlockLabel"), shows(1, "unlockLabel"), shows(2, "unlockLabel")));
       Assert.Same(game.loader.GetComponent<Main>().gameData.worlds[2].lockIcon, get<Image>(button(2), "lockImage").sprite);
       Assert.NotNull(button(2).GetComponentInChildren<CarSprites>());
+      var reminder = LocalNotifications.createInstance().scheduled.Single(n => n.title != "Daily reward"); // next week's world
+      Assert.Equal(("World 3 is open!", "Come and race in it."), (reminder.title, reminder.text));
       clickWorld(1);
       Assert.Equal("CarSelect", game.screen);
     }

@@ -917,7 +917,7 @@ namespace Assets.Code.Screens.CarCustomization {
 
                       var uniqueId = part.prefKey;
 
-                      var price = 0;
+                      var price = (int) part.getCoinPrice(backing.cfg.baseCoinPrice);
 
                       void click(
                         CarPartListItemSelect.ButtonAction buttonAction,

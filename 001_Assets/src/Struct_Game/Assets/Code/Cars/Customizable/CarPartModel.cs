@@ -9,6 +9,8 @@ namespace Assets.Code.Cars.Customizable {
     CarPartBinding binding { get; }
     Option<ColorData> colorOpt { get; }
     string prefKey { get; }
+    /// <summary>Its price in coins: the base price times the part's and the colour's multipliers.</summary>
+    float getCoinPrice(float baseCoinPrice);
     void unlockPermanentlyFor(CarsSkinModel car);
     void unlockPermanentlyForAllCars();
   }
