@@ -1,8 +1,12 @@
+using System.Linq;
+using Assets.Code;
 using com.beltelor.LORVARELGame;
 using com.beltelor.TLPLib.Functional;
 using UnityEngine;
+using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests.Menus {
   /// <summary>Jobs 19, 18, 9 and 15: a level driven to its finish ends on the world's level-finished screen (with coins
@@ -31,6 +35,27 @@ namespace Game.Tests.Menus {
       click(carSelect + "carousel/gridPrefab(Clone)/buttonPrefab(Clone)");
       click(levels, 1, frames: 100);
       Assert.Equal("Play", game.screen);
+    }
+
+    // Jobs 15 and 14: with a rate link in the config server's document, after a won level's prize box, a player who
+    // has played its time (two minutes) meets the rate-us mascot; one who does not like the game types where it can
+    // improve into the dialog's text field, which is sent
+    [Fact]
+    public void aDislikingPlayersFeedbackTypedIntoTheDialogIsSent() {
+      LORVARELGameLoader.remoteConfig = F.some(@"{ ""lorvarel"": { ""links"": { ""rate"": ""market://details?id=kids.racer"" } } }");
+      PlayerPrefs.SetInt("total-time-v2", 119_000); // the level's play makes it two minutes
+      start();
+      var rateUs = game.loader.GetComponent<Main>().rateUs;
+      gotoWorldSelect();
+      playFirstLevel();
+      finishLevel();
+      click(finish + "winningsBox/coinsToClick/next", 300);
+      Assert.True(game.click(get<Transform>(rateUs, "mascotPosSmall").gameObject));
+      dialog("No");
+      Assert.Equal("Where can we improve?", dialogText);
+      Object.FindObjectsOfType<InputField>().Last().text = "More trucks";
+      dialog("Submit");
+      Assert.Equal("[Kids Racer] More trucks", WebRequests.sent.Single().formFields["data"]);
     }
 
     [Fact]
@@ -62,17 +87,6 @@ namespace Game.Tests.Menus {
       Assert.Equal("True", events("level_finished")[0]["won"]);
       click(finish + "_buttons/_home", 50);
       Assert.Equal("Start", game.screen);
-    }
-
-    // Job 15 from the start: with a rate link in the config server's document, the rate-us mascot comes out on a won
-    // level's finish once the player has played its time (two minutes)
-    [Fact]
-    public void withARateLinkTheMascotComesOnAWonLevelOnceItsTimeIsPlayed() {
-      LORVARELGameLoader.remoteConfig = F.some(@"{ ""lorvarel"": { ""links"": { ""rate"": ""market://details?id=kids.racer"" } } }");
-      PlayerPrefs.SetInt("total-time-v2", 119_000);
-      startLevel("pony");
-      finishLevel();
-      Assert.True(game.loader.GetComponent<Assets.Code.Main>().rateUs.gameObject.activeSelf);
     }
   }
 }
