@@ -68,7 +68,7 @@ namespace Game.Tests.Menus {
       toGarage();
       game.frames(200);
       Assert.Equal("200", price(items.Single(i => get<GameObject>(i, "setPartGO").activeSelf)));
-      Assert.Equal(1, Object.FindObjectOfType<CarCustomizationScreen>().transform.Find("carDisplayParent/_sprites(Clone)/hat").childCount);
+      Assert.Equal(1, Object.FindObjectOfType<CarCustomizationScreen>().transform.Find("carDisplayParent").GetChild(0).Find("hat").childCount); // the car shown
     }
   }
 }
