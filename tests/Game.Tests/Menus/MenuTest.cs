@@ -40,6 +40,8 @@ namespace Game.Tests.Menus {
       static FieldInfo weekly(string name) => typeof(WorldUnlocker).GetField(name, BindingFlags.NonPublic | BindingFlags.Static)!;
       ((PrefVal<DateTime>) weekly("worldUnlockedTill").GetValue(null)).value = DateTime.Now.Date;
       ((PrefVal<int>) weekly("unlockedWorldIdx").GetValue(null)).value = 0;
+      // and a new player's consent to data collection, which the framework also reads once a run
+      com.beltelor.LORVARELGame.user_consent.GlobalConsent.dataCollectionAllowedGlobal.value = true;
     }
 
     public override void Dispose() {
