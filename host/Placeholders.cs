@@ -60,9 +60,11 @@ namespace Host {
     /// <summary>The guid of the asset of that name and place (the n-th of several gets its own).</summary>
     byte[] guid(string key) {
       guidsMade[key] = guidsMade.TryGetValue(key, out var n) ? n + 1 : 1;
-      using var md5 = MD5.Create();
-      return md5.ComputeHash(Encoding.UTF8.GetBytes(key + "#" + n));
+      return fixedGuid(key + "#" + n);
     }
+
+    /// <summary>A guid as fixed as an asset's or a scene object's in Unity: derived from its name and place.</summary>
+    public static byte[] fixedGuid(string place) => MD5.HashData(Encoding.UTF8.GetBytes(place));
 
     /// <summary>A value of a serializable class with its fields filled (value itself when there is one).</summary>
     public object blank(object value, Type t, Transform parent, int depth) {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Security.Cryptography;
-using System.Text;
 using Assets.Code;
 using Assets.Code.Cars;
 using Assets.Code.Screens.Bindings;
@@ -130,15 +128,12 @@ namespace Host {
       button.transform.position = new Vector3(-1000 * ++hittables, -1000);
     }
 
-    /// <summary>A guid as fixed as an asset's or a scene object's in Unity: derived from its name and place.</summary>
-    static byte[] guid(string place) => MD5.HashData(Encoding.UTF8.GetBytes(place));
-
     /// <summary>A block type with its block prefab; mined with the tool (none: not mineable), it gives itself.</summary>
     static BlockType blockType<T, B>(string name, Transform parent, Placeholders placeholders, MiningTool? tool)
       where T : BlockType where B : Block {
       var type = ScriptableObject.CreateInstance<T>();
       type.name = name;
-      set(type, "_guid", guid("Minecraft/Block Types/" + name));
+      set(type, "_guid", Placeholders.fixedGuid("Minecraft/Block Types/" + name));
       set(type, "_UIRepresentation", new Sprite { name = name });
       var go = Placeholders.child(name, parent);
       var block = go.AddComponent<B>();
@@ -229,7 +224,7 @@ namespace Host {
       set(days, "_nightDuration", 3f);
       set(days, "_transitionDuration", 1f);
       var spawner = Placeholders.child("creatureSpawner", root.transform).AddComponent<CreatureSpawner>();
-      set(spawner, "_guid", guid(scene + "/Level/creatureSpawner"));
+      set(spawner, "_guid", Placeholders.fixedGuid(scene + "/Level/creatureSpawner"));
       set(spawner, "_runOn", DayCycle.State.Night);
       some(spawner, "_killUponState", DayCycle.State.Day);
       set(spawner, "creatures", new[] { creature });
