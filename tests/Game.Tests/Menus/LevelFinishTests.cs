@@ -30,10 +30,7 @@ namespace Game.Tests.Menus {
       Assert.Equal("world1 Level 2", events("level_started")[1]["level"]);
 
       start();
-      gotoWorldSelect();
-      clickWorld(0);
-      click(carSelect + "carousel/gridPrefab(Clone)/buttonPrefab(Clone)");
-      click(levels, 1, frames: 100);
+      clickSecondLevel();
       Assert.Equal("Play", game.screen);
     }
 
@@ -58,13 +55,18 @@ namespace Game.Tests.Menus {
       Assert.Equal("[Kids Racer] More trucks", WebRequests.sent.Single().formFields["data"]);
     }
 
-    [Fact]
-    public void theLevelSelectKeepsALevelLockedUntilTheOneBeforeIsWon() {
-      start();
+    /// <summary>From the start screen, the first world's car and its second level's button.</summary>
+    void clickSecondLevel() {
       gotoWorldSelect();
       clickWorld(0);
       click(carSelect + "carousel/gridPrefab(Clone)/buttonPrefab(Clone)");
       click(levels, 1, frames: 100);
+    }
+
+    [Fact]
+    public void theLevelSelectKeepsALevelLockedUntilTheOneBeforeIsWon() {
+      start();
+      clickSecondLevel();
       Assert.Equal("LevelSelect", game.screen);
     }
 
