@@ -9,6 +9,7 @@ using Xunit;
 namespace Game.Tests.Menus {
   /// <summary>Jobs 20 and 7: the surprise box bought with coins on the car select (its button there on a second start of
   /// the day too) opens in the lottery and gives a car still locked; another box costs more coins than the player has;
+  /// a box with no car left to win gives back what was paid for it;
   /// coin packs bought in the store.</summary>
   public class ShopTests : MenuTest {
     /// <summary>The second world's car select (the player has it), its free car taken: one car is left to win.</summary>
@@ -38,6 +39,21 @@ namespace Game.Tests.Menus {
       Assert.Equal(2, PlayerPrefs.GetInt("car-permanent|car2.2") + PlayerPrefs.GetInt("car-permanent|car2.3"));
       click<LotteryScreen>("box2/box");
       Assert.Equal("Not enough coins.", dialogText);
+    }
+
+    [Fact]
+    public void aBoxWithNoCarLeftToWinGivesBackWhatWasPaidForIt() {
+      PlayerPrefs.SetInt("currency-total", 1600);
+      PlayerPrefs.SetInt("permanent|world2", 1);
+      start();
+      secondWorldsCars();
+      click<BuyBoxButton>();
+      game.frames(60);
+      click<BuySupriseBoxBinding>("buyBoxButton");
+      click<LotteryScreen>("box1/box", 100); // the last car: its price kept
+      Assert.Equal(1600 + 75 - 500, PlayerPrefs.GetInt("currency-total"));
+      click<LotteryScreen>("box2/box", 100); // the additional car's price, given back
+      Assert.Equal(1600 + 75 - 500, PlayerPrefs.GetInt("currency-total"));
     }
 
     [Fact]

@@ -18,7 +18,7 @@ using UnityEngine.UI;
 namespace Assets.Code.Screens.Lottery {
   /// <summary>
   /// The surprise boxes: a box bought (or a free one) opens one of the boxes, which gives a car of the world that the
-  /// player has not unlocked yet (or the price back when there is none). After that, each other box can be opened for
+  /// player has not unlocked yet (or gives back what was paid for the box when there is none). After that, each other box can be opened for
   /// the price of an additional car.
   /// </summary>
   public class LotteryScreen : ScreenBehaviour {
@@ -37,6 +37,8 @@ namespace Assets.Code.Screens.Lottery {
       readonly CarMaterialFactory carMaterialFactory;
       readonly DisposableTracker tracker = new DisposableTracker();
       bool boxPaidFor;
+      /// <summary>Gives back what was paid for the box to open (when it has no car to give).</summary>
+      System.Action refund = () => { };
 
       public override GameObject gameObject => backing.gameObject;
       public IRxVal<bool> coinsViewEnabled => RxVal.cached(true);
@@ -62,10 +64,12 @@ namespace Assets.Code.Screens.Lottery {
 
       /// <summary>Pays for a box (a free one first, else coins) and closes all the boxes, one of them to be opened.</summary>
       public void play() {
-        if (freeBoxes.isFreeBoxAvailable) freeBoxes.boxes -= 1;
+        var free = freeBoxes.isFreeBoxAvailable;
+        if (free) freeBoxes.boxes -= 1;
         else gameCoins.coins -= lottery.boxPrice;
         gameCoins.saveOnDisk();
         boxPaidFor = true;
+        refund = free ? () => freeBoxes.boxes += 1 : (System.Action) (() => gameCoins.coins += lottery.boxPrice);
         backing._additionalOffer.SetActive(false);
         foreach (var box in backing._boxes) {
           box.opened = false;
@@ -86,12 +90,14 @@ namespace Assets.Code.Screens.Lottery {
           }
           gameCoins.coins -= lottery.additionalCarPrice;
           gameCoins.saveOnDisk();
+          refund = () => gameCoins.coins += lottery.additionalCarPrice;
         }
         boxPaidFor = false;
         open(box);
       }
 
       void open(LotteryBoxBinding box) {
+        var refund = this.refund;
         box.opened = true;
         box.boxShake.DOPause();
         box.boxDoTween.DORestart();
@@ -108,7 +114,7 @@ namespace Assets.Code.Screens.Lottery {
             box.carButton.setModel(car, carMaterialFactory);
             box.carButton.showCarSprite.value = true;
           }
-          if (carOpt.isNone) gameCoins.coins += lottery.boxPrice;
+          if (carOpt.isNone) refund();
           backing._additionalOffer.SetActive(backing._boxes.Any(b => !b.opened) && carOpt.isSome);
         }, backing);
       }
