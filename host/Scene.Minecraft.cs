@@ -38,12 +38,14 @@ namespace Host {
     /// <summary>The block types of the minecraft world, by name.</summary>
     public static readonly Dictionary<string, BlockType> blockTypes = new Dictionary<string, BlockType>();
     static Creature creature;
+    static BlockEffect inventoryIsFullEffect;
 
     /// <summary>Makes the world a block-mining world: its car, play UI and levels' scenes.</summary>
     public static void minecraft(WorldBinding world) {
       var placeholders = levelPlaceholders;
       blockTypes.Clear();
       var types = world.transform;
+      inventoryIsFullEffect = Placeholders.child("inventoryIsFullEffect", types).AddComponent<BlockEffect>(); // shown a second
       var bedrock = blockType<BlockTypeUndestroyable, Block>("bedrock", types, placeholders, null);
       var dirt = blockType<BlockTypeReplaceable, Block>("dirt", types, placeholders, MiningTool.Shovel);
       set(dirt, "_maxSizeInInventory", 2u);
@@ -59,6 +61,7 @@ namespace Host {
       var body = Placeholders.child("body", creature.transform);
       body.AddComponent<BoxCollider2D>().size = BlockGridData.blockDimensions;
       set(creature, "_bodyTransform", body.transform);
+      creature.gameObject.tag = unity_setting_handles.Tags.Enemy; // which the turret shoots
       set(creature, "_dieEvt", new CodeEvent[] { creature.gameObject.AddComponent<CodeEventDestroy>() }); // it goes
 
       vehicle(world, typeof(MinecraftCar), typeof(MinecraftPlayUI));
@@ -66,19 +69,43 @@ namespace Host {
       var carBody = world.carPhysics.body.gameObject; // the car's body takes up most of its cell
       carBody.layer = (int) unity_setting_handles.Layers.Body;
       carBody.AddComponent<BoxCollider2D>().size = new Vector2(4, 2);
-      foreach (var consumable in new[] {
-        "tnt", "nuke", "waterBomb", "lavaBomb", "goldenDuck", "creatureSpawner", "rocket", "sponge", "turret", "laser"
-      }) set(ui, consumable + "Type", blockType<BlockTypeReplaceable, Block>(consumable, types, placeholders, null));
-      // the drill: placed, it digs down through 2 blocks, one each 0.2 s, and goes; bought for 20 coins
-      var drill = blockType<BlockTypeReplaceable, BlockAnihilator>("drill", types, placeholders, null);
-      set(ui, "drillType", drill);
-      set(drill.baseBlock, "block", drill.baseBlock);
-      set(drill.baseBlock, "stepDirectionY", -1);
-      var drillData = get<UpgradableDrill>(ui, "drill").initialValue;
-      set(drillData, "_amountOfBlocksToDestroyInItsWay", 2u);
-      set(drillData, "_timeToWaitBeforeEachBlock", new Duration(200));
-      set(drillData.purchasable, "_purchasePrice", 20);
-      set(get<UpgradableRocket>(ui, "rocket").initialValue.purchasable, "_purchasePrice", 30);
+      foreach (var consumable in new[] { "tnt", "nuke", "waterBomb", "lavaBomb", "creatureSpawner" }) // no effect in the game's code
+        set(ui, consumable + "Type", blockType<BlockTypeReplaceable, Block>(consumable, types, placeholders, null));
+      // the drill: placed, it digs down through 2 blocks, one each 0.2 s, and goes; bought for 20 coins; the rocket
+      // does the same to the right, a second after it is placed, for 30
+      BlockAnihilator anihilator(string name, BlockAnihilator.Type type, RocketUpgradeData data, int price) {
+        var block = (BlockAnihilator) blockType<BlockTypeReplaceable, BlockAnihilator>(name, types, placeholders, null).baseBlock;
+        set(ui, name + "Type", block.blockType);
+        set(block, "_type", type);
+        set(block, "block", block);
+        set(data, "_amountOfBlocksToDestroyInItsWay", 2u);
+        set(data, "_timeToWaitBeforeEachBlock", new Duration(200));
+        set(data.purchasable, "_purchasePrice", price);
+        return block;
+      }
+      set(anihilator("drill", BlockAnihilator.Type.Drill, get<UpgradableDrill>(ui, "drill").initialValue, 20), "stepDirectionY", -1);
+      var rocket = anihilator("rocket", BlockAnihilator.Type.Rocket, get<UpgradableRocket>(ui, "rocket").initialValue, 30);
+      set(rocket, "stepDirectionX", 1);
+      set(rocket, "delayBeforeStart", 1f);
+      // the golden duck lays its eggs (3, a second apart), the sponge takes the blocks around it into the inventory a
+      // second after it is placed, the turret shoots the creatures within 10 (a shot a second, for 10 seconds), the
+      // laser (an undestroyable block) mines the blocks tapped at once for 5 seconds
+      Block withEffect<B>(string name) where B : Block {
+        var block = blockType<BlockTypeReplaceable, B>(name, types, placeholders, null).baseBlock;
+        set(ui, name + "Type", block.blockType);
+        placeholders.fill(block, block.transform, depth);
+        return block;
+      }
+      withEffect<GoldenDuck>("goldenDuck");
+      var sponge = withEffect<BlockCollector>("sponge");
+      get<CircleCollider2D>(sponge, "_circleCollider2D").radius = 4; // the 8 cells around it
+      set(sponge, "layerMask", (LayerMask) (1 << (int) unity_setting_handles.Layers.Default));
+      get<CircleCollider2D>(withEffect<Turret>("turret"), "rangeCollider").isTrigger = true;
+      set(ui, "laserType", blockType<BlockTypeLaser, Block>("laser", types, placeholders, null));
+      set(get<UpgradableGoldenDuck>(ui, "goldenDuck").initialValue.purchasable, "_purchasePrice", 40);
+      set(get<UpgradableSponge>(ui, "sponge").initialValue.purchasable, "_purchasePrice", 10);
+      set(get<UpgradableTurret>(ui, "turret").initialValue.purchasable, "_purchasePrice", 50);
+      set(get<UpgradableLaser>(ui, "laser").initialValue.purchasable, "_purchasePrice", 60);
       set(get<UpgradableCarJumpHeight>(ui, "carJumpHeight").initialValue, "_carJumpForce", 750f); // up at 15 a second
       var all = ScriptableObject.CreateInstance<AllBlockTypes>(); // every type, by which the saved level and inventory name them
       set(all, "_blockTypes", new List<BlockType>(blockTypes.Values).ToArray());
@@ -104,7 +131,14 @@ namespace Host {
       consumables.gameObject.AddComponent<Row>();
       consumables.localPosition += new Vector3(0, 300);
       var pickaxe = get<UpgradablePickaxe>(ui, "pickaxe"); // two levels, each mining twice as fast
-      set(pickaxe, "_levels", new[] { new MiningSpeedDataWithPrice(speed(0.5f), 100), new MiningSpeedDataWithPrice(speed(0.25f), 300) });
+      set(pickaxe, "_levels", new[] {
+        new MiningSpeedDataWithPrice(upgrade<MiningSpeedData>("_miningSpeedMultiplier", 0.5f), 100),
+        new MiningSpeedDataWithPrice(upgrade<MiningSpeedData>("_miningSpeedMultiplier", 0.25f), 300)
+      });
+      // a level each, for 50: twice the blocks of a type, twice the drive, twice the jump
+      set(get<UpgradableBackpack>(ui, "backpack"), "_levels", new[] { new BackpackUpgradeDataWithPrice(upgrade<BackpackUpgradeData>("_inventorySizeMultiplier", 2f), 50) });
+      set(get<UpgradableCarSpeed>(ui, "carSpeed"), "_levels", new[] { new CarSpeedUpgradeDataWithPrice(upgrade<CarSpeedUpgradeData>("_carSpeed", 200f), 50) });
+      set(get<UpgradableCarJumpHeight>(ui, "carJumpHeight"), "_levels", new[] { new CarJumpHeightUpgradeDataWithPrice(upgrade<CarJumpHeightUpgradeData>("_carJumpForce", 1500f), 50) });
 
       foreach (var label in world.getAllLevelLabels()) {
         var name = (string) label;
@@ -112,10 +146,11 @@ namespace Host {
       }
     }
 
-    static MiningSpeedData speed(float multiplier) {
-      var data = new MiningSpeedData();
-      set(data, "_miningSpeedMultiplier", multiplier);
-      set(data, "_visual", new Sprite { name = $"speed {multiplier}" });
+    /// <summary>An upgrade's data at a level: the field's value, and a picture named after it.</summary>
+    static D upgrade<D>(string field, object value) where D : UpgradeDataWithVisual, new() {
+      var data = new D();
+      set(data, field, value);
+      set(data, "_visual", new Sprite { name = $"{field} {value}" });
       return data;
     }
 
@@ -150,7 +185,7 @@ namespace Host {
       if (tool is MiningTool t) {
         var obtainable = new BlockType.Mineable.ObtainableBlock();
         set(obtainable, "_blockType", type);
-        set(obtainable, "_inventoryIsFullEffect", new UnityOptionBlockEffect());
+        some(obtainable, "_inventoryIsFullEffect", inventoryIsFullEffect);
         var mineable = new BlockType.Mineable(1, null, t, Color.white);
         some(mineable, "_obtainableBlock", obtainable);
         some(type, "_mineable", mineable);

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Assets.Code;
 using Assets.Code.Utils;
 using Code.Blocks;
 using com.beltelor.TLPLib.Data;
@@ -66,8 +67,9 @@ namespace Game.Tests.Blocks {
       hold(-1, 0, 1.1f);
       Assert.Equal(new[] { "1", "1" }, counts);
       hold(2, -1, 1.1f);
-      hold(-1, -1, 1.1f); // dirt holds 2
-      Assert.Null(typeAt(-1, -1));
+      hold(-1, -1, 1.1f); // dirt holds 2: the block stays, the inventory-full effect on it
+      Assert.Equal("dirt", typeAt(-1, -1));
+      Assert.NotNull(Object.FindObjectOfType<BlockEffect>());
       Assert.Equal(new[] { "max", "1" }, counts);
 
       tapSlot(slots[0]); // also switches to placing
@@ -110,39 +112,86 @@ namespace Game.Tests.Blocks {
     }
 
     [Fact]
-    public void job43_aPickaxeUpgradeBoughtWithCoinsInThePauseShopMinesStoneFaster() {
-      begin(150, Pickaxe);
-      click(pause);
-      tapTile(tool: true, 3);
+    public void job43_upgradesBoughtWithCoinsInThePauseShopMineFasterCarryMoreJumpHigherAndDriveFaster() {
+      begin(200, Pickaxe, Shovel); // and the day's 75
+      var (up, forward) = jumpAndDrive();
       var before = coins;
-      tapShop("upgradeClickForwarder");
-      Assert.Equal(before - 100, coins);
+      click(pause);
+      foreach (var tile in new[] { 3, 0, 1, 2 }) { // the pickaxe for 100; the backpack, car speed and jump for 50 each
+        tapTile(tool: true, tile);
+        tapShop("upgradeClickForwarder");
+      }
+      Assert.Equal(before - 250, coins);
+      tapTile(tool: true, 3);
       tapShop("upgradeClickForwarder"); // 300 more: not enough coins
-      Assert.Equal(before - 100, coins);
+      Assert.Equal(before - 250, coins);
       resume();
       seconds(0.5f);
 
       hold(-2, -1, 0.6f);
       Assert.Null(typeAt(-2, -1));
+      foreach (var x in new[] { 1, 2, -1 }) hold(x, -1, 1.1f);
+      Assert.Equal(new[] { "1", "3" }, counts); // dirt holds 4 now
+      var (upgradedUp, upgradedForward) = jumpAndDrive();
+      Assert.True(up > 0 && forward > 0);
+      near(2 * up, upgradedUp, 0.01f);
+      near(2 * forward, upgradedForward, 0.01f);
+    }
+
+    /// <summary>How fast the car goes up on a jump from the ground, then forward after 5 frames' drive.</summary>
+    (float up, float forward) jumpAndDrive() {
+      var wheel = ((BaseCarWithWheels) car).leftWheel;
+      wheel.SendMessage("OnCollisionStay2D", new Collision2D(block(0, -1).GetComponent<Collider2D>(), wheel.GetComponent<Collider2D>()));
+      car.body.velocity = Vector2.zero;
+      hold("jumpButton", 2);
+      var up = car.body.velocity.y;
+      car.body.velocity = Vector2.zero;
+      hold("goZone", 5);
+      return (up, Mathf.Abs(car.body.velocity.x));
     }
 
     [Fact]
-    public void job44_aDrillBoughtInTheShopIsPlacedAndDigsDownToTheBedrock() {
-      begin();
+    public void job44_consumablesBoughtInTheShopArePlacedAndEachDoesItsWork() {
+      begin(200); // and the day's 75
       click(pause);
-      tapTile(tool: false, 7);
       var before = coins;
-      tapShop("purchaseClickForwarder");
-      Assert.Equal(before - 20, coins);
+      foreach (var tile in new[] { 7, 6, 4, 8, 9, 10 }) { // drill 20, rocket 30, golden duck 40, sponge 10, turret 50, laser 60
+        tapTile(tool: false, tile);
+        tapShop("purchaseClickForwarder");
+      }
+      Assert.Equal(before - 210, coins);
       resume();
-      Assert.Equal(new[] { "1" }, counts);
+      Assert.Equal(new[] { "1", "1", "1", "1", "1", "1" }, counts);
 
-      click(toggle);
-      hold(2, 0);
+      void place(string type, int x, int y) {
+        tapSlot(slots.First(s => s.type.exists(t => t.name == type)));
+        hold(x, y);
+      }
+      place("drill", 2, 0);
       Assert.Equal("drill", typeAt(2, 0));
-      seconds(1);
+      place("rocket", 5, -1); // it flies right after a second
+      place("goldenDuck", 6, 1);
+      Assert.Null(typeAt(6, 1)); // the duck is out of its block
+      place("sponge", -3, 1);
+      place("turret", 6, 2);
+      place("laser", 7, 2);
+      hold(-2, -1); // stone, mined at once by the laser, without a pickaxe
+      Assert.Null(typeAt(-2, -1));
+      seconds(2.5f);
       Assert.Equal(new string[] { null, null, "bedrock" }, new[] { typeAt(2, 0), typeAt(2, -1), typeAt(2, -2) });
-      Assert.Empty(slots);
+      Assert.Equal(new string[] { null, null, null, "bedrock" }, new[] { typeAt(5, -1), typeAt(6, -1), typeAt(7, -1), typeAt(8, -1) });
+      Assert.Equal(new string[] { null, null, null }, new[] { typeAt(-4, 0), typeAt(-2, 0), typeAt(-3, 1) }); // soaked up
+      Assert.Equal(new[] { "water", "stone", "dirt" }, slots.Select(s => s.type.get.name).OrderByDescending(n => n));
+      seconds(1);
+      Assert.Equal(3, Object.FindObjectsOfType<GameObject>().Count(o => o.name == "_eggPrefab(Clone)"));
+
+      Assert.True(until(() => Object.FindObjectOfType<Creature>() != null)); // the night's
+      Object.FindObjectOfType<Turret>().SendMessage("OnTriggerEnter2D", Object.FindObjectOfType<Creature>().GetComponentInChildren<Collider2D>());
+      seconds(1.1f);
+      Assert.Contains(Object.FindObjectsOfType<GameObject>(), o => o.name == "projectile(Clone)");
+      seconds(2);
+      hold(-3, -1); // the laser's 5 seconds are over: dirt is not mined at a tap
+      Assert.Equal("dirt", typeAt(-3, -1));
     }
 
     [Fact]
