@@ -69,13 +69,17 @@ namespace Host {
       var carBody = world.carPhysics.body.gameObject; // the car's body takes up most of its cell
       carBody.layer = (int) unity_setting_handles.Layers.Body;
       carBody.AddComponent<BoxCollider2D>().size = new Vector2(4, 2);
-      foreach (var consumable in new[] { "tnt", "nuke", "waterBomb", "lavaBomb", "creatureSpawner" }) // no effect in the game's code
-        set(ui, consumable + "Type", blockType<BlockTypeReplaceable, Block>(consumable, types, placeholders, null));
+      Block consumable<T, B>(string name) where T : BlockType where B : Block { // the play UI's type of the consumable
+        var block = blockType<T, B>(name, types, placeholders, null).baseBlock;
+        set(ui, name + "Type", block.blockType);
+        return block;
+      }
+      foreach (var name in new[] { "tnt", "nuke", "waterBomb", "lavaBomb", "creatureSpawner" }) // no effect in the game's code
+        consumable<BlockTypeReplaceable, Block>(name);
       // the drill: placed, it digs down through 2 blocks, one each 0.2 s, and goes; bought for 20 coins; the rocket
       // does the same to the right, a second after it is placed, for 30
       BlockAnihilator anihilator(string name, BlockAnihilator.Type type, RocketUpgradeData data, int price) {
-        var block = (BlockAnihilator) blockType<BlockTypeReplaceable, BlockAnihilator>(name, types, placeholders, null).baseBlock;
-        set(ui, name + "Type", block.blockType);
+        var block = (BlockAnihilator) consumable<BlockTypeReplaceable, BlockAnihilator>(name);
         set(block, "_type", type);
         set(block, "block", block);
         set(data, "_amountOfBlocksToDestroyInItsWay", 2u);
@@ -91,8 +95,7 @@ namespace Host {
       // second after it is placed, the turret shoots the creatures within 10 (a shot a second, for 10 seconds), the
       // laser (an undestroyable block) mines the blocks tapped at once for 5 seconds
       Block withEffect<B>(string name) where B : Block {
-        var block = blockType<BlockTypeReplaceable, B>(name, types, placeholders, null).baseBlock;
-        set(ui, name + "Type", block.blockType);
+        var block = consumable<BlockTypeReplaceable, B>(name);
         placeholders.fill(block, block.transform, depth);
         return block;
       }
@@ -101,7 +104,7 @@ namespace Host {
       get<CircleCollider2D>(sponge, "_circleCollider2D").radius = 4; // the 8 cells around it
       set(sponge, "layerMask", (LayerMask) (1 << (int) unity_setting_handles.Layers.Default));
       get<CircleCollider2D>(withEffect<Turret>("turret"), "rangeCollider").isTrigger = true;
-      set(ui, "laserType", blockType<BlockTypeLaser, Block>("laser", types, placeholders, null));
+      consumable<BlockTypeLaser, Block>("laser");
       set(get<UpgradableGoldenDuck>(ui, "goldenDuck").initialValue.purchasable, "_purchasePrice", 40);
       set(get<UpgradableSponge>(ui, "sponge").initialValue.purchasable, "_purchasePrice", 10);
       set(get<UpgradableTurret>(ui, "turret").initialValue.purchasable, "_purchasePrice", 50);

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using Assets.Code;
 using Assets.Code.Utils;
 using Code.Blocks;
 using com.beltelor.TLPLib.Data;
@@ -140,11 +139,7 @@ namespace Game.Tests.Blocks {
 
     /// <summary>How fast the car goes up on a jump from the ground, then forward after 5 frames' drive.</summary>
     (float up, float forward) jumpAndDrive() {
-      var wheel = ((BaseCarWithWheels) car).leftWheel;
-      wheel.SendMessage("OnCollisionStay2D", new Collision2D(block(0, -1).GetComponent<Collider2D>(), wheel.GetComponent<Collider2D>()));
-      car.body.velocity = Vector2.zero;
-      hold("jumpButton", 2);
-      var up = car.body.velocity.y;
+      var up = jump();
       car.body.velocity = Vector2.zero;
       hold("goZone", 5);
       return (up, Mathf.Abs(car.body.velocity.x));

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using Assets.Code;
 using Assets.Code.Blocks;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Bindings;
@@ -112,6 +113,15 @@ namespace Game.Tests.Blocks {
       : tutorial.transform.Find("place/pointer").gameObject;
 
     protected static MinecraftPlayUI ui => Object.FindObjectOfType<MinecraftPlayUI>();
+
+    /// <summary>The car jumps from the ground (its wheel on the block under it): how fast it goes up.</summary>
+    protected float jump() {
+      var wheel = ((BaseCarWithWheels) car).leftWheel;
+      wheel.SendMessage("OnCollisionStay2D", new Collision2D(block(0, -1).GetComponent<Collider2D>(), wheel.GetComponent<Collider2D>()));
+      car.body.velocity = Vector2.zero;
+      hold("jumpButton", 2);
+      return car.body.velocity.y;
+    }
 
     protected void tapShop(string button) => game.click(get<Component>(shop, button).gameObject);
     protected void resume() => pausePanel("_resume");

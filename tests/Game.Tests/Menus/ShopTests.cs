@@ -12,12 +12,18 @@ namespace Game.Tests.Menus {
   /// a box with no car left to win gives back what was paid for it;
   /// coin packs bought in the store.</summary>
   public class ShopTests : MenuTest {
-    /// <summary>The second world's car select (the player has it), its free car taken: one car is left to win.</summary>
-    void secondWorldsCars() {
+    /// <summary>The second world's car select (the player has it), its free car taken: one car is left to win; a box
+    /// bought there opens the lottery.</summary>
+    void boxBoughtOnSecondWorldsCars() {
       gotoWorldSelect();
       clickWorld(1);
       game.frames(100);
       click(carSelect + "carousel/carUnlockPrefab(Clone)/_unlock", 150);
+      click<BuyBoxButton>();
+      Assert.Equal("BuyBox", game.screen);
+      game.frames(60);
+      click<BuySupriseBoxBinding>("buyBoxButton");
+      Assert.Equal("Lottery", game.screen);
     }
 
     [Fact]
@@ -27,12 +33,7 @@ namespace Game.Tests.Menus {
       start();
       gotoWorldSelect(); // the day's reward
       start(); // later the same day
-      secondWorldsCars();
-      click<BuyBoxButton>();
-      Assert.Equal("BuyBox", game.screen);
-      game.frames(60);
-      click<BuySupriseBoxBinding>("buyBoxButton");
-      Assert.Equal("Lottery", game.screen);
+      boxBoughtOnSecondWorldsCars();
       Assert.Equal(600 + 75 - 500, PlayerPrefs.GetInt("currency-total")); // with the day's reward
       click<LotteryScreen>("box1/box", 100);
       Assert.NotNull(Object.FindObjectOfType<CarButtonLottery>());
@@ -46,10 +47,7 @@ namespace Game.Tests.Menus {
       PlayerPrefs.SetInt("currency-total", 1600);
       PlayerPrefs.SetInt("permanent|world2", 1);
       start();
-      secondWorldsCars();
-      click<BuyBoxButton>();
-      game.frames(60);
-      click<BuySupriseBoxBinding>("buyBoxButton");
+      boxBoughtOnSecondWorldsCars();
       click<LotteryScreen>("box1/box", 100); // the last car: its price kept
       Assert.Equal(1600 + 75 - 500, PlayerPrefs.GetInt("currency-total"));
       click<LotteryScreen>("box2/box", 100); // the additional car's price, given back

@@ -35,12 +35,8 @@ namespace Game.Tests.Play {
     [Fact]
     public void theMinecraftCarJumpsOffTheGround() {
       begin();
-      var wheel = ((BaseCarWithWheels) car).leftWheel;
-      wheel.SendMessage("OnCollisionStay2D", new Collision2D(block(0, -1).GetComponent<Collider2D>(), wheel.GetComponent<Collider2D>()));
-      car.body.velocity = Vector2.zero;
-      game.press(playUI + "jumpButton");
-      game.frames(2);
-      Assert.True(car.body.velocity.y > 10, $"{car.body.velocity}");
+      var up = jump();
+      Assert.True(up > 10, $"{up}");
     }
   }
 }
