@@ -9,7 +9,8 @@ using Xunit;
 namespace Game.Tests.Menus {
   /// <summary>Jobs 20 and 7: the surprise box bought with coins on the car select (its button there on a second start of
   /// the day too) opens in the lottery and gives a car still locked; another box costs more coins than the player has;
-  /// a box with no car left to win gives back what was paid for it;
+  /// a box with no car left to win gives back what was paid for it; a box tapped gives its car even when the lottery is
+  /// left before it opens;
   /// coin packs bought in the store.</summary>
   public class ShopTests : MenuTest {
     /// <summary>The second world's car select (the player has it), its free car taken: one car is left to win; a box
@@ -52,6 +53,18 @@ namespace Game.Tests.Menus {
       Assert.Equal(1600 + 75 - 500, PlayerPrefs.GetInt("currency-total"));
       click<LotteryScreen>("box2/box", 100); // the additional car's price, given back
       Assert.Equal(1600 + 75 - 500, PlayerPrefs.GetInt("currency-total"));
+    }
+
+    [Fact]
+    public void aBoxTappedGivesItsCarWhenTheLotteryIsLeftBeforeItOpens() {
+      PlayerPrefs.SetInt("currency-total", 600);
+      PlayerPrefs.SetInt("permanent|world2", 1);
+      start();
+      boxBoughtOnSecondWorldsCars();
+      click<LotteryScreen>("box1/box", 10);
+      click<LotteryScreen>("_back", 60);
+      Assert.NotEqual("Lottery", game.screen);
+      Assert.Equal(2, PlayerPrefs.GetInt("car-permanent|car2.2") + PlayerPrefs.GetInt("car-permanent|car2.3"));
     }
 
     [Fact]

@@ -116,7 +116,7 @@ namespace Assets.Code.Screens.Lottery {
           }
           if (carOpt.isNone) refund();
           backing._additionalOffer.SetActive(backing._boxes.Any(b => !b.opened) && carOpt.isSome);
-        }, backing);
+        }); // on the library's script: the box is paid for, its result follows whatever screen comes next
       }
 
       public override void disable() {
