@@ -47,6 +47,7 @@ namespace Host {
       var types = world.transform;
       inventoryIsFullEffect = Placeholders.child("inventoryIsFullEffect", types).AddComponent<BlockEffect>(); // shown a second
       var bedrock = blockType<BlockTypeUndestroyable, Block>("bedrock", types, placeholders, null);
+      bedrock.baseBlock.gameObject.layer = (int) unity_setting_handles.Layers.Terrain; // out of the sponge's mask
       var dirt = blockType<BlockTypeReplaceable, Block>("dirt", types, placeholders, MiningTool.Shovel);
       set(dirt, "_maxSizeInInventory", 2u);
       var stone = blockType<BlockTypeCraftable, Block>("stone", types, placeholders, MiningTool.Pickaxe);

@@ -167,7 +167,7 @@ namespace Game.Tests.Blocks {
       place("rocket", 5, -1); // it flies right after a second
       place("goldenDuck", 6, 1);
       Assert.Null(typeAt(6, 1)); // the duck is out of its block
-      place("sponge", -3, 1);
+      place("sponge", -4, 1); // next to the frame
       place("turret", 6, 2);
       place("laser", 7, 2);
       hold(-2, -1); // stone, mined at once by the laser, without a pickaxe
@@ -175,8 +175,9 @@ namespace Game.Tests.Blocks {
       seconds(2.5f);
       Assert.Equal(new string[] { null, null, "bedrock" }, new[] { typeAt(2, 0), typeAt(2, -1), typeAt(2, -2) });
       Assert.Equal(new string[] { null, null, null, "bedrock" }, new[] { typeAt(5, -1), typeAt(6, -1), typeAt(7, -1), typeAt(8, -1) });
-      Assert.Equal(new string[] { null, null, null }, new[] { typeAt(-4, 0), typeAt(-2, 0), typeAt(-3, 1) }); // soaked up
-      Assert.Equal(new[] { "water", "stone", "dirt" }, slots.Select(s => s.type.get.name).OrderByDescending(n => n));
+      Assert.Equal(new string[] { null, null }, new[] { typeAt(-4, 0), typeAt(-4, 1) }); // soaked up
+      Assert.Equal(new[] { "bedrock", "bedrock", "bedrock" }, new[] { typeAt(-5, 0), typeAt(-5, 1), typeAt(-5, 2) });
+      Assert.Equal(new[] { "water 1", "stone 1" }, slots.Zip(counts, (s, count) => s.type.get.name + " " + count).OrderByDescending(n => n));
       seconds(1);
       Assert.Equal(3, Object.FindObjectsOfType<GameObject>().Count(o => o.name == "_eggPrefab(Clone)"));
 
