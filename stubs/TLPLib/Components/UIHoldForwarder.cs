@@ -1,6 +1,6 @@
 // Replacement of the library's UIHoldForwarder: a script on a UI object that tells where the pointer holds it
-// (its screen position while held down there, None when not) and, in every frame after the press while it is held,
-// that position.
+// (its screen position while held down there, None when not) and, in every other frame while it is held, that
+// position: a frame of the press or of a drag has it from isHeldDown, so each frame gives it once.
 using com.beltelor.TLPLib.Functional;
 using com.beltelor.TLPLib.Reactive;
 using UnityEngine;
@@ -12,17 +12,20 @@ namespace com.beltelor.TLPLib.Components {
     readonly Subject<Vector3> _onHoldEveryFrame = new Subject<Vector3>();
     public IRxVal<Option<Vector3>> isHeldDown => _isHeldDown;
     public IObservable<Vector3> onHoldEveryFrame => _onHoldEveryFrame;
-    int pressFrame = -1;
+    int givenFrame = -1;
 
     public void OnPointerDown(PointerEventData eventData) {
       _isHeldDown.value = F.some((Vector3) eventData.position);
-      pressFrame = Time.frameCount;
+      givenFrame = Time.frameCount;
     }
-    public void OnDrag(PointerEventData eventData) => _isHeldDown.value = F.some((Vector3) eventData.position);
+    public void OnDrag(PointerEventData eventData) {
+      _isHeldDown.value = F.some((Vector3) eventData.position);
+      givenFrame = Time.frameCount;
+    }
     public void OnPointerUp(PointerEventData eventData) => _isHeldDown.value = F.none<Vector3>();
 
     void Update() {
-      if (Time.frameCount == pressFrame) return; // the press's own frame has its position from isHeldDown
+      if (Time.frameCount == givenFrame) return; // this frame's position was given by isHeldDown
       foreach (var position in _isHeldDown.value) _onHoldEveryFrame.push(position);
     }
   }

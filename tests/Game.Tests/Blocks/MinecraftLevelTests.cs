@@ -170,14 +170,21 @@ namespace Game.Tests.Blocks {
       place("sponge", -4, 1); // next to the frame
       place("turret", 6, 2);
       place("laser", 7, 2);
-      hold(-2, -1); // stone, mined at once by the laser, without a pickaxe
-      Assert.Null(typeAt(-2, -1));
+      Mouse.press(onScreen(-1, -1)); // a swipe over dirt, stone, dirt and sand: each is mined at once by the laser
+      foreach (var (x, y) in new[] { (-2, -1), (-2, 0), (-1, 0) }) {
+        game.frames(2);
+        Mouse.moveTo(onScreen(x, y));
+      }
+      game.frames(2);
+      Mouse.release();
+      game.frames(1);
+      Assert.Equal(new string[] { null, null, null, null }, new[] { typeAt(-1, -1), typeAt(-2, -1), typeAt(-2, 0), typeAt(-1, 0) });
       seconds(2.5f);
       Assert.Equal(new string[] { null, null, "bedrock" }, new[] { typeAt(2, 0), typeAt(2, -1), typeAt(2, -2) });
       Assert.Equal(new string[] { null, null, null, "bedrock" }, new[] { typeAt(5, -1), typeAt(6, -1), typeAt(7, -1), typeAt(8, -1) });
       Assert.Equal(new string[] { null, null }, new[] { typeAt(-4, 0), typeAt(-4, 1) }); // soaked up
       Assert.Equal(new[] { "bedrock", "bedrock", "bedrock" }, new[] { typeAt(-5, 0), typeAt(-5, 1), typeAt(-5, 2) });
-      Assert.Equal(new[] { "water 1", "stone 1" }, slots.Zip(counts, (s, count) => s.type.get.name + " " + count).OrderByDescending(n => n));
+      Assert.Equal(new[] { "water 1", "stone 1", "sand 1", "dirt max" }, slots.Zip(counts, (s, count) => s.type.get.name + " " + count).OrderByDescending(n => n)); // 2 dirt
       seconds(1);
       Assert.Equal(3, Object.FindObjectsOfType<GameObject>().Count(o => o.name == "_eggPrefab(Clone)"));
 
