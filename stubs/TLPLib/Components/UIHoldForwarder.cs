@@ -14,15 +14,14 @@ namespace com.beltelor.TLPLib.Components {
     public IObservable<Vector3> onHoldEveryFrame => _onHoldEveryFrame;
     int givenFrame = -1;
 
-    public void OnPointerDown(PointerEventData eventData) {
-      _isHeldDown.value = F.some((Vector3) eventData.position);
-      givenFrame = Time.frameCount;
-    }
-    public void OnDrag(PointerEventData eventData) {
-      _isHeldDown.value = F.some((Vector3) eventData.position);
-      givenFrame = Time.frameCount;
-    }
+    public void OnPointerDown(PointerEventData eventData) => heldAt(eventData.position);
+    public void OnDrag(PointerEventData eventData) => heldAt(eventData.position);
     public void OnPointerUp(PointerEventData eventData) => _isHeldDown.value = F.none<Vector3>();
+
+    void heldAt(Vector3 position) {
+      _isHeldDown.value = F.some(position);
+      givenFrame = Time.frameCount;
+    }
 
     void Update() {
       if (Time.frameCount == givenFrame) return; // this frame's position was given by isHeldDown
