@@ -716,7 +716,6 @@ namespace Assets.Code.Init {
           world.playerAdvantage(selectedLevelNumber),
           specificParams, world.onLoadCallbacks, isFirstTimeExperience
         );
-      foreach (var cb in world.onLoadCallbacks) cb.run();
 
       return started;
     }
