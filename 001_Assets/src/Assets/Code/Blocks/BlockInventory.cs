@@ -141,7 +141,7 @@ namespace Code.Blocks {
                 getMaxSizeInInventory(type)
                     .zip(newSlotData.amountOfItem,
                          (maxSize, _amountOfItem) => (maxSize != _amountOfItem).opt(_amountOfItem))
-                    .subscribe(dt, _amount => {
+                    .subscribe(slot.gameObject, _amount => {
                         if (_amount.valueOut(out var amount)) {
                             newSlotData.slotView.setBlockAmount(amount);
                         } else {
