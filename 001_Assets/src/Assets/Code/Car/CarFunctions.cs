@@ -171,7 +171,7 @@ namespace Assets.Code {
       var dragonOpt = maybeCar.map(car => car as DragonCar);
       if (dragonOpt.isNone) logNoCarError($"{nameof(setDragonActive)}({active})");
       foreach (var dragon in dragonOpt) {
-        dragon.setMovingActive(active);
+        dragon?.setMovingActive(active);
       }
     }
   }
