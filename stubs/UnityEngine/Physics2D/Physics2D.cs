@@ -40,6 +40,8 @@ namespace UnityEngine {
 
     /// <summary>A force given in the body's own axes.</summary>
     public void AddRelativeForce(Vector2 relativeForce) => AddForce(transform.TransformDirection(relativeForce));
+    /// <summary>A direction in the body's own axes, in the world's.</summary>
+    public Vector2 GetRelativeVector(Vector2 relativeVector) => transform.TransformDirection(relativeVector);
 
     /// <summary>Whether a collider of this body touches (its bounds meet) an active collider of another body or of
     /// none on the given layers.</summary>

@@ -95,7 +95,7 @@ namespace Game.Tests.Play {
           Assert.Same(Object.FindObjectOfType<TrainColorsBinding>().frame, frame.sharedMaterial); // painted in the car's colours
           click(playUI + "goZone", 10);
           var wagon = get<Rigidbody2D[]>(car, "wagons")[0];
-          Assert.True(car.body.GetComponent<WheelJoint2D>().motor.motorSpeed < 0 && wagon.velocity.x > 0, $"{wagon.velocity}");
+          Assert.True(car.body.GetComponent<WheelJoint2D>().motor.motorSpeed < 0 && wagon.velocity.x >= 10, $"{wagon.velocity}"); // pushed to the wagons' top speed
           game.frames(20);
           Assert.Equal(0, car.body.GetComponent<WheelJoint2D>().motor.motorSpeed);
           break;

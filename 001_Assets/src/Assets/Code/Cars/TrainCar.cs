@@ -112,7 +112,7 @@ namespace Assets.Code.Cars {
             foreach (var wagon in wagons) {
                 var velocity = wagon.velocity;
                 var force = Vector2.right * wagonForce;
-                var dot = Vector2.Dot(velocity, force);
+                var dot = Vector2.Dot(velocity, wagon.GetRelativeVector(Vector2.right));
                 Debug.DrawRay(wagon.position, wagon.transform.TransformDirection(force), Color.magenta);
                 if (dot < maxSpeed && actualDriveMode == DriveMode.AccelerateForward) {
                     wagon.AddRelativeForce(force);
