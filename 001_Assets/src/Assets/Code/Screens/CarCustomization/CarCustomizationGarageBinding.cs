@@ -11,7 +11,7 @@ namespace Assets.Code.Screens.CarCustomization {
     
     public TweenTimelineElement createIntroAnimation(Ease ease, float duration) => TweenTimeline.parallel(
         Tweener.tweenLocalPositionFrom (_chains, _chains.localPosition + Vector3.left * 220, ease, duration),
-        Tweener.tweenLocalPositionFrom (_chains2, _chains.localPosition + Vector3.left * 60, ease, duration),
+        Tweener.tweenLocalPositionFrom (_chains2, _chains2.localPosition + Vector3.left * 60, ease, duration),
         Tweener.tweenLocalPositionFrom(_hook, _hook.localPosition + Vector3.left * 95, ease, duration)
       ).build();
   }
