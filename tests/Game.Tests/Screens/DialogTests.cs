@@ -79,6 +79,7 @@ namespace Game.Tests.Screens {
       var go = dialog.gameObject;
       Assert.Equal(("Quit?", true, false), (text(dialog), part(dialog, "_overlay").activeSelf, input(dialog).gameObject.activeSelf));
       Assert.Equal(new[] { "No", "Yes" }, labels(dialog));
+      Assert.False(part(dialog, "_closeButton").activeSelf); // no close action given: nothing but the answers
       Assert.Equal(new[] { negativeColor, positiveColor },
         dialog.GetComponentsInChildren<DialogButton>().Select(b => b.text.color));
       Assert.Equal(FloatingWindow.DEFAULT_SIZE, go.GetComponent<RectTransform>().sizeDelta);

@@ -41,7 +41,7 @@ namespace Assets.Code.Screens.Factories {
           new ModalDialog.ButtonData(noText, ModalDialog.ButtonType.NEGATIVE, 
             new ModalDialog.BA_Code(() => p.tryComplete(false))
           ),
-          closeAction ?? ModalDialog.BA_NoOp.instance, yesOnTheRightSide, size: size
+          closeAction, yesOnTheRightSide, size: size
         )
       );
     }
