@@ -98,7 +98,7 @@ namespace Assets.Code.Screens.LevelFinish {
                 if (enabled)
                     shakeAnimation.Play();
                 else 
-                    shakeAnimation.Complete();
+                    shakeAnimation.Rewind();
             }
         }
 
