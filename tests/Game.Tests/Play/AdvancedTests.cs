@@ -22,10 +22,11 @@ namespace Game.Tests.Play {
       Assert.Equal("Play", game.screen);
 
       var joint = car.body.GetComponent<WheelJoint2D>();
+      set(car, "disableMotorOnHighSpeed", true); // off only past the wheel's speed, either way
       foreach (var (button, forward) in new[] { ("rightButton", true), ("leftButton", false) }) { // gas, brake
         game.press(playUI + button);
         game.frames(5);
-        Assert.True(joint.motor.motorSpeed < 0 == forward && joint.motor.motorSpeed != 0, $"{button}: {joint.motor.motorSpeed}");
+        Assert.True(joint.motor.motorSpeed < 0 == forward && joint.motor.motorSpeed != 0 && joint.useMotor, $"{button}: {joint.motor.motorSpeed}");
         Mouse.release();
         game.frames(2);
       }

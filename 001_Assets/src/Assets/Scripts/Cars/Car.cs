@@ -241,7 +241,7 @@ namespace Assets.Code {
         }
         else {
           // disable for better rotation control on high speeds
-          if (!doBrake && disableMotorOnHighSpeed && wheelJoint.jointSpeed < -wheelJointSpeed)
+          if (!doBrake && disableMotorOnHighSpeed && Mathf.Sign(wheelJointSpeed) * wheelJoint.jointSpeed < -Mathf.Abs(wheelJointSpeed))
             useMotor = false;
         }
 
@@ -263,7 +263,7 @@ namespace Assets.Code {
         }
         else {
           // disable for better rotation control on high speeds
-          if (!doBrake && disableMotorOnHighSpeed && hingeJoint.jointSpeed > hingeSpeed)
+          if (!doBrake && disableMotorOnHighSpeed && Mathf.Sign(hingeSpeed) * hingeJoint.jointSpeed > Mathf.Abs(hingeSpeed))
             useMotor = false;
         }
 
