@@ -83,6 +83,7 @@ namespace Assets.modules.puzzle {
     public class Init : IDisposable {
       private readonly DisposableTracker dt = new DisposableTracker();
       private readonly List<DraggablePuzzlePart.Init> draggableParts = new List<DraggablePuzzlePart.Init>();
+      private readonly List<GameObject> slotGos = new List<GameObject>();
       private Option<PuzzleSolveScreenTutorial.Init> tutorialOpt = F.none<PuzzleSolveScreenTutorial.Init>();
       private readonly List<Tween> tweens = new List<Tween>();
       private readonly PuzzleSolveBinding backing;
@@ -217,6 +218,7 @@ namespace Assets.modules.puzzle {
                   partsGenerator.getPartContour(x, y, new Percentage(partSlots.contourSize)).__unsafeGetValue,
                   partSlots.slotMaterial,
                   (int) RenderOrder.Slot);
+              slotGos.Add(partSlots.slotsContainer.GetChild(partSlots.slotsContainer.childCount - 1).gameObject);
             }
             
             var draggable = new DraggablePuzzlePart.Init(
@@ -288,6 +290,10 @@ namespace Assets.modules.puzzle {
           Destroy(part.backing.gameObject);
         }
         draggableParts.Clear();
+        foreach (var slotGo in slotGos) {
+          Destroy(slotGo);
+        }
+        slotGos.Clear();
         foreach (var tut in tutorialOpt) {
           tut.finishTutorial();
           tutorialOpt = Option<PuzzleSolveScreenTutorial.Init>.None;
