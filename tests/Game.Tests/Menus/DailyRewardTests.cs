@@ -27,15 +27,17 @@ namespace Game.Tests.Menus {
     }
 
     [Theory]
-    [InlineData(1, 0, 150, 0)] // played yesterday: day 2
-    [InlineData(1, 3, 0, 1)] // the fifth day in a row: a free box
-    [InlineData(2, 3, 75, 0)] // a day missed: day 1 again
-    public void theStreakOfDaysInARowChoosesTheReward(int lastPlayedDaysAgo, int streak, int coins, int boxes) {
+    [InlineData(1, 0, 150, 0, 1)] // played yesterday: day 2
+    [InlineData(1, 3, 0, 1, 3)] // the fifth day in a row: a free box, shown in the middle of days 3 to 7
+    [InlineData(2, 3, 75, 0, 1)] // a day missed: day 1 again
+    public void theStreakOfDaysInARowChoosesTheReward(int lastPlayedDaysAgo, int streak, int coins, int boxes, int firstShownDay) {
       PrefVal.player.dateTime("last-play-day", default).value = DateTime.Today.AddDays(-lastPlayedDaysAgo);
       PlayerPrefs.SetInt("daily-reward-streak", streak);
       PlayerPrefs.SetInt("claimed-todays-reward", 1);
       start();
       click("start/_start", 30);
+      var shown = UnityEngine.Object.FindObjectsOfType<DailyRewardDayBinding>().Where(d => d.gameObject.activeInHierarchy);
+      Assert.Equal("Day " + firstShownDay, shown.OrderBy(d => d.transform.GetSiblingIndex()).First().dayText.text);
       click("_prefab(Clone)/collect", 250);
       Assert.Equal("WorldSelect", game.screen);
       Assert.Equal((coins, boxes), (PlayerPrefs.GetInt("currency-total"), PlayerPrefs.GetInt("free-boxes")));

@@ -165,7 +165,7 @@ namespace Assets.Code.Daily {
                 backing.transform.localScale = originalTransformScale;
 
                 var streakDayCount = dailyRewardsModel.streakLength;
-                var streakCount = Math.Max((int)streakDayCount, 0);
+                var streakCount = Math.Max((int)streakDayCount - MID_DAY_INDEX, 0);
 
                 var coinTierIdx = streakCount;
                 var boxTierIdx = 0;
