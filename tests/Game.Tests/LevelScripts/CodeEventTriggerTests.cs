@@ -158,6 +158,12 @@ namespace Game.Tests.LevelScripts {
       damage.onEvent(victim);
       frames(1);
       Assert.True(victim != null);
+      var other = inactive("other");
+      add<ObjectHealthManager>(other, ("health", 1));
+      other.SetActive(true);
+      damage.onEvent(other); // another object hit: its own health is taken
+      frames(1);
+      Assert.True(other == null && victim != null);
       turnOff.onEvent(victim);
       Assert.False(victimCollider.enabled);
       damage.onEvent(victim);

@@ -15,7 +15,7 @@ namespace Assets.MiniScripts.CodeEventsGO
 
         public override void onEvent(GameObject go)
         {
-            if(ohm == null)
+            if(ohm == null || ohm.gameObject != go)
                 ohm = go.GetComponent<ObjectHealthManager>();
 
             if (ohm) {
