@@ -43,12 +43,13 @@ namespace Assets.MiniScripts.MagicForfest
         /// <returns> IEnumerator return advance in the path</returns>
         private IEnumerator Move()
         {
+            float currentAcceleration = acceleration;
             while (!completed && enabled) //enabled have to be the last
             {
                 if (accelerate)
-                    acceleration += acceleration / 100;
+                    currentAcceleration += acceleration * Time.deltaTime;
 
-                float step = accelerate ? speed * acceleration * Time.deltaTime : speed * Time.deltaTime;
+                float step = accelerate ? speed * currentAcceleration * Time.deltaTime : speed * Time.deltaTime;
 
                 transform.position =
                     Vector3.MoveTowards(transform.position, Path[i].position, step); //move egt (object position , next gameObject position , speed)
