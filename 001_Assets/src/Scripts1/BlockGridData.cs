@@ -100,9 +100,9 @@ namespace Code.Blocks {
       _blockChanges.push(new BlockGridChange(point, BlockGridChangeType.Removed));
     }
 
-    public IOrderedEnumerable<KeyValuePair<Point2D, Block>> rngBlocks(ref Rng rng) {
+    public IEnumerable<KeyValuePair<Point2D, Block>> rngBlocks(ref Rng rng) {
       var localRng = rng;
-      var ordered = _blocks.OrderBy(x => localRng.nextInt(ref localRng));
+      var ordered = _blocks.OrderBy(x => localRng.nextInt(ref localRng)).ToList();
       rng = localRng;
       return ordered;
     }
