@@ -39,7 +39,9 @@ namespace Game.Tests.Menus {
       var source = GameObject.Find("Main/backgroundAudio").GetComponent<AudioSource>();
       Assert.Equal(("music world2", false), (source.clip.name, source.isPlaying));
       click("Main/additionalButtonsPanel/backButton(Clone)");
-      click("Main/additionalButtonsPanel/backButton(Clone)");
+      playFirstLevel();
+      Assert.False(source.isPlaying); // nor in a level
+      home();
       click("start/_settings");
       click(settings + "music");
       click(settings + "close");

@@ -171,7 +171,7 @@ where PurchasesPart : PurchasesInitPart
     isPlayScreenRx = screensPart.sc.active.map(isPlayScreen);
     selectedWorld.subscribe(bg);
     isPlayScreenRx.onUpdate((onOff) => {
-      if(onOff)args.backgroundAudio.Play();
+      if(onOff && Settings.musicEnabled.value)args.backgroundAudio.Play();
       else args.backgroundAudio.Stop();
     });
     yield return null;
