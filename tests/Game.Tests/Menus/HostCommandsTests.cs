@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests.Menus {
-  /// <summary>Issue 20: the host's typed clicks name the n-th of several buttons of one name; its console command shows
+  /// <summary>The host's typed clicks name the n-th of several buttons of one name; its console command shows
   /// the debug console (job 60), whose commands act on the game.</summary>
   public class HostCommandsTests : MenuTest {
     [Fact]
