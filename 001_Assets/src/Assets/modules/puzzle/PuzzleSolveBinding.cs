@@ -211,14 +211,13 @@ namespace Assets.modules.puzzle {
             var startRectPos = rect.anchoredPosition;
 
             foreach (var partSlots in backing.partSlotsOpt.value) {
-              createMeshedGo(
+              slotGos.Add(createMeshedGo(
                   x, y,
                   "slot",
                   partSlots.slotsContainer, slotLocalPos,
                   partsGenerator.getPartContour(x, y, new Percentage(partSlots.contourSize)).__unsafeGetValue,
                   partSlots.slotMaterial,
-                  (int) RenderOrder.Slot);
-              slotGos.Add(partSlots.slotsContainer.GetChild(partSlots.slotsContainer.childCount - 1).gameObject);
+                  (int) RenderOrder.Slot));
             }
             
             var draggable = new DraggablePuzzlePart.Init(
@@ -300,7 +299,7 @@ namespace Assets.modules.puzzle {
         }
       }
 
-      private static void createMeshedGo(
+      private static GameObject createMeshedGo(
         int x, int y,
         string namePrefix,
         Transform parent, Vector2 localPos, Mesh mesh,
@@ -319,6 +318,7 @@ namespace Assets.modules.puzzle {
         meshRend.material = material;
         meshRend.sortingOrder = sortingOrder;
         go.AddComponent<MeshFilter>().mesh = mesh;
+        return go;
       }
     }
   }
