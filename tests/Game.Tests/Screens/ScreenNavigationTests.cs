@@ -180,6 +180,9 @@ namespace Game.Tests.Screens {
       var sc = navigated(new Screen(E.Start), miniGames);
       var board = memoryScene(memoryPath, LoadSceneMode.Additive);
       memoryScreen(sc, memoryPath);
+      // A screen that replaces it on the same scene keeps the scene.
+      sc.replaceCurrentScreen(new Screen(E.MiniGamePuzzle, sc.active.value.associatedScene));
+      Assert.True(board.activeSelf);
 
       sc.goToNextScreen(settings);
       Assert.False(board.activeSelf);

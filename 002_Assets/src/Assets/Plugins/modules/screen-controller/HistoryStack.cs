@@ -38,8 +38,8 @@ namespace Assets.modules.screen_controller {
         $"Replacing top of history stack, {nameof(newScreen)}={newScreen}, "
         + $"{nameof(loadedSceneCount)}={loadedSceneCount}");
       var oldScreen = stack.Pop();
-      cleanupScreen(oldScreen, ref loadedSceneCount, log);
       stack.Push(newScreen);
+      cleanupScreen(oldScreen, ref loadedSceneCount, log);
       setupScreen(newScreen, log);
     }
 
